@@ -1,0 +1,30 @@
+namespace BradaRio.Models
+{
+    using System.ComponentModel;
+    using Newtonsoft.Json;
+
+    [Localizable(false)]
+    public class BehaviorAroundEventModel
+    {
+        [JsonProperty("daysAfterEvent")]
+        public int DaysAfterEvent { set; get; }
+
+        [JsonProperty("ruminating")]
+        public double Ruminating { set; get; }
+
+        [JsonProperty("eating")]
+        public double Eating { set; get; }
+
+        [JsonProperty("notActive")]
+        public double NotActive { set; get; }
+
+        [JsonProperty("active")]
+        public double Active { set; get; }
+
+        [JsonProperty("highActive")]
+        public double HighActive { set; get; }
+        
+        [JsonProperty("feedfactor")]
+        public double Feedfactor { set; get; }
+    }
+}

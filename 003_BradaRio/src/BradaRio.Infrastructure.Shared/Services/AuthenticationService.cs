@@ -1,0 +1,63 @@
+using BradaRio.Models;
+using System.Threading.Tasks;
+using System.Reactive.Linq;
+using BradaRio.Utilities;
+using ReactiveUI;
+using Xamarin.Forms;
+using BradaRio.Web;
+using System.Collections.Concurrent;
+using System.Runtime.CompilerServices;
+using Newtonsoft.Json;
+using AkavacheRx = Akavache.RxApp;
+
+namespace BradaRio.Services
+{
+	public interface IAuthenticationService
+	{
+		Task<bool> IsLoadedTask
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get;
+		}
+
+		bool IsLoggedIn
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get;
+		}
+
+		bool IsCompanySelected
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get;
+		}
+
+		CompanyModel CurrentCompany
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get;
+		}
+
+		string CurrentUsername
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get;
+		}
+
+		string CurrentPassword
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get;
+		}
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		Task Login(string username, string password);
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		Task Logout(bool force = false);
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		Task DeselectCompany(bool force = false);
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		Task SelectCompany(CompanyModel company);
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		Task<string> GetValidAccessToken();
+	}
+}

@@ -1,0 +1,54 @@
+using BradaRio.Enums;
+using BradaRio.Models;
+using BradaRio.Services;
+using BradaRio.Translations;
+using BradaRio.Utilities;
+using Newtonsoft.Json;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using Splat;
+
+    namespace BradaRio.ViewModels
+{
+	public class OpenCowListViewModel : BaseGenericAnimalListViewModel
+	{
+		[ReactiveAttribute]
+		public override string Title { get; set; }
+
+		[ReactiveAttribute]
+		public override string Icon { get; set; }
+
+		void ParseForm(int unit)
+		{
+			double openCowsMinDil;
+			double openCowsMaxDil;
+			if (unit == 0)
+			{
+				openCowsMinDil = _authorizationService.LimitContactModel.OpenCowsMinDil_cm ?? 5;
+				openCowsMaxDil = _authorizationService.LimitContactModel.OpenCowsMaxDil_cm ?? 6;
+			}
+			else
+			{
+				openCowsMinDil = _authorizationService.LimitContactModel.OpenCowsMinDil_intcm ?? 5;
+				openCowsMaxDil = _authorizationService.LimitContactModel.OpenCowsMaxDil_intcm ?? 6;
+			}
+
+
+			string sorting = "\"sorting\": [";
+			sorting += $"{{ \"column\": {{ \"name\": \"RelativeNoMovementPercentageDuringLast3HoursPrecise\" }},\"type\": \"Desc\" }},";
+			sorting += $"{{ \"column\": {{ \"name\": \"BullrangerLastMovement\" }},\"type\": \"Desc\" }}";
+			sorting += $"]";
+
+			string filtering = "\"filtering\":[";
+			filtering += "{\"column\":{\"name\":\"OpenCows\",\"type\":\"Boolean\"},\"operator\":\"Equally\",\"value\":1},";
+			filtering += "{ \"column\":{ \"name\":\"Dil\",\"type\":\"Decimal\"},";
+			filtering += $"\"operator\":\"Between\",\"value\":{openCowsMinDil.ToString().Replace(',', '.')}}}";
+			filtering += $"{{\"name\":\"Test\", \"prefix\":\"{openCowsMaxDil.ToString().Replace(',', '.')}\"}}";
+			filtering += "]";
+
+			var parsedObject = JsonConvert.DeserializeObject(_dynamicFilteringViewModel.JsonCamelCaseContractResolver + _dynamicFilteringViewModel.ParsedJsonFormFilters.Replace("\"filtering\"", filtering).Replace("\"sorting\"", sorting) + _dynamicFilteringViewModel.ParsedJsonFormGroup);
+
+			_activeGroupsViewModel.ConstructFilter(this, parsedObject);
+		}
+	}
+}

@@ -1,0 +1,101 @@
+using BradaRio.Helpers;
+using BradaRio.Models;
+using BradaRio.Services;
+using BradaRio.Views;
+using Polly;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using ReactiveUI.Legacy;
+using Splat;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
+
+namespace BradaRio.ViewModels
+{
+    public class GroupNutritionListViewModel : ReactiveObject
+    {
+        private class GroupNameComparer : IComparer<GroupModel>
+        {
+            NumericBeforeAlphanumericComparer _subComparer;
+            public GroupNameComparer()
+            {
+                _subComparer = new NumericBeforeAlphanumericComparer();
+            }
+            public int Compare(GroupModel x, GroupModel y)
+            {
+                return _subComparer.Compare(x.Name, y.Name);
+            }
+        }
+        private ReactiveList<GroupModel> _nutritionGroups;
+        private ReactiveCommand<GroupModel, Unit> _navigateToNutritionChart;
+        [Reactive]
+        public string Title { set; private get; }
+        [Reactive]
+        public string Icon { set; private get; }
+
+        public ReactiveList<GroupModel> NutritionGroups
+        {
+            private get
+            {
+                return _nutritionGroups;
+            }
+            set
+            {
+                if (_nutritionGroups != value)
+                {
+                    this.RaiseAndSetIfChanged(ref _nutritionGroups, value);
+                }
+            }
+        }
+
+        public ReactiveCommand<GroupModel, Unit> NavigateToNutritionChart
+        {
+            get
+            {
+                return _navigateToNutritionChart;
+            }
+            private set
+            {
+                _navigateToNutritionChart = value;
+            }
+        }
+
+        public GroupNutritionListViewModel()
+        {
+            Title = "TodaysNutrition".Translate();
+            Icon = "FeedingInverted.png";
+            NavigateToNutritionChart = ReactiveCommand.CreateFromTask<GroupModel>(async (group) =>
+            {
+                await NavigationService.NavigateFromMenuAsync(ViewNames.NutritionNavView, MenuService.MenuItem.Feeding, NavigationType.Reset, (nameof(GroupModel), group)).ConfigureAwait(false);
+            });
+
+            NavigateToNutritionChart.ThrownExceptions.ObserveOn(RxApp.MainThreadScheduler).Subscribe(ex =>
+            {
+                this.Log().Error(ex, "Error while trying to execute NavigateToNutritionChart command!");
+#if DEBUG
+                throw (ex);
+#endif
+            });
+
+            Evsanix.Start(
+                ()=>
+                    {
+                        var nutritionGroups = new ReactiveList<GroupModel>((from physical in appDataService.GetAllPhysicalGroups().ToEnumerable()
+                                                                            where physical.NutritionGroups.Any()
+                                                                               from @group in physical.NutritionGroups
+                                                                               select @group).ToImmutableList())
+                        {
+                            ChangeTrackingEnabled = true
+                        };
+
+                        NutritionGroups = new ReactiveList<GroupModel>(nutritionGroups.CreateDerivedCollection(group => group, filter:(group)=>group.Animals.Any(), orderer:(x,y)=>new GroupNameComparer().Compare(x,y) ));
+                    },
+                RxApp.MainThreadScheduler
+            );
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using BradaRio.Helpers;
+using BradaRio.Models;
+using BradaRio.Services;
+using BradaRio.Views;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using ReactiveUI.Legacy;
+using Splat;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Linq;
+
+namespace BradaRio.ViewModels
+{
+    public class HealthAlertListViewModel : BaseGenericAnimalListViewModel, IHasAlertedAnimalsList
+    {
+        private bool _customerSorted = false;
+        [Reactive]
+        public override string Title { set; protected get; }
+        [Reactive]
+        public override string Icon { set; protected get; }
+        public override AlertType AlertType { protected set; get; }
+
+        public IReactiveDerivedList<AnimalModel> AlertedAnimalsList
+        {
+            protected get; set;
+        }
+
+        public override IReadOnlyList<AnimalModel> ActualAnimalList => AlertedAnimalsList.ToList();
+
+        public HealthAlertListViewModel(ModuleCollectionCarouselViewModel parent)
+        {
+            parent.WhenAnyValue(x => x.SelectedGroup).Subscribe(_ => UpdateList());
+
+            this.WhenAnyValue(x => x.SelectedGroup).Subscribe(_ => UpdateList());
+
+            AlertedAnimalsList.WhenAnyValue(x => x.Count).
+                ObserveOn(RxApp.MainThreadScheduler).
+                Subscribe(_count => Count = _count);
+
+            SortByAnimalCommand.Subscribe(unit => _customerSorted = true, ex =>
+            {
+                this.Log().Error(ex, "Error while sorting.");
+#if DEBUG
+                throw (ex);
+#endif
+            });
+        }
+    }
+}

@@ -1,0 +1,174 @@
+using BradaRio.Helpers;
+using BradaRio.Models;
+using BradaRio.Services;
+using BradaRio.Utilities;
+using BradaRio.Views;
+using Newtonsoft.Json;
+using Polly;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using Splat;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Reactive;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
+
+namespace BradaRio.ViewModels
+{
+    public class LinkingSelectCowViewModel : ReactiveObject
+    {
+        #region Fields
+        private string _prevSearchTerm;
+        private int _numberOfSelectedCows = 0;
+        private readonly ReactiveCommand<Unit, Unit> _cowsFetchCommand;
+        private IList<CowToShow> _allLinkableCows;
+        private IList<CowToShow> _selectedCows;
+        #endregion
+
+        #region Properties
+        [Reactive]
+        public string Title { set; private get; }
+        [Reactive]
+        public string Icon { set; private get; }
+        [Reactive]
+        public string SearchTerm { set; private get; }
+        [Reactive]
+        public ReactiveObservableCollection<CowToShow> CowsList { set; get; }
+        [Reactive]
+        public bool IsEmptyList { set; private get; }
+        public int NumberOfSelectedCows
+        {
+            get
+            {
+                return _numberOfSelectedCows;
+            }
+            set
+            {
+                _numberOfSelectedCows = value > 0 ? value : 0;
+            }
+        }
+        [Reactive]
+        public bool IsRefreshing { set; private get; } = false;
+
+        /// <summary>
+        /// Fetch the cows from local database
+        /// </summary>
+        public ReactiveCommand<Unit, Unit> CowsFetchCommand
+        {
+            get
+            {
+                return _cowsFetchCommand;
+            }
+        }
+
+        #endregion
+        public LinkingSelectCowViewModel()
+        {
+            IObservable<(bool isDayLoaded, int listCount)> canFetch =
+                this.WhenAnyValue(
+                    x => x.IsRefreshing,
+                    isRefreshing =>
+                    {
+                        (bool isDayLoaded, int listCount) retVal = (!isRefreshing, CowsList?.Count ?? 0);
+                        return retVal;
+                    });
+
+            _cowsFetchCommand = ReactiveCommand.CreateFromTask(
+                 (cancellationToken) => Task.Run(() => { ShowSelectedNumberInTitle(); IsRefreshing = false; }, cancellationToken),
+                 canExecute: canFetch.Select(w => w.isDayLoaded));
+
+            _cowsFetchCommand.ThrownExceptions.ObserveOn(RxApp.MainThreadScheduler).Subscribe(ex =>
+            {
+                this.Log().Error(ex, "Error while trying to refresh Data!");
+#if DEBUG
+                throw (ex);
+#endif
+            });
+
+            this.WhenAnyValue(x => x.SearchTerm).Throttle(TimeSpan.FromMilliseconds(Constants.WHEN_ANY_VALUE_THROTTLE_TIME)).Subscribe(r =>
+            {
+                if (_prevSearchTerm != SearchTerm)
+                {
+                    _prevSearchTerm = SearchTerm;
+
+                    var list = _allLinkableCows.Where(w => w.AnimalNr?.ToString().Contains(SearchTerm) ?? false);
+
+                    if (list.Any())
+                    {
+                        IsEmptyList = false;
+                        CowsList = new ReactiveObservableCollection<CowToShow>(list);
+                    }
+                    else
+                    {
+                        // show all cows
+                        IsEmptyList = true;
+                        CowsList = new ReactiveObservableCollection<CowToShow>(_allLinkableCows);
+                    }
+
+                }
+            });
+        }
+
+        /// <summary>
+        /// Loads all cows from the local database into the list
+        /// </summary>
+        public void ShowSelectedNumberInTitle()
+        {
+            Task.Run(async () =>
+            {
+                try
+                {
+                    var modelBaseList = await coreAppDataService.AnimalProvider.GetAllAnimalsAsync();
+
+                    if (modelBaseList != null)
+                    {
+                        var modelList = modelBaseList as AnimalModel[] ?? modelBaseList.ToArray();
+
+                        modelList.Select(animal =>
+                        {
+                            return new CowToShow()
+                            {
+                                Id = animal.Id,
+                                AnimalNr = animal.AnimalNr
+                            };
+
+                        }).StoreAtomically(ref _allLinkableCows);
+
+                        CowsList = new ReactiveObservableCollection<CowToShow>(_allLinkableCows);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    DebugHelper.WriteLine(ex);
+                }
+            });
+        }
+
+        public class CowToShow : ReactiveObject
+        {
+            private int _id;
+            public int Id
+            {
+                set
+                {
+                    _id = value;
+                }
+            }
+            private int? _animalNr;
+            public int? AnimalNr
+            {
+                get
+                {
+                    return _animalNr;
+                }
+                set
+                {
+                    _animalNr = value;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace BradaRio.Services
+{
+  partial class BradaRioApiService : IBradaRioApiService
+  {
+  }
+}

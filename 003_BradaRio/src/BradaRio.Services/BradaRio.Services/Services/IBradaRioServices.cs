@@ -1,0 +1,12 @@
+namespace BradaRio.Services
+{
+  using Refit;
+
+  [Headers("Authorization: Bearer")]
+  public partial interface IIBradaRioService
+  {
+   
+  }
+
+
+}

@@ -1,0 +1,123 @@
+using BradaRio.Services;
+using System;
+using System.Reactive;
+using System.Reactive.Subjects;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using Acr.UserDialogs;
+
+using BradaRio.Models;
+
+using Microsoft.AppCenter;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
+
+using ReactiveUI;
+using ReactiveUI.Legacy;
+
+using Base = global::BradaRio.BaseSystem;
+using BradaRio.Resources;
+
+using Splat;
+using ReactiveUI.Fody.Helpers;
+
+namespace BradaRio
+{
+    public partial class App : Application, IEnableLogger, IDisposable
+    {
+        private readonly IAuthenticationService _authenticationService;
+        private readonly IAuthorizationService _authorizationService;
+        [ReactiveUI.Fody.Helpers.Reactive]
+        private string username { set; get; }
+
+        [ReactiveUI.Fody.Helpers.Reactive]
+        private string password { set; get; }
+
+        public const string NotificationActionKey = "notificationActionKey";
+        public const string NotificationActionHeat = "Heat";
+        public const string NotificationActionHealth = "Health";
+        public const string NotificationActionDevice = "Device";
+
+        [ReactiveUI.Fody.Helpers.Reactive]
+        private CompanyModel selectedCompany { set; get; }
+
+        public ReactiveCommand<string, Unit> ForceCurrentPage { set; get; }
+        private ReactiveCommand<Unit, Unit> LoadHomePage { set; get; }
+        private ReactiveCommand<CompanyModel, Unit> LoadDataAndNavigateToHomePage { set; get; }
+
+        public BehaviorSubject<string> PendingGoalPageSubject { get; private set; }
+
+        public App()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void Dispose()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SetGoal(string goal)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void App_PropertyChanged(object sender, EventArgs args)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnUserSubscriptionsUpdatedForCulture()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private async void OnHomePageLoad(object sender, EventArgs args)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnSelectCompany()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void Page_OnLogin(object sender, EventArgs args)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnAccountPage()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnSwitchCompany(object sender, EventArgs args)
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnAccountPage_ResetPassword()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnCompanyDetailsPage_NoBackNavigation()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnCompanyDetailsPage_NoBackNavigation_Ok()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void OnAppHelpPage()
+        {
+        }
+
+        public const long MINIMUM_BACKGROUND_FETCH_INTERVAL_IOS = 900;
+        public const long MINIMUM_BACKGROUND_FETCH_INTERVAL = 1800;
+    }
+}

@@ -1,0 +1,63 @@
+using Akavache;
+using BradaRio.Core;
+using BradaRio.Core.Interfaces;
+using BradaRio.Infrastructures;
+using BradaRio.Migration.SQLite.Production;
+using BradaRio.Migration.SQLite.Production.Extensions;
+using BradaRio.Models;
+using BradaRio.Resources.Languages;
+using BradaRio.Translations;
+using FFImageLoading.Extensions;
+using Plugin.Connectivity;
+using Plugin.Connectivity.Abstractions;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using Splat;
+using System;
+using System.Data.Common;
+using System.Net.Http;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
+
+namespace BradaRio.Services
+{
+    public class BackgroundSyncService : IBackgroundSyncService, IEnableLogger
+    {
+        #region Public events
+
+        public event EventHandler<WaitUntilTasksEventArgs> OnTriggered;
+
+        #endregion
+
+        #region Constructors
+
+        public BackgroundSyncService()
+        {
+            SetupDetectReconnectingInternet();
+        }
+
+        #endregion
+
+        #region Helpers
+
+        private void SetupDetectReconnectingInternet()
+        {
+            CrossConnectivity.Current.ConnectivityChanged += ConnectivityChanged;
+        }
+
+        private async void ConnectivityChanged(object sender, ConnectivityChangedEventArgs args)
+        {
+            if (args.IsConnected)
+            {
+                this.Log().Info("Network is available so will try to trigger the automatic synching...");
+                var tasks = OnTriggered?.InvokeUntilExceptionAsync(this, WaitUntilTasksEventArgs.Empty);
+                if (tasks != null)
+                {
+                    await Task.WhenAll(tasks).ConfigureAwait(false);
+                }
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace BradaRio.CustomControls
+{
+    public class CustomButton : Button
+    {
+        public CustomButton()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace BradaRio.CustomControls
+{
+    public class CustomLabel : Label
+    {
+        public CustomLabel()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace BradaRio.CustomControls
+{
+    public class NumericSearchBar : SearchBar
+    {
+        public NumericSearchBar()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace BradaRio.CustomControls
+{
+    public class SoftkeyboardDisabledEntry : Entry
+    {
+        public SoftkeyboardDisabledEntry()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using BradaRio.ViewModels;
+using BradaRio.Views;
+
+using Xamarin.Forms;
+
+namespace BradaRio.Utilities
+{
+    public static class LoadPageAnalyzed
+    {
+    }
+}

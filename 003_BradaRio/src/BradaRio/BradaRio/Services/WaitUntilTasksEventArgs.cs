@@ -1,0 +1,8 @@
+using System;
+
+namespace BradaRio.Services
+{
+    public class WaitUntilTasksEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,230 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BradaRio.Models;
+using BradaRio.Services;
+using OxyPlot;
+using OxyPlot.Annotations;
+using OxyPlot.Axes;
+using OxyPlot.Series;
+using OxyPlot.Xamarin.Forms;
+using DataPoint = OxyPlot.DataPoint;
+using Splat;
+
+namespace BradaRio.ChartModels
+{
+	public class NutritionByHourChartModel : BaseChartModelWithGroupEvents
+	{
+		private DateTimeAxis _dateAxis;
+		private LinearAxis _averageHoursAxis;
+		
+		private LineSeries _highActiveSeries;
+		private LineSeries _activeSeries;
+		private LineSeries _notActiveSeries;
+		private LineSeries _eatingSeries;
+		private LineSeries _ruminationSeries;
+		
+		public NutritionByHourChartModel()
+		{
+			Clear();
+		}
+		
+		public void Clear()
+		{
+			Model = new PlotModel(AnalyticsPage.NutritionByHour.ToString());
+			CreateDateAxis();
+			CreateAverageMinutesAxis();
+			CreateRuminationSeries();
+			CreateEatingSeries();
+			CreateNotActiveSeries();
+			CreateActiveSeries();
+			CreateHighActiveSeries();
+			SetNutritionData(new List<GroupOverview>());
+		}
+		
+		public void SetNutritionData(List<GroupOverview> nutritionData)
+		{
+			DateAxisTitle = WordConstants.Hours;
+
+			_ruminationSeries.Points.Clear();
+			_eatingSeries.Points.Clear();
+			_highActiveSeries.Points.Clear();
+			_activeSeries.Points.Clear();
+			_notActiveSeries.Points.Clear();
+			
+			foreach (var value in nutritionData)
+			{
+				_ruminationSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.Rumination / 3600.0));
+				_eatingSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.Eating / 3600.0));
+				_notActiveSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.NotActive / 3600.0));
+				_activeSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.Active / 3600.0));
+				_highActiveSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.HighActive / 3600.0));
+			}
+		}
+		
+		private void UpdateDateAxisMinMaxAndOverlayText()
+		{
+			if (_dateAxis.ActualMinimum < 0)
+			{
+				AxisOverlayText = string.Empty;
+				return;
+			}
+
+			var from = DateTimeAxis.ToDateTime(_dateAxis.ActualMinimum);
+			var to = DateTimeAxis.ToDateTime(_dateAxis.ActualMaximum);
+			
+			AxisOverlayText = AxisDateTimeInfoHelper.GetDateTimeValueText(WordConstants.Rumination, _ruminationSeries, from, to, "h");
+			AxisOverlayText += Environment.NewLine;
+			AxisOverlayText += AxisDateTimeInfoHelper.GetDateTimeValueText(WordConstants.Eating, _eatingSeries, from, to, "h");
+			AxisOverlayText += Environment.NewLine;
+			AxisOverlayText += AxisDateTimeInfoHelper.GetDateTimeValueText(WordConstants.NotActive, _notActiveSeries, from, to, "h");
+			AxisOverlayText += Environment.NewLine;
+			AxisOverlayText += AxisDateTimeInfoHelper.GetDateTimeValueText(WordConstants.NormalActive, _activeSeries, from, to, "h");
+			AxisOverlayText += Environment.NewLine;
+			AxisOverlayText += AxisDateTimeInfoHelper.GetDateTimeValueText(WordConstants.HighActive, _highActiveSeries, from, to, "h");
+		}
+
+		private void CreateDateAxis()
+		{
+			_dateAxis = new DateTimeAxis()
+			{
+				Position = AxisPosition.Bottom,
+				Font = FontConstants.AxisFont,
+				FontSize = FontConstants.AxisFontSize,
+				TickStyle = TickStyle.Outside,
+				ExtraGridlineThickness = 0.25,
+				MajorTickSize = 7.5,
+				MajorStep = 1.0,
+				MinorTickSize = 3,
+				MinorStep = 0.25,
+				IsZoomEnabled = false,
+				IsPanEnabled = false,
+				TicklineColor = OxyColor.FromArgb(60, 0, 0, 0),
+				LabelFormatter = value =>
+				{
+					var dateTime = AxisDateTimeInfoHelper.UpdateAndReturnCurrentDateTime(_dateAxis);
+				
+					switch (_dateAxis.ActualMajorStep)
+					{
+						case double n when n >= 30:
+							return dateTime.ToString("yy MMM");
+						case double n when n >= 7:
+							return dateTime.ToString("MMM dd");
+						case double n when n >= 1:
+							return dateTime.ToString("MMM dd");
+						default:
+							switch (_dateAxis.ActualMinorStep)
+							{
+								case double i when i >= 1:
+									return dateTime.ToString("MM.dd.");
+								case double i when i >= 1.0 / 24:
+									return dateTime.ToString("HH");
+								default:
+									return dateTime.ToString("HH:mm");
+							}
+					}
+				}
+			};
+			
+			_dateAxis.AxisChanged += (sender, args) => { UpdateDateAxisMinMaxAndOverlayText(); };
+			
+			Model.Axes.Add(_dateAxis);
+		}
+		
+		private void CreateAverageMinutesAxis()
+		{
+			_averageHoursAxis = new LinearAxis
+			{
+				Tag = WordConstants.Hours,
+				Key = "Hours",
+				Position = AxisPosition.Left,
+				Font = FontConstants.AxisFont,
+				FontSize = FontConstants.AxisFontSize,
+				Minimum = -0.5,
+				AbsoluteMinimum = -0.5,
+				MinorStep = 0.25,
+				MinimumMinorStep = 0.25,
+				ExtraGridlineColor = OxyColors.Red,
+				AxisTickToLabelDistance = PlotConstants.AxisTextBoxMargin,
+			};
+
+			Model.Axes.Add(_averageHoursAxis);
+		}
+		
+		private void CreateRuminationSeries()
+		{
+			_ruminationSeries = new LineSeries
+			{
+				Tag = WordConstants.Ruminating,
+				StrokeThickness = 3,
+				XAxisKey = _dateAxis.Key,
+				YAxisKey = _averageHoursAxis.Key,
+				Color = (OxyColor) Xamarin.Forms.Color.FromHex("#FF7F1E").ToOxyColor(),
+				Background = OxyColors.Transparent,
+				TrackerFormatString = $"{WordConstants.Ruminating}: {{4:0.0}}" + WordConstants.Hours
+			};
+
+			Model.Series.Add(_ruminationSeries);
+		}
+		
+		private void CreateEatingSeries()
+		{
+			_eatingSeries = new LineSeries
+			{
+				Tag = WordConstants.Feeding,
+				StrokeThickness = 3,
+				XAxisKey = _dateAxis.Key,
+				YAxisKey = _averageHoursAxis.Key,
+				Color = (OxyColor) Xamarin.Forms.Color.FromHex("#F382F1").ToOxyColor(),
+				TrackerFormatString = $"{WordConstants.Feeding}: {{4:0.0}}" + WordConstants.Hours,
+			};
+
+			Model.Series.Add(_eatingSeries);
+		}
+		
+		private void CreateNotActiveSeries()
+		{
+			_notActiveSeries = new LineSeries
+			{
+				Tag = WordConstants.NotActive,
+				StrokeThickness = 3,
+				XAxisKey = _dateAxis.Key,
+				YAxisKey = _averageHoursAxis.Key,
+				Color = (OxyColor) Xamarin.Forms.Color.FromHex("#A2A2A2").ToOxyColor(),
+				TrackerFormatString = $"{WordConstants.NotActive}: {{4:0.0}}" + WordConstants.Hours,
+			};
+
+			Model.Series.Add(_notActiveSeries);
+		}
+		
+		private void CreateActiveSeries()
+		{
+			_activeSeries = new LineSeries
+			{
+				Tag = WordConstants.NormalActive,
+				StrokeThickness = 3,
+				XAxisKey = _dateAxis.Key,
+				YAxisKey = _averageHoursAxis.Key,
+				Color = (OxyColor) Xamarin.Forms.Color.FromHex("#00a7a7").ToOxyColor(),
+				TrackerFormatString = $"{WordConstants.NormalActive}: {{4:0.0}}" + WordConstants.Hours,
+			};
+
+			Model.Series.Add(_activeSeries);
+		}
+		
+		private void CreateHighActiveSeries()
+		{
+			_highActiveSeries = new LineSeries
+			{
+				Tag = WordConstants.HighActive,
+				StrokeThickness = 3,
+				XAxisKey = _dateAxis.Key,
+				YAxisKey = _averageHoursAxis.Key,
+				Color = (OxyColor) Xamarin.Forms.Color.FromHex("#044d83").ToOxyColor(),
+				TrackerFormatString = $"{WordConstants.HighActive}: {{4:0.0}}" + WordConstants.Hours,
+			};
+
+			Model.Series.Add(_highActiveSeries);
+		}
+	}
+}

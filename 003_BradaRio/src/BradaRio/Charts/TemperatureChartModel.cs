@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BradaRio.Models;
+using BradaRio.Services;
+using OxyPlot;
+using OxyPlot.Annotations;
+using OxyPlot.Axes;
+using OxyPlot.Series;
+using OxyPlot.Xamarin.Forms;
+using DataPoint = OxyPlot.DataPoint;
+using OxyThickness = OxyPlot.OxyThickness;
+using Splat;
+
+namespace BradaRio.ChartModels
+{
+	public class TemperatureChartModel : BaseChartModelWithCowEvents
+	{
+		private DateTimeAxis _dateAxis;
+		private LinearAxis _temperatureAxis;
+
+		private LineSeries _animalTemperatureSeries;
+		private LineSeries _groupTemperatureSeries;
+		
+		private bool fahrenheitEnabled;
+
+		public TemperatureChartModel()
+		{
+			Clear();
+		}
+		
+		public void Clear()
+		{
+			Model = new PlotModel(AnalyticsPage.Temperature.ToString());
+			CreateDateAxis();
+			CreateAnimalTemperatureAxis();
+			CreateAnimalTemperatureSeries();
+			CreateGroupTemperatureSeries();
+			SetAnimalTemperatureData(new List<DateTimeValue>());
+			SetGroupTemperatureData(new List<DateTimeValue>());
+			UpdateDateAxisMinMaxAndOverlayText();
+		}
+
+		private void CreateDateAxis()
+		{
+			_dateAxis = new DateTimeAxis
+			{
+				Tag = WordConstants.Date,
+				Position = AxisPosition.Bottom,
+				Font = FontConstants.AxisFont,
+				FontSize = FontConstants.AxisFontSize,
+				TickStyle = TickStyle.Outside,
+				ExtraGridlineThickness = 0.25,
+				MajorTickSize = 7.5,
+				MajorStep = 1.0,
+				MinorTickSize = 3,
+				MinorStep = 0.25,
+				MinimumPadding = 0,
+				MaximumPadding = 0,
+				MinimumDataRange = PlotConstants.SecondsShownMin,
+				IsPanEnabled = false,
+				IsZoomEnabled = false,
+				TicklineColor = OxyColor.FromArgb(60, 0, 0, 0),
+				LabelFormatter = value =>
+				{
+					var dateTime = AxisDateTimeInfoHelper.UpdateAndReturnCurrentDateTime(_dateAxis);
+				
+					if (
+						_dateAxis.AbsoluteMaximum - _dateAxis.AbsoluteMinimum >
+						PlotConstants.SecondsShownMax)
+					{
+						switch (_dateAxis.ActualMajorStep)
+						{
+							case double n when n >= 30:
+								return dateTime.ToString("yy MMM");
+							case double n when n >= 7:
+								return dateTime.ToString("MMM dd");
+							case double n when n >= 1:
+								return dateTime.ToString("MMM dd");
+							default:
+								switch (_dateAxis.ActualMinorStep)
+								{
+									case double i when i >= 1:
+										return dateTime.ToString("MM.dd.");
+									case double i when i >= 1.0 / 24:
+										return dateTime.ToString("HH");
+									default:
+										return dateTime.ToString("HH:mm");
+								}
+						}
+					}
+				
+					return AxisDateTimeInfoHelper.GetFormattedLabelForDateRanges(dateTime);
+				}
+			};
+			
+			_dateAxis.AxisChanged += (sender, args) => { UpdateDateAxisMinMaxAndOverlayText(); };
+			
+			Model.Axes.Add(_dateAxis);
+		}
+		
+		private void CreateAnimalTemperatureAxis()
+		{
+			_temperatureAxis = new LinearAxis
+			{
+				Tag = WordConstants.Temperature,
+				Position = AxisPosition.Left,
+				Font = FontConstants.AxisFont,
+				FontSize = FontConstants.AxisFontSize,
+				AbsoluteMinimum = 25,
+				AbsoluteMaximum = 45,
+				MinorStep = 0.5,
+				MinimumMinorStep = 0.5,
+				MajorStep = 1,
+				MajorTickSize = 5,
+				MinimumMajorStep = 1,
+				MinorTicklineColor = OxyColors.Transparent,
+				MinorTickSize = 0,
+				AxisTickToLabelDistance = PlotConstants.AxisTextBoxMargin,
+				ExtraGridlineColor = OxyColors.Red,
+				ExtraGridlines = new double[] { 0 },
+				LabelFormatter = value => Math.Round(value - 0.5).ToString()
+			};
+			
+			Model.Axes.Add(_temperatureAxis);
+		}
+
+		private void CreateAnimalTemperatureSeries()
+		{
+			_animalTemperatureSeries = new LineSeries
+			{
+				StrokeThickness = 3,
+				XAxisKey = _dateAxis.Key,
+				YAxisKey = _temperatureAxis.Key
+			};
+			
+			Model.Series.Add(_animalTemperatureSeries);
+		}
+		
+		private void CreateGroupTemperatureSeries()
+		{
+			_groupTemperatureSeries = new LineSeries
+			{
+				StrokeThickness = 1,
+				DataFieldX = "Date",
+				DataFieldY = "Value",
+				XAxisKey = _dateAxis.Key,
+				YAxisKey = _temperatureAxis.Key,
+				TrackerFormatString = $"{Environment.NewLine}{WordConstants.GroupOfAnimals}: {{4:0.0}}°C"
+			};
+
+			var defaultColor = (OxyColor) Xamarin.Forms.Color.FromRgb(0, 167, 167).ToOxyColor();
+			if (fahrenheitEnabled)
+			{
+				_groupTemperatureSeries.Color = OxyColors.Black;
+			}
+			else
+			{
+				_groupTemperatureSeries.Color = _groupTemperatureSeries.Color.IsUndefined() ? defaultColor : _groupTemperatureSeries.Color;
+			}
+		
+			Model.Series.Add(_groupTemperatureSeries);
+		}
+		
+		private void UpdateDateAxisMinMaxAndOverlayText()
+		{
+			if (_dateAxis.ActualMinimum < 0 || AnimalTemperatureData == null || GroupTemperatureData == null)
+			{
+				AxisOverlayText = string.Empty;
+				return;
+			}
+
+			if (AnimalTemperatureData.Count == 0)
+			{
+				if (Locator.Current.GetService<IAuthorizationService>().IsPaid)
+				{
+					AxisOverlayText = WordConstants.NoData;
+				}
+				else
+				{
+					AxisOverlayText = $"{WordConstants.NoData} {WordConstants.YearsHistorie_NoData}";
+				}
+				
+				return;
+			}
+
+			var from = DateTimeAxis.ToDateTime(_dateAxis.ActualMinimum);
+			var to = DateTimeAxis.ToDateTime(_dateAxis.ActualMaximum);
+
+			AxisOverlayText = AxisDateTimeInfoHelper.GetDateTimeValueText(WordConstants.AnimalTemperature, AnimalTemperatureData, from, to, fahrenheitEnabled);
+			AxisOverlayText += Environment.NewLine;
+			AxisOverlayText += AxisDateTimeInfoHelper.GetDateTimeValueText(WordConstants.GroupTemperature, GroupTemperatureData, from, to, fahrenheitEnabled);
+		}
+		
+		public void SetAnimalTemperatureData(List<DateTimeValue> animalTemperatureData)
+		{
+			if (animalTemperatureData.Count >= 2)
+			{
+				DateAxisTitle = WordConstants.Date;
+			}
+			else
+			{
+				DateAxisTitle = WordConstants.Hours;
+			}
+
+			_animalTemperatureSeries.Points.Clear();
+
+			foreach (var value in animalTemperatureData)
+			{
+				_animalTemperatureSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Date), value.Value + 0.5));
+			}
+		}
+		
+		public void SetGroupTemperatureData(List<DateTimeValue> groupTemperatureData)
+		{
+			_groupTemperatureSeries.Points.Clear();
+			
+			foreach (var value in groupTemperatureData)
+			{
+				_groupTemperatureSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Date), value.Value));
+			}
+		}
+	}
+}

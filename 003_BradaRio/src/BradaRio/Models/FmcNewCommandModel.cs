@@ -1,0 +1,22 @@
+using System;
+using System.ComponentModel;
+using Newtonsoft.Json;
+
+namespace BradaRio.Models
+{
+    [Localizable(false)]
+    public class FmcNewCommandModel
+    {
+        [JsonProperty("macAddress")]
+        public string MacAddress { get; set; }
+
+        [JsonProperty("startAt")]
+        public DateTime StartAt { get; set; }
+
+        [JsonProperty("duration")]
+        public int Duration { get; set; }
+
+        [JsonProperty("reason")]
+        public string Reason { get; set; }
+    }
+}

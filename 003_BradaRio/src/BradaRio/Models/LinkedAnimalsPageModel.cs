@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using Newtonsoft.Json;
+
+namespace BradaRio.Models
+{
+    public class LinkedAnimalsPageModel
+    {
+        [JsonProperty("total")]
+        public int Total { get; set; }
+
+        [JsonProperty("page")]
+        public int Page { get; set; }
+
+        [JsonProperty("pageSize")]
+        public int PageSize { get; set; }
+
+        [JsonProperty("linkedAnimals")]
+        public List<LinkedAnimalModel> LinkedAnimals { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Threading.Tasks;
+
+namespace BradaRio.Services
+{
+    public interface ILegacyNotificationSettingService
+    {
+        bool HasLegacySettings { get; }
+        bool NotificationsTimeslotEnable { get; }
+        bool EnableVibration { get; }
+        bool EnableSound { get; }
+        bool EnableCowSound { get; }
+
+        Task PurgeLegacySettings();
+    }
+}

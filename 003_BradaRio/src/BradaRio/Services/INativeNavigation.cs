@@ -1,0 +1,8 @@
+namespace BradaRio.Services
+{
+    internal interface INativeNavigation
+    {
+        void OpenFindMyCow();
+        void OpenMain();
+    }
+}

@@ -1,0 +1,7 @@
+namespace BradaRio.Services
+{
+    public interface IUserGuiService
+    {
+        void Toast(string message);
+    }
+}

@@ -1,0 +1,135 @@
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Reactive.Linq;
+using System.Reactive;
+using Xamarin.Forms;
+using Akavache;
+using Polly;
+using BradaRio.Utilities;
+using BradaRio.Services;
+using BradaRio.Models;
+using BradaRio.Enums;
+using BradaRio.Core.Constants;
+using System.Diagnostics.CodeAnalysis;
+using BradaRio.Database;
+
+namespace BradaRio.ViewModels
+{
+    public class DeviceListViewModel : ReactiveObject
+    {
+        private ReactiveCommand<Unit, Unit> _deviceDatabaseFetchCommand;
+        private string _prevSearchTerm = null;
+
+        [Reactive]
+        public string Title { get; set; }
+        [Reactive]
+        public string Icon { get; set; }
+        [Reactive]
+        public ReactiveObservableCollection<DeviceModel> DevicesList { get; set; }
+        public ReactiveCommand<Unit, Unit> DeviceDatabaseFetchCommand {
+            get => _deviceDatabaseFetchCommand;
+            private set
+            {
+                _deviceDatabaseFetchCommand = value;
+            }
+        }
+        [Reactive]
+        public bool IsRefreshing { get; set; } = true;
+        [Reactive]
+        public string SearchTerm { get; set; }
+
+        public ICollection<DeviceModel> ReferenceDeviceList { get; private set; }
+        public Command ForceReload { get; private set; }
+
+        [SuppressMessage("ReSharper", "ObjectCreationAsStatement")]
+        public DeviceListViewModel(
+            DeviceModel parentDevice = null,
+            ICollection<DeviceModel> referenceDeviceList = null
+            )
+        {
+            ReferenceDeviceList = referenceDeviceList;
+
+            IObservable<bool> getCanExecuteObservably()
+            {
+                return this.WhenAnyValue(x => x.IsRefreshing)
+                    .StartWith(false)
+                    .Select(x => !x);
+            }
+
+            this.DeviceDatabaseFetchCommand = ReactiveCommand.CreateFromObservable(() => Evsanix.FromAsync(async () =>
+            {
+                bool result = false;
+
+                result = await (await BradaRioService.GetService()).RefreshDevices(parentDevice);
+
+                return result;
+            }).Select(x => Unit.Default), getCanExecuteObservably());
+
+            this.DeviceDatabaseFetchCommand.ThrownExceptions.Subscribe(ex => {
+                this.IsRefreshing = false;
+            });
+
+            this.DeviceDatabaseFetchCommand.Subscribe(x => {
+                this.IsRefreshing = false;
+
+                var tempCollection = new ReactiveObservableCollection<DeviceModel>();
+
+                if (parentDevice != null)
+                {
+                    foreach (var device in BradaRioService.Cache.DeviceDatabase.Where(d => (!String.IsNullOrEmpty(d.ParentDeviceId) && d.ParentDeviceId.Equals(parentDevice.Id))))
+                    {
+                        tempCollection.Add(device);
+                    }
+
+                    ReferenceDeviceList = tempCollection;
+                }
+                else
+                {
+                    ReferenceDeviceList = BradaRioService.Cache.DeviceDatabase
+                        .ToList();
+                }
+
+                if (ReferenceDeviceList != null && ReferenceDeviceList.Any())
+                {
+                    this.Title = ReferenceDeviceList.Where(d => d.DeviceType == DeviceType.Emitter).Count() > 0
+                        ? $"{Translations.AppResources.mnenu_entry_cml}"
+                        : $"{Translations.AppResources.menu_entry_devices}";
+
+                    if (this.WhenAnyValue(x => x.SearchTerm) != null)
+                    {
+                        var initialSearch = default(string);
+                        DevicesList = new ReactiveObservableCollection<DeviceModel>(ReferenceDeviceList
+                            .Where(d => (d.DeviceType == DeviceType.Emitter && d.Animal.Organization.Name.ContainsIgnoreCase(SearchTerm))
+                                || (d.DeviceType == DeviceType.SmartReceiver && d.Name.ContainsIgnoreCase(SearchTerm))
+                                || (d.DeviceType == DeviceType.Ruminact && d.Animal.AnimalNr.ToString().ContainsIgnoreCase(SearchTerm)))
+                            .OrderBy(d => d.DeviceType == DeviceType.Emitter ? d.Animal.Organization.Name
+                                : d.DeviceType == DeviceType.SmartReceiver ? d.Name
+                                : d.DeviceType == DeviceType.Ruminact ? d.Animal.AnimalNr.ToString()
+                                : initialSearch)
+                            .ToList());
+
+                        this.WhenAnyValue(x => x.SearchTerm)
+                            .Where(_ => !IsRefreshing)
+                            .Subscribe(filterQuery => {
+                                DevicesList = new ReactiveObservableCollection<DeviceModel>(ReferenceDeviceList
+                                .Where(d => (d.DeviceType == DeviceType.Emitter && d.Animal.Organization.Name.ContainsIgnoreCase(SearchTerm))
+                                    || (d.DeviceType == DeviceType.SmartReceiver && d.Name.ContainsIgnoreCase(SearchTerm))
+                                    || (d.DeviceType == DeviceType.Ruminact && d.Animal.AnimalNr.ToString().ContainsIgnoreCase(SearchTerm)))
+                                .OrderBy(d => d.DeviceType == DeviceType.Emitter ? d.Animal.Organization.Name
+                                    : d.DeviceType == DeviceType.SmartReceiver ? d.Name
+                                    : d.DeviceType == DeviceType.Ruminact ? d.Animal.AnimalNr.ToString()
+                                    : initialSearch)
+                                .ToList());
+                            });
+                    }
+                }
+            });
+
+            Device.BeginInvokeOnMainThread(() => DeviceDatabaseFetchCommand.Execute().Subscribe(x => {}));
+        }
+    }
+}

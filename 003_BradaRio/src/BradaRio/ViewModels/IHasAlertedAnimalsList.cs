@@ -1,0 +1,10 @@
+using BradaRio.Models;
+using ReactiveUI.Legacy;
+
+namespace BradaRio.ViewModels
+{
+    public interface IHasAlertedAnimalsList
+    {
+        IReactiveDerivedList<AnimalModel> AlertedAnimalsList { get; set; }
+    }
+}

@@ -1,0 +1,95 @@
+using System;
+using System.Linq;
+using System.Reactive;
+using System.Reactive.Linq;
+using System.Windows.Input;
+using Akavache;
+using BradaRio.ChartModels;
+using BradaRio.Models;
+using BradaRio.Services;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using Refit;
+using Xamarin.Forms;
+
+namespace BradaRio.ViewModels
+{
+    public class TemperatureChartViewModel : BaseChartWithEventsViewModel<TemperatureChartModel>, IChartViewModel<TemperaturePageModel>, IChartViewModel
+    {
+        [Reactive]
+        public string Title { get; set; }
+        
+        [Reactive]
+        public string Icon { get; set; }
+        
+        [Reactive]
+        public TemperaturePageModel Temperature { get; private set; }
+
+        public ReactiveCommand<Unit, TemperaturePageModel> FetchChart { get; private set; }
+        ICommand IChartViewModel.FetchChart => FetchChart;
+        public ReactiveCommand<Unit, TemperaturePageModel> LoadChart { get; private set; }
+        BaseChartModel IChartViewModel.ChartModel => ChartModel;
+
+        private string CacheKey => $"Temperature_{Animal.DeviceIdentifier}_{EventsStart:g}_{EventsEnd:g}";
+
+        private async void RemoveCachedData()
+        {
+            await BlobCache.LocalMachine.Invalidate(CacheKey);
+        }
+
+        private void HandleConnectionError(Exception exception)
+        {
+            if (FetchChart.IsExecuting.FirstAsync().Wait())
+            {
+                return;
+            }
+            
+            
+            Title = _translation.GetTranslation("Temperature_InternetNotAvailable");
+            Icon = "\uf6ff";
+            IsLoading = false;
+        }
+
+        private void ShowLoadingIndicator()
+        {
+            if(_disposed)
+                return;
+            
+            Title = _translation.GetTranslation("Temperature_Title");
+            Icon = "\uf2c9";
+            IsLoading = true;
+        }
+
+        
+        private void InitChart(TemperaturePageModel model)
+        {
+            var isEvent = model.Temperature < model.MinValue || model.Temperature > model.MaxValue;
+            this.IsLoading = false;
+            Title = _translation.GetTranslation("Temperature_Title");
+            this.Icon = "\uf2c9";
+            ChartModel = null;
+            ChartModel = new TemperatureChartModel();
+            ChartModel.Init(model);
+            ChartModel.OnChartEvents = isEvent ? 1 : 0;
+        }
+
+        private void HandleException(Exception exception)
+        {
+            Title = exception.Message;
+            Icon = "\uf071";
+            IsLoading = false;
+        }
+    
+        private void UpdateChart(TemperaturePageModel x)
+        {
+            if(_disposed)
+                return;
+            
+            InitChart(x);
+            EventsStart = x.ChartData.First().EventStart;
+            EventsEnd = x.ChartData.Last().EventEnd;
+        }
+
+        
+    }
+}

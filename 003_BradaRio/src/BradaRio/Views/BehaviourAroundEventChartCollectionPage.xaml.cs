@@ -1,0 +1,60 @@
+using System;
+using Akavache;
+using BradaRio.ViewModels;
+using Xamarin.Forms;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
+using ReactiveUI;
+using System.Runtime.CompilerServices;
+using BradaRio.Models;
+using OxyPlot;
+using BradaRio.Utilities;
+using BradaRio.Enums;
+using Splat;
+using BradaRio.Extensions;
+
+namespace BradaRio.Views
+{
+    /// <summary>
+    /// Collection of additional behavior around event charts
+    /// </summary>
+    public class BehaviourAroundEventChartCollectionPage : TabbedPage
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public BehaviourAroundEventChartCollectionPage()
+        {
+        }
+
+        /// <summary>
+        /// Action on setting the current page
+        /// </summary>
+        /// <param name="currentPage"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void SetCurrentPage(int currentPage)
+        {
+            var settingsObject = BlobCache.UserAccount.GetLatestObject<ApplicationSettings>();
+
+            settingsObject.AnimalModuleCarouselPosition = currentPage;
+
+            BlobCache.UserAccount
+                     .InsertObject(key: BradaRioGlobals.PersistantApplicationSettingsKey,
+                                   value: settingsObject)
+                     .Subscribe();
+
+            switch ((BehaviourAroundEventChartCollectionPageState) currentPage)
+            {
+                case BehaviourAroundEventChartCollectionPageState.EnterParameter:
+                    Analytics.TrackEvent($"Navigation -> From Charts -> To Enter");
+                    break;
+                case BehaviourAroundEventChartCollectionPageState.Display:
+                    Analytics.TrackEvent($"Navigation -> From Enter -> To Charts");
+                    break;
+
+            }
+        }
+
+    }
+}//end namespace BradaRio.Views

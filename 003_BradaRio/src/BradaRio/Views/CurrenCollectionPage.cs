@@ -1,0 +1,12 @@
+namespace BradaRio.Views
+{
+    public enum CurrenCollectionPage
+    {
+        CowDetails,
+        CowEvents,
+        ActivityChart,
+        BehaviourChart,
+        BehaviourByHourChart,
+        TemperatureChart
+    }
+}

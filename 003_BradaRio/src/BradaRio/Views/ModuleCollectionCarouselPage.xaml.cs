@@ -1,0 +1,185 @@
+using System;
+using BradaRio.Models;
+using BradaRio.Services;
+using BradaRio.ViewModels;
+using Microsoft.AppCenter.Analytics;
+using ReactiveUI;
+using Splat;
+using BradaRio.Extensions;
+using Xamarin.Forms;
+using System.Threading.Tasks;
+using BradaRio.Enums;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using BradaRio.Utilities;
+using System.Reactive;
+using System.Reactive.Linq;
+
+namespace BradaRio.Views
+{
+    /// <summary>
+    /// Collection of main modules of the app
+    /// </summary>
+    public partial class ModuleCollectionCarouselPage : Xamarin.Forms.CarouselPage, IDisposable, IEnableLogger
+    {
+        /// <summary>
+        /// Contains the security view model from the simple injector
+        /// </summary>
+        private SecurityPageModel Security { get; }
+
+        PageAnalyticsHelper _analyticsHelper;
+
+        private ModuleCollectionCarouselViewModel _viewmodel;
+        public ModuleCollectionCarouselViewModel ViewModel
+        {
+            get => _viewmodel;
+            set
+            {
+                _viewmodel = value;
+                _analyticsHelper = new PageAnalyticsHelper(typeof(ModuleCollectionCarouselPage),
+                                                           _viewmodel.GetType());
+                _constructorTime = _analyticsHelper.LogEnterRelativeTime;
+            }
+        }
+
+        IDisposable _pendingGoalSubscription;
+
+        private long _constructorTime;
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="security"> given via simple Injector </param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public ModuleCollectionCarouselPage(SecurityPageModel security) 
+        {
+            this.Security = security;
+
+            this.InitializeComponent();
+
+
+            this
+                .WhenAnyValue(x => x.ViewModel)
+                .Where(x => x != null)
+                .Subscribe(x =>
+                {
+                    _pendingGoalSubscription?.Dispose();
+
+                    _pendingGoalSubscription =
+                        x.PendingGoal.Subscribe(HandlePendingGoal);
+
+                    BindingContext = x;
+                });
+        }
+
+        /// <summary>
+        /// Given via the animal row tap in the clusterdetails for rapid navigation
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private async void NavigateToAnimalSearchPage()
+        {
+            SortLists();
+
+            await ViewModel.LoadAnimalListCommand.Execute().OnErrorResumeNext(Evsanix.Return(Unit.Default));
+
+            this.CurrentPageChanged -= HandleCurrentPageChanged;
+
+            CurrentPage = this.Children.OfType<AnimalSearchPage>().FirstOrDefault();
+
+            this.CurrentPageChanged += HandleCurrentPageChanged;
+        }
+
+        /// <summary>
+        /// Given by the module view model itself
+        /// </summary>
+        /// <param name="goal"></param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void HandlePendingGoal(string goal)
+        {
+            switch (goal)
+            {
+                case Goals.SwitchToSearch:
+                    NavigateToAnimalSearchPage();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Overriden appearing event
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void OnAppearing()
+        {
+            this.Title = Security.AppNameAbbreviated + " - " + this.Title;
+
+            _analyticsHelper?.LogAppearing(_constructorTime);
+            
+            base.OnAppearing();
+        }
+
+        /// <summary>
+        /// Overriden disappearing event
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void OnDisappearing()
+        {
+            _analyticsHelper?.LogExit();
+
+            base.OnDisappearing();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private async void SortLists()
+        {
+            switch ((ModuleListPageState) CurrentPage.BindingContext)
+            {
+                case ModuleListPageState.Search:
+
+                    await (this.Children.OfType<AnimalSearchPage>().First()
+                               as ModularPageWithAnimalList).AnimalListTabView.SortLists();
+
+                    return;
+
+                default:
+                    return;
+            }
+        }
+
+        /// <summary>
+        /// Set current page to the saved index
+        /// </summary>
+        /// <returns></returns>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private async void ChangeCurrentPage()
+        {
+            var settingsObject =
+                await AkavacheService.GetFromUserAccount<ApplicationSettings>()
+                                     .ConfigureAwait(false);
+
+
+            if(Children.Count != Children.DistinctBy(x => x.BindingContext.GetType()).Count())
+            {
+                var newColleciton = Children.DistinctBy(x => x.BindingContext.GetType());
+
+                Children.Clear();
+
+                newColleciton.ForEach(x => Children.Add(x));
+            }
+
+            CurrentPage = Children[settingsObject.AnimalModuleCarouselPosition];
+        }
+
+        //The intialization of the animal list page and gotoevent will cause
+        //The view not be bound to this so dispose manually
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Dispose() 
+        {
+            this.Children.OfType<AnimalListPage>()
+                         .ForEach(x => x.Dispose());
+
+            this.BindingContext = null;
+            _pendingGoalSubscription?.Dispose();
+        }
+
+    }
+}

@@ -1,0 +1,28 @@
+using BradaRio.Models;
+using BradaRio.Resources;
+using BradaRio.Utilities;
+using BradaRio.Views;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using Splat;
+using POCOs = BradaRio.POCOs;
+
+namespace BradaRio.ViewModels
+{
+    public class OpenYoungCowListViewModel : BaseAnimalListViewModel
+    {
+        [Reactive] public override string Title { get; set; }
+
+        [Reactive] public override string Icon { get; set; }
+
+        public override AnimalListFieldType FirstField { get; protected set; }
+
+        public override AnimalListFieldType SecondField { get; protected set; }
+
+        public override AnimalListFieldType ThirdField { get; protected set; }
+
+        public override AnimalListFieldType FourthField { get; protected set; }
+
+        public override AlertType AlertType { get; protected set; }
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Specialized;
+using System.Diagnostics;
+using System.Reactive;
+using System.Reactive.Linq;
+using BradaRio.Infrastructure.Core.Services.RestApi;
+using BradaRio.Infrastructure.Shared.Services.Core;
+using BradaRio.ViewModels;
+using ReactiveUI;
+using Splat;
+using Xamarin.Forms.Xaml;
+
+namespace BradaRio.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AnimalSearchListPage : IEnableLogger
+	{
+
+      
+        public BaseAnimalListViewModel ViewModel { set; get; }
+
+        public ReactiveCommand<Unit, Unit> AnimalGroupFilterCommand { set; get; }
+
+        public ReactiveCommand<AlertButton, Unit> NavigateToChartCommand { set; get; }
+       
+        public AnimalSearchListPage(BaseAnimalListViewModel viewModel)
+        {
+           
+            ViewModel = viewModel;
+            BindingContext = ViewModel;
+
+            InitializeComponent();
+            AnimalsList.ItemTapped += AnimalsList_ItemTapped;
+
+            ViewModel.AvailableAnimals.CollectionChanged += (s, args) => ScrollToNewItem(args);
+            ViewModel.SelectedAnimals.CollectionChanged += (s, args) => ScrollToNewItem(args);
+
+
+            AnimalGroupFilterCommand =
+                ViewModel.InitialiseAndExecuteAnimalGroupFilterCommand(SearchBar_Group.WhenValueChanged(b => b.Text));
+            AnimalGroupFilterCommand
+                .Subscribe(_ => { Trace.WriteLine("This is a breakpoint"); });
+            AnimalGroupFilterCommand
+                .ThrownExceptions
+                .Subscribe(exception => { Trace.WriteLine("exception" + exception); });
+
+
+            NavigateToChartCommand = ViewModel.InitialiseAndExeuteNavigateToChartCommand();
+
+            NavigateToChartCommand
+                .Select(b => Nav.NavigateTo<BaseBehaviourAroundEventChartPage, BaseBehaviourAroundEventChartPageViewModel>(new { eventName = b.Type.ToString(), title = b.Text, icon=b.Image }))
+                .Switch()
+                .Subscribe(_ => { Trace.WriteLine("This is a breakpoint"); });
+            NavigateToChartCommand
+                .ThrownExceptions
+                .Subscribe(exception => { Trace.WriteLine("exception" + exception); });
+        }
+
+        private void ScrollToNewItem(NotifyCollectionChangedEventArgs args)
+        {
+            if (args.NewItems != null && args.NewItems.Count > 0)
+                AnimalsList.ScrollTo(args.NewItems[0], Xamarin.Forms.ScrollToPosition.MakeVisible, true);
+        }
+
+        private void SearchBar_OnSearch(object sender, EventArgs e)
+        {
+            SearchBar.Search();
+        }
+
+        private void SearchBar_OnTextChanged(object sender, Xamarin.Forms.TextChangedEventArgs e)
+        {
+            SearchBar.Search();
+        }
+
+        private void AnimalsList_ItemTapped(object sender, Xamarin.Forms.ItemTappedEventArgs e)
+        {
+            AnimalsList.ScrollTo(e.Item, Xamarin.Forms.ScrollToPosition.Center, true);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using BradaRio.SemanticUi.Xam.Grids.Enums;
+using ReactiveUI;
+using Xamarin.Forms;
+
+namespace BradaRio.Views
+{
+    class BaseBehaviourAroundEventChartPage : ContentPage
+    {
+        public BaseBehaviourAroundEventChartPage(string eventName, string title, string icon = "chart")
+        {
+
+        }
+    }
+}

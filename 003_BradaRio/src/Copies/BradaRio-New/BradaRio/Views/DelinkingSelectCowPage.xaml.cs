@@ -1,0 +1,80 @@
+using System;
+using System.Diagnostics;
+using BradaRio.Helpers;
+using BradaRio.Models.Events;
+using BradaRio.Utilities;
+using BradaRio.ViewModels;
+using ReactiveUI;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BradaRio.Views
+{
+    public partial class DelinkingSelectCowPage : IDisposable, IDisposedCallback, StringToHighlightedFormattedTextConverter.IProvidesHighlightSelector
+    {
+        public event EventHandler Disposed;
+
+        public DelinkingSelectCowPage(DelinkingSelectCowViewModel viewModel)
+        {
+            BindingContext = viewModel;
+            InitializeComponent();
+            CowSearchEntry.Focused += CowSearchEntry_Focused;
+            HexKeyboard.TextChanged += HexKeyboard_OnTextChanged;
+            CowList.ItemTapped += CowList_ItemTapped;
+            DelinkingSelectCowVmAnimalDetail. SelectedObservable.Subscribe(_ => Nav.Navigate<DelinkingExecutePageViewModel>());
+        }
+
+        #region Events
+
+        private void CowSearchEntry_Focused(object sender, FocusEventArgs e)
+        {
+            HexKeyboard.StopScanner();
+        }
+
+        private void HexKeyboard_OnTextChanged(object sender, EventArgs e)
+        {
+            var Entry = HexKeyboard.GetEntry();
+            if (Entry != CowSearchEntry)
+            {
+                CowSearchEntry.Text = Entry.Text;
+            }
+        }
+
+        private void CowList_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            CowList.ScrollTo(e.Item, ScrollToPosition.Center, animate: true);
+        }
+
+        #endregion
+
+        #region Overrides
+
+        protected override void OnSizeAllocated(double width, double height)
+        {
+            base.OnSizeAllocated(width, height);
+        }
+
+        private void ScanButton_Clicked(object sender, EventArgs e)
+        {
+            try
+            {
+                CowSearchEntry.Focus();
+            }
+            catch (Exception exception)
+            {
+                Debug.Write(exception);
+            }
+        }
+        #endregion
+
+        #region IDispose
+
+        public void Dispose()
+        {
+            HexKeyboard.Dispose();
+            Disposed?.Invoke(this, EventArgs.Empty);
+        }
+
+        #endregion
+    }
+}

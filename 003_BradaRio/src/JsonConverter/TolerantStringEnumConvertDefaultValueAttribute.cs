@@ -1,0 +1,16 @@
+using System;
+
+namespace BradaRio.JsonConverters;
+
+[AttributeUsage(AttributeTargets.Property)] // Apply to properties only
+public class TolerantStringEnumConvertDefaultValueAttribute : Attribute
+{
+    private readonly object _value;
+
+    public TolerantStringEnumConvertDefaultValueAttribute(object value)
+    {
+        _value = value;
+    }
+
+   public object Value => _value;
+}

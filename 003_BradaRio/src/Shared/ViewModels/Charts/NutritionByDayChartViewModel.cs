@@ -1,0 +1,119 @@
+using BradaRio.ChartModels;
+using BradaRio.Config;
+using BradaRio.Models;
+using BradaRio.Services;
+using Polly;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using System;
+using System.Linq;
+using System.Reactive;
+using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace BradaRio.ViewModels
+{
+    public class NutritionByDayChartViewModel : BaseChartWithGroupEventsViewModel<NutritionByDayChartModel>, IChartViewModel<NutritionPageModel>
+    {
+
+        #region Properties
+
+        //Shared properties
+        [ReactiveAttribute]
+		public string Title { get; set; }
+
+		[ReactiveAttribute]
+		public string Icon { get; set; }
+
+		//Own properties
+		private ReactiveCommand<Unit, NutritionPageModel> _fetchChartReactiveCommand;
+		private ReactiveCommand<Unit, NutritionPageModel> _loadChartReactiveCommand;
+
+		#endregion
+
+		#region IChartViewModel
+		
+		[ReactiveAttribute]
+        public NutritionPageModel Nutrition { get; private set; }
+
+		public ReactiveCommand<Unit, NutritionPageModel> FetchChart { get; private set; }
+		public ReactiveCommand<Unit, NutritionPageModel> LoadChart { get; private set; }
+
+		System.Windows.Input.ICommand IChartViewModel.FetchChart { get; }
+		BaseChartModel IChartViewModel.ChartModel { get; }
+
+		private string CacheKey
+		{
+			get;
+		}
+		#endregion
+		
+		#region Actions
+
+		private void OnFetchChartCommand()
+		{
+			IsBusy = true;
+
+			Task<NutritionPageModel> task = default;
+			task = Task.Run(async () =>
+			{
+				var response = await Policy
+						.Handle<Exception>()
+						.WaitAndRetryAsync(5,
+						retryAttempt => TimeSpan.FromMilliseconds(500))
+						.ExecuteAndCaptureAsync(async () =>
+						{
+							var data = await IBradaRioServiceAsync.GetNutritionAsync(SelectedItem.GroupId);
+							return data;
+
+						});
+
+				if (response.Outcome == OutcomeType.Failure)
+				{
+					throw response.FinalException;
+				}
+
+				return response.Result;
+			});
+			task.ToObservable()
+				.SubscribeOn(RxApp.TaskpoolScheduler)
+				.ObserveOn(RxApp.MainThreadScheduler)
+				.Subscribe(OnLoadChartCommand, OnErrorLoadChartCommand, OnCompletedLoadChartCommand);
+		}
+
+		private void OnErrorLoadChartCommand(Exception exception)
+		{
+			IsBusy = false;
+		}
+
+		private void OnCompletedLoadChartCommand()
+		{
+			IsBusy = false;
+		}
+
+		private void OnLoadChartCommand(NutritionPageModel model)
+		{
+			Nutrition = model;
+		}
+
+		private void OnLoadChartCommandError(Exception exception)
+		{
+			Nutrition = null;			
+		}
+
+
+        private void OnGroupSelectedUpdate(NutritionPageModel x)
+        {
+            FetchChart.Execute().Subscribe();
+        }
+
+        private void OnGroupInitialized(NutritionPageModel x)
+        {
+            SelectedItem = x.Groups.Groups.FirstOrDefault(e => e.GroupId == Convert.ToInt32(InitialGroupId));
+            FetchChart.Execute().Subscribe();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,10 @@
+namespace BradaRio.Enums
+{
+	public enum CowStatus
+	{
+		Onbekend = 0,
+		Actief,
+		Verwijderd,
+		Fout
+	}
+}

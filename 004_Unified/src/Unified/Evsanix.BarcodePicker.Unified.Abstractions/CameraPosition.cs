@@ -1,0 +1,8 @@
+namespace Evsanix.BarcodePicker.Unified.Abstractions
+{
+  public enum CameraPosition
+  {
+    Front,
+    Back
+  }
+}

@@ -1,0 +1,9 @@
+namespace Evsanix.BarcodePicker.Unified
+{
+  public enum CameraSwitchVisibility
+  {
+    Never = 0,
+    OnTablets,
+    Always,
+  }
+}

@@ -1,0 +1,4 @@
+namespace Evsanix.BarcodePicker.Unified.Abstractions
+{
+  public delegate void DidStopDelegate(DidStopReason reason);
+}

@@ -1,0 +1,8 @@
+namespace Evsanix.BarcodePicker.Unified
+{
+  public enum DidStopReason
+  {
+    CancelledInUserInterface,
+    Programmatic,
+  }
+}

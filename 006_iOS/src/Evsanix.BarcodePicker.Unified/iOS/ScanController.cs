@@ -1,0 +1,109 @@
+using System;
+
+using UIKit;
+
+using ObtaVel.iOS;
+using System.Runtime.CompilerServices;
+using Foundation;
+using Evsanix.BarcodePicker.Unified.Abstractions;
+
+namespace Evsanix.BarcodePicker.Unified
+{
+    internal sealed partial class ScanController : UIViewController
+    {
+
+        UIButton _backButton;
+        bool _isNavigationController;
+
+        readonly BarcodePickerService _pickerService;
+
+        UINavigationController _navigationController;
+        ObtaVel.iOS.BarcodePicker _nativePicker;
+
+        internal ScanController(BarcodePickerService pickerService)
+        {
+            _pickerService = pickerService;
+
+        }
+
+        async void StopScanning(object sender, EventArgs e)
+        {
+            await StopScanning(_isNavigationController, DidStopReason.BackButtonPressed);
+        }
+
+        void OnSessionCodeRejected(Barcode barCode)
+        {
+
+        }
+
+        async void OnSessionScanStoped()
+        {
+
+        }
+
+        void OnSessionScanPaused()
+        {
+
+        }
+
+        void SetupConstraints()
+        {
+
+        }
+
+        private ScanSession _currentSession;
+
+        private ObtaVel.iOS.IScanSession _lastNativeSession;
+
+        void DidScan(object sender, BarcodePickerDidScanEventArgs e)
+        {
+            _currentSession = new ScanSession(_lastNativeSession = e.Session);
+            _pickerService.InvokeDidScan(_currentSession);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ApplySettings()
+        {
+            NativePicker.ScanSettings = _pickerService.ScanSettings.NativeScanSettings;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ApplyOverlay()
+        {
+            NativePicker.OverlayController = _pickerService.ScanOverlay.GetOverlayController;
+
+            _navigationController = new UINavigationController(NativePicker.OverlayController);
+
+            _isNavigationController = _pickerService.AlwaysShowModally;
+
+            ModalPresentationStyle = UIModalPresentationStyle.FullScreen;
+
+            NativePicker.Title = _pickerService.ScanPageTitle;
+            NavigationItem.Title = _pickerService.ScanPageTitle;
+            NativePicker.CancelButtonText = _pickerService.CancelButtonText;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public sealed override async void ViewWillDisappear(bool animated)
+        {
+            base.ViewWillDisappear(animated);
+
+            await NativePicker.FinishVideoCaptureAsync();
+
+            NativePicker.Dispose();
+        }
+
+        private UIButton CreateBackButton()
+        {
+            UIButton backButton = UIButton.FromType(UIButtonType.RoundedRect);
+            backButton.SetTitle(NSBundle.MainBundle.LocalizedString("Back", "Evsanix_BarcodePicker_LibraryTitle"), UIControlState.Normal);
+
+            backButton.TouchUpInside += StopScanning;
+
+            backButton.TranslatesAutoresizingMaskIntoConstraints = false;
+            return backButton;
+        }
+
+        public ObtaVel.iOS.BarcodePicker NativePicker => _nativePicker;
+    }
+}
