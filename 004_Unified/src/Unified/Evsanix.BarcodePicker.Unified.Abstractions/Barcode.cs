@@ -20,19 +20,30 @@ namespace Evsanix.BarcodePicker.Unified
     public Barcode()
     {
     }
+
+    internal Barcode(ObtaVel.iOS.Barcode code)
+    {
+      IsRecognized = code.IsRecognized;
+      Symbology = System.Enum.TryParse(code.SymbologyName, true, out Symbology symbology) ? symbology : Symbology.Unknown;
+      RawData = code.RawData;
+      Data = code.Data;
+      SymbologyString = code.SymbologyName;
+    }
     #endregion
 
     #region Input
-    internal bool IsRecognized
+    public bool IsRecognized
     {
+      get { return _isRecognized; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      internal set { _isRecognized = value; }
     }
 
-    internal Symbology Symbology
+    public Symbology Symbology
     {
+      get { return _symbology; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      internal set { _symbology = value; }
     }
 
     internal Quad Location
@@ -41,16 +52,18 @@ namespace Evsanix.BarcodePicker.Unified
       set { }
     }
 
-    internal byte[] RawData
+    public byte[] RawData
     {
+      get { return _rawData; }
       [MethodImpl(MethodImplOptions.NoInlining)] 
-      set { }
+      internal set { _rawData = value; }
     }
 
-    internal string Data
+    public string Data
     {
+      get { return _data; }
       [MethodImpl(MethodImplOptions.NoInlining)] 
-      set { }
+      internal set { _data = value; }
     }
 
     internal bool IsGs1DataCarrier
@@ -65,10 +78,11 @@ namespace Evsanix.BarcodePicker.Unified
       set { }
     }
 
-    internal string SymbologyString
+    public string SymbologyString
     {
+      get { return _symbologyString; }
       [MethodImpl(MethodImplOptions.NoInlining)] 
-      set { }
+      internal set { _symbologyString = value; }
     }
     #endregion
   }

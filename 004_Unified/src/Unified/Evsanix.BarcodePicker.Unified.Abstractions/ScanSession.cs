@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 
 using Evsanix.BarcodePicker.Unified.Abstractions;
@@ -44,10 +45,15 @@ namespace Evsanix.BarcodePicker.Unified
     {
     }
 
+    internal ScanSession(ObtaVel.iOS.IScanSession session)
+    {
+      SetCodes(session.NewlyRecognizedCodes.Select(c => new Barcode(c)).ToList(), session.AllRecognizedCodes.Select(c => new Barcode(c)).ToList(), new List<Barcode>());
+    }
+
     public IEnumerable<Barcode> NewlyRecognizedCodes
     {
       [MethodImpl(MethodImplOptions.NoInlining)] 
-      get { return null; }
+      get { return _newlyRecognizedCodes; }
 
     }
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -58,11 +64,16 @@ namespace Evsanix.BarcodePicker.Unified
     [MethodImpl(MethodImplOptions.NoInlining)] 
     internal void SetCodes(List<Barcode> newlyRecognized, List<Barcode> allRecognized, List<Barcode> newlyLocalized)
     {
+      _newlyRecognizedCodes = newlyRecognized;
+      _allRecognizedCodes = allRecognized;
+      _newlyLocalizedCodes = newlyLocalized;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)] 
     internal void ClearNew()
     {
+      _newlyRecognizedCodes?.Clear();
+      _newlyLocalizedCodes?.Clear();
     }
   }
 }

@@ -24,30 +24,36 @@ namespace Evsanix.BarcodePicker.Unified
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal ScanSettings()
     {
+      _properties = new Dictionary<string, int>();
+      _symbologies = new Dictionary<Symbology, SymbologySettings>();
     }
 
     public int CodeCachingDuration
     {
+      get { return _codeCachingDuration; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set { _codeCachingDuration = value; }
     }
 
     public int CodeDuplicateFilter
     {
+      get { return _codeDuplicateFilter; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set { _codeDuplicateFilter = value; }
     }
 
     public uint MaxNumberOfCodesPerFrame
     {
+      get { return _maxNumberOfCodesPerFrame; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set { _maxNumberOfCodesPerFrame = value; }
     }
 
     public bool RestrictedAreaScanningEnabled
     {
+      get { return _restrictedAreaScanningEnabled; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set { _restrictedAreaScanningEnabled = value; }
     }
 
 
@@ -59,8 +65,9 @@ namespace Evsanix.BarcodePicker.Unified
 
     public Point ScanningHotSpot
     {
+      get { return _scanningHotSpot; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set { _scanningHotSpot = value; }
     }
 
     public IReadOnlyDictionary<Symbology, SymbologySettings> Symbologies
@@ -71,32 +78,37 @@ namespace Evsanix.BarcodePicker.Unified
 
     public VideoResolution ResolutionPreference
     {
+      get { return _resolutionPreference; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set { _resolutionPreference = value; }
     }
 
     public Rect ActiveScanningAreaPortrait
     {
+      get { return _activeScanningAreaPortrait; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set { _activeScanningAreaPortrait = value; }
     }
 
     public Rect ActiveScanningAreaLandscape
     {
+      get { return _activeScanningAreaLandscape; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set { _activeScanningAreaLandscape = value; }
     }
 
     public bool CodeRejectionEnabled
     {
+      get { return _codeRejectionEnabled; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set { _codeRejectionEnabled = value; }
     }
 
     public string DeviceName
     {
+      get { return _deviceName; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { }
+      set { _deviceName = value; }
     }
 
     #region Methodss
@@ -104,17 +116,23 @@ namespace Evsanix.BarcodePicker.Unified
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void EnableSymbology(Symbology symbology, bool enabled = true)
     {
+      if (!_symbologies.TryGetValue(symbology, out var symbologySettings))
+      {
+        AddSymbology(symbology, symbologySettings = new SymbologySettings());
+      }
+      symbologySettings.Enabled = enabled;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal void AddSymbology(Symbology symbology, SymbologySettings symbologySettings)
     {
+      _symbologies[symbology] = symbologySettings;
     }
 
     internal IReadOnlyDictionary<string, int> CustomProperties
     {
       [MethodImpl(MethodImplOptions.NoInlining)]
-      get { return null; }
+      get { return _properties; }
     }
     #endregion
   }

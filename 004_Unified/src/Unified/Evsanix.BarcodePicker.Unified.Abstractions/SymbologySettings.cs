@@ -19,20 +19,23 @@ namespace Evsanix.BarcodePicker.Unified
 
     public bool Enabled
     {
+      get { return _enabled; }
       [MethodImpl(MethodImplOptions.NoInlining)] 
-      set { }
+      set { _enabled = value; }
     }
 
     public bool ColorInvertedEnabled
     {
+      get { return _colorInvertedEnabled; }
       [MethodImpl(MethodImplOptions.NoInlining)] 
-      set { }
+      set { _colorInvertedEnabled = value; }
     }
 
     public Checksum Checksums
     {
+      get { return _checksums; }
       [MethodImpl(MethodImplOptions.NoInlining)] 
-      set { }
+      set { _checksums = value; }
     }
 
     #region Methods
@@ -40,12 +43,14 @@ namespace Evsanix.BarcodePicker.Unified
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void SetExtensionEnabled(string extension, bool enabled)
     {
+      _extensions[extension] = enabled;
     }
 
     public IReadOnlyList<UInt16> ActiveSymbolCounts
     {
+      get { return _activeSymbolCounts; }
       [MethodImpl(MethodImplOptions.NoInlining)] 
-      set { }
+      set { _activeSymbolCounts = value; }
     }
 
     internal Dictionary<string, bool> Extensions

@@ -12,6 +12,8 @@ namespace Evsanix.BarcodePicker.Unified
     public Point(double x, double y)
     {
       this = default(Point);
+      X = x;
+      Y = y;
     }
   }
 }

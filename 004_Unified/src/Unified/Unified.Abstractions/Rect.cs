@@ -14,6 +14,10 @@ namespace Evsanix.BarcodePicker.Unified
     public Rect(double x, double y, double width, double height)
     {
       this = default(Rect);
+      X = x;
+      Y = y;
+      Width = width;
+      Height = height;
     }
   }
 }

@@ -12,6 +12,8 @@ namespace Evsanix.BarcodePicker.Unified
     public Size(float width, float height)
     {
       this = default(Size);
+      Width = width;
+      Height = height;
     }
   }
 }

@@ -38,6 +38,7 @@ namespace Evsanix.BarcodePicker.Unified
                 {
                     while (IsRunning || IsStopping)
                     {
+                        System.Threading.Monitor.Wait(Locker, 10);
                     }
                     IsRunning = true;
                 }
@@ -113,7 +114,7 @@ _scanController = new ScanController(this)
 
         public async Task<bool> Stop(bool dismissViewController)
         {
-            var reason = DidStopReason.ByUser;
+            var reason = DidStopReason.Programmatic;
             if (_scanController == null)
             {
                 return false;
@@ -122,7 +123,7 @@ _scanController = new ScanController(this)
         }
 
         private Evsanix.BarcodePicker.Unified.Abstractions.DidScanDelegate _didScan;
-        private Evsanix.BarcodePicker.Unified.Abstractions.DidStopDelegate DidStop;
+        public event Evsanix.BarcodePicker.Unified.Abstractions.DidStopDelegate DidStop;
         public event Evsanix.BarcodePicker.Unified.Abstractions.DidScanDelegate DidScan
         {
             add

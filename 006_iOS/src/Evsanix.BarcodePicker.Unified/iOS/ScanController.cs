@@ -28,7 +28,7 @@ namespace Evsanix.BarcodePicker.Unified
 
         async void StopScanning(object sender, EventArgs e)
         {
-            await StopScanning(_isNavigationController, DidStopReason.BackButtonPressed);
+            await StopScanning(_isNavigationController, DidStopReason.CancelledInUserInterface);
         }
 
         void OnSessionCodeRejected(Barcode barCode)

@@ -241,6 +241,7 @@ namespace ObtaVel.iOS
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			[Export ("setCodeCachingDuration:")]
 			set {
+				SetValueForKey (new NSNumber (value), new NSString ("codeCachingDuration"));
 			}
 		}
 
@@ -248,6 +249,7 @@ namespace ObtaVel.iOS
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			[Export ("setCodeDuplicateFilter:")]
 			set {
+				SetValueForKey (new NSNumber (value), new NSString ("codeDuplicateFilter"));
 			}
 		}
 
@@ -255,6 +257,7 @@ namespace ObtaVel.iOS
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			[Export ("setCodeRejectionEnabled:")]
 			set {
+				SetValueForKey (new NSNumber (value), new NSString ("codeRejectionEnabled"));
 			}
 		}
 
@@ -262,6 +265,7 @@ namespace ObtaVel.iOS
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			[Export ("setDeviceName:")]
 			set {
+				SetValueForKey (new NSString (value), new NSString ("deviceName"));
 			}
 		}
 
@@ -290,6 +294,7 @@ namespace ObtaVel.iOS
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			[Export ("setMaxNumberOfCodesPerFrame:")]
 			set {
+				SetValueForKey (new NSNumber (value), new NSString ("maxNumberOfCodesPerFrame"));
 			}
 		}
 
@@ -318,6 +323,7 @@ namespace ObtaVel.iOS
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			[Export ("setRestrictedAreaScanningEnabled:")]
 			set {
+				SetValueForKey (new NSNumber (value), new NSString ("restrictedAreaScanningEnabled"));
 			}
 		}
 
@@ -338,6 +344,7 @@ namespace ObtaVel.iOS
 		[Export ("setSymbology:enabled:")]
 		public void SetSymbologyEnabled (Symbology symbology, bool enabled)
 		{
+			SetValueForKey (new NSNumber (enabled), new NSString ("symbology" + (uint) symbology));
 		}
 
 		public TextRecognitionSettings TextRecognitionSettings { 
