@@ -1,0 +1,318 @@
+// Stand-in for Xamarin.Forms (not served here): the controls the app's pages and XAML use, written from the app's callers.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Input;
+using static Xamarin.Forms.BindableProperty;
+
+namespace Xamarin.Forms;
+
+public enum TextAlignment { Start, Center, End }
+[Flags] public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
+public enum NamedSize { Default, Micro, Small, Medium, Large, Body, Header, Title, Subtitle, Caption }
+public enum ScrollToPosition { MakeVisible, Start, Center, End }
+public enum Aspect { AspectFit, AspectFill, Fill }
+
+public class TextChangedEventArgs : EventArgs
+{
+    public TextChangedEventArgs(string oldTextValue, string newTextValue) { OldTextValue = oldTextValue; NewTextValue = newTextValue; }
+    public string OldTextValue { get; }
+    public string NewTextValue { get; }
+}
+
+public class Span : BindableObject
+{
+    public string Text { get; set; }
+    public Color TextColor { get; set; }
+    public FontAttributes FontAttributes { get; set; }
+}
+
+[ContentProperty("Spans")]
+public class FormattedString
+{
+    public IList<Span> Spans { get; } = new List<Span>();
+    public static implicit operator FormattedString(string text) => new FormattedString { Spans = { new Span { Text = text } } };
+    public override string ToString() => string.Concat(Spans.Select(s => s.Text));
+}
+
+[ContentProperty("Text")]
+public class Label : View
+{
+    public static readonly BindableProperty TextProperty = Of<Label>(nameof(Text), typeof(string));
+    public static readonly BindableProperty FormattedTextProperty = Of<Label>(nameof(FormattedText), typeof(FormattedString));
+    public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
+    public FormattedString FormattedText { get => (FormattedString)GetValue(FormattedTextProperty); set => SetValue(FormattedTextProperty, value); }
+    public Color TextColor { get; set; }
+    public double FontSize { get; set; } = 17;
+    public FontAttributes FontAttributes { get; set; }
+    public TextAlignment HorizontalTextAlignment { get; set; }
+    public TextAlignment VerticalTextAlignment { get; set; }
+}
+
+public class Button : View
+{
+    public static readonly BindableProperty TextProperty = Of<Button>(nameof(Text), typeof(string));
+    public static readonly BindableProperty CommandParameterProperty = Of<Button>(nameof(CommandParameter), typeof(object), changed: (b, o, n) => b.CanExecuteChanged(null, null));
+    public static readonly BindableProperty CommandProperty = Of<Button>(nameof(Command), typeof(ICommand), changed: (b, o, n) =>
+    {
+        if (o is ICommand oc) oc.CanExecuteChanged -= b.CanExecuteChanged;
+        if (n is ICommand nc) nc.CanExecuteChanged += b.CanExecuteChanged;
+        b.CanExecuteChanged(null, null);
+    });
+    public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
+    public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
+    public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
+    public Color TextColor { get; set; }
+    public double FontSize { get; set; } = 17;
+    public ImageSource ImageSource { get; set; }
+    public event EventHandler Clicked;
+    void CanExecuteChanged(object s, EventArgs e) => IsEnabled = Command?.CanExecute(CommandParameter) ?? true;
+
+    // A tap, as the device delivers it.
+    public void SendClicked()
+    {
+        if (!IsEnabled) return;
+        if (Command?.CanExecute(CommandParameter) == true) Command.Execute(CommandParameter);
+        Clicked?.Invoke(this, EventArgs.Empty);
+    }
+}
+
+public abstract class InputView : View
+{
+    public static readonly BindableProperty TextProperty = Of<InputView>(nameof(Text), typeof(string), null, BindingMode.TwoWay,
+        (b, o, n) => b.TextChanged?.Invoke(b, new TextChangedEventArgs((string)o, (string)n)));
+    public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
+    public string Placeholder { get; set; }
+    public Color TextColor { get; set; }
+    public double FontSize { get; set; } = 17;
+    public TextAlignment HorizontalTextAlignment { get; set; }
+    public event EventHandler<TextChangedEventArgs> TextChanged;
+}
+
+public class Entry : InputView
+{
+    public bool IsPassword { get; set; }
+    public event EventHandler Completed;
+    public void SendCompleted() => Completed?.Invoke(this, EventArgs.Empty);
+}
+
+public class SearchBar : InputView
+{
+    public static readonly BindableProperty SearchCommandProperty = Of<SearchBar>(nameof(SearchCommand), typeof(ICommand));
+    public ICommand SearchCommand { get => (ICommand)GetValue(SearchCommandProperty); set => SetValue(SearchCommandProperty, value); }
+    public event EventHandler SearchButtonPressed;
+
+    public void OnSearchButtonPressed()
+    {
+        if (SearchCommand?.CanExecute(Text) == true) SearchCommand.Execute(Text);
+        SearchButtonPressed?.Invoke(this, EventArgs.Empty);
+    }
+}
+
+public class ActivityIndicator : View
+{
+    public static readonly BindableProperty IsRunningProperty = Of<ActivityIndicator>(nameof(IsRunning), typeof(bool), false);
+    public bool IsRunning { get => (bool)GetValue(IsRunningProperty); set => SetValue(IsRunningProperty, value); }
+    public Color Color { get; set; }
+}
+
+public abstract class ImageSource : Element
+{
+    public static ImageSource FromFile(string file) => new FileImageSource { File = file };
+    public static ImageSource FromUri(Uri uri) => new UriImageSource { Uri = uri };
+
+    // Looked up in the given or calling assembly, else in every loaded one; a missing image is a blank placeholder (a null stream).
+    public static ImageSource FromResource(string resource, Assembly sourceAssembly = null)
+    {
+        sourceAssembly ??= Assembly.GetCallingAssembly();
+        var asm = new[] { sourceAssembly }.Concat(AppDomain.CurrentDomain.GetAssemblies())
+            .FirstOrDefault(a => !a.IsDynamic && a.GetManifestResourceNames().Contains(resource)) ?? sourceAssembly;
+        return new StreamImageSource { Resource = resource, Stream = () => asm.GetManifestResourceStream(resource) };
+    }
+
+    public static implicit operator ImageSource(string source) =>
+        Uri.TryCreate(source, UriKind.Absolute, out var uri) && uri.Scheme != "file" ? FromUri(uri) : FromFile(source);
+}
+
+public sealed class FileImageSource : ImageSource
+{
+    public string File { get; set; }
+    public static implicit operator FileImageSource(string file) => new FileImageSource { File = file };
+    public override string ToString() => File;
+}
+
+public sealed class UriImageSource : ImageSource { public Uri Uri { get; set; } }
+
+public sealed class StreamImageSource : ImageSource
+{
+    public Func<Stream> Stream { get; set; }
+    public string Resource { get; set; }
+}
+
+public class Image : View
+{
+    public static readonly BindableProperty SourceProperty = Of<Image>(nameof(Source), typeof(ImageSource), changed: (b, o, n) => b.Adopt((Element)o, (Element)n));
+    public ImageSource Source { get => (ImageSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
+    public Aspect Aspect { get; set; }
+}
+
+public class Picker : View
+{
+    public static readonly BindableProperty ItemsSourceProperty = Of<Picker>(nameof(ItemsSource), typeof(IList), changed: (b, o, n) => b.Reselect());
+    public static readonly BindableProperty SelectedIndexProperty = Of<Picker>(nameof(SelectedIndex), typeof(int), -1, BindingMode.TwoWay, (b, o, n) =>
+    {
+        b.SelectedItem = (int)n < 0 ? null : b.Current[(int)n];
+        b.SelectedIndexChanged?.Invoke(b, EventArgs.Empty);
+    }, (b, v) => Math.Min(Math.Max((int)v, -1), ((Picker)b).Current.Count - 1));
+    public static readonly BindableProperty SelectedItemProperty = Of<Picker>(nameof(SelectedItem), typeof(object), null, BindingMode.TwoWay,
+        (b, o, n) => b.SelectedIndex = b.Current.IndexOf(n));
+    public Picker() { ((ObservableCollection<string>)Items).CollectionChanged += (s, e) => Reselect(); }
+    public string Title { get; set; }
+    public IList<string> Items { get; } = new ObservableCollection<string>();
+    public IList ItemsSource { get => (IList)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
+    public int SelectedIndex { get => (int)GetValue(SelectedIndexProperty); set => SetValue(SelectedIndexProperty, value); }
+    public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
+    public event EventHandler SelectedIndexChanged;
+    IList Current => ItemsSource ?? (IList)Items;
+    void Reselect() => SelectedIndex = Current.IndexOf(SelectedItem);
+}
+
+public class DataTemplate
+{
+    readonly Func<object> _factory;
+    public DataTemplate(Type type) { _factory = () => Activator.CreateInstance(type); }
+    public DataTemplate(Func<object> loadTemplate) { _factory = loadTemplate; }
+    public object CreateContent() => _factory();
+}
+
+public abstract class Cell : Element
+{
+    public event EventHandler Tapped;
+    internal void SendTapped() => Tapped?.Invoke(this, EventArgs.Empty);
+}
+
+[ContentProperty("View")]
+public class ViewCell : Cell
+{
+    View _view;
+    public View View { get => _view; set { Adopt(_view, value); _view = value; } }
+    protected internal override IEnumerable<Element> LogicalChildren => _view == null ? Enumerable.Empty<Element>() : new[] { _view };
+}
+
+public class TextCell : Cell
+{
+    public static readonly BindableProperty TextProperty = Of<TextCell>(nameof(Text), typeof(string));
+    public static readonly BindableProperty DetailProperty = Of<TextCell>(nameof(Detail), typeof(string));
+    public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
+    public string Detail { get => (string)GetValue(DetailProperty); set => SetValue(DetailProperty, value); }
+}
+
+public class ImageCell : TextCell
+{
+    public static readonly BindableProperty ImageSourceProperty = Of<ImageCell>(nameof(ImageSource), typeof(ImageSource));
+    public ImageSource ImageSource { get => (ImageSource)GetValue(ImageSourceProperty); set => SetValue(ImageSourceProperty, value); }
+}
+
+public class ToggledEventArgs : EventArgs
+{
+    public ToggledEventArgs(bool value) { Value = value; }
+    public bool Value { get; }
+}
+
+public class Switch : View
+{
+    public static readonly BindableProperty IsToggledProperty = Of<Switch>(nameof(IsToggled), typeof(bool), false, BindingMode.TwoWay,
+        (b, o, n) => b.Toggled?.Invoke(b, new ToggledEventArgs((bool)n)));
+    public bool IsToggled { get => (bool)GetValue(IsToggledProperty); set => SetValue(IsToggledProperty, value); }
+    public event EventHandler<ToggledEventArgs> Toggled;
+}
+
+public class ItemTappedEventArgs : EventArgs
+{
+    public ItemTappedEventArgs(object group, object item, int itemIndex = -1) { Group = group; Item = item; ItemIndex = itemIndex; }
+    public object Group { get; }
+    public object Item { get; }
+    public int ItemIndex { get; }
+}
+
+public class SelectedItemChangedEventArgs : EventArgs
+{
+    public SelectedItemChangedEventArgs(object selectedItem, int selectedItemIndex = -1) { SelectedItem = selectedItem; SelectedItemIndex = selectedItemIndex; }
+    public object SelectedItem { get; }
+    public int SelectedItemIndex { get; }
+}
+
+// One cell per item (from ItemTemplate, BindingContext = the item), rebuilt when the source changes.
+public class ListView : View
+{
+    public static readonly BindableProperty ItemsSourceProperty = Of<ListView>(nameof(ItemsSource), typeof(IEnumerable), changed: (b, o, n) =>
+    {
+        if (o is INotifyCollectionChanged oc) oc.CollectionChanged -= b.OnCollectionChanged;
+        if (n is INotifyCollectionChanged nc) nc.CollectionChanged += b.OnCollectionChanged;
+        b.Rebuild();
+    });
+    public static readonly BindableProperty ItemTemplateProperty = Of<ListView>(nameof(ItemTemplate), typeof(DataTemplate), changed: (b, o, n) => b.Rebuild());
+    public static readonly BindableProperty SelectedItemProperty = Of<ListView>(nameof(SelectedItem), typeof(object), null, BindingMode.OneWayToSource,
+        (b, o, n) => b.ItemSelected?.Invoke(b, new SelectedItemChangedEventArgs(n, b.Items.IndexOf(n))));
+    public static readonly BindableProperty IsRefreshingProperty = Of<ListView>(nameof(IsRefreshing), typeof(bool), false, BindingMode.TwoWay);
+    public static readonly BindableProperty RefreshCommandProperty = Of<ListView>(nameof(RefreshCommand), typeof(ICommand));
+    readonly List<Cell> _cells = new List<Cell>();
+
+    public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
+    public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
+    public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
+    public bool IsRefreshing { get => (bool)GetValue(IsRefreshingProperty); set => SetValue(IsRefreshingProperty, value); }
+    public ICommand RefreshCommand { get => (ICommand)GetValue(RefreshCommandProperty); set => SetValue(RefreshCommandProperty, value); }
+    public bool IsPullToRefreshEnabled { get; set; }
+    public bool HasUnevenRows { get; set; }
+    public int RowHeight { get; set; } = -1;
+    public IReadOnlyList<Cell> TemplatedItems => _cells;
+    // The last ScrollTo request (item, group, position), as the platform list would receive it.
+    public (object Item, object Group, ScrollToPosition Position)? LastScrollTo { get; private set; }
+    public event EventHandler<ItemTappedEventArgs> ItemTapped;
+    public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
+    public event EventHandler Refreshing;
+    protected internal override IEnumerable<Element> LogicalChildren => _cells;
+    List<object> Items => ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+    void OnCollectionChanged(object s, NotifyCollectionChangedEventArgs e) => Rebuild();
+
+    void Rebuild()
+    {
+        foreach (var c in _cells) OnChildRemoved(c);
+        _cells.Clear();
+        foreach (var item in Items)
+        {
+            var content = ItemTemplate?.CreateContent();
+            var cell = content == null ? new TextCell { Text = item?.ToString() } : content as Cell ?? new ViewCell { View = (View)content };
+            cell.BindingContext = item;
+            _cells.Add(cell);
+            OnChildAdded(cell);
+        }
+    }
+
+    // A tap on row `index`: the row becomes the selection, then ItemTapped is raised, as on the device.
+    public void NotifyRowTapped(int index)
+    {
+        var item = Items[index];
+        SelectedItem = item;
+        if (index < _cells.Count) _cells[index].SendTapped();
+        ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, item, index));
+    }
+
+    // A pull-to-refresh gesture.
+    public void BeginRefresh()
+    {
+        IsRefreshing = true;
+        Refreshing?.Invoke(this, EventArgs.Empty);
+        if (RefreshCommand?.CanExecute(null) == true) RefreshCommand.Execute(null);
+    }
+
+    public void EndRefresh() => IsRefreshing = false;
+    public void ScrollTo(object item, ScrollToPosition position, bool animate) => ScrollTo(item, null, position, animate);
+    public void ScrollTo(object item, object group, ScrollToPosition position, bool animate) => LastScrollTo = (item, group, position);
+}
