@@ -3,9 +3,11 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace Foundation
 {
@@ -35,6 +37,13 @@ namespace Foundation
                 return;
             }
             Queue.Add(action);
+        }
+
+        // As the system does its callbacks: on the running loop's next turn, else inline.
+        internal static void PostLater(Action action)
+        {
+            if (_thread == null) action();
+            else Queue.Add(action);
         }
 
         internal static void Invoke(Action action)
@@ -101,6 +110,15 @@ namespace Foundation
             }
         }
 
+        public static NSObject FromObject(object obj) => obj switch
+        {
+            null => null,
+            NSObject o => o,
+            string s => new NSString(s),
+            IConvertible c when c.GetTypeCode() >= TypeCode.Boolean && c.GetTypeCode() <= TypeCode.Decimal && c.GetTypeCode() != TypeCode.Char => new NSNumber(c),
+            _ => throw new ArgumentException($"Cannot convert {obj.GetType()} to an NSObject", nameof(obj)),
+        };
+
         public void InvokeOnMainThread(Action action) => MainLoop.Invoke(action);
 
         public void BeginInvokeOnMainThread(Action action) => MainLoop.Post(action);
@@ -126,6 +144,38 @@ namespace Foundation
         }
 
         public override string ToString() => _value;
+        public override bool Equals(object obj) => obj is NSString other && other._value == _value;
+        public override int GetHashCode() => _value?.GetHashCode() ?? 0;
+
+        public static implicit operator string(NSString str) => str?._value;
+        public static explicit operator NSString(string str) => str == null ? null : new NSString(str);
+    }
+
+    public class NSUrl : NSObject
+    {
+        public NSUrl(string urlString)
+        {
+            AbsoluteString = urlString;
+        }
+
+        public string AbsoluteString { get; }
+
+        public override string ToString() => AbsoluteString;
+    }
+
+    public class NSError : NSObject
+    {
+        public NSError(NSString domain, nint code, NSDictionary userInfo = null)
+        {
+            Domain = domain;
+            Code = code;
+            UserInfo = userInfo ?? new NSDictionary();
+        }
+
+        public string Domain { get; }
+        public nint Code { get; }
+        public NSDictionary UserInfo { get; }
+        public string LocalizedDescription => UserInfo["NSLocalizedDescription"]?.ToString() ?? $"The operation couldn't be completed. ({Domain} error {Code}.)";
     }
 
     public class NSNumber : NSObject
@@ -135,9 +185,14 @@ namespace Foundation
         public NSNumber(int value) { _value = value; }
         public NSNumber(ushort value) { _value = value; }
         public NSNumber(bool value) { _value = value; }
+        public NSNumber(long value) { _value = value; }
+        public NSNumber(double value) { _value = value; }
+        internal NSNumber(IConvertible value) { _value = value; }
 
         public int Int32Value => _value.ToInt32(null);
         public uint UInt32Value => _value.ToUInt32(null);
+        public long Int64Value => _value.ToInt64(null);
+        public double DoubleValue => _value.ToDouble(null);
         public bool BoolValue => _value.ToBoolean(null);
 
         public override string ToString() => _value.ToString(null);
@@ -151,17 +206,68 @@ namespace Foundation
         {
             _objects = objs.Distinct().ToArray();
         }
+
+        public nuint Count => (nuint)_objects.Length;
+
+        public T[] ToArray<T>() where T : NSObject => _objects.OfType<T>().ToArray();
     }
 
-    public class NSDictionary : NSObject
+    public class NSSet<TKey> : NSSet where TKey : NSObject
     {
-        internal readonly Dictionary<string, NSObject> Items = new Dictionary<string, NSObject>();
+        public NSSet(params TKey[] objs) : base(objs)
+        {
+        }
+    }
 
-        public NSObject this[string key] => Items.TryGetValue(key, out var value) ? value : null;
+    public class NSDictionary : NSObject, IEnumerable<KeyValuePair<NSObject, NSObject>>
+    {
+        readonly Dictionary<NSObject, NSObject> _items = new Dictionary<NSObject, NSObject>();
+
+        public static NSDictionary FromObjectsAndKeys(object[] objects, object[] keys)
+        {
+            if (objects.Length != keys.Length) throw new ArgumentException("objects and keys differ in length");
+            var dictionary = new NSDictionary();
+            for (var i = 0; i < keys.Length; i++) dictionary._items[FromObject(keys[i])] = FromObject(objects[i]);
+            return dictionary;
+        }
+
+        public NSObject this[string key] => ObjectForKey(new NSString(key));
+        public NSObject this[NSString key] => ObjectForKey(key);
+        public NSObject this[NSObject key] => ObjectForKey(key);
+
+        public NSObject ObjectForKey(NSObject key) => key != null && _items.TryGetValue(key, out var value) ? value : null;
+        public bool ContainsKey(NSObject key) => key != null && _items.ContainsKey(key);
+        public NSObject[] Keys => _items.Keys.ToArray();
+        public NSObject[] Values => _items.Values.ToArray();
+        public nuint Count => (nuint)_items.Count;
+
+        public IEnumerator<KeyValuePair<NSObject, NSObject>> GetEnumerator() => _items.GetEnumerator();
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class NSData : NSObject
     {
+        byte[] _bytes = Array.Empty<byte>();
+
+        public static NSData FromArray(byte[] buffer) => new NSData { _bytes = (byte[])buffer.Clone() };
+
+        public nuint Length => (nuint)_bytes.Length;
+
+        public byte[] ToArray() => (byte[])_bytes.Clone();
+    }
+
+    // Sends for real, through .NET's own HTTP stack.
+    public class NSUrlSessionHandler : HttpMessageHandler
+    {
+        readonly HttpMessageInvoker _inner = new HttpMessageInvoker(new HttpClientHandler(), true);
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) => _inner.SendAsync(request, cancellationToken);
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) _inner.Dispose();
+            base.Dispose(disposing);
+        }
     }
 
     // Kept in a JSON file in the folder NSUSERDEFAULTS_DIR names (else the user's local application data).
@@ -185,6 +291,11 @@ namespace Foundation
         public void SetString(string value, string defaultName)
         {
             lock (_values) { _values[defaultName] = value; }
+        }
+
+        public string StringForKey(string defaultName)
+        {
+            lock (_values) { return _values.TryGetValue(defaultName, out var value) ? value : null; }
         }
 
         public void RemoveObject(string defaultName)

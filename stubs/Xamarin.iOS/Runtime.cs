@@ -28,5 +28,16 @@ namespace CoreGraphics
 
     public struct CGRect
     {
+        public CGRect(double x, double y, double width, double height)
+        {
+            (X, Y, Width, Height) = (x, y, width, height);
+        }
+
+        public static readonly CGRect Empty;
+
+        public double X { get; set; }
+        public double Y { get; set; }
+        public double Width { get; set; }
+        public double Height { get; set; }
     }
 }

@@ -1,7 +1,11 @@
 // Stand-in for Xamarin.iOS UIKit (not served here): the application, its launch and main loop, controllers and views, written from their callers. Nothing is drawn.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using CoreGraphics;
 using Foundation;
 
 namespace UIKit
@@ -14,6 +18,47 @@ namespace UIKit
 
         public UIWindow KeyWindow { get; internal set; }
 
+        public const double BackgroundFetchIntervalMinimum = 0;
+        public const double BackgroundFetchIntervalNever = double.MaxValue;
+
+        public static NSString OpenSettingsUrlString { get; } = new NSString("app-settings:");
+
+        readonly List<NSUrl> _openedUrls = new List<NSUrl>();
+
+        // What the system was asked to open (Settings, a browser, ...), oldest first.
+        public NSUrl[] OpenedUrls
+        {
+            get { lock (_openedUrls) { return _openedUrls.ToArray(); } }
+        }
+
+        public UIApplicationState ApplicationState { get; private set; } = UIApplicationState.Inactive;
+
+        public nint ApplicationIconBadgeNumber { get; set; }
+
+        public double MinimumBackgroundFetchInterval { get; private set; } = BackgroundFetchIntervalNever;
+
+        public bool IsRegisteredForRemoteNotifications { get; private set; }
+
+        public bool OpenUrl(NSUrl url)
+        {
+            if (!Uri.TryCreate(url?.AbsoluteString, UriKind.Absolute, out _)) return false;
+            lock (_openedUrls) { _openedUrls.Add(url); }
+            return true;
+        }
+
+        public void SetMinimumBackgroundFetchInterval(double minimumBackgroundFetchInterval) => MinimumBackgroundFetchInterval = minimumBackgroundFetchInterval;
+
+        // The token comes from this machine (a SHA-256 of its name) and reaches the delegate on the main loop's next turn.
+        public void RegisterForRemoteNotifications()
+        {
+            var token = NSData.FromArray(SHA256.HashData(Encoding.UTF8.GetBytes(Environment.MachineName)));
+            MainLoop.PostLater(() =>
+            {
+                IsRegisteredForRemoteNotifications = true;
+                Delegate?.RegisteredForRemoteNotifications(this, token);
+            });
+        }
+
         // Becomes the main thread: creates the delegate registered (or named) as delegateClassName, launches it, then runs the main loop until the process ends.
         public static void Main(string[] args, string principalClassName, string delegateClassName)
         {
@@ -24,13 +69,23 @@ namespace UIKit
                 var app = SharedApplication;
                 app.Delegate = (UIApplicationDelegate)Activator.CreateInstance(type);
                 app.Delegate.FinishedLaunching(app, new NSDictionary());
+                app.ApplicationState = UIApplicationState.Active;
                 app.Delegate.OnActivated(app);
             });
         }
     }
 
+    public enum UIApplicationState
+    {
+        Active,
+        Inactive,
+        Background,
+    }
+
     public class UIApplicationDelegate : NSObject
     {
+        public virtual UIWindow Window { get; set; }
+
         public virtual bool FinishedLaunching(UIApplication application, NSDictionary launchOptions) => true;
 
         public virtual void OnActivated(UIApplication application)
@@ -76,11 +131,77 @@ namespace UIKit
 
     public class UIView : NSObject
     {
+        readonly List<UIGestureRecognizer> _gestureRecognizers = new List<UIGestureRecognizer>();
+
+        public UIView()
+        {
+        }
+
+        public UIView(CGRect frame)
+        {
+            Frame = frame;
+        }
+
+        public CGRect Frame { get; set; }
+
         public bool TranslatesAutoresizingMaskIntoConstraints { get; set; } = true;
+
+        public UIGestureRecognizer[] GestureRecognizers => _gestureRecognizers.ToArray();
+
+        public void AddGestureRecognizer(UIGestureRecognizer gestureRecognizer)
+        {
+            gestureRecognizer.View?._gestureRecognizers.Remove(gestureRecognizer);
+            _gestureRecognizers.Add(gestureRecognizer);
+            gestureRecognizer.View = this;
+        }
+    }
+
+    public class UIEvent : NSObject
+    {
+    }
+
+    // Touches reach a recognizer only when the host (a test) calls these.
+    public class UIGestureRecognizer : NSObject
+    {
+        public UIView View { get; internal set; }
+
+        public virtual void TouchesBegan(NSSet touches, UIEvent evt)
+        {
+        }
+
+        public virtual void TouchesMoved(NSSet touches, UIEvent evt)
+        {
+        }
+
+        public virtual void TouchesEnded(NSSet touches, UIEvent evt)
+        {
+        }
+
+        public virtual void TouchesCancelled(NSSet touches, UIEvent evt)
+        {
+        }
+    }
+
+    // The device's screen, in points: an iPhone 8 (375 x 667 at scale 2).
+    public class UIScreen : NSObject
+    {
+        public static UIScreen MainScreen { get; } = new UIScreen();
+
+        public CGRect Bounds { get; } = new CGRect(0, 0, 375, 667);
+
+        public double Scale => 2;
     }
 
     public class UIWindow : UIView
     {
+        public UIWindow()
+        {
+        }
+
+        public UIWindow(CGRect frame) : base(frame)
+        {
+        }
+
         public UIViewController RootViewController { get; set; }
 
         public void MakeKeyAndVisible() => UIApplication.SharedApplication.KeyWindow = this;
@@ -112,6 +233,44 @@ namespace UIKit
 
     public class UIColor : NSObject
     {
+        UIColor(double red, double green, double blue, double alpha)
+        {
+            (Red, Green, Blue, Alpha) = (red, green, blue, alpha);
+        }
+
+        public static UIColor White => new UIColor(1, 1, 1, 1);
+        public static UIColor Black => new UIColor(0, 0, 0, 1);
+        public static UIColor Clear => new UIColor(0, 0, 0, 0);
+
+        public static UIColor FromRGB(int red, int green, int blue) => FromRGBA(red, green, blue, 255);
+        public static UIColor FromRGBA(int red, int green, int blue, int alpha) => new UIColor(red / 255.0, green / 255.0, blue / 255.0, alpha / 255.0);
+        public static UIColor FromRGB(double red, double green, double blue) => new UIColor(red, green, blue, 1);
+        public static UIColor FromRGBA(double red, double green, double blue, double alpha) => new UIColor(red, green, blue, alpha);
+
+        public double Red { get; }
+        public double Green { get; }
+        public double Blue { get; }
+        public double Alpha { get; }
+
+        public override bool Equals(object obj) => obj is UIColor c && (c.Red, c.Green, c.Blue, c.Alpha) == (Red, Green, Blue, Alpha);
+        public override int GetHashCode() => HashCode.Combine(Red, Green, Blue, Alpha);
+        public override string ToString() => $"UIExtendedSRGBColorSpace {Red:0.######} {Green:0.######} {Blue:0.######} {Alpha:0.######}";
+    }
+
+    public class UIFont : NSObject
+    {
+        UIFont(string name, double pointSize)
+        {
+            Name = name;
+            PointSize = pointSize;
+        }
+
+        public static UIFont FromName(string name, double size) => new UIFont(name, size);
+        public static UIFont SystemFontOfSize(double size) => new UIFont(".SFUI-Regular", size);
+        public static UIFont BoldSystemFontOfSize(double size) => new UIFont(".SFUI-Semibold", size);
+
+        public string Name { get; }
+        public double PointSize { get; }
     }
 
     public struct UIOffset

@@ -5,18 +5,14 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using BradaRio.Infrastructure.Shared;
+using BradaRio.Enums;
 using BradaRio.Models;
 using BradaRio.Services;
 using BradaRio.Utilities;
-using BradaRio.Utilities.Cache;
-using BradaRio.ViewModels.Utils;
 using BradaRio.Views;
-using Polly;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using ReactiveUI.Legacy;
-using Refit;
 using Splat;
 using static BradaRio.Services.PeriodicWebserviceCall;
 using TranslationExtension = BradaRio.Translations.TranslationExtension;
@@ -28,6 +24,12 @@ namespace BradaRio.ViewModels
         private bool _initiallyLoaded;
 
         private IReactiveDerivedList<AnimalModel> _animalsList;
+
+        private IList<AnimalModel> _loadedAnimals = new List<AnimalModel>();
+
+        private readonly Func<AnimalModel, bool> _expression;
+
+        private Func<AnimalModel, AnimalModel, int> _orderer;
 
         #region Fields
 
@@ -58,17 +60,42 @@ namespace BradaRio.ViewModels
 
         public IReactiveDerivedList<AnimalModel> AnimalsList
         {
-            set => _animalsList = value;
+            get => _animalsList;
+            set => this.RaiseAndSetIfChanged(ref _animalsList, value);
         }
 
+        [Reactive]
+        public GroupModel SelectedGroup { get; set; }
+
+        [Reactive]
+        public int Count { get; set; }
+
+        public IList<AnimalModel> Animals => _loadedAnimals;
+
+        public IList<AnimalModel> FilteredAnimals { get; set; }
+
+        public (int? AlertType1, int? AlertType2)? UserDevice { get; set; }
+
+        public ReactiveCommand<Unit, Unit> SortByAnimalCommand { get; }
+
+        public OrderColumn OrderProperty { get; set; }
+
+        public IList<AnimalModel> AllAnimalsReactiveList => _loadedAnimals;
+
+        public IReactiveDerivedList<AnimalModel> AllAnimalsReactiveOrderedList { get => AnimalsList; set => AnimalsList = value; }
+
+        public ReactiveList<AnimalModel> AvailableAnimals { get; } = new ReactiveList<AnimalModel>();
+
+        public ReactiveList<AnimalModel> SelectedAnimals { get; } = new ReactiveList<AnimalModel>();
+
         public virtual IReadOnlyList<AnimalModel> ActualAnimalList =>
-            Check.IsNotInstantiated(_animalsList) ? (IReadOnlyList<AnimalModel>)new List<AnimalModel>() : _animalsList;
+            _animalsList == null ? (IReadOnlyList<AnimalModel>)new List<AnimalModel>() : _animalsList;
 
         [Reactive]
-        public bool IsRefreshing { private get; set; }
+        public bool IsRefreshing { get; set; }
 
         [Reactive]
-        public string SearchTerm { private get; set; }
+        public string SearchTerm { get; set; }
 
         // ReSharper disable once MemberCanBePrivate.Global
         public ReactiveCommand<AnimalModel, Unit> AnimalSelectionCommand
@@ -100,6 +127,7 @@ namespace BradaRio.ViewModels
         public BaseAnimalListViewModel(ModuleCollectionCarouselViewModel parentViewModel,
             Func<AnimalModel, bool> expression = null)
         {
+            _expression = expression;
             var webserviceCall = RxPatterns.WebserviceCall;
             var authorizationService = Locator.Current.GetService<IAuthorizationService>();
 
@@ -119,17 +147,17 @@ namespace BradaRio.ViewModels
                     .Select(unit => Unit.Default));
 
             var loadAnimals = ReactiveCommand.CreateFromTask(async () =>
-                await webserviceCall.ExecuteAndLoadAnimalsAsync(authorizationService.Authorization, "MotionIndex").ConfigureAwait(false)
+                await webserviceCall.ExecuteAndLoadAnimalsAsync(authorizationService, "MotionIndex").ConfigureAwait(false)
             );
             
-            Evsanix.Interval(TimeSpan.FromMinutes(2.5)).InvokeCommand(loadAnimals);
+            Observable.Interval(TimeSpan.FromMinutes(2.5)).InvokeCommand(loadAnimals);
             
-            Evsanix.Timer(TimeSpan.FromMilliseconds(400))
+            Observable.Timer(TimeSpan.FromMilliseconds(400))
                 .Subscribe(
                     onNext: b => loadAnimals.Execute().Subscribe(), 
                     onError: ex => Console.Write(ex.Message));
             
-            Evsanix.Interval(TimeSpan.FromSeconds(30))
+            Observable.Interval(TimeSpan.FromSeconds(30))
                 .Where(b =>
                     webserviceCall.CallStatus == CallStatus.RemoteSucceededWithChanges ||
                     webserviceCall.CallStatus == CallStatus.LocalSucceededWithChanges ||
@@ -143,10 +171,23 @@ namespace BradaRio.ViewModels
             });
             
             loadAnimals.ThrownExceptions.Subscribe(ex => this.Log().Error(ex));
+            loadAnimals.ObserveOn(RxApp.MainThreadScheduler).Subscribe(animals =>
+            {
+                _loadedAnimals = animals;
+                UpdateList();
+            });
+            SortByAnimalCommand = ReactiveCommand.Create(() =>
+            {
+                _orderer = (x, y) => Nullable.Compare(x.AnimalNr, y.AnimalNr);
+                UpdateList();
+            });
+            this.WhenAnyValue(x => x.SearchTerm).Skip(1).Subscribe(_ => UpdateList());
+            UpdateList();
             
             ForceReload = ReactiveCommand.CreateFromTask(async () =>
-                await loadAnimals.Execute()
-            );
+            {
+                await loadAnimals.Execute();
+            });
 
             _animalSelectionCommand.ThrownExceptions.Subscribe(ex => this.Log().Error(ex));
             NavigateToBehaviourChart.ThrownExceptions.Subscribe(ex => this.Log().Error(ex));
@@ -154,5 +195,48 @@ namespace BradaRio.ViewModels
         }
 
         #endregion
+
+        public ReactiveCommand<Unit, Unit> InitialiseAndExecuteAnimalGroupFilterCommand(IObservable<string> groupNames)
+        {
+            string groupName = null;
+            var command = ReactiveCommand.CreateFromTask(async () =>
+            {
+                var groups = await (await ModuleLocator.ModuleLocator.Service).GetGroups();
+                var ids = groups.Where(g => string.IsNullOrEmpty(groupName) || (g.Name ?? "").IndexOf(groupName, StringComparison.OrdinalIgnoreCase) >= 0)
+                    .SelectMany(g => g.Animals ?? new List<AnimalModel>()).Select(a => a.IdAnimal).ToList();
+                var available = _loadedAnimals.Where(a => ids.Contains(a.IdAnimal) && !SelectedAnimals.Contains(a)).ToList();
+                AvailableAnimals.Clear();
+                AvailableAnimals.AddRange(available);
+            });
+            groupNames.Do(name => groupName = name).Select(_ => Unit.Default).InvokeCommand(command);
+            return command;
+        }
+
+        public ReactiveCommand<AlertButton, AlertButton> InitialiseAndExeuteNavigateToChartCommand() =>
+            ReactiveCommand.Create<AlertButton, AlertButton>(button => button);
+
+        protected void UpdateList()
+        {
+            var groupIds = SelectedGroup?.Animals?.Select(a => a.IdAnimal).ToList();
+            var search = SearchTerm;
+            var previous = _animalsList;
+            AnimalsList = _loadedAnimals.CreateDerivedCollection(a => a,
+                a => (_expression?.Invoke(a) ?? true) && (groupIds == null || groupIds.Contains(a.IdAnimal)) && HasAlert(a)
+                     && (string.IsNullOrEmpty(search) || (a.AnimalNr?.ToString().Contains(search) ?? false)), _orderer);
+            previous?.Dispose();
+            Count = _animalsList.Count;
+        }
+
+        private bool HasAlert(AnimalModel animal)
+        {
+            var alerts = animal.Alerts ?? new List<AlertModel>();
+            switch (AlertType)
+            {
+                case AlertType.Heat: return alerts.Any(a => a.HeatLevel != default);
+                case AlertType.Health: return alerts.Any(a => a.HealthLevel != default);
+                case AlertType.Any: return alerts.Any(a => a.HeatLevel != default || a.HealthLevel != default);
+                default: return true;
+            }
+        }
     }
 }

@@ -1,10 +1,8 @@
 using System.Threading.Tasks;
 using BradaRio.ChartModels;
-using BradaRio.Infrastructure.Shared;
 using BradaRio.Models;
 using BradaRio.Services;
 using BradaRio.Utilities;
-using BradaRio.Utilities.Cache;
 using BradaRio.Views;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
@@ -14,13 +12,15 @@ using System;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
+using Akavache;
 
 namespace BradaRio.ViewModels
 {
     public class BaseChartWithEventsViewModel<TChartModel> : ReactiveObject
         where TChartModel: BaseChartModelWithCowEvents, new()
     {
-        readonly TChartModel _chartModel = new TChartModel();
+        TChartModel _chartModel = new TChartModel();
+        readonly TimeSpan _daysHistory;
 
         private readonly ReactiveCommand<Unit, Unit> _fetchEvents;
         private readonly ReactiveCommand<Unit, CowEventsPageModel> _fetchCowEvents;
@@ -35,8 +35,7 @@ namespace BradaRio.ViewModels
         private CowEventsPageModel _events;
         private GroupEventsPageModel _groupEvents;
 
-        [Reactive]
-        public AnimalModel Animal { set => _animal = value; }
+        public AnimalModel Animal { get => _animal; set => this.RaiseAndSetIfChanged(ref _animal, value); }
 
         [Reactive]
         public CowEventsPageModel Events { get; private set; }
@@ -44,10 +43,10 @@ namespace BradaRio.ViewModels
         [Reactive]
         public GroupEventsPageModel GroupEvents { get; private set; }
 
-        public TChartModel ChartModel => _chartModel;
+        public TChartModel ChartModel { get => _chartModel; protected set => this.RaiseAndSetIfChanged(ref _chartModel, value); }
 
-        protected string CowEventsCacheKey { get; }
-        protected string GroupEventsCacheKey { get; }
+        protected string CowEventsCacheKey => $"cow_events_{_animal?.AnimalID}_{_daysHistory.TotalMinutes}";
+        protected string GroupEventsCacheKey => $"group_events_{_animal?.AnimalID}_{_daysHistory.TotalMinutes}";
 
         public ReactiveCommand<Unit, Unit> FetchEvents => _fetchEvents;
         public ReactiveCommand<Unit, CowEventsPageModel> FetchCowEvents => _fetchCowEvents;
@@ -61,13 +60,10 @@ namespace BradaRio.ViewModels
         {
             var service = ModuleLocator.ModuleLocator.Service;
             var jsonService = ModuleLocator.ModuleLocator.JsonService;
-            var cache = RxPatterns.BlobCache.LocalMachine;
+            var cache = Akavache.BlobCache.LocalMachine;
             var authService = ModuleLocator.ModuleLocator.Services.AuthorizationService;
 
-            CowEventsCacheKey = $"cow_events_{_chartModel.AnimalId}_{daysHistory.TotalMinutes}";
-            GroupEventsCacheKey = $"group_events_{daysHistory.TotalMinutes}";
-
-            var today = DateTimeOffset.Now;
+            _daysHistory = daysHistory;
 
             Events = jsonService.Load<CowEventsPageModel>(CowEventsCacheKey, out var ignored1) ?? new CowEventsPageModel();
             GroupEvents = jsonService.Load<GroupEventsPageModel>(GroupEventsCacheKey, out var ignored2) ?? new GroupEventsPageModel();
@@ -76,11 +72,13 @@ namespace BradaRio.ViewModels
                 async () =>
                 {
                     var api = await service;
-                    var authorization = await authService.AuthorizationAsync;
-                    return await api.GetCowEventsAsync(authorization, _animal.AnimalID, today.Subtract(daysHistory), today).ConfigureAwait(true);
+                    var authorization = await authService.IsLoadedTask;
+                    var today = DateTimeOffset.Now;
+                    return await api.GetAnimalEvents(_animal.AnimalID, RxPatterns.ApiDate(today.Subtract(daysHistory)), RxPatterns.ApiDate(today)).ConfigureAwait(true);
                 });
             
             _fetchCowEvents.ThrownExceptions.Subscribe(exception => this.Log().ErrorException(CowEventsCacheKey, exception));
+            _fetchCowEvents.Subscribe(model => Events = model);
             
             _loadCowEvents = ReactiveCommand.CreateFromTask(
                 async () => 
@@ -89,7 +87,7 @@ namespace BradaRio.ViewModels
                     {
                         return await Task.FromException<CowEventsPageModel>(new Exception("not connected")).ConfigureAwait(true);
                     }
-                    var model = await cache.GetOrFetchObject(CowEventsCacheKey, FetchCowEvents.Execute().ToTask, DateTimeOffset.MaxValue);
+                    var model = await cache.GetOrFetchObject(CowEventsCacheKey, FetchCowEvents.Execute().ToTask, DateTimeOffset.Now.AddMinutes(2.5));
                     if (!jsonService.Compare(CowEventsCacheKey, model))
                     {
                         jsonService.Save(CowEventsCacheKey, model);
@@ -103,7 +101,7 @@ namespace BradaRio.ViewModels
             LoadCowEvents.Subscribe(
                 model =>
                 {
-                    if (Compare.Object(model, Events)) 
+                    if (model != null) 
                         Events = model;
                 }, 
                 exception => this.Log().ErrorException(CowEventsCacheKey, exception)
@@ -113,12 +111,13 @@ namespace BradaRio.ViewModels
                 async () =>
                 {
                     var api = await service;
-                    var authorization = await authService.AuthorizationAsync;
-                    
-                    return await api.GetGroupEventsAsync(authorization, today.Subtract(daysHistory), today).ConfigureAwait(true);
+                    var authorization = await authService.IsLoadedTask;
+                    var today = DateTimeOffset.Now;
+                    return await api.GetAnimalGroupEvents(_animal.AnimalID, RxPatterns.ApiDate(today.Subtract(daysHistory)), RxPatterns.ApiDate(today)).ConfigureAwait(true);
                 });
             
             _fetchGroupEvents.ThrownExceptions.Subscribe(exception => this.Log().ErrorException(GroupEventsCacheKey, exception));
+            _fetchGroupEvents.Subscribe(model => GroupEvents = model);
             
             _loadGroupEvents = ReactiveCommand.CreateFromTask(
                 async () => 
@@ -127,7 +126,7 @@ namespace BradaRio.ViewModels
                     {
                         return await Task.FromException<GroupEventsPageModel>(new Exception("not connected")).ConfigureAwait(true);
                     }
-                    var model = await cache.GetOrFetchObject(GroupEventsCacheKey, FetchGroupEvents.Execute().ToTask, DateTimeOffset.MaxValue);
+                    var model = await cache.GetOrFetchObject(GroupEventsCacheKey, FetchGroupEvents.Execute().ToTask, DateTimeOffset.Now.AddMinutes(2.5));
                     if (!jsonService.Compare(GroupEventsCacheKey, model))
                     {
                         jsonService.Save(GroupEventsCacheKey, model);
@@ -141,7 +140,7 @@ namespace BradaRio.ViewModels
             LoadGroupEvents.Subscribe(
                 model =>
                 {
-                    if (Compare.Object(model, GroupEvents))
+                    if (model != null)
                         GroupEvents = model;
                 },
                 exception => this.Log().ErrorException(GroupEventsCacheKey, exception)
@@ -152,7 +151,7 @@ namespace BradaRio.ViewModels
             _fetchEvents = ReactiveCommand.CreateFromTask(
                 async () =>
                 {
-                    if (await authorizationService.CheckAuthorizationAsync())
+                    if (await authorizationService.IsLoadedTask && _animal != null)
                     {
                         await Task.WhenAll(_fetchCowEvents.Execute().ToTask(), _fetchGroupEvents.Execute().ToTask());
                     }
@@ -167,7 +166,7 @@ namespace BradaRio.ViewModels
             _loadEvents = ReactiveCommand.CreateFromTask(
                 async () =>
                 {
-                    if (await authorizationService.CheckAuthorizationAsync())
+                    if (await authorizationService.IsLoadedTask && _animal != null)
                     {
                         await Task.WhenAll(_loadCowEvents.Execute().ToTask(), _loadGroupEvents.Execute().ToTask());
                     }
@@ -179,8 +178,9 @@ namespace BradaRio.ViewModels
                 this.Log().ErrorException(GroupEventsCacheKey, exception);
             });
 
-            Evsanix.Timer(TimeSpan.FromMilliseconds(250)).InvokeCommand(_loadEvents);
-            Evsanix.Interval(TimeSpan.FromMinutes(2.5)).InvokeCommand(_loadEvents);
+            this.WhenAnyValue(x => x.Events, x => x.GroupEvents).Subscribe(e => _chartModel.AddEvents(e.Item1?.CowEvents, e.Item2?.GroupEvents));
+            Observable.Timer(TimeSpan.FromMilliseconds(250)).InvokeCommand(_loadEvents);
+            Observable.Interval(TimeSpan.FromMinutes(2.5)).InvokeCommand(_loadEvents);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using BradaRio.Exceptions;
 using Splat;
 using Refit;
 using System.Net;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BradaRio.ViewModels.Animal;
 
 namespace BradaRio.Helpers;
 
@@ -12,4 +11,19 @@ public class NumericBeforeAlphanumericComparer : IComparer<string>
     private int _leftNum;
 
     private int _rightNum;
+
+    public int Compare(string x, string y)
+    {
+        _leftIsNumber = int.TryParse(x, out _leftNum);
+        _rightIsNumber = int.TryParse(y, out _rightNum);
+        if (_leftIsNumber && _rightIsNumber)
+        {
+            return _leftNum.CompareTo(_rightNum);
+        }
+        if (_leftIsNumber != _rightIsNumber)
+        {
+            return _leftIsNumber ? -1 : 1;
+        }
+        return string.Compare(x, y, System.StringComparison.CurrentCultureIgnoreCase);
+    }
 }

@@ -2,7 +2,7 @@ using System;
 
 namespace BradaRio.JsonConverters;
 
-[AttributeUsage(AttributeTargets.Property)] // Apply to properties only
+[AttributeUsage(AttributeTargets.Property | AttributeTargets.Enum)]
 public class TolerantStringEnumConvertDefaultValueAttribute : Attribute
 {
     private readonly object _value;

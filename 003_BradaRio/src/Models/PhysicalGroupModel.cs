@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Reactive.Subjects;
 using Newtonsoft.Json;
 using SQLite;
 
@@ -14,5 +17,27 @@ public class PhysicalGroupModel
     [JsonProperty("name")]
     public string Name { get; set; }
 
-    public bool IsSelected { get; set; }
+    private bool _isSelected;
+    private readonly Subject<Tuple<bool, bool>> _selected = new Subject<Tuple<bool, bool>>();
+
+    // Item1: the new selection, Item2: whether it changed.
+    public bool IsSelected
+    {
+        get => _isSelected;
+        set
+        {
+            var changed = _isSelected != value;
+            _isSelected = value;
+            _selected.OnNext(Tuple.Create(value, changed));
+        }
+    }
+
+    [Ignore]
+    public IObservable<Tuple<bool, bool>> SendSelectedToViewstateSubject => _selected;
+
+    [JsonProperty("isVisibleViaMobileApp")]
+    public bool? IsVisibleViaMobileApp { get; set; }
+
+    [Ignore, JsonProperty("nutritionGroups")]
+    public List<GroupModel> NutritionGroups { get; set; } = new List<GroupModel>();
 }

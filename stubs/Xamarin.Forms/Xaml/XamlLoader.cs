@@ -190,7 +190,7 @@ sealed class XamlLoader
             var dot = local.LastIndexOf('.');
             if (dot > 0)
             {
-                var owner = ResolveType(e, a.Name.NamespaceName == "" ? e.Name.NamespaceName : a.Name.NamespaceName, local.Substring(0, dot), a);
+                var owner = ResolveType(e, a.Name.NamespaceName == "" ? e.GetDefaultNamespace().NamespaceName : a.Name.NamespaceName, local.Substring(0, dot), a);
                 SetAttached(obj, owner, local.Substring(dot + 1), Value(a.Value, e, scope, a), a);
             }
             else SetMember(obj, local, a.Value, e, scope, a);

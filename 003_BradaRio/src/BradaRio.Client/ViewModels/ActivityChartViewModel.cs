@@ -41,12 +41,12 @@ namespace BradaRio.ViewModels
 
 		private string ActivityCacheKey
 		{
-			get => (AccessToken + "_ACTIVITY");
+			get => ($"{Animal?.AnimalID}_ACTIVITY");
 		}
 
 		private string BehaviourCacheKey
 		{
-			get => (AccessToken + "_BEHAVIOUR");
+			get => ($"{Animal?.AnimalID}_BEHAVIOUR");
 		}
 
 		public class ActivityChartDataModel
@@ -67,7 +67,7 @@ namespace BradaRio.ViewModels
 			public List<DateTimeValue> Rumination { set { _rumin = value; } get { return _rumin; } }
 		}
 
-		public ActivityChartViewModel()
+		public ActivityChartViewModel() : base(TimeSpan.FromDays(7))
         {
             _loadChartCommand = ReactiveCommand.CreateFromTask(async () => {
 				return await ExecuteLoadCommand();
@@ -100,45 +100,18 @@ namespace BradaRio.ViewModels
 
 		private async Task<ActivityChartDataModel> ExecuteLoadCommand()
 		{
-			var result = await Xamarin.Forms.DependencyService.Get<IIBradaRioService>().GetActivityAsync(AccessToken, AnimalFarmNumber).ConfigureAwait(false);
-
-            var intervalLength = result.ActivityInterval;
-            
-            var startTime = result.StartDateTime;
-            var intervals = result.Time
-                .OrderByDescending(x => x.Interval)
-                .Select((item, i) => new { Model = item, Interval = new TimeSpan(0, (result.Time.Count - i - 1) * intervalLength, 0) })
-                .ToDictionary(x => x.Interval, x => x.Model);
-
-            var intervalsWithLocation = result.Time
-                .OrderByDescending(x => x.Interval)
-                .Where(x => (0.0 != x.Lat) && (0.0 != x.Long))
-                .Select((item, i) => new { Model = item, Interval = new TimeSpan(0, (result.Time.Count - i - 1) * intervalLength, 0) })
-                .ToDictionary(x => x.Interval, x => x.Model);
-
-            var model = new ActivityChartDataModel();
-			model.StartTime = (DateTime?)startTime;
-
-            model.Active = intervals
-                .Where(x => x.Value.Behaviour == "ACTIVE")
-                .Select(x => new DateTimeValue { Date = x.Key, Value = x.Value.Activity, GroupingValue = x.Value.Activity })
-                .ToList();
-            
-            model.Heat = intervalsWithLocation
-                .Where(x => x.Value.Behaviour == "HEAT")
-                .Select(x => new DateTimeValue { Date = x.Key, Value = x.Value.Activity, GroupingValue = x.Value.Activity })
-                .ToList();
-
-            model.Rumination = intervals
-                .Where(x => x.Value.Behaviour == "RUMIN")
-                .Select(x => new DateTimeValue { Date = x.Key, Value = x.Value.Rumination, GroupingValue = x.Value.Rumination })
-                .ToList();
-
-			return model;
+			return await BlobCache.LocalMachine.GetOrFetchObject(ActivityCacheKey, async () =>
+			{
+				var api = await ModuleLocator.ModuleLocator.Service.ConfigureAwait(false);
+				var endTime = DateTime.Now;
+				var result = await api.GetAnimalActivity(Animal.AnimalID, RxPatterns.ApiDate(endTime.AddDays(-7)), RxPatterns.ApiDate(endTime)).ConfigureAwait(false);
+				return new ActivityChartDataModel { StartTime = endTime.AddDays(-7), EndTime = endTime, Active = result.Active, Heat = result.Heat, Rumination = result.Rumination };
+			}, DateTimeOffset.Now.AddMinutes(5));
 		}
 
 		private async Task<ActivityChartDataModel> ExecuteFetchCommand()
 		{
+			ExecuteFetchProcessing();
 			foreach(var x in await BlobCache.LocalMachine.GetAllKeys()) {
 				if((x == ActivityCacheKey) || (x == BehaviourCacheKey)) {
 					await BlobCache.LocalMachine.Invalidate(x);
@@ -150,7 +123,7 @@ namespace BradaRio.ViewModels
 
 		private void ExecuteLoadSuccess(ActivityChartDataModel activity)
 		{
-			UpdateLayersWithAnimal(AnimalFarmNumber);
+			ExecuteMapSuccess(activity);
 
 			ChartData = activity;
 		}
@@ -158,9 +131,9 @@ namespace BradaRio.ViewModels
 		private void ExecuteLoadFailure(Exception exception)
 		{
 			if(exception is WebException && ((exception as WebException).Response as HttpWebResponse)?.StatusCode == HttpStatusCode.NotFound) {
-				ExecuteLoadProcessing();
+				UserDialogs.Instance.HideLoading();
 			} else {
-				UserDialogs.Instance.ErrorToast(exception);
+				UserDialogs.Instance.ShowError(exception.Message);
 			}
 		}
 
@@ -173,7 +146,7 @@ namespace BradaRio.ViewModels
 		{
             BlobCache.LocalMachine.InsertObject(ActivityCacheKey, data);
 
-			UpdateLayersWithAnimal(AnimalFarmNumber);
+			ExecuteMapSuccess(data);
 
 			UserDialogs.Instance.HideLoading();
 
@@ -182,12 +155,17 @@ namespace BradaRio.ViewModels
 
 		private void ExecuteFetchFailure(Exception exception)
 		{
-			UserDialogs.Instance.ErrorToast(exception);
+			UserDialogs.Instance.HideLoading();
+			UserDialogs.Instance.ShowError(exception.Message);
 		}
 
 		private void ExecuteMapSuccess(ActivityChartDataModel x)
 		{
-			this.ChartModel = new ActivityChartModel(x.Active, x.Heat, x.Rumination, x.StartTime, x.EndTime);
+			ChartModel.Clear();
+			ChartModel.SetActivityData(x.Active);
+			ChartModel.SetHeatData(x.Heat);
+			ChartModel.SetRuminationData(x.Rumination);
+			if (x.StartTime.HasValue && x.EndTime.HasValue) ChartModel.SetMinMax(x.StartTime.Value, x.EndTime.Value);
 		}
 	}
 }

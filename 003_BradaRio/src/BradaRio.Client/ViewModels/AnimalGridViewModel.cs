@@ -19,7 +19,7 @@ namespace BradaRio.ViewModels
 		[Reactive]
 		public string Icon { get; set; }
 
-		public ReactiveList<AnimalModel> AnimalsGrid { set; private get; }
+		public ReactiveList<AnimalModel> AnimalsGrid { set; get; }
 
 		public AnimalGridViewModel()
 		{

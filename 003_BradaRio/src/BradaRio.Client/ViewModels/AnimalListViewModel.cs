@@ -18,6 +18,10 @@ namespace BradaRio.ViewModels
         [Reactive]
         public override string Icon { get; set; }
 
+        public AnimalListViewModel(ModuleCollectionCarouselViewModel parentViewModel) : base(parentViewModel)
+        {
+        }
+
         private void HandleAlertChange(int unit)
         {
             var alert1 = UserDevice?.AlertType1;

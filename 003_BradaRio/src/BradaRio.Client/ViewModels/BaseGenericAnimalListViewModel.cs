@@ -1,9 +1,9 @@
-using BradaRio.Converters;
 using BradaRio.Models;
 using BradaRio.Resx;
 using BradaRio.Views;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
+using System;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
@@ -13,10 +13,16 @@ namespace BradaRio.ViewModels
 {
     public abstract class BaseGenericAnimalListViewModel : BaseAnimalListViewModel
     {
+        protected BaseGenericAnimalListViewModel(ModuleCollectionCarouselViewModel parentViewModel, Func<AnimalModel, bool> expression = null)
+            : base(parentViewModel, expression)
+        {
+        }
+
         private AnimalListFieldType _firstField = AnimalListFieldType.ChewingActivityHeatColumn;
 
         public override AnimalListFieldType FirstField
         {
+            get => _firstField;
             protected set
             {
                 _firstField = value;
@@ -27,6 +33,7 @@ namespace BradaRio.ViewModels
 
         public override AnimalListFieldType SecondField
         {
+            get => _secondField;
             protected set
             {
                 _secondField = value;
@@ -37,6 +44,7 @@ namespace BradaRio.ViewModels
 
         public override AnimalListFieldType ThirdField
         {
+            get => _thirdField;
             protected set
             {
                 _thirdField = value;
@@ -47,6 +55,7 @@ namespace BradaRio.ViewModels
 
         public override AnimalListFieldType FourthField
         {
+            get => _fourthField;
             protected set
             {
                 _fourthField = value;
@@ -57,6 +66,7 @@ namespace BradaRio.ViewModels
 
         public override AlertType AlertType
         {
+            get => _alertType;
             protected set
             {
                 _alertType = value;

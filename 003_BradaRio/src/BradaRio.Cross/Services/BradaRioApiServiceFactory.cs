@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using BradaRio.Core;
 using BradaRio.Core.Interfaces;
 using Polly;
 using ReactiveUI;
@@ -8,7 +7,7 @@ using Refit;
 
 namespace BradaRio.Services
 {
-    internal class BradaRioApiServiceFactory : IBradaRioApiServiceFactory
+    public partial class BradaRioApiServiceFactory : IBradaRioApiServiceFactory
     {
         private readonly IAuthenticationService _authenticationService;
         private IIBradaRioService _currentService;
@@ -20,13 +19,16 @@ namespace BradaRio.Services
             _baseUrlService = baseUrlService;
             _baseUrlService.OnBaseApiUrlchanged += baseUrlService_OnBaseApiUrlchanged;
             _authenticationService = authenticationService;
+            Current = this;
+            _lazyAnimal = new Lazy<IIBradaRioService>(() => GetCurrentAPIServiceAsync().GetAwaiter().GetResult());
+            _lazyAccount = new Lazy<IIAccountService>(() => RestService.For<IIAccountService>(CreateHttpClientAsync().GetAwaiter().GetResult(), RefitSettings));
         }
 
         private void baseUrlService_OnBaseApiUrlchanged(object sender, EventArgs e)
         {
             if(_currentService != null)
             {
-                _currentService.BaseUrl = this._baseUrlService.GetApiBaseUrlAsync().GetAwaiter().GetResult();
+                _currentService = null;
             }
         }
 
@@ -34,12 +36,10 @@ namespace BradaRio.Services
         {
             if (_currentService != null)
             {
-                _currentService.BaseUrl = await _baseUrlService.GetApiBaseUrlAsync();
-
                 return _currentService;
             }
 
-            _currentService = new ApiService(await _baseUrlService.GetApiBaseUrlAsync());
+            _currentService = RestService.For<IIBradaRioService>(await CreateHttpClientAsync().ConfigureAwait(false), RefitSettings);
 
             return _currentService;
         }

@@ -20,12 +20,12 @@ namespace BradaRio.Services
             int currentCount = 0;
             do
             {
-                var res = await service.GetAnimalModels(currentCount, batchSize).ConfigureAwait(continueOnCapturedContext: false);
+                var res = await service.GetAnimalPage(currentCount / batchSize, batchSize).ConfigureAwait(continueOnCapturedContext: false);
 
                 result.AddRange(res.Animals);
                 currentCount = result.Count;
 
-                if (res.Count <= currentCount) break;
+                if (res.Total <= currentCount || res.Animals.Count == 0) break;
 
 
             } while (true);
@@ -39,12 +39,12 @@ namespace BradaRio.Services
             int currentCount = 0;
             do
             {
-                var res = await service.GetDeviceModels(currentCount, batchSize).ConfigureAwait(continueOnCapturedContext: false);
+                var res = await service.GetSystemStatusPage(currentCount / batchSize, batchSize).ConfigureAwait(continueOnCapturedContext: false);
 
-                result.AddRange(res.Results);
+                result.AddRange(res.DevicesDto.Results);
                 currentCount = result.Count;
 
-                if (res.Count <= currentCount) break;
+                if (res.DevicesDto.Count <= currentCount || res.DevicesDto.Results.Count == 0) break;
 
 
             } while (true);
@@ -58,12 +58,12 @@ namespace BradaRio.Services
             int currentCount = 0;
             do
             {
-                var res = await service.GetAlerts(currentCount, batchSize).ConfigureAwait(continueOnCapturedContext: false);
+                var res = await service.GetAlertPage(currentCount / batchSize, batchSize).ConfigureAwait(continueOnCapturedContext: false);
 
                 result.AddRange(res.Alerts);
                 currentCount = result.Count;
 
-                if (res.Count <= currentCount) break;
+                if (res.Total <= currentCount || res.Alerts.Count == 0) break;
 
 
             } while (true);
@@ -75,7 +75,7 @@ namespace BradaRio.Services
         {
             var result = new List<GroupModel>();
 
-            var res = await service.GetGroupModels().ConfigureAwait(continueOnCapturedContext: false);
+            var res = await service.GetGroups().ConfigureAwait(continueOnCapturedContext: false);
 
             result.AddRange(res);
             return result;
@@ -83,16 +83,16 @@ namespace BradaRio.Services
 
         public static async Task<List<Setting>> GetSettings(this IIBradaRioService service)
         {
-            var result = await service.GetAllSettings().ConfigureAwait(continueOnCapturedContext: false);
+            var result = await service.GetSettings().ConfigureAwait(continueOnCapturedContext: false);
 
-            if (result.SettingsCategories == null)
+            if (result.Categories == null)
             {
                 return new List<Setting>();
             }
 
-            var settings = result.SettingsCategories
+            var settings = result.Categories
                 .SelectMany(x => x.Settings,
-                    (x, y) => new Setting(y) { CategoryId = x.Id });
+                    (x, y) => new Setting { Category = x.Name, Type = y.Type, Value = y.Value });
             return settings.ToList();
         }
 
@@ -100,9 +100,9 @@ namespace BradaRio.Services
         {
             var result = new List<PhysicalGroupModel>();
 
-            var res = await service.GetPhysicalGroupModels().ConfigureAwait(continueOnCapturedContext: false);
+            var res = await service.GetPhysicalGroups().ConfigureAwait(continueOnCapturedContext: false);
 
-            result.AddRange(res.PhysicalGroups);
+            result.AddRange(res.Groups);
             return result;
         }
     }

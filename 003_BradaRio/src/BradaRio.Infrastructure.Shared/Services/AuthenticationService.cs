@@ -4,11 +4,9 @@ using System.Reactive.Linq;
 using BradaRio.Utilities;
 using ReactiveUI;
 using Xamarin.Forms;
-using BradaRio.Web;
 using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
-using AkavacheRx = Akavache.RxApp;
 
 namespace BradaRio.Services
 {
@@ -59,5 +57,27 @@ namespace BradaRio.Services
 		Task SelectCompany(CompanyModel company);
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		Task<string> GetValidAccessToken();
+		Task<bool> IsAuthenticated();
+		Task<AuthenticationHolder> GetAuthenticationHolderAsync();
+		Task SynchronizeAsync();
+		event System.EventHandler OnLoggedIn;
+		event System.EventHandler OnLoggedOut;
+		event System.EventHandler<WaitUntilTasksEventArgs> OnDeselectingCompany;
+		event System.EventHandler OnDeselectingCompanyCancelled;
+		event System.EventHandler OnSelectedCompany;
+	}
+
+	public class AuthenticationHolder
+	{
+		public AuthenticationHolder(bool isAuthenticated, string selectedCompany, bool isAuthorizedForSyncActions)
+		{
+			IsAuthenticated = isAuthenticated;
+			SelectedCompany = selectedCompany;
+			IsAuthorizedForSyncActions = isAuthorizedForSyncActions;
+		}
+
+		public bool IsAuthenticated { get; }
+		public string SelectedCompany { get; }
+		public bool IsAuthorizedForSyncActions { get; }
 	}
 }

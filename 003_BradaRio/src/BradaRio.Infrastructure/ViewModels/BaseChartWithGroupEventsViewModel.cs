@@ -9,6 +9,7 @@ using BradaRio.Models;
 using BradaRio.Services;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
+using Splat;
 
 #endregion
 
@@ -18,14 +19,14 @@ namespace BradaRio.ViewModels
         BaseChartWithGroupEventsViewModel<TChartModel> : ReactiveObject
         where TChartModel : BaseChartModelWithGroupEvents, new()
     {
-        private readonly TChartModel _model;
+        private TChartModel _model;
         private readonly IBradaRioApiServiceFactory _service;
 
         [Reactive] public GroupModel Group { get; set; }
 
         [Reactive] public GroupEventsPageModel GroupEvents { get; private set; }
 
-        public TChartModel ChartModel => _model;
+        public TChartModel ChartModel { get => _model; protected set => this.RaiseAndSetIfChanged(ref _model, value); }
 
 
         private string GroupEventsCacheKey => $"{_model.GetType().Name}-GroupEvents-{Group.Id}";
@@ -39,13 +40,14 @@ namespace BradaRio.ViewModels
         protected BaseChartWithGroupEventsViewModel(TimeSpan daysHistory)
         {
             _model = new TChartModel();
+            _service = Locator.Current.GetService<IBradaRioApiServiceFactory>();
             LoadGroupEvents = ReactiveCommand.CreateFromTask(async () =>
             {
                 try
                 {
-                    var service = await this._service.GetServiceAsync();
+                    var service = await this._service.GetInstance();
                     var historyFrom = DateTime.Now.Subtract(daysHistory);
-                    return await service.GetGroupEvents(Group.Id, _model.GroupEvents, historyFrom);
+                    return await service.GetGroupEvents(Group.Id, RxPatterns.ApiDate(historyFrom), RxPatterns.ApiDate(DateTime.Now));
                 }
                 catch (Exception e)
                 {
@@ -59,9 +61,9 @@ namespace BradaRio.ViewModels
             {
                 try
                 {
-                    var service = await this._service.GetServiceAsync();
+                    var service = await this._service.GetInstance();
                     var historyFrom = DateTime.Now.Subtract(daysHistory);
-                    return await service.GetGroupEvents(Group.Id, _model.GroupEvents, historyFrom)
+                    return await service.GetGroupEvents(Group.Id, RxPatterns.ApiDate(historyFrom), RxPatterns.ApiDate(DateTime.Now))
                                         .ConfigureAwait(false);
                 }
                 catch (Exception e)
@@ -81,7 +83,7 @@ namespace BradaRio.ViewModels
         private void UpdateChartOnSuccess(GroupEventsPageModel events)
         {
             GroupEvents = events;
-            _model.Update(GroupEvents?.Data);
+            _model.AddEvents(GroupEvents?.GroupEvents);
         }
     }
 }

@@ -3,9 +3,10 @@
 using System;
 using System.Reactive;
 using System.Reactive.Linq;
+using System.Threading.Tasks;
 using Acr.UserDialogs;
+using Akavache;
 using BradaRio.ChartModels;
-using BradaRio.Infrastructure.Extensions;
 using BradaRio.Models;
 using BradaRio.Services;
 using ReactiveUI;
@@ -48,9 +49,27 @@ namespace BradaRio.ViewModels
             $"{_model.GetType().Name}-BehaviourEvents-{PeriodInMonths}month-{_eventName}";
 
 
-        public BehaviourAroundEventViewModel(string eventName, string title, string icon) =>
+        public BehaviourAroundEventViewModel(string eventName, string title, string icon)
+        {
             (_eventName, Title, Icon, _model, PeriodInMonths) =
-            (eventName, title, icon, new BehaviourAroundEventChartModel(), 12);
+            (eventName, title, icon, new BehaviourAroundEventChartModel(eventName), 12);
+            FetchChart = ReactiveCommand.CreateFromTask(RequestBehaviourAsync);
+            FetchChart.ThrownExceptions.Subscribe(UpdateChartOnException);
+            FetchChart.Subscribe(UpdateChartOnSuccess);
+            LoadChart = ReactiveCommand.CreateFromObservable(() =>
+                Akavache.BlobCache.LocalMachine.GetOrFetchObject(BehaviourAroundEventCacheKey, RequestBehaviourAsync, DateTimeOffset.Now.AddHours(1)));
+            LoadChart.ThrownExceptions.Subscribe(LoadBehaviourEventsOnException);
+            LoadChart.Subscribe(LoadBehaviourEventsOnSuccess);
+        }
+
+        private async Task<BehaviorAroundEventPageModel> RequestBehaviourAsync()
+        {
+            var api = await ModuleLocator.ModuleLocator.Service;
+            var now = DateTimeOffset.Now;
+            var page = await api.GetBehaviorAroundEvent(_eventName, RxPatterns.ApiDate(now.AddMonths(-PeriodInMonths)), RxPatterns.ApiDate(now));
+            await Akavache.BlobCache.LocalMachine.InsertObject(BehaviourAroundEventCacheKey, page, DateTimeOffset.Now.AddHours(1));
+            return page;
+        }
 
         private void SetTitleAndIcon() => (Title, Icon) = (Title, Icon);
 
@@ -62,7 +81,7 @@ namespace BradaRio.ViewModels
         private void UpdateChartOnSuccess(BehaviorAroundEventPageModel activity)
         {
             Behaviour = activity;
-            _model.Update(Behaviour, _eventName);
+            _model.SetBehaviour(Behaviour?.BehaviorsAroundEvent);
         }
 
         private void ShowAlert()
@@ -79,7 +98,7 @@ namespace BradaRio.ViewModels
         private void LoadBehaviourEventsOnSuccess(BehaviorAroundEventPageModel behaviour)
         {
             Behaviour = behaviour;
-            ChartModel.Update(Behaviour);
+            ChartModel.SetBehaviour(Behaviour?.BehaviorsAroundEvent);
         }
     }
 }

@@ -6,7 +6,6 @@ using System.Reactive.Linq;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using BradaRio.ChartModels;
-using BradaRio.Infrastructure.Extensions;
 using BradaRio.Models;
 using BradaRio.Services;
 using ReactiveUI;
@@ -68,17 +67,17 @@ namespace BradaRio.ViewModels
             {
                 try
                 {
-                    var service = await BradaRioApiServiceFactory.Current.GetServiceAsync();
-                    var historyFrom = DateTime.Now.SubtractDays(2);
-                    return await service.GetBehaviour(historyFrom, Animal?.IdAnimal ?? 0);
+                    var service = await ModuleLocator.ModuleLocator.Service;
+                    var historyFrom = DateTime.Now.AddDays(-2);
+                    return await service.GetAnimalBehaviourByHour(Animal?.IdAnimal ?? 0, RxPatterns.ApiDate(historyFrom), RxPatterns.ApiDate(DateTime.Now));
                 }
                 catch (Exception e)
                 {
                     UserDialogs.Instance.ShowError(e.Message);
                     return BehaviourPageModel.EmptyModel;
                 }
-            }, Animal.WhenAnyValue(x => x.IdAnimal)
-                     .Select(_ => true));
+            }, this.WhenAnyValue(x => x.Animal)
+                     .Select(animal => animal != null));
 
             LoadChart.ThrownExceptions.Subscribe(UpdateChartOnException);
             LoadChart.Subscribe(UpdateChartOnSuccess);
@@ -87,11 +86,10 @@ namespace BradaRio.ViewModels
                                                         {
                                                             try
                                                             {
-                                                                var historyFrom = DateTime.Now.SubtractDays(2);
+                                                                var historyFrom = DateTime.Now.AddDays(-2);
                                                                 var service =
-                                                                    await BradaRioApiServiceFactory.Current
-                                                                            .GetServiceAsync();
-                                                                return await service.GetBehaviour(historyFrom, Animal.IdAnimal)
+                                                                    await ModuleLocator.ModuleLocator.Service;
+                                                                return await service.GetAnimalBehaviourByHour(Animal.IdAnimal, RxPatterns.ApiDate(historyFrom), RxPatterns.ApiDate(DateTime.Now))
                                                                                     .ConfigureAwait(false);
                                                             }
                                                             catch (Exception e)
@@ -99,8 +97,8 @@ namespace BradaRio.ViewModels
                                                                 UserDialogs.Instance.ShowError(e.Message);
                                                                 return BehaviourPageModel.EmptyModel;
                                                             }
-                                                        }, Animal.WhenAnyValue(x => x.IdAnimal)
-                                                                 .Select(_ => true));
+                                                        }, this.WhenAnyValue(x => x.Animal)
+                                                                 .Select(animal => animal != null));
             FetchChart.ThrownExceptions.Subscribe(UpdateChartOnException);
             FetchChart.Subscribe(UpdateChartOnSuccess);
         }
@@ -110,7 +108,8 @@ namespace BradaRio.ViewModels
 
         private void UpdateChartOnSuccess(BehaviourPageModel model)
         {
-            ChartModel?.Update(model);
+            Behaviour = model;
+            ChartModel?.SetData(model?.Behaviour ?? new System.Collections.Generic.List<BehaviourModel>());
         }
 
         private void ShowAlert(BehaviourPageModel x) =>

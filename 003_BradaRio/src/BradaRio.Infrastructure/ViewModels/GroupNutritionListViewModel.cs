@@ -1,6 +1,7 @@
 using BradaRio.Helpers;
 using BradaRio.Models;
 using BradaRio.Services;
+using BradaRio.Translations;
 using BradaRio.Views;
 using Polly;
 using ReactiveUI;
@@ -9,6 +10,7 @@ using ReactiveUI.Legacy;
 using Splat;
 using System;
 using System.Collections.Generic;
+using System.Collections.Immutable;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
@@ -33,13 +35,13 @@ namespace BradaRio.ViewModels
         private ReactiveList<GroupModel> _nutritionGroups;
         private ReactiveCommand<GroupModel, Unit> _navigateToNutritionChart;
         [Reactive]
-        public string Title { set; private get; }
+        public string Title { set; get; }
         [Reactive]
-        public string Icon { set; private get; }
+        public string Icon { set; get; }
 
         public ReactiveList<GroupModel> NutritionGroups
         {
-            private get
+            get
             {
                 return _nutritionGroups;
             }
@@ -64,13 +66,15 @@ namespace BradaRio.ViewModels
             }
         }
 
+        public IObservable<Unit> GetGroupNutritionData(GroupModel group) => NavigateToNutritionChart.Execute(group);
+
         public GroupNutritionListViewModel()
         {
             Title = "TodaysNutrition".Translate();
             Icon = "FeedingInverted.png";
             NavigateToNutritionChart = ReactiveCommand.CreateFromTask<GroupModel>(async (group) =>
             {
-                await NavigationService.NavigateFromMenuAsync(ViewNames.NutritionNavView, MenuService.MenuItem.Feeding, NavigationType.Reset, (nameof(GroupModel), group)).ConfigureAwait(false);
+                await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new NutritionByHourChartPage(group));
             });
 
             NavigateToNutritionChart.ThrownExceptions.ObserveOn(RxApp.MainThreadScheduler).Subscribe(ex =>
@@ -81,10 +85,10 @@ namespace BradaRio.ViewModels
 #endif
             });
 
-            Evsanix.Start(
+            Observable.Start(
                 ()=>
                     {
-                        var nutritionGroups = new ReactiveList<GroupModel>((from physical in appDataService.GetAllPhysicalGroups().ToEnumerable()
+                        var nutritionGroups = new ReactiveList<GroupModel>((from physical in RxPatterns.PhysicalGroups().ToEnumerable()
                                                                             where physical.NutritionGroups.Any()
                                                                                from @group in physical.NutritionGroups
                                                                                select @group).ToImmutableList())
@@ -94,7 +98,7 @@ namespace BradaRio.ViewModels
 
                         NutritionGroups = new ReactiveList<GroupModel>(nutritionGroups.CreateDerivedCollection(group => group, filter:(group)=>group.Animals.Any(), orderer:(x,y)=>new GroupNameComparer().Compare(x,y) ));
                     },
-                RxApp.MainThreadScheduler
+                RxApp.TaskpoolScheduler
             );
         }
     }

@@ -7,6 +7,7 @@ using ReactiveUI.Fody.Helpers;
 using ReactiveUI.Legacy;
 using Splat;
 using System;
+using System.Collections.Immutable;
 using System.Reactive;
 using System.Reactive.Linq;
 
@@ -16,14 +17,13 @@ namespace BradaRio.ViewModels
     {
         private ReactiveCommand<Unit, Unit> _loadAllGroups;
         [Reactive]
-        public string Title { set; private get; }
+        public string Title { set; get; }
         [Reactive]
-        public string Icon { set; private get; }
+        public string Icon { set; get; }
         private IReactiveDerivedList<PhysicalGroupModel> _allGroupsList;
-        [Reactive]
         public IReactiveDerivedList<PhysicalGroupModel> AllGroupsList
         {
-            private get
+            get
             {
                 return _allGroupsList;
             }
@@ -31,7 +31,6 @@ namespace BradaRio.ViewModels
             {
                 if (_allGroupsList !=value)
                 {
-                    _allGroupsList = value;
                     this.RaiseAndSetIfChanged(ref _allGroupsList, value);
                 }
             }
@@ -57,7 +56,7 @@ namespace BradaRio.ViewModels
             this.LoadAllGroups = ReactiveCommand.Create(
                 () =>
                 {
-                    unsortedGroupList = new ReactiveList<PhysicalGroupModel>(appDataService.GetAllPhysicalGroups().ToEnumerable().ToImmutableList())
+                    unsortedGroupList = new ReactiveList<PhysicalGroupModel>(RxPatterns.PhysicalGroups().ToEnumerable().ToImmutableList())
                     {
                         ChangeTrackingEnabled = true
                     };
@@ -65,7 +64,7 @@ namespace BradaRio.ViewModels
                     AllGroupsList = unsortedGroupList.CreateDerivedCollection(select => select, null, (x, y) => comparer.Compare(x.Name, y.Name));
                 });
 
-            this.LoadAllGroups.Subscribe(_ => { }, ex => { this.Log().Error(ex, "LoadAllGroups Exception"); });
+            this.LoadAllGroups.ThrownExceptions.Subscribe(ex => { this.Log().Error(ex, "LoadAllGroups Exception"); });
         }
     }
 }

@@ -17,19 +17,19 @@ namespace BradaRio.ViewModels
     {
         private bool _customerSorted = false;
         [Reactive]
-        public override string Title { set; protected get; }
+        public override string Title { set; get; }
         [Reactive]
-        public override string Icon { set; protected get; }
-        public override AlertType AlertType { protected set; get; }
+        public override string Icon { set; get; }
+        public override AlertType AlertType { protected set; get; } = AlertType.Health;
 
         public IReactiveDerivedList<AnimalModel> AlertedAnimalsList
         {
-            protected get; set;
+            get => AnimalsList; set => AnimalsList = value;
         }
 
         public override IReadOnlyList<AnimalModel> ActualAnimalList => AlertedAnimalsList.ToList();
 
-        public HealthAlertListViewModel(ModuleCollectionCarouselViewModel parent)
+        public HealthAlertListViewModel(ModuleCollectionCarouselViewModel parent) : base(parent)
         {
             parent.WhenAnyValue(x => x.SelectedGroup).Subscribe(_ => UpdateList());
 

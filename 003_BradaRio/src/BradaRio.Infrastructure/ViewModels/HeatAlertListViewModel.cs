@@ -24,19 +24,19 @@ namespace BradaRio.ViewModels
 
         private bool _customerSorted = false;
         [Reactive]
-        public override string Title { set; protected get; }
+        public override string Title { set; get; }
         [Reactive]
-        public override string Icon { set; protected get; }
-        public override AlertType AlertType { protected set; get; }
+        public override string Icon { set; get; }
+        public override AlertType AlertType { protected set; get; } = AlertType.Heat;
 
         public IReactiveDerivedList<AnimalModel> AlertedAnimalsList
         {
-            protected get; set;
+            get => AnimalsList; set => AnimalsList = value;
         }
 
         public override IReadOnlyList<AnimalModel> ActualAnimalList => AlertedAnimalsList.ToList();
 
-        public HeatAlertListViewModel(ModuleCollectionCarouselViewModel parent)
+        public HeatAlertListViewModel(ModuleCollectionCarouselViewModel parent) : base(parent)
         {
             parent.WhenAnyValue(x => x.SelectedGroup).Subscribe(_ => UpdateList());
 

@@ -1,10 +1,12 @@
 using BradaRio.Helpers;
 using BradaRio.Models;
 using BradaRio.Services;
+using BradaRio.Translations;
 using BradaRio.Views;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Refit;
+using Splat;
 using System;
 using System.Reactive;
 using System.Reactive.Linq;
@@ -24,20 +26,21 @@ namespace BradaRio.ViewModels
         #region Properties
 
         [Reactive]
-        public string Title { set; private get; }
+        public string Title { set; get; }
         [Reactive]
-        public string Icon { set; private get; }
+        public string Icon { set; get; }
         public int CowId
         {
+            get => _cowId;
             set
             {
                 _cowId = value;
             }
         }
         [Reactive]
-        public int? AnimalNr { private get; set; }
+        public int? AnimalNr { get; set; }
         [Reactive]
-        public string DeviceId { private get; set; }
+        public string DeviceId { get; set; }
 
         /// <summary>
         /// Links the cow to a sensor
@@ -64,6 +67,7 @@ namespace BradaRio.ViewModels
         /// <summary>
         /// Error message which shown to user.
         /// </summary>
+        [Reactive]
         public string ErrorMessage { get; private set; }
         #endregion
 
@@ -75,20 +79,11 @@ namespace BradaRio.ViewModels
                     IsLinkingSucceeded = null;
                     ModelBase returned;
 
-                    var parameters = (coreBradaRioService as BradaRio.Services.BradaRioService)?.JSONRepresentation(
-                    MessageTypes.CowUpdate,
-                    new CowSingleUpdateParameters()
-                    {
-                        Animal_Nr = AnimalNr ?? 0,
-                        CowId = _cowId,
-                        LabelId = DeviceId,
-                    });
-
-                    returned = await coreBradaRioService.UpdateCow(_cowId, parameters).ConfigureAwait(false);
+                    returned = await (await ModuleLocator.ModuleLocator.Service).LinkCowToSensor(_cowId, DeviceId).ConfigureAwait(false);
 
                     if (returned is AnimalModel result)
                     {
-                        Evsanix.Start(() =>
+                        Observable.Start(() =>
                         {
                             ErrorMessage = ""; IsLinkingSucceeded = true;
                             UpdateLocalDb();
@@ -96,7 +91,7 @@ namespace BradaRio.ViewModels
                     }
                     else
                     {
-                        Evsanix.Start(() =>
+                        Observable.Start(() =>
                         {
                             ErrorMessage = "LinkError".Translate(); IsLinkingSucceeded = false;
                             UpdateLocalDb();
@@ -106,12 +101,13 @@ namespace BradaRio.ViewModels
                 });
 
             LinkCowToSensor.Subscribe(OnLinkingCompleted, OnLinkingError);
+            LinkCowToSensor.ThrownExceptions.Subscribe(OnLinkingError);
 
         }
 
         private void UpdateLocalDb()
         {
-            appDataService.RequestAnimals();
+            RxPatterns.WebserviceCall.ExecuteAndLoadAnimalsAsync(Locator.Current.GetService<IAuthorizationService>(), "MotionIndex");
         }
 
         private void OnLinkingCompleted(Unit a)
@@ -120,6 +116,7 @@ namespace BradaRio.ViewModels
 
         private void OnLinkingError(Exception exception)
         {
+            IsLinkingSucceeded = false;
             switch (exception)
             {
                 case ApiException apiEx:

@@ -30,15 +30,15 @@ namespace BradaRio.ViewModels
 
         #region Properties
         [Reactive]
-        public string Title { set; private get; }
+        public string Title { set; get; }
         [Reactive]
-        public string Icon { set; private get; }
+        public string Icon { set; get; }
         [Reactive]
-        public string SearchTerm { set; private get; }
+        public string SearchTerm { set; get; }
         [Reactive]
         public ReactiveObservableCollection<CowToShow> CowsList { set; get; }
         [Reactive]
-        public bool IsEmptyList { set; private get; }
+        public bool IsEmptyList { set; get; }
         public int NumberOfSelectedCows
         {
             get
@@ -51,7 +51,7 @@ namespace BradaRio.ViewModels
             }
         }
         [Reactive]
-        public bool IsRefreshing { set; private get; } = false;
+        public bool IsRefreshing { set; get; } = false;
 
         /// <summary>
         /// Fetch the cows from local database
@@ -77,7 +77,7 @@ namespace BradaRio.ViewModels
                     });
 
             _cowsFetchCommand = ReactiveCommand.CreateFromTask(
-                 (cancellationToken) => Task.Run(() => { ShowSelectedNumberInTitle(); IsRefreshing = false; }, cancellationToken),
+                 (cancellationToken) => Task.Run(async () => { await ShowSelectedNumberInTitle(); IsRefreshing = false; }, cancellationToken),
                  canExecute: canFetch.Select(w => w.isDayLoaded));
 
             _cowsFetchCommand.ThrownExceptions.ObserveOn(RxApp.MainThreadScheduler).Subscribe(ex =>
@@ -94,7 +94,7 @@ namespace BradaRio.ViewModels
                 {
                     _prevSearchTerm = SearchTerm;
 
-                    var list = _allLinkableCows.Where(w => w.AnimalNr?.ToString().Contains(SearchTerm) ?? false);
+                    var list = (_allLinkableCows ?? new List<CowToShow>()).Where(w => w.AnimalNr?.ToString().Contains(SearchTerm) ?? false);
 
                     if (list.Any())
                     {
@@ -105,7 +105,7 @@ namespace BradaRio.ViewModels
                     {
                         // show all cows
                         IsEmptyList = true;
-                        CowsList = new ReactiveObservableCollection<CowToShow>(_allLinkableCows);
+                        CowsList = new ReactiveObservableCollection<CowToShow>(_allLinkableCows ?? new List<CowToShow>());
                     }
 
                 }
@@ -115,19 +115,19 @@ namespace BradaRio.ViewModels
         /// <summary>
         /// Loads all cows from the local database into the list
         /// </summary>
-        public void ShowSelectedNumberInTitle()
+        public Task ShowSelectedNumberInTitle()
         {
-            Task.Run(async () =>
+            return Task.Run(async () =>
             {
                 try
                 {
-                    var modelBaseList = await coreAppDataService.AnimalProvider.GetAllAnimalsAsync();
+                    var modelBaseList = await RxPatterns.WebserviceCall.ExecuteAndLoadAnimalsAsync(Locator.Current.GetService<IAuthorizationService>(), "MotionIndex");
 
                     if (modelBaseList != null)
                     {
                         var modelList = modelBaseList as AnimalModel[] ?? modelBaseList.ToArray();
 
-                        modelList.Select(animal =>
+                        _allLinkableCows = modelList.Select(animal =>
                         {
                             return new CowToShow()
                             {
@@ -135,14 +135,14 @@ namespace BradaRio.ViewModels
                                 AnimalNr = animal.AnimalNr
                             };
 
-                        }).StoreAtomically(ref _allLinkableCows);
+                        }).ToList();
 
                         CowsList = new ReactiveObservableCollection<CowToShow>(_allLinkableCows);
                     }
                 }
                 catch (Exception ex)
                 {
-                    DebugHelper.WriteLine(ex);
+                    this.Log().Error(ex);
                 }
             });
         }
@@ -152,6 +152,7 @@ namespace BradaRio.ViewModels
             private int _id;
             public int Id
             {
+                get => _id;
                 set
                 {
                     _id = value;

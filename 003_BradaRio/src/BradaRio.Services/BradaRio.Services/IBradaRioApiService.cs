@@ -7,7 +7,7 @@ namespace BradaRio.Services
   using BradaRio.Models;
   using Refit;
 
-  public interface IBradaRioApiServiceFactory
+  public partial interface IBradaRioApiServiceFactory
   {
     IIBradaRioService Animal { get; }
     IIAccountService Account { get; }

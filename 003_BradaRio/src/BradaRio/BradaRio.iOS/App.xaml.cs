@@ -2,6 +2,9 @@ using BradaRio.Services;
 using System;
 using System.Reactive;
 using System.Reactive.Subjects;
+using System.Threading.Tasks;
+using Evsanix.BarcodePicker.Unified;
+using Evsanix.BarcodePicker.Unified.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -119,5 +122,37 @@ namespace BradaRio
 
         public const long MINIMUM_BACKGROUND_FETCH_INTERVAL_IOS = 900;
         public const long MINIMUM_BACKGROUND_FETCH_INTERVAL = 1800;
+
+        public static IFullLogger Log => Splat.Locator.Current.GetService<ILogManager>()?.GetLogger<App>();
+
+        public static IReadonlyDependencyResolver Locator => Splat.Locator.Current;
+
+        public static class AppCenter
+        {
+            public static void TrackEvent(string name, System.Collections.Generic.Dictionary<string, string> properties) => Analytics.TrackEvent(name, properties);
+        }
+
+        // The picker's scan page, closed by the first scan.
+        public sealed class BarcodePickerPage
+        {
+            public Task UserInterfaceDisappeared { get; private init; }
+
+            public static BarcodePickerPage OpenBarcodePickerPageAndCloseOnScan(IBarcodePicker picker)
+            {
+                var service = (BarcodePickerService)picker;
+                var disappeared = new TaskCompletionSource<bool>();
+                void OnScan(ScanSession session) => _ = service.Stop(true);
+                void OnStop(DidStopReason reason)
+                {
+                    picker.DidScan -= OnScan;
+                    service.DidStop -= OnStop;
+                    disappeared.TrySetResult(true);
+                }
+                picker.DidScan += OnScan;
+                service.DidStop += OnStop;
+                _ = picker.StartScanningAsync();
+                return new BarcodePickerPage { UserInterfaceDisappeared = disappeared.Task };
+            }
+        }
     }
 }

@@ -31,7 +31,7 @@ namespace BradaRio
     [Register("AppDelegate")]
     public class AppDelegate : global::Xamarin.Forms.Platform.iOS.FormsApplicationDelegate, IEnableLogger, IAppImportanceService
     {
-        private static readonly IFullLogger Log = LogHost.Default.GetLogger<AppDelegate>();
+        private static IFullLogger Log => Locator.Current.GetService<ILogManager>().GetLogger<AppDelegate>();
 
         public class ConsoleLogger : ILogger
         {
@@ -39,16 +39,30 @@ namespace BradaRio
 
             public void Write(string message, LogLevel logLevel)
             {
+                if (logLevel >= _level)
+                {
+                    Console.WriteLine($"[{logLevel}] {message}");
+                }
             }
 
             public void Write([System.ComponentModel.Localizable(false)] string message, [System.ComponentModel.Localizable(false)] Type type, LogLevel logLevel)
             {
+                Write($"{type.Name}: {message}", logLevel);
             }
+
+            public void Write(Exception exception, string message, LogLevel logLevel) => Write($"{message} {exception}", logLevel);
+
+            public void Write(Exception exception, string message, Type type, LogLevel logLevel) => Write($"{message} {exception}", type, logLevel);
 
             public LogLevel Level
             {
+                get
+                {
+                    return _level;
+                }
                 set
                 {
+                    _level = value;
                 }
             }
         }
@@ -70,6 +84,7 @@ namespace BradaRio
         {
             set
             {
+                mb = value;
             }
         }
 
@@ -155,6 +170,7 @@ namespace BradaRio
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             public NotificationDelegate(AppDelegate app)
             {
+                _parent = app;
             }
 
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -5,10 +5,8 @@ using System.Reactive.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 
-using BradaRio.Api;
 using BradaRio.Core;
 using BradaRio.Helpers;
-using BradaRio.Infrastructure.Shared.Infrastructure;
 using BradaRio.Models;
 using BradaRio.Services;
 
@@ -43,7 +41,7 @@ namespace BradaRio
         private static BaseSystem _instance;
         public static BaseSystem Instance
         {
-            get;
+            get { return _instance ??= new BaseSystem(); }
         }
 
         bool _initialized;

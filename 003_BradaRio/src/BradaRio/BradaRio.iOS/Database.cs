@@ -1,5 +1,9 @@
+using System;
+using System.IO;
 using BradaRio.Helpers;
+using BradaRio.Models;
 using SQLite;
+using Splat;
 
 namespace BradaRio
 {
@@ -8,6 +12,20 @@ namespace BradaRio
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static Database()
         {
+            _log = new DatabaseLogger();
+            Connection = new SQLiteConnection(DatabasePath);
+            Connection.CreateTable<VersionModel>();
+            var version = Connection.Find<VersionModel>(nameof(CurrentTableVersion))?.Value ?? 0;
+            if (version < CurrentTableVersion)
+            {
+                // The other tables are caches: tables of an older layout are dropped and made anew by their users.
+                _log.Log().Info($"Database tables version {version} -> {CurrentTableVersion}");
+                foreach (var table in Connection.QueryScalars<string>("SELECT name FROM sqlite_master WHERE type = 'table' AND name <> 'version' AND name NOT LIKE 'sqlite_%'"))
+                {
+                    Connection.Execute($"DROP TABLE \"{table}\"");
+                }
+                Connection.InsertOrReplace(new VersionModel { Key = nameof(CurrentTableVersion), Value = CurrentTableVersion });
+            }
         }
 
         public const int CurrentTableVersion = 7;
@@ -16,7 +34,7 @@ namespace BradaRio
         private static string DatabasePath
         {
             get;
-        }
+        } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "BradaRio.db3");
 
         private class DatabaseLogger : Splat.IEnableLogger
         {

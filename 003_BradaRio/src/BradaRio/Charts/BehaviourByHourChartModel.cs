@@ -26,7 +26,7 @@ namespace BradaRio.ChartModels
         public void Clear()
         {
             _ruminatingSeries = null;
-            Model = new PlotModel(AnalyticsPage.BehaviourByHour.ToString());
+            Model = new PlotModel { Title = AnalyticsPage.BehaviourByHour.ToString() };
             CreatePercentageAxis();
             CreateDateAxis();
             SetupLegend();
@@ -60,7 +60,7 @@ namespace BradaRio.ChartModels
 
             if (_ruminatingSeries == null || _ruminatingSeries.Items.Count == 0 || _ruminatingSeries.Items.Count <= endIndex)
             {
-                if (Locator.Current.GetService<IAuthorizationService>().IsPaid)
+                if (Locator.Current.GetService<IAuthorizationService>()?.IsPaid == true)
                 {
                     AxisOverlayText = WordConstants.NoData;
                 }
@@ -211,7 +211,7 @@ namespace BradaRio.ChartModels
             
             _ruminatingSeries.Items.Add(new ColumnItem(model.Ruminating));
             _eatingSeries.Items.Add(new ColumnItem(model.Eating));
-            _notActiveSeries.Items.Add(new ColumnItem(model.Inactive));
+            _notActiveSeries.Items.Add(new ColumnItem(model.NotActive));
             _activeSeries.Items.Add(new ColumnItem(model.Active));
             _highActiveSeries.Items.Add(new ColumnItem(model.HighActive));
         }

@@ -28,7 +28,7 @@ namespace BradaRio.ChartModels
         public void Clear()
         {
             _ruminatingSeries = null;
-            Model = new PlotModel(AnalyticsPage.Behaviour.ToString());
+            Model = new PlotModel { Title = AnalyticsPage.Behaviour.ToString() };
             CreatePercentageAxis();
             CreateDateAxis();
             SetupLegend();
@@ -42,7 +42,7 @@ namespace BradaRio.ChartModels
             
             if (data.Count >= 2)
             {
-                dataDuration = data[^1].Date - data[0].Date;
+                dataDuration = data[^1].Time - data[0].Time;
             }
             else
             {
@@ -95,7 +95,7 @@ namespace BradaRio.ChartModels
 
             if (_ruminatingSeries == null || _ruminatingSeries.Items.Count == 0 || _ruminatingSeries.Items.Count <= endIndex)
             {
-                if (Locator.Current.GetService<IAuthorizationService>().IsPaid)
+                if (Locator.Current.GetService<IAuthorizationService>()?.IsPaid == true)
                 {
                     AxisOverlayText = WordConstants.NoData;
                 }
@@ -159,7 +159,7 @@ namespace BradaRio.ChartModels
                 AbsoluteMinimum = -1,
                 MinimumPadding = 0,
                 MaximumPadding = 0,
-                MinimumDataRange = PlotConstants.ElementsShownMin,
+                MinimumRange = PlotConstants.ElementsShownMin,
                 AbsoluteMaximum = 23,
                 LabelFormatter = value =>
                 {
@@ -254,7 +254,7 @@ namespace BradaRio.ChartModels
             
             _ruminatingSeries.Items.Add(new ColumnItem(model.Ruminating));
             _eatingSeries.Items.Add(new ColumnItem(model.Eating));
-            _notActiveSeries.Items.Add(new ColumnItem(model.Inactive));
+            _notActiveSeries.Items.Add(new ColumnItem(model.NotActive));
             _activeSeries.Items.Add(new ColumnItem(model.Active));
             _highActiveSeries.Items.Add(new ColumnItem(model.HighActive));
         }

@@ -32,7 +32,7 @@ namespace BradaRio.ChartModels
 		
 		public void Clear()
 		{
-			Model = new PlotModel(AnalyticsPage.NutritionByDay.ToString());
+			Model = new PlotModel { Title = AnalyticsPage.NutritionByDay.ToString() };
 			CreateDateAxis();
 			CreateAverageHoursAxis();
 			CreateRuminationSeries();
@@ -49,7 +49,7 @@ namespace BradaRio.ChartModels
 		{
 			if (nutritionData.Count >= 2)
 			{
-				var dataDuration = nutritionData[^1].Day - nutritionData[0].Day;
+				var dataDuration = nutritionData[^1].Time - nutritionData[0].Time;
 				if (dataDuration.TotalDays <= PlotConstants.SecondsShownMin)
 				{
 					DateAxisTitle = WordConstants.Hours;
@@ -74,12 +74,12 @@ namespace BradaRio.ChartModels
 			var maxFeedFactor = 0.0;
 			foreach (var value in nutritionData)
 			{
-				_ruminationSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.Rumination / 60));
-				_eatingSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.Eating / 60));
-				_notActiveSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.NotActive / 60));
-				_activeSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.Active / 60));
-				_highActiveSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.HighActive / 60));
-				_feedFactorSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.FeedFactor));
+				_ruminationSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.Ruminating / 60));
+				_eatingSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.Eating / 60));
+				_notActiveSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.NotActive / 60));
+				_activeSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.Active / 60));
+				_highActiveSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.HighActive / 60));
+				_feedFactorSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.FeedFactor));
 
 				maxFeedFactor = Math.Max(maxFeedFactor, value.FeedFactor);
 			}
@@ -116,7 +116,7 @@ namespace BradaRio.ChartModels
 
 			if (_feedFactorSeries.Points.Count == 0)
 			{
-				if (Locator.Current.GetService<IAuthorizationService>().IsPaid)
+				if (Locator.Current.GetService<IAuthorizationService>()?.IsPaid == true)
 				{
 					AxisOverlayText = WordConstants.NoData;
 				}
@@ -162,7 +162,7 @@ namespace BradaRio.ChartModels
 				TicklineColor = OxyColor.FromArgb(60, 0, 0, 0),
 				LabelFormatter = value =>
 				{
-					var dateTime = AxisDateTimeInfoHelper.UpdateAndReturnCurrentDateTime(_dateAxis);
+					var dateTime = DateTimeAxis.ToDateTime(value);
 				
 					switch (_dateAxis.ActualMajorStep)
 					{

@@ -31,7 +31,7 @@ namespace BradaRio.ChartModels
 		
 		public void Clear()
 		{
-			Model = new PlotModel(AnalyticsPage.NutritionByHour.ToString());
+			Model = new PlotModel { Title = AnalyticsPage.NutritionByHour.ToString() };
 			CreateDateAxis();
 			CreateAverageMinutesAxis();
 			CreateRuminationSeries();
@@ -54,11 +54,11 @@ namespace BradaRio.ChartModels
 			
 			foreach (var value in nutritionData)
 			{
-				_ruminationSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.Rumination / 3600.0));
-				_eatingSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.Eating / 3600.0));
-				_notActiveSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.NotActive / 3600.0));
-				_activeSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.Active / 3600.0));
-				_highActiveSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Day), value.HighActive / 3600.0));
+				_ruminationSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.Ruminating / 3600.0));
+				_eatingSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.Eating / 3600.0));
+				_notActiveSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.NotActive / 3600.0));
+				_activeSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.Active / 3600.0));
+				_highActiveSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.HighActive / 3600.0));
 			}
 		}
 		
@@ -102,7 +102,7 @@ namespace BradaRio.ChartModels
 				TicklineColor = OxyColor.FromArgb(60, 0, 0, 0),
 				LabelFormatter = value =>
 				{
-					var dateTime = AxisDateTimeInfoHelper.UpdateAndReturnCurrentDateTime(_dateAxis);
+					var dateTime = DateTimeAxis.ToDateTime(value);
 				
 					switch (_dateAxis.ActualMajorStep)
 					{

@@ -23,6 +23,9 @@ namespace BradaRio.ChartModels
 		private LineSeries _groupTemperatureSeries;
 		
 		private bool fahrenheitEnabled;
+		private List<DateTimeValue> AnimalTemperatureData;
+		private List<DateTimeValue> GroupTemperatureData;
+		private int _onChartEvents;
 
 		public TemperatureChartModel()
 		{
@@ -31,7 +34,7 @@ namespace BradaRio.ChartModels
 		
 		public void Clear()
 		{
-			Model = new PlotModel(AnalyticsPage.Temperature.ToString());
+			Model = new PlotModel { Title = AnalyticsPage.Temperature.ToString() };
 			CreateDateAxis();
 			CreateAnimalTemperatureAxis();
 			CreateAnimalTemperatureSeries();
@@ -57,13 +60,13 @@ namespace BradaRio.ChartModels
 				MinorStep = 0.25,
 				MinimumPadding = 0,
 				MaximumPadding = 0,
-				MinimumDataRange = PlotConstants.SecondsShownMin,
+				MinimumRange = PlotConstants.SecondsShownMin,
 				IsPanEnabled = false,
 				IsZoomEnabled = false,
 				TicklineColor = OxyColor.FromArgb(60, 0, 0, 0),
 				LabelFormatter = value =>
 				{
-					var dateTime = AxisDateTimeInfoHelper.UpdateAndReturnCurrentDateTime(_dateAxis);
+					var dateTime = DateTimeAxis.ToDateTime(value);
 				
 					if (
 						_dateAxis.AbsoluteMaximum - _dateAxis.AbsoluteMinimum >
@@ -172,7 +175,7 @@ namespace BradaRio.ChartModels
 
 			if (AnimalTemperatureData.Count == 0)
 			{
-				if (Locator.Current.GetService<IAuthorizationService>().IsPaid)
+				if (Locator.Current.GetService<IAuthorizationService>()?.IsPaid == true)
 				{
 					AxisOverlayText = WordConstants.NoData;
 				}
@@ -192,6 +195,25 @@ namespace BradaRio.ChartModels
 			AxisOverlayText += AxisDateTimeInfoHelper.GetDateTimeValueText(WordConstants.GroupTemperature, GroupTemperatureData, from, to, fahrenheitEnabled);
 		}
 		
+		// Draws both temperature series of the page.
+		public void Init(TemperaturePageModel model)
+		{
+			SetAnimalTemperatureData(model?.AnimalTemperatures ?? new List<DateTimeValue>());
+			SetGroupTemperatureData(model?.GroupTemperatures ?? new List<DateTimeValue>());
+		}
+
+		// Greater than 0 when the animal's temperature is out of range: its line turns red.
+		public int OnChartEvents
+		{
+			get => _onChartEvents;
+			set
+			{
+				_onChartEvents = value;
+				_animalTemperatureSeries.Color = value > 0 ? OxyColors.Red : OxyColors.Automatic;
+				Model.InvalidatePlot(true);
+			}
+		}
+
 		public void SetAnimalTemperatureData(List<DateTimeValue> animalTemperatureData)
 		{
 			if (animalTemperatureData.Count >= 2)
@@ -203,22 +225,27 @@ namespace BradaRio.ChartModels
 				DateAxisTitle = WordConstants.Hours;
 			}
 
+			AnimalTemperatureData = animalTemperatureData;
 			_animalTemperatureSeries.Points.Clear();
 
 			foreach (var value in animalTemperatureData)
 			{
-				_animalTemperatureSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Date), value.Value + 0.5));
+				_animalTemperatureSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), (value.Value ?? double.NaN) + 0.5));
 			}
 		}
 		
 		public void SetGroupTemperatureData(List<DateTimeValue> groupTemperatureData)
 		{
+			GroupTemperatureData = groupTemperatureData;
 			_groupTemperatureSeries.Points.Clear();
 			
 			foreach (var value in groupTemperatureData)
 			{
-				_groupTemperatureSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Date), value.Value));
+				_groupTemperatureSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), (value.Value ?? double.NaN) + 0.5));
 			}
+
+			UpdateDateAxisMinMaxAndOverlayText();
+			Model.InvalidatePlot(true);
 		}
 	}
 }

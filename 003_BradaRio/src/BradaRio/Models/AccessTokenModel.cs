@@ -14,5 +14,8 @@ namespace BradaRio.Models
 
         [JsonProperty("expires_in")]
         public int ExpiresIn { get; set; }
+
+        [JsonProperty("expires")]
+        public System.DateTimeOffset? Expires { get; set; }
     }
 }

@@ -51,6 +51,12 @@ namespace BradaRio.Models
         }
 
         [Ignore]
+        public BradaRio.Views.AlertType AlertType =>
+            HeatLevel != AlertLevel.Normal && HealthLevel != AlertLevel.Normal ? BradaRio.Views.AlertType.Any
+            : HeatLevel != AlertLevel.Normal ? BradaRio.Views.AlertType.Heat
+            : HealthLevel != AlertLevel.Normal ? BradaRio.Views.AlertType.Health : BradaRio.Views.AlertType.None;
+
+        [Ignore]
         public String HeatCurrentByMaxValue
         {
             get
@@ -72,7 +78,7 @@ namespace BradaRio.Models
                     status.AppendLine($"{TranslationConstants.Occurred} {HealthAlertDateTime.Value.ToElapsedTimeBeforeString()}");
 
                 if (HealthAlertDuration != null)
-                    status.AppendLine($"{TranslationConstants.Duration} {((DateTime.UtcNow - HealthAlertDateTime)?.Duration().ToDurationString())}");
+                    status.AppendLine($"{TranslationConstants.Duration} {TimeSpan.FromMinutes(HealthAlertDuration.Value).ToDurationString()}");
                 
                 if (TemperatureWarning)
                     status.AppendLine(TranslationConstants.TemperatureWarning);

@@ -6,7 +6,7 @@ using System.ComponentModel;
 namespace BradaRio.Models
 {
     [Localizable(false)]
-    public class BehaviourPageModel
+    public partial class BehaviourPageModel
     {
         [JsonProperty("total")]
         public int Total { get; set; }

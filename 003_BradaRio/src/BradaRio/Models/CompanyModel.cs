@@ -33,6 +33,13 @@ namespace BradaRio.Models
 
         [AliasAs("panId")]
         public string PanId { get; set; }
+
+        public static CompanyModel Default { get; } = new CompanyModel();
+
+        [Newtonsoft.Json.JsonIgnore]
+        public BradaRio.Services.ProtectedCache ProtectedCache => BradaRio.Services.ProtectedCache.Instance;
+
+        public string SerializeToJson() => Newtonsoft.Json.JsonConvert.SerializeObject(this);
     }
 
     [Localizable(false)]

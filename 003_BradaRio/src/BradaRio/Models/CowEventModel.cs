@@ -27,7 +27,7 @@ namespace BradaRio.Models
         public string SireName { get; set; }
 
         [Ignore]
-        public string NameDescription => Name.GetAttribute<DescriptionAttribute>()?.Description;
+        public string NameDescription => Enum.TryParse<CowEvent>(Name, true, out var cowEvent) ? cowEvent.GetAttribute<DescriptionAttribute>()?.Description ?? Name : Name;
 
         [Ignore]
         public string ResultDescription => Result?.GetAttribute<DescriptionAttribute>()?.Description;

@@ -12,5 +12,7 @@ namespace BradaRio.Models
 
         [JsonProperty("groupEvents")]
         public List<GroupEventModel> GroupEvents { get; set; }
+
+        public static GroupEventsPageModel EmptyModel => new GroupEventsPageModel { GroupEvents = new List<GroupEventModel>() };
     }
 }

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.ComponentModel;
+using BradaRio.Enums;
 
 namespace BradaRio.Models
 {
@@ -15,5 +16,15 @@ namespace BradaRio.Models
 
         [JsonProperty("groupOverviews")]
         public List<GroupOverview> Overview { get; set; }
+
+        // Cache bookkeeping: the group the page belongs to, its state and when it was last fetched.
+        public GroupModel Group { get; set; }
+
+        public GroupState GroupState { get; set; }
+
+        public string LastSynchronisation { get; set; }
+
+        [JsonIgnore]
+        public POCOs.FarmModel Groups { get; set; }
     }
 }

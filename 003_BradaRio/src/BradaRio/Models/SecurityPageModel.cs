@@ -1,4 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using BradaRio.Core.Interfaces;
+using BradaRio.Services;
+using Splat;
 
 namespace BradaRio.Models
 {
@@ -6,5 +11,28 @@ namespace BradaRio.Models
     {
         public List<string> Permissions { get; set; }
         public List<string> Modules { get; set; }
+        public bool IsPaid { get; set; }
+
+        // The server the page was fetched from.
+        public string ApiURL { get; set; }
+
+        // The app's initials, e.g. "BR" for BradaRio.
+        public string AppNameAbbreviated => new string(typeof(SecurityPageModel).Assembly.GetName().Name.Where(char.IsUpper).ToArray());
+
+        public static SecurityPageFactory Factory { get; } = new SecurityPageFactory();
+    }
+
+    public class SecurityPageFactory
+    {
+        // GET /private/security for the signed-in user and the selected company.
+        public async Task<SecurityPageModel> CreateSecurityPageAsync()
+        {
+            var api = await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance().ConfigureAwait(false);
+            var page = await api.GetSecurity().ConfigureAwait(false);
+            var baseUrl = Locator.Current.GetService<IApiBaseUrlService>();
+            if (page != null && baseUrl != null)
+                page.ApiURL = await baseUrl.GetApiBaseUrlAsync().ConfigureAwait(false);
+            return page;
+        }
     }
 }

@@ -5,7 +5,7 @@ using System.ComponentModel;
 namespace BradaRio.Models
 {
     [Localizable(false)]
-    public class TemperaturePageModel
+    public partial class TemperaturePageModel
     {
         [JsonProperty("totalAnimalTemperatures")]
         public int TotalAnimalTemperatures { get; set; }

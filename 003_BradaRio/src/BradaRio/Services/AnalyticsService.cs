@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using BradaRio.Core.Services;
+using System.Linq;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Extensions.Configuration;
@@ -24,7 +24,7 @@ namespace BradaRio.Services
             if(!allow)
                 return;
             
-            Analytics.TrackEvent(name);
+            Analytics.TrackEvent(name, fields.ToDictionary(f => f.key, f => f.value));
         }
     }
 }

@@ -9,7 +9,7 @@ namespace BradaRio.Services
 {
     [Localizable(false)]
     [Headers("Api-Version: 1")]
-    public interface IIBradaRioService
+    public partial interface IIBradaRioService
     {
         [Get("/private/companies")]
         [Headers("Authorization: Bearer")]
@@ -78,6 +78,10 @@ namespace BradaRio.Services
         [Post("/private/animals/{id}/delinking")]
         [Headers("Authorization: Bearer")]
         Task<AnimalModel> DelinkCow([AliasAs("id")] int animalId);
+
+        [Headers("Authorization: Bearer")]
+        [Get("/private/notificationsettings")]
+        Task<List<NotificationSettingsDto>> GetNotificationSettings();
 
         [Headers("Authorization: Bearer")]
         [Post("/private/notificationsettings")]

@@ -6,10 +6,7 @@ namespace BradaRio.Utilities
 	{
 		public static void Invoke<T>(this EventHandler<EventArgs<T>> handler, object sender, T value)
 		{
-			handler?.Invoke(sender, new EventArgs<T>
-			{
-				Value = value
-			});
+			handler?.Invoke(sender, new EventArgs<T>(value));
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 
 namespace BradaRio.Utilities
@@ -20,6 +21,22 @@ namespace BradaRio.Utilities
         {
             _pageName = pageName;
         }
+
+        private static readonly Stopwatch Clock = Stopwatch.StartNew();
+
+        public long LogEnterRelativeTime => Clock.ElapsedMilliseconds;
+
+        public PageAnalyticsHelper(Type pageType, Type viewModelType) : this($"{pageType.Name} ({viewModelType.Name})")
+        {
+        }
+
+        public void LogAppearing(long enterRelativeTime)
+        {
+            _viewCreationTime = LogEnterRelativeTime - enterRelativeTime;
+            _pageWatchingStopwatch = Stopwatch.StartNew();
+        }
+
+        public void LogExit() => FinishedDisappearing();
         
         public void StartViewModelConstructor()
         {
@@ -74,7 +91,7 @@ namespace BradaRio.Utilities
                 { "ViewModelCreationTime", $"{_constructorTime} in ms" },
                 { "ViewCreationTime", $"{_viewCreationTime} in ms" },
                 { "PageCreationTime", $"{_constructorTime + _viewCreationTime} in ms" },
-                { "DataReadyTime", $"{_dataReadyTime - _constructorTime - _viewCreationTime} in ms" },
+                { "DataReadyTime", $"{_dataReadyTime} in ms" },
                 { "ViewWatchingTime", $"{_pageWatchingStopwatch?.ElapsedMilliseconds} in ms" },
                 { "AmountData", $"{_dataNumItems}" }
             });

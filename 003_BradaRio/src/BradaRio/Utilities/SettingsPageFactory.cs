@@ -1,7 +1,7 @@
 using System.Linq;
-using BradaRio.Factories;
 using BradaRio.Pages;
 using BradaRio.Services;
+using Splat;
 
 namespace BradaRio.Utilities
 {
@@ -11,7 +11,7 @@ namespace BradaRio.Utilities
         private static SettingsPageFactory _instance;
         
         public static SettingsPageFactory Current =>
-            _instance == null ? _instance = new SettingsPageFactory(new AuthorizationService()) : _instance;
+            _instance == null ? _instance = new SettingsPageFactory(Locator.Current.GetService<IAuthorizationService>()) : _instance;
 
         private SettingsPageFactory(
             IAuthorizationService authorizationService)

@@ -1,4 +1,4 @@
-using BradaRio.Globalization;
+using BradaRio.Enums;
 using BradaRio.Services;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
@@ -53,13 +53,17 @@ namespace BradaRio.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         public AboutPageViewModel(IAuthorizationService authorizationService)
         {
-            authorizationService.WhenAnyValue(x => x.AppModuleEnableStatus)
+            this.Title = "About";
+            this.Icon = "\uf05a";
+            this.VersionNo = typeof(AboutPageViewModel).Assembly.GetName().Version?.ToString();
+
+            authorizationService.WhenAnyValue(x => x.CurrentSecurity)
                                 .Where(x => x != null)
                                 .Subscribe(x => 
                                 {
-                                    this.IsFertilityEnabled = x.Fertility.IsEnabled;
-                                    this.IsHealthEnabled = x.HealthIndex.IsEnabled;
-                                    this.IsNutritionEnabled = x.Nutrition.IsEnabled;
+                                    this.IsFertilityEnabled = authorizationService.HasModule(Modules.Vruchtbaarheid);
+                                    this.IsHealthEnabled = authorizationService.HasModule(Modules.Gezondheid);
+                                    this.IsNutritionEnabled = authorizationService.HasModule(Modules.Voeding);
                                 });
 
             this.OpenIcons8LinkCommand = ReactiveCommand.Create(() => DependencyService.Resolve<Services.IPlatformUtilites>().OpenBrowser("https://icons8.com"));

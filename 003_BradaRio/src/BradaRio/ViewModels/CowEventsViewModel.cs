@@ -3,12 +3,15 @@ using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using ReactiveUI.Legacy;
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using BradaRio.Enums;
 using System.Diagnostics.CodeAnalysis;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Akavache;
-using BradaRio.Core.Constants;
+using Splat;
 using BradaRio.Models;
 using Xamarin.Forms;
 
@@ -28,6 +31,19 @@ namespace BradaRio.ViewModels
         public ReactiveList<CowEventModel> Events { get; set; }
         public ReactiveCommand<Unit, CowEventsPageModel> RefreshEvents { get; private set; }
 
+        public List<CowEventModel> CowEvents => Events?.ToList() ?? new List<CowEventModel>();
+
+        // The kinds of the shown events, and the events since the last calving.
+        public IEnumerable<CowEvent> SelectedEvents => CowEvents.Select(e => Enum.TryParse<CowEvent>(e.Name, true, out var kind) ? kind : CowEvent.Unknown).Distinct();
+
+        public List<CowEventModel> SelectedSubgroup => CowEvents.Where(e => e.Date >= CalvingTimes().DefaultIfEmpty(DateTime.MinValue).Max()).ToList();
+
+        public IObservable<CowEventsControlData> ResolveControlData() =>
+            this.WhenAnyValue(x => x.Events).Where(events => events != null).Take(1)
+                .Select(_ => new CowEventsControlData { CalvingTimes = CalvingTimes(), AnimalDetailList = CowEvents });
+
+        private List<DateTime> CalvingTimes() => CowEvents.Where(e => string.Equals(e.Name, nameof(CowEvent.Calving), StringComparison.OrdinalIgnoreCase)).Select(e => e.Date).ToList();
+
         public CowEventsViewModel()
         {
         }
@@ -44,8 +60,8 @@ namespace BradaRio.ViewModels
 
             this.RefreshEvents = ReactiveCommand.CreateFromTask(async () =>
             {
-                CowEventsPageModel result = await (await BradaRioService.GetService())
-                    .GetEventsById(this.CowToShow.Id)
+                CowEventsPageModel result = await (await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance())
+                    .GetAnimalEvents(this.CowToShow.Id, DateTime.Today.AddYears(-1).ToString("yyyy-MM-dd"), DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"))
                     .ConfigureAwait(false);
 
                 return result;
@@ -63,14 +79,34 @@ namespace BradaRio.ViewModels
 
             this.RefreshEvents.Subscribe(eventsPage =>
             {
-                this.Events = new ReactiveList<CowEventModel>(eventsPage.Events);
+                this.Events = new ReactiveList<CowEventModel>(eventsPage.CowEvents);
             });
 
             // Update the list of events if the app goes to deep sleep
             UpdateEvents.Observe()
-                .Subscribe(x => RefreshEvents.Execute().Subscribe());
+                .Subscribe(x => RefreshEvents.Execute().Subscribe(_ => { }, _ => { }));
 
-            Device.BeginInvokeOnMainThread(() => RefreshEvents.Execute().Subscribe());
+            Device.BeginInvokeOnMainThread(() => RefreshEvents.Execute().Subscribe(_ => { }, _ => { }));
         }
+    }
+
+    // What the events control of a cow shows.
+    public class CowEventsControlData
+    {
+        public List<CowEvent> SelectedEvents { get; } = new List<CowEvent>();
+
+        public List<DateTime> CalvingTimes { get; set; }
+
+        public List<CowEventModel> AnimalDetailList { get; set; }
+    }
+
+    // Signals that the shown events may be stale (the app came back from the background).
+    public static class UpdateEvents
+    {
+        private static readonly System.Reactive.Subjects.Subject<Unit> Updates = new System.Reactive.Subjects.Subject<Unit>();
+
+        public static IObservable<Unit> Observe() => Updates;
+
+        public static void Publish() => Updates.OnNext(Unit.Default);
     }
 }

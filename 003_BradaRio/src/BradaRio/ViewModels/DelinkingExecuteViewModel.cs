@@ -6,7 +6,7 @@ using System.Reactive.Linq;
 using BradaRio.Services;
 using System.Threading.Tasks;
 using System.Diagnostics.CodeAnalysis;
-using BradaRio.Core.Constants;
+using Splat;
 using BradaRio.Extensions;
 using BradaRio.Models;
 using Akavache;
@@ -23,7 +23,7 @@ namespace BradaRio.ViewModels
         [Reactive]
         public string Icon { get; set; }
 
-        public int CowId { set => cowId = value; }
+        public int CowId { set { cowId = value; UpdateLocalDb(); } }
 
         [Reactive]
         public int? AnimalNr { get; set; }
@@ -32,15 +32,16 @@ namespace BradaRio.ViewModels
         public ReactiveCommand<Unit, Unit> DelinkCow { get; private set; }
         [Reactive]
         public bool? IsDelinkingSucceeded { get; private set; }
+        [Reactive]
         public string ErrorMessage { get; private set; }
 
         public DelinkingExecuteViewModel()
         {
             DelinkCow = ReactiveCommand.CreateFromTask(async () =>
             {
-                var client = await BradaRioService.GetService();
+                var client = await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance();
 
-                AnimalModel result = await client.DelinkAnimal(this.cowId).ConfigureAwait(false);
+                AnimalModel result = await client.DelinkCow(this.cowId).ConfigureAwait(false);
             });
 
             DelinkCow.ThrownExceptions.Subscribe(exception =>
@@ -53,20 +54,27 @@ namespace BradaRio.ViewModels
             {
                 this.IsDelinkingSucceeded = true;
             });
-
-            UpdateLocalDb();
         }
         private async void UpdateLocalDb()
         {
-            var client = await BradaRioService.GetService();
-            var result = await client.GetCowById(this.cowId);
+            AnimalModel result;
+            try
+            {
+                var client = await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance();
+                result = await client.GetAnimal(this.cowId);
+            }
+            catch (Exception exception)
+            {
+                this.ErrorMessage = exception.Message;
+                return;
+            }
 
             this.Title = $"Delink Cow #{result.AnimalNr}";
-            this.DeviceId = result.DeviceId;
+            this.DeviceId = result.DeviceIdentifier;
             this.AnimalNr = result.AnimalNr;
             if (result.BirthDate != null)
             {
-                this.Icon = result.AnimalNr.GetGenderIcon();
+                this.Icon = result.IsCow.GetGenderIcon();
             }
         }
     }

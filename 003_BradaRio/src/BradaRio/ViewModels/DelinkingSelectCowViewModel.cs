@@ -9,7 +9,7 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
-using BradaRio.Core.Constants;
+using Splat;
 using BradaRio.Models;
 using Xamarin.Forms;
 
@@ -23,7 +23,8 @@ namespace BradaRio.ViewModels
         //this is the ui triggered search command
         private readonly ReactiveCommand<string, LinkedAnimalsPageModel> search;
 
-        public string Title { [ObservableAsProperty] get; }
+        [ObservableAsProperty]
+        public string Title { get; }
         [Reactive]
         public string Icon { get; set; }
         [Reactive]
@@ -32,7 +33,7 @@ namespace BradaRio.ViewModels
         public bool IsRefreshing { get; set; }
         [Reactive]
         public int TotalResults { get; set; }
-        public ReactiveList<LinkedAnimalModel> SearchResults { get => this.searchResults; set => this.searchResults = value; }
+        public ReactiveList<LinkedAnimalModel> SearchResults { get => this.searchResults; set => this.RaiseAndSetIfChanged(ref this.searchResults, value); }
         public ReactiveCommand<string, LinkedAnimalsPageModel> SearchCommand => this.search;
 
         public DelinkingSelectCowViewModel()
@@ -48,8 +49,8 @@ namespace BradaRio.ViewModels
 
             this.search = ReactiveCommand.CreateFromTask(async (string searchTerm) =>
             {
-                LinkedAnimalsPageModel result = await (await BradaRioService.GetService())
-                    .GetLinkedAnimals(searchTerm)
+                LinkedAnimalsPageModel result = await (await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance())
+                    .GetLinkedAnimalPage(searchTerm, 0, 100)
                     .ConfigureAwait(false);
 
                 return result;
@@ -59,9 +60,11 @@ namespace BradaRio.ViewModels
             this.search.IsExecuting
                 .Subscribe(isExecuting => this.IsRefreshing = isExecuting);                
 
+            this.search.ThrownExceptions.Subscribe(WarnUser);
+
             this.search.Subscribe(cattleSearchResult =>
             {
-                this.searchResults = new ReactiveList<LinkedAnimalModel>(cattleSearchResult.Animals);
+                this.SearchResults = new ReactiveList<LinkedAnimalModel>(cattleSearchResult.LinkedAnimals);
                 this.TotalResults = searchResults.Count;
             });
 
@@ -80,6 +83,9 @@ namespace BradaRio.ViewModels
 
         private void WarnUser(Exception ex)
         {
+            this.Log().Warn(ex, "Search of linked animals failed");
+            this.SearchResults = new ReactiveList<LinkedAnimalModel>();
+            this.TotalResults = 0;
         }
     }
 }

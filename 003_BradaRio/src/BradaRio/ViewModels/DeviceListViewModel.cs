@@ -13,9 +13,8 @@ using BradaRio.Utilities;
 using BradaRio.Services;
 using BradaRio.Models;
 using BradaRio.Enums;
-using BradaRio.Core.Constants;
+using Splat;
 using System.Diagnostics.CodeAnalysis;
-using BradaRio.Database;
 
 namespace BradaRio.ViewModels
 {
@@ -23,6 +22,8 @@ namespace BradaRio.ViewModels
     {
         private ReactiveCommand<Unit, Unit> _deviceDatabaseFetchCommand;
         private string _prevSearchTerm = null;
+        private List<DeviceModel> _deviceDatabase = new List<DeviceModel>();
+        private IDisposable _searchSubscription;
 
         [Reactive]
         public string Title { get; set; }
@@ -45,6 +46,28 @@ namespace BradaRio.ViewModels
         public ICollection<DeviceModel> ReferenceDeviceList { get; private set; }
         public Command ForceReload { get; private set; }
 
+        public IEnumerable<ParentDeviceModel> ParentDevices => _deviceDatabase
+            .Where(d => string.IsNullOrEmpty(d.ParentDeviceId))
+            .Select(d => new ParentDeviceModel { Id = d.Id, Name = d.Name, DeviceType = d.DeviceType, Animal = d.Animal, Children = _deviceDatabase.Where(c => c.ParentDeviceId == d.Id).ToList() })
+            .ToList();
+
+        public void ParentDeviceSelected(ParentDeviceModel parentDevice) =>
+            Push(new Views.DeviceListPage(new DeviceListViewModel(parentDevice, parentDevice.Children), Locator.Current.GetService<IAuthorizationService>()));
+
+        public void DeviceSelected(DeviceModel device)
+        {
+            if (_deviceDatabase.Any(d => d.ParentDeviceId == device.Id))
+            {
+                Push(new Views.DeviceListPage(new DeviceListViewModel(device), Locator.Current.GetService<IAuthorizationService>()));
+            }
+            else if (device.Animal != null)
+            {
+                Push(new Views.CowEventsPage(device.Animal));
+            }
+        }
+
+        private static async void Push(Page page) => await Application.Current.MainPage.Navigation.PushAsync(page);
+
         [SuppressMessage("ReSharper", "ObjectCreationAsStatement")]
         public DeviceListViewModel(
             DeviceModel parentDevice = null,
@@ -60,11 +83,12 @@ namespace BradaRio.ViewModels
                     .Select(x => !x);
             }
 
-            this.DeviceDatabaseFetchCommand = ReactiveCommand.CreateFromObservable(() => Evsanix.FromAsync(async () =>
+            this.DeviceDatabaseFetchCommand = ReactiveCommand.CreateFromObservable(() => Observable.FromAsync(async () =>
             {
                 bool result = false;
 
-                result = await (await BradaRioService.GetService()).RefreshDevices(parentDevice);
+                _deviceDatabase = await (await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance()).GetDeviceModels();
+                result = _deviceDatabase.Count > 0;
 
                 return result;
             }).Select(x => Unit.Default), getCanExecuteObservably());
@@ -80,7 +104,7 @@ namespace BradaRio.ViewModels
 
                 if (parentDevice != null)
                 {
-                    foreach (var device in BradaRioService.Cache.DeviceDatabase.Where(d => (!String.IsNullOrEmpty(d.ParentDeviceId) && d.ParentDeviceId.Equals(parentDevice.Id))))
+                    foreach (var device in _deviceDatabase.Where(d => (!String.IsNullOrEmpty(d.ParentDeviceId) && d.ParentDeviceId.Equals(parentDevice.Id))))
                     {
                         tempCollection.Add(device);
                     }
@@ -89,7 +113,7 @@ namespace BradaRio.ViewModels
                 }
                 else
                 {
-                    ReferenceDeviceList = BradaRioService.Cache.DeviceDatabase
+                    ReferenceDeviceList = _deviceDatabase
                         .ToList();
                 }
 
@@ -99,29 +123,29 @@ namespace BradaRio.ViewModels
                         ? $"{Translations.AppResources.mnenu_entry_cml}"
                         : $"{Translations.AppResources.menu_entry_devices}";
 
-                    if (this.WhenAnyValue(x => x.SearchTerm) != null)
+                    _searchSubscription?.Dispose();
                     {
                         var initialSearch = default(string);
                         DevicesList = new ReactiveObservableCollection<DeviceModel>(ReferenceDeviceList
-                            .Where(d => (d.DeviceType == DeviceType.Emitter && d.Animal.Organization.Name.ContainsIgnoreCase(SearchTerm))
+                            .Where(d => (d.DeviceType == DeviceType.Emitter && (d.Animal?.Organization?.Name).ContainsIgnoreCase(SearchTerm))
                                 || (d.DeviceType == DeviceType.SmartReceiver && d.Name.ContainsIgnoreCase(SearchTerm))
-                                || (d.DeviceType == DeviceType.Ruminact && d.Animal.AnimalNr.ToString().ContainsIgnoreCase(SearchTerm)))
-                            .OrderBy(d => d.DeviceType == DeviceType.Emitter ? d.Animal.Organization.Name
+                                || (d.DeviceType == DeviceType.Ruminact && (d.Animal?.AnimalNr.ToString()).ContainsIgnoreCase(SearchTerm)))
+                            .OrderBy(d => d.DeviceType == DeviceType.Emitter ? d.Animal?.Organization?.Name
                                 : d.DeviceType == DeviceType.SmartReceiver ? d.Name
-                                : d.DeviceType == DeviceType.Ruminact ? d.Animal.AnimalNr.ToString()
+                                : d.DeviceType == DeviceType.Ruminact ? d.Animal?.AnimalNr.ToString()
                                 : initialSearch)
                             .ToList());
 
-                        this.WhenAnyValue(x => x.SearchTerm)
+                        _searchSubscription = this.WhenAnyValue(x => x.SearchTerm)
                             .Where(_ => !IsRefreshing)
                             .Subscribe(filterQuery => {
                                 DevicesList = new ReactiveObservableCollection<DeviceModel>(ReferenceDeviceList
-                                .Where(d => (d.DeviceType == DeviceType.Emitter && d.Animal.Organization.Name.ContainsIgnoreCase(SearchTerm))
+                                .Where(d => (d.DeviceType == DeviceType.Emitter && (d.Animal?.Organization?.Name).ContainsIgnoreCase(SearchTerm))
                                     || (d.DeviceType == DeviceType.SmartReceiver && d.Name.ContainsIgnoreCase(SearchTerm))
-                                    || (d.DeviceType == DeviceType.Ruminact && d.Animal.AnimalNr.ToString().ContainsIgnoreCase(SearchTerm)))
-                                .OrderBy(d => d.DeviceType == DeviceType.Emitter ? d.Animal.Organization.Name
+                                    || (d.DeviceType == DeviceType.Ruminact && (d.Animal?.AnimalNr.ToString()).ContainsIgnoreCase(SearchTerm)))
+                                .OrderBy(d => d.DeviceType == DeviceType.Emitter ? d.Animal?.Organization?.Name
                                     : d.DeviceType == DeviceType.SmartReceiver ? d.Name
-                                    : d.DeviceType == DeviceType.Ruminact ? d.Animal.AnimalNr.ToString()
+                                    : d.DeviceType == DeviceType.Ruminact ? d.Animal?.AnimalNr.ToString()
                                     : initialSearch)
                                 .ToList());
                             });
@@ -129,7 +153,9 @@ namespace BradaRio.ViewModels
                 }
             });
 
-            Device.BeginInvokeOnMainThread(() => DeviceDatabaseFetchCommand.Execute().Subscribe(x => {}));
+            ForceReload = new Command(() => DeviceDatabaseFetchCommand.Execute().Subscribe(x => {}, ex => {}));
+
+            Device.BeginInvokeOnMainThread(() => DeviceDatabaseFetchCommand.Execute().Subscribe(x => {}, ex => {}));
         }
     }
 }

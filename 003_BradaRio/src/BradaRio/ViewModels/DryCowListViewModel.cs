@@ -7,10 +7,6 @@ using System.Reactive.Linq;
 using BradaRio.Views;
 using BradaRio.Models;
 using Xamarin.Forms;
-using BradaRio.Core.Constants;
-using FilterModel = BradaRio.Models.FilterModel;
-using PageModel = BradaRio.Models.PageModel;
-using ConfiguratorService = BradaRio.Services.ConfiguratorService;
 using BradaRio.Services;
 using BradaRio.Utilities;
 using Akavache;
@@ -19,6 +15,11 @@ namespace BradaRio.ViewModels
 {
     public class DryCowListViewModel : BaseAnimalListViewModel
     {
+        public DryCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+            : base(parentViewModel, a => a.IsDry)
+        {
+        }
+
         private AnimalListFieldType first;
         private AnimalListFieldType second;
         private AnimalListFieldType third;

@@ -7,9 +7,6 @@ using System.Reactive.Linq;
 using BradaRio.Views;
 using BradaRio.Models;
 using Xamarin.Forms;
-using BradaRio.Core.Constants;
-using FilterModel = BradaRio.Models.FilterModel;
-using PageModel = BradaRio.Models.PageModel;
 using ConfiguratorService = BradaRio.Services.ConfiguratorService;
 using BradaRio.Services;
 using BradaRio.Utilities;
@@ -28,8 +25,10 @@ namespace BradaRio.ViewModels
         [Reactive]
         public override string Icon { get; set; }
 
-        public FreshCowListViewModel()
+        public FreshCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+            : base(parentViewModel, a => a.DaysInLactation >= Configurator.FreshCowsDilDefault && a.DaysInLactation <= Configurator.FreshCowsMaxDaysInMilk)
         {
+            Title = BradaRio.Translations.AppResources.fresh_cows_list_title;
             /**
              * If any of the values come back as zero then fetch the software configuration values again
              */

@@ -5,14 +5,14 @@ using ReactiveUI;
 
 namespace BradaRio.ViewModels
 {
-    public interface IChartViewModel
+    public partial interface IChartViewModel
     {
         BaseChartModel ChartModel { get; }
 
         ICommand FetchChart { get; }
     }
 
-    public interface IChartViewModel<T> : IChartViewModel
+    public partial interface IChartViewModel<T> : IChartViewModel
     {
         new ReactiveCommand<Unit, T> FetchChart { get; }
         ReactiveCommand<Unit, T> LoadChart { get; }

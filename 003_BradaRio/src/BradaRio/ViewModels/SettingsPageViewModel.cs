@@ -1,5 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
+using BradaRio.Services;
+using Splat;
+using Xamarin.Forms;
 using System.Reactive;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
@@ -32,7 +39,7 @@ namespace BradaRio.ViewModels
         public List<KeyValuePair<string, List<KeyValuePair<string, string>>>> ManagementSettings
         {
             get => this.managementSettings;
-            set => this.managementSettings = value;
+            set => this.RaiseAndSetIfChanged(ref this.managementSettings, value);
         }
 
         public ReactiveCommand<Unit, Unit> NavigateToNotificationSettings
@@ -47,8 +54,11 @@ namespace BradaRio.ViewModels
         public SettingsPageViewModel(BradaRio.Models.SecurityPageModel security)
         {
             UserSettings settings = new UserSettings(security.ApiURL);
-            this.LoggedInUser = "testing";
-            this.Language = "de-DE";
+            this.ApiURL = security.ApiURL;
+            this.Title = "Settings";
+            this.Icon = "\uf013";
+            this.LoggedInUser = Locator.Current.GetService<IAuthenticationService>()?.CurrentUsername;
+            this.Language = CultureInfo.CurrentUICulture.Name;
 
             FahrenheitEnabled = UserSettings.Instance.FahrenheitEnabled;
             TemperatureOptions = new List<string>{"°C", "°F"};
@@ -56,6 +66,20 @@ namespace BradaRio.ViewModels
             {
                 UserSettings.Instance.FahrenheitEnabled = x;
             });
+
+            NavigateToNotificationSettings = ReactiveCommand.CreateFromTask(async () =>
+            {
+                var viewModel = new PushNotificationSettingsViewModel(Locator.Current.GetService<IAuthorizationService>());
+                var view = ViewLocator.Current.ResolveView(viewModel) ?? throw new InvalidOperationException("No page registered for the notification settings");
+                view.ViewModel = viewModel;
+                await Application.Current.MainPage.Navigation.PushAsync((Page)view);
+            });
+
+            Locator.Current.GetService<IBradaRioApiServiceFactory>()?.GetInstance().ToObservable()
+                .SelectMany(api => api.GetSettings())
+                .Subscribe(page => ManagementSettings = page.Categories
+                    .Select(c => new KeyValuePair<string, List<KeyValuePair<string, string>>>(c.Name, c.Settings.Select(x => new KeyValuePair<string, string>(x.Type, x.Value.ToString(CultureInfo.CurrentCulture))).ToList()))
+                    .ToList(), ex => this.Log().Warn(ex, "Settings could not be loaded"));
         }
         
     }

@@ -10,11 +10,12 @@ using BradaRio.Services;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Refit;
+using Splat;
 using Xamarin.Forms;
 
 namespace BradaRio.ViewModels
 {
-    public class TemperatureChartViewModel : BaseChartWithEventsViewModel<TemperatureChartModel>, IChartViewModel<TemperaturePageModel>, IChartViewModel
+    public class TemperatureChartViewModel : BaseChartWithEventsViewModel<TemperatureChartModel>, IChartViewModel<TemperaturePageModel>, IChartViewModel, IDisposable
     {
         [Reactive]
         public string Title { get; set; }
@@ -30,7 +31,50 @@ namespace BradaRio.ViewModels
         public ReactiveCommand<Unit, TemperaturePageModel> LoadChart { get; private set; }
         BaseChartModel IChartViewModel.ChartModel => ChartModel;
 
-        private string CacheKey => $"Temperature_{Animal.DeviceIdentifier}_{EventsStart:g}_{EventsEnd:g}";
+        private readonly AnimalModel _animal;
+        private readonly TranslationSource _translation = new TranslationSource();
+        private bool _disposed;
+
+        [Reactive]
+        public bool IsLoading { get; private set; }
+
+        [Reactive]
+        public DateTime? EventsStart { get; private set; }
+
+        [Reactive]
+        public DateTime? EventsEnd { get; private set; }
+
+        public TemperatureChartViewModel(AnimalModel animal) : base(TimeSpan.FromDays(7))
+        {
+            _animal = animal;
+            Animal = animal;
+
+            FetchChart = ReactiveCommand.CreateFromTask(async () =>
+            {
+                ShowLoadingIndicator();
+                var api = await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance();
+                var model = await api.GetAnimalTemperature(_animal.Id, DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd"), DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
+                await BlobCache.LocalMachine.InsertObject(CacheKey, model, TimeSpan.FromHours(1));
+                return model;
+            });
+            LoadChart = ReactiveCommand.CreateFromObservable(() => BlobCache.LocalMachine.GetObject<TemperaturePageModel>(CacheKey)
+                .Catch<TemperaturePageModel, Exception>(_ => FetchChart.Execute()));
+
+            FetchChart.Merge(LoadChart).ObserveOn(RxApp.MainThreadScheduler).Subscribe(model =>
+            {
+                Temperature = model;
+                UpdateChart(model);
+            });
+            FetchChart.ThrownExceptions.Subscribe(HandleConnectionError);
+            LoadChart.ThrownExceptions.Subscribe(HandleException);
+        }
+
+        public void Dispose()
+        {
+            _disposed = true;
+        }
+
+        private string CacheKey => $"Temperature_{_animal.DeviceIdentifier}_{EventsStart:g}_{EventsEnd:g}";
 
         private async void RemoveCachedData()
         {
@@ -67,8 +111,7 @@ namespace BradaRio.ViewModels
             this.IsLoading = false;
             Title = _translation.GetTranslation("Temperature_Title");
             this.Icon = "\uf2c9";
-            ChartModel = null;
-            ChartModel = new TemperatureChartModel();
+            ChartModel.Clear();
             ChartModel.Init(model);
             ChartModel.OnChartEvents = isEvent ? 1 : 0;
         }
@@ -90,6 +133,10 @@ namespace BradaRio.ViewModels
             EventsEnd = x.ChartData.Last().EventEnd;
         }
 
-        
+
+        private sealed class TranslationSource
+        {
+            public string GetTranslation(string key) => Translations.Translations.ResourceManager.GetString(key) ?? key;
+        }
     }
 }

@@ -5,6 +5,11 @@ namespace BradaRio.ViewModels
 {
     public class YoungCowListViewModel : BaseAnimalListViewModel
     {
+        public YoungCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+            : base(parentViewModel, a => !a.IsCow)
+        {
+        }
+
         [Reactive]
         public override string Title { get; set; }
 

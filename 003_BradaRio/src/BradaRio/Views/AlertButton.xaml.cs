@@ -1,11 +1,8 @@
 using System.Windows.Input;
-using BradaRio.CustomUIElements;
-using BradaRio.IoC;
 using BradaRio.Models;
 using BradaRio.Services;
 using BradaRio.Translations;
 using NControl.Controls;
-using ReactiveUI.XamForms;
 using Splat;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -24,7 +21,19 @@ namespace BradaRio.Views
     {
         public ICommand Command { set; get; }
 
-        public AnimalModel Animal { set; get; }
+        private AnimalModel _animal;
+
+        public AnimalModel Animal
+        {
+            get => _animal;
+            set
+            {
+                if (_animal != null) _animal.PropertyChanged -= HandleProperyChange;
+                _animal = value;
+                if (_animal != null) _animal.PropertyChanged += HandleProperyChange;
+                ReloadData();
+            }
+        }
 
         public AlertType AlertType
         {
@@ -136,6 +145,10 @@ namespace BradaRio.Views
                 {
                     IconView.Opacity = 0;
                 }
+            }
+            else
+            {
+                AlertType = CurrentAlertType;
             }
         }
     }

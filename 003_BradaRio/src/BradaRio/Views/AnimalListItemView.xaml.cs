@@ -1,10 +1,7 @@
 using System.Windows.Input;
-using BradaRio.CustomUIElements;
-using BradaRio.IoC;
 using BradaRio.Models;
 using BradaRio.Services;
 using BradaRio.Translations;
-using ReactiveUI.XamForms;
 using Splat;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -21,7 +18,8 @@ namespace BradaRio.Views
         Age,
         NumberOfInseminations,
         DaysSinceLastPregnancy,
-        DaysSinceLastInseminationDate
+        DaysSinceLastInseminationDate,
+        ChewingActivityHeatColumn
     }
 
     public partial class AnimalListItemView : Grid
@@ -108,6 +106,8 @@ namespace BradaRio.Views
         private static void ConfigureRow(VisualElement rowLeft, VisualElement rowRight,
             AnimalListFieldType firstFieldType)
         {
+            ((Grid) rowLeft).Children.Clear();
+            ((Grid) rowRight).Children.Clear();
             if (firstFieldType != AnimalListFieldType.None)
             {
                 var fieldDetail = CowListString.Instance.GetFieldDetails(firstFieldType);

@@ -26,6 +26,7 @@ namespace BradaRio.Views
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BehaviourAroundEventChartCollectionPage()
         {
+            CurrentPageChanged += (sender, e) => SetCurrentPage(Children.IndexOf(CurrentPage));
         }
 
         /// <summary>
@@ -37,7 +38,7 @@ namespace BradaRio.Views
         {
             var settingsObject = BlobCache.UserAccount.GetLatestObject<ApplicationSettings>();
 
-            settingsObject.AnimalModuleCarouselPosition = currentPage;
+            settingsObject.BehaviourAroundEventCarouselPosition = currentPage;
 
             BlobCache.UserAccount
                      .InsertObject(key: BradaRioGlobals.PersistantApplicationSettingsKey,

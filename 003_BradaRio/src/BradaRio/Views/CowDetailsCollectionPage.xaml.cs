@@ -10,6 +10,7 @@ using Microsoft.AppCenter.Analytics;
 using ReactiveUI;
 using System.Reactive.Linq;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BradaRio.Views
 {
@@ -35,12 +36,21 @@ namespace BradaRio.Views
         {
 
             ViewModel = new CowDetailsCollectionViewModel(animalList, GroupState.Ready.ToEmptyGroupModelObservable());
+            ViewModel.Position = Math.Max(0, animalList.ToList().IndexOf(intialAnimal));
 
             _numberOfPagesKeepingInIdleState = 2;
 
             SetCurrentAnimal();
 
-            Evsanix.FromEventPattern(h => this.CurrentPageChanged += h,
+            Children.Add(new ContentPage { Title = nameof(CurrenCollectionPage.CowDetails), BindingContext = ViewModel });
+            Children.Add(new CowEventsPage(intialAnimal));
+            Children.Add(new ContentPage { Title = nameof(CurrenCollectionPage.ActivityChart), BindingContext = ViewModel });
+            Children.Add(new BehaviourChartPage(intialAnimal));
+            Children.Add(new BehaviourByHourChartPage(intialAnimal));
+            Children.Add(new TemperatureChartPage(intialAnimal));
+            CurrentPage = Children[Math.Min((int) initialPage, Children.Count - 1)];
+
+            Observable.FromEventPattern(h => this.CurrentPageChanged += h,
                                         h => this.CurrentPageChanged -= h)
                       .Select(_ => (CurrenCollectionPage) Children.IndexOf(CurrentPage))
                       .ObserveOn(RxApp.MainThreadScheduler)
@@ -60,7 +70,7 @@ namespace BradaRio.Views
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void OnAppearing()
         {
-            _pageAnalyticsHelper.LogExit();
+            _pageAnalyticsHelper.LogAppearing(_pageAnalyticsHelper.LogEnterRelativeTime);
 
             base.OnAppearing();
         }
@@ -87,7 +97,7 @@ namespace BradaRio.Views
 
                 default:
 
-                    this.Title = ViewModel.ActiveAnimal?.ToString();
+                    this.Title = ViewModel.CurrentAnimal?.ToString();
                     break;
             }
         }
@@ -110,7 +120,7 @@ namespace BradaRio.Views
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void AlertButtonSelected(AlertButton alertButton)
         {
-            Analytics.TrackEvent("User tapped on an alert button", new System.Collections.Generic.Dictionary<string, string> { { "AlertData", alertButton?.Alert?.AlertType } });
+            Analytics.TrackEvent("User tapped on an alert button", new System.Collections.Generic.Dictionary<string, string> { { "AlertData", alertButton?.CurrentAlertType.ToString() } });
         }
 
         /// <summary>

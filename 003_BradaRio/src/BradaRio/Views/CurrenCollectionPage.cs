@@ -7,6 +7,10 @@ namespace BradaRio.Views
         ActivityChart,
         BehaviourChart,
         BehaviourByHourChart,
-        TemperatureChart
+        TemperatureChart,
+        Dashboard,
+        CyclePrediction,
+        NutritionT1D,
+        NutritionT2D
     }
 }

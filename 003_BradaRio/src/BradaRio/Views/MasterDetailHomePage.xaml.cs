@@ -24,6 +24,9 @@ namespace BradaRio.Views
         {
             InitializeComponent();
 
+            Master = new MenuPage(authorizationService);
+            Detail = new NavigationPage(new ModuleCollectionCarouselPage(authorizationService.CurrentSecurity) { ViewModel = new ModuleCollectionCarouselViewModel() });
+
             var viewmodel = new MasterDetailHomePageViewModel(authorizationService);
 
             viewmodel.WhenAnyObservable(x => x.ActivationForViewFetcher.Activated)
@@ -57,7 +60,7 @@ namespace BradaRio.Views
                 if (disposing)
                 {
                     ((MasterDetailHomePageViewModel) BindingContext).Dispose();
-                    ((ModuleCollectionCarouselPage) Detail).Dispose();
+                    ((ModuleCollectionCarouselPage) ((Detail as NavigationPage)?.RootPage ?? Detail)).Dispose();
                 }
                 disposedValue = true;
             }

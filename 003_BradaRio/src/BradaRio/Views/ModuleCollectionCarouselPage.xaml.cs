@@ -1,4 +1,5 @@
 using System;
+using Akavache;
 using BradaRio.Models;
 using BradaRio.Services;
 using BradaRio.ViewModels;
@@ -36,6 +37,7 @@ namespace BradaRio.Views
             set
             {
                 _viewmodel = value;
+                OnPropertyChanged();
                 _analyticsHelper = new PageAnalyticsHelper(typeof(ModuleCollectionCarouselPage),
                                                            _viewmodel.GetType());
                 _constructorTime = _analyticsHelper.LogEnterRelativeTime;
@@ -78,13 +80,13 @@ namespace BradaRio.Views
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async void NavigateToAnimalSearchPage()
         {
-            SortLists();
+            await SortLists();
 
-            await ViewModel.LoadAnimalListCommand.Execute().OnErrorResumeNext(Evsanix.Return(Unit.Default));
+            await ViewModel.LoadAnimalListCommand.Execute().OnErrorResumeNext(Observable.Return(Unit.Default));
 
             this.CurrentPageChanged -= HandleCurrentPageChanged;
 
-            CurrentPage = this.Children.OfType<AnimalSearchPage>().FirstOrDefault();
+            CurrentPage = this.Children.OfType<AnimalSearchListPage>().FirstOrDefault();
 
             this.CurrentPageChanged += HandleCurrentPageChanged;
         }
@@ -110,9 +112,12 @@ namespace BradaRio.Views
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void OnAppearing()
         {
-            this.Title = Security.AppNameAbbreviated + " - " + this.Title;
+            if (!this.Title?.StartsWith(Security.AppNameAbbreviated + " - ") ?? true)
+                this.Title = Security.AppNameAbbreviated + " - " + this.Title;
 
             _analyticsHelper?.LogAppearing(_constructorTime);
+
+            ChangeCurrentPage();
             
             base.OnAppearing();
         }
@@ -129,14 +134,13 @@ namespace BradaRio.Views
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private async void SortLists()
+        private async Task SortLists()
         {
-            switch ((ModuleListPageState) CurrentPage.BindingContext)
+            switch (CurrentPage is ModularPageWithAnimalList ? ModuleListPageState.Search : (ModuleListPageState) (-1))
             {
                 case ModuleListPageState.Search:
 
-                    await (this.Children.OfType<AnimalSearchPage>().First()
-                               as ModularPageWithAnimalList).AnimalListTabView.SortLists();
+                    await ((ModularPageWithAnimalList) CurrentPage).AnimalListTabView.SortLists();
 
                     return;
 
@@ -154,19 +158,28 @@ namespace BradaRio.Views
         {
             var settingsObject =
                 await AkavacheService.GetFromUserAccount<ApplicationSettings>()
-                                     .ConfigureAwait(false);
+                                     .ConfigureAwait(true);
 
 
             if(Children.Count != Children.DistinctBy(x => x.BindingContext.GetType()).Count())
             {
-                var newColleciton = Children.DistinctBy(x => x.BindingContext.GetType());
+                var newColleciton = Children.DistinctBy(x => x.BindingContext.GetType()).ToList();
 
                 Children.Clear();
 
-                newColleciton.ForEach(x => Children.Add(x));
+                newColleciton.ToList().ForEach(x => Children.Add(x));
             }
 
-            CurrentPage = Children[settingsObject.AnimalModuleCarouselPosition];
+            if (settingsObject.AnimalModuleCarouselPosition < Children.Count)
+                CurrentPage = Children[settingsObject.AnimalModuleCarouselPosition];
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void HandleCurrentPageChanged(object sender, EventArgs e)
+        {
+            var settingsObject = BlobCache.UserAccount.GetLatestObject<ApplicationSettings>();
+            settingsObject.AnimalModuleCarouselPosition = Children.IndexOf(CurrentPage);
+            BlobCache.UserAccount.InsertObject(BradaRioGlobals.PersistantApplicationSettingsKey, settingsObject).Subscribe();
         }
 
         //The intialization of the animal list page and gotoevent will cause
@@ -174,7 +187,7 @@ namespace BradaRio.Views
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Dispose() 
         {
-            this.Children.OfType<AnimalListPage>()
+            this.Children.OfType<IDisposable>().ToList()
                          .ForEach(x => x.Dispose());
 
             this.BindingContext = null;

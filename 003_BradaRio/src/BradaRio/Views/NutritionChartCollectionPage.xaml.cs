@@ -21,7 +21,6 @@ namespace BradaRio.Views
     {
         private GroupModel _groupToShow;
 
-        [Reactive]
         public GroupModel Group 
         {
             get => _groupToShow;
@@ -36,9 +35,13 @@ namespace BradaRio.Views
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NutritionChartCollectionPage(GroupModel GroupToShow)
         {
+            Group = GroupToShow;
+            Children.Add(new NutritionByDayChartPage(GroupToShow));
+            Children.Add(new NutritionByHourChartPage(GroupToShow));
+
             BlobCache.UserAccount.GetAllObjects<NutritionPageModel>()
                                  .SelectMany(x => x)
-                                 .Where(x => x.GroupState == GroupState.Ready)
+                                 .Where(x => x.GroupState == GroupState.Ready && x.Group?.Id == GroupToShow?.Id)
                                  .SubscribeOn(RxApp.TaskpoolScheduler)
                                  .Subscribe(x =>
                                  {

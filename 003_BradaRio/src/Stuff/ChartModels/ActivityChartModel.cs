@@ -55,19 +55,19 @@ public class ActivityChartModel: BaseChartModelWithCowEvents
 
     public void SetActivityData(List<DateTimeValue> activityData)
     {
-        activityData.ForEach(value => _activitySeries.Points.Add(new DataPoint(value.Time.ToOADate(), value.Value)));
+        activityData.ForEach(value => _activitySeries.Points.Add(new DataPoint(value.Time.ToOADate(), value.Value ?? double.NaN)));
         PlotModel.InvalidatePlot(true);
     }
 
     public void SetHeatData(List<DateTimeValue> heatData)
     {
-        heatData.ForEach(value => _heatSeries.Points.Add(new DataPoint(value.Time.ToOADate(), value.Value )));
+        heatData.ForEach(value => _heatSeries.Points.Add(new DataPoint(value.Time.ToOADate(), value.Value ?? double.NaN)));
         PlotModel.InvalidatePlot(true);
     }
 
     public void SetRuminationData(List<DateTimeValue> ruminationData)
     {
-        ruminationData.ForEach(value => _ruminationSeries.Points.Add(new DataPoint(value.Time.ToOADate(), value.Value)));
+        ruminationData.ForEach(value => _ruminationSeries.Points.Add(new DataPoint(value.Time.ToOADate(), value.Value ?? double.NaN)));
         UpdateDateAxisMinMaxAndOverlayText();
         PlotModel.InvalidatePlot(true);
     }
@@ -167,7 +167,7 @@ public class ActivityChartModel: BaseChartModelWithCowEvents
             Fill = OxyColor.FromArgb(40, 0, 200, 0),
             MinimumX = 0.5, // relative value but does not seem to work
             MaximumX = 0.92, // relative value but does not seem to work
-            TextForceHorizontalAlignment = true,
+            TextRotation = 0,
             TextHorizontalAlignment = OxyPlot.HorizontalAlignment.Left,
             TextVerticalAlignment = OxyPlot.VerticalAlignment.Top
         };
@@ -182,7 +182,7 @@ public class ActivityChartModel: BaseChartModelWithCowEvents
             Fill = OxyColor.FromArgb(200, 200, 200, 200),
             MinimumX = 0.5, // relative value but does not seem to work
             MaximumX = 0.92, // relative value but does not seem to work
-            TextForceHorizontalAlignment = true,
+            TextRotation = 0,
             TextHorizontalAlignment = OxyPlot.HorizontalAlignment.Left,
             TextVerticalAlignment = OxyPlot.VerticalAlignment.Top
         };

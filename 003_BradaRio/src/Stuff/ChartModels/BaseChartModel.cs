@@ -8,7 +8,7 @@ using System.Collections.Generic;
 
 namespace BradaRio.ChartModels;
 
-public class BaseChartModel
+public partial class BaseChartModel
 {
     private RectangleAnnotation _textOverlay;
 
@@ -31,7 +31,7 @@ public class BaseChartModel
         }
     }
 
-    public PlotModel PlotModel { get; }
+    public PlotModel PlotModel { get; private set; }
 
     public BaseChartModel()
     {
@@ -42,7 +42,7 @@ public class BaseChartModel
     {
         _textOverlay = new RectangleAnnotation
         {
-            TextPadding = 2,
+            TextRotation = 0,
             Fill = OxyColor.FromArgb(200, 200, 200, 200),
             MinimumX = 0,
             MaximumX = 2000,

@@ -12,17 +12,20 @@ namespace BradaRio.ChartModels;
 
 public class BaseChartModelWithCowEvents: BaseChartModelWithGroupEvents
 {
+    // The number of the animal the chart shows.
+    public int? AnimalNumber { get; set; }
+
     public void AddEvents(List<CowEventModel> eventData = null, List<GroupEventModel> groupEventData = null)
     {
         ClearEvents();
-        var cowGroupedByDay = eventData?.GroupBy(model => model.Time.Date);
+        var cowGroupedByDay = eventData?.GroupBy(model => model.Date.Date);
         cowGroupedByDay?.ForEach(models =>
         {
             var text = $"{models.Count()} kuhspezifische Ereignisse";
 
             foreach (var model in models)
             {
-                text += "\n    " + model.EventName + " (Tier Nr. " + model.AnimalNumber + ")";
+                text += "\n    " + model.NameDescription + " (Tier Nr. " + AnimalNumber + ")";
             }
 
             var lineAnnotation = new LineAnnotation

@@ -22,14 +22,14 @@ public class BaseChartModelWithGroupEvents: BaseChartModel
 
     public void AddEvents(List<GroupEventModel> groupEventData = null)
     {
-        var cowGroupedByDay = groupEventData?.GroupBy(model => model.Time.Date);
+        var cowGroupedByDay = groupEventData?.GroupBy(model => model.Date.Date);
         cowGroupedByDay?.ForEach(models =>
         {
             var text = $"{models.Count()} gruppenspezifische Ereignisse";
 
             foreach (var model in models)
             {
-                text += "\n    " + model.EventName;
+                text += "\n    " + model.Event;
             }
 
             var lineAnnotation = new LineAnnotation

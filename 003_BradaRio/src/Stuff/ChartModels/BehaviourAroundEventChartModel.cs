@@ -106,16 +106,16 @@ public class BehaviourAroundEventChartModel: BaseChartModel
 
         behaviorsAroundEvent.ForEach(model =>
         {
-            _ruminatingSeries.Points.Add(new DataPoint((double)model.TimeIntervalId, model.RuminatingTime));
-            _eatingSeries.Points.Add(new DataPoint((double)model.TimeIntervalId, model.EatingTime));
-            _notActiveSeries.Points.Add(new DataPoint((double)model.TimeIntervalId, model.NotActiveTime));
-            _activeSeries.Points.Add(new DataPoint((double)model.TimeIntervalId, model.ActiveTime));
-            _highActiveSeries.Points.Add(new DataPoint((double)model.TimeIntervalId, model.HighActiveTime));
-            _feedfactorSeries.Points.Add(new DataPoint((double)model.TimeIntervalId, (double)model.FeedFactor));
-            maxFeedFactor = Math.Max(maxFeedFactor, (double)model.FeedFactor);
+            _ruminatingSeries.Points.Add(new DataPoint((double)model.DaysAfterEvent, model.Ruminating));
+            _eatingSeries.Points.Add(new DataPoint((double)model.DaysAfterEvent, model.Eating));
+            _notActiveSeries.Points.Add(new DataPoint((double)model.DaysAfterEvent, model.NotActive));
+            _activeSeries.Points.Add(new DataPoint((double)model.DaysAfterEvent, model.Active));
+            _highActiveSeries.Points.Add(new DataPoint((double)model.DaysAfterEvent, model.HighActive));
+            _feedfactorSeries.Points.Add(new DataPoint((double)model.DaysAfterEvent, (double)model.Feedfactor));
+            maxFeedFactor = Math.Max(maxFeedFactor, (double)model.Feedfactor);
         });
 
-        _hoursPerDayAxis.Maximum = Math.Max(Math.Max(_ruminatingSeries.Points.Max(p => p.Y), _eatingSeries.Points.Max(p => p.Y)), maxFeedFactor);
+        _hoursPerDayAxis.Maximum = Math.Max(Math.Max(_ruminatingSeries.Points.Select(p => p.Y).DefaultIfEmpty().Max(), _eatingSeries.Points.Select(p => p.Y).DefaultIfEmpty().Max()), maxFeedFactor);
         PlotModel.InvalidatePlot(true);
     }
 

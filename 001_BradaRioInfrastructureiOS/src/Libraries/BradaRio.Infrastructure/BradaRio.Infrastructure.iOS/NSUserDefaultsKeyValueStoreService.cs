@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Threading.Tasks;
 
 using Foundation;
 using UIKit;
@@ -34,5 +36,27 @@ namespace BradaRio.Infrastructure.iOS
         {
             _plist.RemoveObject(key);
         }
+
+        public Task<T> GetValueAsync<T>(string key, Func<T> func)
+        {
+            var json = _plist.StringForKey(key);
+            return Task.FromResult(json == null ? func() : Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json));
+        }
+
+        public Task InsertObjectAsync<T>(string key, T value)
+        {
+            Insert(key, value);
+            return Task.CompletedTask;
+        }
+
+        public Task InvalidateObjectAsync(string key)
+        {
+            Clear(key);
+            return Task.CompletedTask;
+        }
+
+        public Task SaveAsync<T>(T value) => InsertObjectAsync(typeof(T).Name, value);
+
+        public Task RemoveAsync<T>() => InvalidateObjectAsync(typeof(T).Name);
     }
 }

@@ -1,7 +1,6 @@
 using BradaRio.Models;
 using BradaRio.Services;
 using System.Runtime.CompilerServices;
-using BradaRio.Core.Data;
 
 namespace BradaRio.Utilities
 {

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using ReactiveUI;
 using ReactiveUI.Legacy;
 using System.Collections.ObjectModel;
@@ -14,19 +16,33 @@ namespace BradaRio.Utilities
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
+				_observableCollection = value;
+				foreach (var item in this)
+				{
+					_observableCollection?.Add(item);
+				}
 			}
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public ReactiveObservableCollection()
 		{
+			ItemsAdded.Subscribe(OnItemAdded);
+		}
+
+		public ReactiveObservableCollection(IEnumerable<T> items) : this()
+		{
+			AddRange(items);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void Clear()
 		{
+			base.Clear();
+			_observableCollection?.Clear();
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void OnItemAdded(T x)
 		{
+			_observableCollection?.Add(x);
 		}
 	}
 }

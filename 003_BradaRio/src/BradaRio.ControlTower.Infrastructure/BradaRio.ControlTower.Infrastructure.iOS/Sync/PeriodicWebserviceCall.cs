@@ -10,9 +10,7 @@ namespace BradaRio.Services
   using System.Reactive.Subjects;
   using System.Threading.Tasks;
   using Acr.UserDialogs;
-  using Common.Utilities;
   using BradaRio.Models;
-  using DataAccess;
   using Polly;
   using ReactiveUI;
   using Splat;
@@ -20,7 +18,7 @@ namespace BradaRio.Services
 
   public partial class PeriodicWebserviceCall : IEnableLogger
   {
-    static readonly IFullLogger Log = LogHost.Default;
+    static readonly IStaticFullLogger Log = LogHost.Default;
 
     readonly IAuthenticationService _authenticationService;
     
@@ -43,7 +41,7 @@ namespace BradaRio.Services
         long duration = 0;
         bool isForce = false;
 
-        var authorizationTask = authorizationService.AuthorizeAsync(isForce);
+        var authorizationTask = isForce ? authorizationService.UpdateSecurity(null) : authorizationService.IsLoadedTask;
 
         authorizationTask.ContinueWith((task) =>
         {
@@ -56,7 +54,7 @@ namespace BradaRio.Services
           var service = await ServiceFactory.OfflineBradaRioApi(database, !isForce);
 
           // evsanix download
-          SyncPages(service, UserDialogs.Instance, fullSync, showDialog, showScrollingProgress, authorizationService, true).ConfigureAwait(false);
+          await SyncPages(service, UserDialogs.Instance, fullSync, showDialog, showScrollingProgress, authorizationService, true).ConfigureAwait(false);
 
           // 1A upload new animals #30
           await Upload(database, service, rethrow).ConfigureAwait(false);
@@ -92,7 +90,7 @@ namespace BradaRio.Services
           Trace.TraceInformation("Incremental sync: SyncWebAnimals {0}", sw.Elapsed);
 
           sw = Stopwatch.StartNew();
-          var animals = await service.Animal.GetChangedAnimals(DateTime.UtcNow,
+          var animals = await service.Animal.GetChangedAnimals(Settings.Current.DataSync,
                     $"ear_tag,is_removed,is_failed,is_iseweaned,is_deadafterweaning,is_pendingRemovalFromList,is_leverpatient,is_lost,is_placedadultanimal,internal_is_iseweaned,zwoegerindex,reproductionstatus_id,rightfrontquarter_id,leftfrontquarter_id,rightrearquarter_id,leftrearquarter_id,locomotionscore,pregnancy_nfc_code,pregnancy_fmc_infotext,pregnancy_fmc_failuretext,expectedbirth,deviceplacement_model_id,device_model_id,deviceplacement_fmc_infotext,deviceplacement_fmc_failuretext,removaldate,risks,slaughterdate,slaughterreason_model_id,removalreason_model_id,foodingredient,feedingstatus,is_edited,is_transition_cow,pregnancydate,pregnancyendreason,pregnancyrisk,oestrus_fmc_infotext,oestrus_fmc_failuretext,is_ovsynch,healthstatus_id,pregnancy_status,transitioncow_date,must_do_action,diseases,change_date,device_placement_date").ConfigureAwait(false);
           if (animals != null)
           {
@@ -104,8 +102,8 @@ namespace BradaRio.Services
             await SetLeverPatientFlag(database).ConfigureAwait(false);
             if (animalChanged)
             {
-              var rings = animals.Select(a => a.RightFrontQuarterId).Concat(animals.Select(a => a.RightRearQuarterId)).Concat(animals.Select(a => a.LeftFrontQuarterId)).Concat(animals.Select(a => a.LeftRearQuarterId)).Where(a => a.HasValue && a != 0).Select(a => a.Value).Distinct().ToArray();
-              var devices = await database.Table<DeviceModel>().Where(d => d.Id.IsIn(rings))
+              var rings = animals.Select(a => a.DeviceIdentifier).Where(a => !string.IsNullOrEmpty(a)).Distinct().ToList();
+              var devices = await database.Table<DeviceModel>().Where(d => rings.Contains(d.Id))
                   .ToListAsync()
                   .ConfigureAwait(false);
               if (devices.Are())
@@ -131,7 +129,7 @@ namespace BradaRio.Services
           }
           catch (HttpRequestException e)
           {
-            Log.Warn("Error while updating last sync date", e);
+            Log.Warn(e, "Error while updating last sync date");
           }
 
           //3 complete
@@ -172,7 +170,7 @@ namespace BradaRio.Services
         bool showDialog = true;
         bool fullSync = true;
 
-        var authorizationTask = authorizationService.AuthorizeAsync(false);
+        var authorizationTask = authorizationService.IsLoadedTask;
 
         var syncTask = authorizationTask.ContinueWith(async (task) =>
         {

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace BradaRio.Models
 {
     [Localizable(false)]
-    public class AnimalPageModel
+    public partial class AnimalPageModel
     {
         [JsonProperty("total")]
         public int Total { set; get; }

@@ -6,6 +6,11 @@ namespace BradaRio.Models
     [Localizable(false)]
     public class BehaviorAroundEventModel
     {
+        public const int MinutesPerDay = 24 * 60;
+
+        // Days shown on each side of the event.
+        public static int EventCount { get; set; } = 7;
+
         [JsonProperty("daysAfterEvent")]
         public int DaysAfterEvent { set; get; }
 

@@ -1,25 +1,21 @@
 using System;
-using BradaRio.Common;
 using BradaRio.Core.Models;
 using BradaRio.Enums;
 using BradaRio.Models;
 using BradaRio.Services;
 using BradaRio.Translations;
 using BradaRio.Utilities;
-using ImageSourceConverter = Xamarin.Forms.ImageSourceConverter;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using BradaRio.Extensions;
-using BradaRio.Core.Models.Parameters;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Splat;
 using Plugin.DeviceInfo;
 using Xamarin.Forms;
-using CheckBox = BradaRio.Controls.CheckBox;
 
 namespace BradaRio.ViewModels
 {
@@ -33,7 +29,9 @@ namespace BradaRio.ViewModels
 
 		readonly IList<KeyValuePair<string, string>> _heatLevelOptions;
 		readonly IList<KeyValuePair<string, string>> _healthLevelOptions;
-		public static PushNotificationSettingsViewModel Instance { get; }
+		public static PushNotificationSettingsViewModel Instance { get; private set; }
+
+		public List<long> SelectedGroupIds { get; } = new List<long>();
 
 		public string PushNotificationsRemarkHeat { get; }
 		public string PushNotificationsRemarkHealth { get; }
@@ -103,14 +101,15 @@ namespace BradaRio.ViewModels
 
 		public PushNotificationSettingsViewModel(IAuthorizationService authorizationService)
 		{
+			Instance = this;
 			var allHeatLevels = EnumTypeToKeyValuePairFilter.GetKeyValuePairsFromEnum(typeof(MinimumHeatLevels));
 			var allHealthLevels = EnumTypeToKeyValuePairFilter.GetKeyValuePairsFromEnum(typeof(MinimumHealthLevels));
 
 			_heatLevelOptions = allHeatLevels.Where(option => MinimumHeatLevels.High.ToString().Equals(option.Key) || MinimumHeatLevels.AutoHigh.ToString().Equals(option.Key) || MinimumHeatLevels.AutoLow.ToString().Equals(option.Key)).ToList();
 			_healthLevelOptions = allHealthLevels.Where(option => MinimumHealthLevels.Alarm.ToString().Equals(option.Key) || MinimumHealthLevels.AutoHigh.ToString().Equals(option.Key) || MinimumHealthLevels.AutoLow.ToString().Equals(option.Key)).ToList();
 			
-			PushNotificationsRemarkHealth = _translateExtension.Resolve(TranslationKeys.PushNotificationsRemarkHealth);
-			PushNotificationsRemarkHeat = _translateExtension.Resolve(TranslationKeys.PushNotificationsRemarkHeat);
+			PushNotificationsRemarkHealth = TranslationKeys.PushNotificationsRemarkHealth;
+			PushNotificationsRemarkHeat = TranslationKeys.PushNotificationsRemarkHeat;
 
 			this.ObservableForProperty(vm => vm.HealthNotificationsEnabled).Subscribe(a => ToggleShowHealthWarning());
 			this.ObservableForProperty(vm => vm.HeatNotificationsEnabled).Subscribe(a => ToggleShowHeatWarning());
@@ -169,16 +168,16 @@ namespace BradaRio.ViewModels
 
 			SelectedMinHealthLevelOption = dto.MinimumHealthState == (int) MinimumHealthLevels.ManagementSettings
 				? _healthLevelOptions[0]
-				: _healthLevelOptions.First(entry => entry.Value == dto.MinimumHealthState.ToString());
+				: _healthLevelOptions.FirstOrDefault(entry => entry.Value == dto.MinimumHealthState.ToString());
 			SelectedMinHeatLevelOption = dto.MinimumHeatState == (int) MinimumHeatLevels.ManagementSettings
 				? _heatLevelOptions[0]
-				: _heatLevelOptions.First(entry => entry.Value == dto.MinimumHeatState.ToString());
+				: _heatLevelOptions.FirstOrDefault(entry => entry.Value == dto.MinimumHeatState.ToString());
 
 			UseTimeWindow = dto.UseTimeWindow;
 
 			int startTimeHourUtc = dto.NotificationTimeWindowStartUTC;
 			int endTimeHourUtc = dto.NotificationTimeWindowEndUTC;
-			PushNotificationsBetween = $"{_translateExtension.Resolve(TranslationKeys.PushNotificationTimeWindowBetween)} {startTimeHourUtc} {_translateExtension.Resolve(TranslationKeys.And)} {endTimeHourUtc} {_translateExtension.Resolve(TranslationKeys.HourOfDay)}";
+			PushNotificationsBetween = $"{TranslationKeys.PushNotificationTimeWindowBetween} {startTimeHourUtc} {TranslationKeys.And} {endTimeHourUtc} {TranslationKeys.HourOfDay}";
 
 			if (DateTime.TryParse($"{DateTime.Today.Add(TimeSpan.FromHours(startTimeHourUtc))} UTC", out DateTime startTime))
 			{
@@ -222,11 +221,18 @@ namespace BradaRio.ViewModels
 				if (_allGroups == null) return;
 				foreach (PhysicalGroupModel physicalGroupModel in _allGroups)
 				{
-					physicalGroupModel.SendSelectedToViewstateSubject.Where(a => a.Item2).Subscribe(ToggleIsGroupSelected);
+					physicalGroupModel.SendSelectedToViewstateSubject.Where(a => a.Item2).Subscribe(a => ToggleIsGroupSelected(physicalGroupModel));
 					physicalGroupModel.SendSelectedToViewstateSubject.Where(a => a.Item2).Subscribe(a => SendSelectedGroupsToWorker());
 				}
 			}
 		}
+
+		void ToggleIsGroupSelected(PhysicalGroupModel group)
+		{
+			if (!SelectedGroupIds.Remove(group.Id)) SelectedGroupIds.Add(group.Id);
+		}
+
+		void SendSelectedGroupsToWorker() => MessagingCenter.Send(this, nameof(SelectedGroupIds), SelectedGroupIds.ToList());
 
 		#region Not shared
 

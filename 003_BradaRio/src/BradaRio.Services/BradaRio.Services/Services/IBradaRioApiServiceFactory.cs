@@ -29,14 +29,14 @@ namespace BradaRio.Services
 	    };
 			client.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", AuthorizationService.BearerToken);
 
-	    _lazyAnimal = new Lazy<IIBradaRioService>(() => RestService.For<IIBradaRioService>(client));
-	    _lazyAccount = new Lazy<IIAccountService>(() => RestService.For<IIAccountService>(client));
+	    _lazyAnimal = new Lazy<IIBradaRioService>(() => RestService.For<IIBradaRioService>(client, RefitSettings));
+	    _lazyAccount = new Lazy<IIAccountService>(() => RestService.For<IIAccountService>(client, RefitSettings));
     }
     #endregion
 
-    public async Task<IIBradaRioService> GetInterface()
+    public Task<IIBradaRioService> GetInterface()
     {
-      return Animal;
+      return GetCurrentAPIServiceAsync();
     }
   }
 }

@@ -2,7 +2,6 @@ namespace BradaRio.Services
 {
   using Refit;
 
-  [Headers("Authorization: Bearer")]
   public partial interface IIBradaRioService
   {
    

@@ -1,6 +1,6 @@
 using NControl.Controls;
 using NControl.Controls.iOS;
-using BradaRio.Controls;
+using BradaRio.CustomControls;
 using System.Runtime.CompilerServices;
 using NControl.Abstractions;
 using Xamarin.Forms.Platform.iOS;

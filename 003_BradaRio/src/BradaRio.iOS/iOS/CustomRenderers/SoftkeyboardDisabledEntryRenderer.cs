@@ -1,4 +1,4 @@
-using BradaRio.Controls;
+using BradaRio.CustomControls;
 using BradaRio.CustomRenderers;
 using UIKit;
 using Xamarin.Forms;

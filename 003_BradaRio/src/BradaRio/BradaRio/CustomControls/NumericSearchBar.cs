@@ -7,5 +7,10 @@ namespace BradaRio.CustomControls
         public NumericSearchBar()
         {
         }
+
+        public void Search()
+        {
+            if (SearchCommand?.CanExecute(Text) == true) SearchCommand.Execute(Text);
+        }
     }
 }

@@ -1,11 +1,11 @@
 using System;
+using System.Collections.Generic;
+using BradaRio.Models;
 using System.Threading.Tasks;
 using ReactiveUI;
 using Refit;
 using Xamarin.Forms;
-using BradaRio.Api;
 using BradaRio.Core.Models;
-using BradaRio.Core.Transactions;
 using BradaRio.ViewModels;
 using BradaRio.Core.Interfaces;
 
@@ -37,10 +37,19 @@ namespace BradaRio.Services
 
             IBradaRioAuthApiService result;
 
-            result = RestService.For<IBradaRioAuthApiService>(baseApiUrl);
+            result = RestService.For<IBradaRioAuthApiService>(baseApiUrl, BradaRioApiServiceFactory.RefitSettings);
 
             _currentService = result;
             return _currentService;
+        }
+
+        public Task<IBradaRioAuthApiService> GetInstance() => GetClientAsync();
+
+        // OAuth2 password grant: POST /token with a form body.
+        public async Task<AccessTokenModel> GetBradaRioAuthApiServiceAsync(string username, string password)
+        {
+            var client = await GetClientAsync().ConfigureAwait(false);
+            return await client.GetToken(new Dictionary<string, object> { ["grant_type"] = "password", ["username"] = username, ["password"] = password }).ConfigureAwait(false);
         }
     }
 }

@@ -4,7 +4,6 @@ using ReactiveUI;
 using Splat;
 using BradaRio.Core.Interfaces;
 using BradaRio.Core.Models;
-using BradaRio.Core.Transactions;
 using Xamarin.Forms;
 
 namespace BradaRio.Services
@@ -44,6 +43,8 @@ namespace BradaRio.Services
 
             return HasLegacySettings;
         }
+
+        public Task PurgeLegacySettings() => Task.Run(CleanLegacyNotificationSettings);
 
         public void CleanLegacyNotificationSettings()
         {

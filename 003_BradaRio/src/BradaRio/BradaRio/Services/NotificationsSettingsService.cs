@@ -8,7 +8,6 @@ using ReactiveUI;
 using Splat;
 using Xamarin.Forms;
 using BradaRio.Core.Models;
-using BradaRio.Core.Transactions;
 using BradaRio.Utilities;
 
 namespace BradaRio.Services
@@ -60,6 +59,10 @@ namespace BradaRio.Services
             _keyValueStore = keyValueStore;
             _nativeNotifications = nativeNotifications;
             _analyticsService = analyticsService;
+            syncService.OnTriggered += SyncServiceOnOnTriggered;
+            authenticationService.OnSelectedCompany += AuthServiceOnOnSelectedCompany;
+            authenticationService.OnDeselectingCompany += AuthServiceOnOnDeselectingCompany;
+            authenticationService.OnDeselectingCompanyCancelled += AuthServiceOnOnDeselectingCompanyCancelled;
         }
 
         public void ReleaseExclusiveAccess()
@@ -80,7 +83,7 @@ namespace BradaRio.Services
 
             try
             {
-                var api = await _api.GetClientAsync().ConfigureAwait(false);
+                var api = await _api.GetInstance().ConfigureAwait(false);
                 var result = await api.GetNotificationSettingsAsync().ConfigureAwait(false);
 
                 if (result != null)
@@ -132,7 +135,7 @@ namespace BradaRio.Services
                 {
                     this.Log().Info($"Selecting company {authenticationHolder.SelectedCompany}.");
                     
-                    var api = await _api.GetClientAsync().ConfigureAwait(false);
+                    var api = await _api.GetInstance().ConfigureAwait(false);
 
                     var notificationSettings =
                         await api.GetNotificationSettingsAsync().ConfigureAwait(false);
@@ -211,13 +214,15 @@ namespace BradaRio.Services
             e.WaitUntil(async () =>
             {
                 await _semaphore.WaitAsync().ConfigureAwait(false);
+                try
+                {
 
                 var authenticationHolder = await _authenticationService.GetAuthenticationHolderAsync().ConfigureAwait(false);
 
-                var api = await _api.GetClientAsync().ConfigureAwait(false);
+                var api = await _api.GetInstance().ConfigureAwait(false);
 
-                // Clear to release block
-                api.GetHttpClientHandler().OnRequesting = null;
+                // Clear to release block (no request hook in this client)
+                // api.GetHttpClientHandler().OnRequesting = null;
 
                 if (authenticationHolder.IsAuthenticated)
                 {
@@ -233,6 +238,11 @@ namespace BradaRio.Services
 
 
                 });
+                }
+                finally
+                {
+                    _semaphore.Release();
+                }
             });
         }
 

@@ -8,7 +8,7 @@ namespace BradaRio.ValueConverters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return !(bool)value;
+            return !(value is bool b && b);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

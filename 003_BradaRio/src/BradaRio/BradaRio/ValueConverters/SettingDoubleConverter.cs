@@ -19,7 +19,7 @@ namespace BradaRio.ValueConverters
                 return (double) 0;
             }
             
-            return (double) value;
+            return System.Convert.ToDouble(value, culture);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

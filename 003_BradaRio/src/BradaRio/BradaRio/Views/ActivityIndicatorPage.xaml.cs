@@ -5,7 +5,9 @@ namespace BradaRio.Views
 {
     public partial class ActivityIndicatorPage : ContentPage
     {
-        public string Text { get; set; }
+        private string _text;
+
+        public string Text { get => _text; set { _text = value; OnPropertyChanged(); } }
 
         public ActivityIndicatorPage()
         {

@@ -1,5 +1,8 @@
 using System;
+using System.Linq;
 using System.Reactive;
+using System.Reactive.Threading.Tasks;
+using BradaRio.Enums;
 using BradaRio.Models;
 using BradaRio.Utilities;
 using BradaRio.ViewModels;
@@ -14,23 +17,23 @@ namespace BradaRio.Views
         {
             InitializeComponent();
 
-            AnimalEvents.IsAvailable().AsTask()
-                .ContinueWith( task => { if( !task.Result ) { Action continuation = () => { Navigation.PopModalAsync(); BindingContext = null; }; Device.BeginInvokeOnMainThread( continuation ); } } );
+            AnimalEvents.IsAvailable().ToTask()
+                .ContinueWith( task => { if( task.IsFaulted || !task.Result ) { Action continuation = () => { Navigation.PopModalAsync(); BindingContext = null; }; Device.BeginInvokeOnMainThread( continuation ); } } );
 
-            var viewModel = new CowEventsListViewModel(animal, App.Locator);
+            var viewModel = new CowEventsViewModel(animal);
             viewModel.ResolveControlData().Subscribe(control =>
             {
+                control?.SelectedEvents.Clear();
                 if (animal.IsCow)
                 {
                     if(control != null)
-                        control.SelectedEvents.Add(CowEventType.HEAT);
+                        control.SelectedEvents.Add(CowEvent.Heat);
                 }
                 if (control != null)
                 {
-                    control.SelectedEvents.Clear();
                     control.CalvingTimes.AsFunc(__ => null, times => viewModel.SelectedSubgroup).Maybe(controlData => control.AnimalDetailList = controlData);
                 }
-                viewModel.CowEvents?.Do(events =>
+                new[] { viewModel.CowEvents }.ToList().ForEach(events =>
                 {
                     if (events != null && control != null)
                     {

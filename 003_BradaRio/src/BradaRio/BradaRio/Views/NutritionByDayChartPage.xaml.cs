@@ -13,7 +13,7 @@ namespace BradaRio.Views
         {
             InitializeComponent();
 
-            var viewModel = new NutritionChartPageViewModel(Group);
+            var viewModel = new NutritionByDayChartViewModel(Group);
             viewModel.GetGroupNutritionChartsData().Subscribe(nutritionPage => { viewModel.GetChartDataByDay(nutritionPage); }, exception => { /* ignored */ });
 
             BindingContext = viewModel;

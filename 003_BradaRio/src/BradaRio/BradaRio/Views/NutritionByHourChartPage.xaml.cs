@@ -12,7 +12,7 @@ namespace BradaRio.Views
         {
             InitializeComponent();
 
-            var viewModel = new NutritionChartPageViewModel(Group);
+            var viewModel = new NutritionByHourChartViewModel(Group);
             viewModel.GetGroupNutritionChartsData().Subscribe(nutritionPage => { viewModel.GetChartDataByHour(nutritionPage); }, exception => { /* ignored */ });
 
             BindingContext = viewModel;

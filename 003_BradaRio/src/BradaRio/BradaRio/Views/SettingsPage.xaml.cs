@@ -15,6 +15,7 @@ namespace BradaRio.Views
         {
             InitializeComponent();
 
+            ViewModel = new SettingsPageViewModel(authorizationService.CurrentSecurity);
             BindingContext = ViewModel;
         }
     }

@@ -1,3 +1,4 @@
+using System;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
@@ -7,23 +8,12 @@ using Refit;
 using ReactiveUI;
 using ReactiveUI.Legacy;
 using ReactiveUI.Fody.Helpers;
-using Acr.UserDialogs;
 using Splat;
-using BradaRio.Core;
-using BradaRio.Core.Deployment;
-using BradaRio.Core.Deployment.Helpers;
 using BradaRio.Core.Interfaces;
-using BradaRio.Core.Models;
-using BradaRio.Infrastructure.Shared;
-using BradaRio.Infrastructure.Shared.Interface;
 using BradaRio.Models;
 using BradaRio.Services;
-using BradaRio.Services.Exceptions;
-using BradaRio.Services.Interfaces;
 using BradaRio.Utilities;
-using BradaRio.Common;
 using BradaRio.Translations;
-using BradaRio.Utilities.UI;
 
 
 namespace BradaRio.ViewModels
@@ -44,8 +34,31 @@ namespace BradaRio.ViewModels
         public bool IsRefreshing { get; set; }
         [Reactive]
         public int TotalResults { get; set; }
+        [Reactive]
         public ReactiveList<BradaRio.Models.LinkableDeviceDto> SearchResults { get; set; }
         private readonly ReactiveCommand<string, BradaRio.Models.LinkableDevicesDto> searchCommand;
         public global::ReactiveUI.ReactiveCommand<string, global::BradaRio.Models.LinkableDevicesDto> SearchCommand { get; }
+
+        public LinkingSelectSensorViewModel()
+        {
+            SearchResults = new ReactiveList<LinkableDeviceDto>();
+            SearchCommand = searchCommand = ReactiveCommand.CreateFromTask<string, LinkableDevicesDto>(
+                async term => await (await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance()).GetLinkableDevicesPage(term, 0, 100),
+                this.WhenAnyValue(x => x.IsRefreshing).Select(refreshing => !refreshing));
+            searchCommand.IsExecuting.Subscribe(executing => IsRefreshing = executing);
+            searchCommand.Subscribe(page => SearchResults = new ReactiveList<LinkableDeviceDto>(page.LinkableDevices ?? new LinkableDeviceDto[0]));
+            searchCommand.ThrownExceptions.Subscribe(ex => SearchResults = new ReactiveList<LinkableDeviceDto>());
+            this.WhenAnyValue(x => x.SearchResults).Subscribe(results => TotalResults = results.Count);
+
+            this.WhenAnyValue(x => x.SearchTerm)
+                .Where(term => term != null)
+                .Throttle(TimeSpan.FromMilliseconds(debounceTyping))
+                .Select(term => term.Trim())
+                .DistinctUntilChanged()
+                .InvokeCommand(this, x => x.SearchCommand);
+
+            this.WhenAnyValue(x => x.AnimalNr, x => x.TotalResults, (animalNr, total) => $"#{animalNr} ({total})")
+                .ToPropertyEx(this, x => x.Title);
+        }
     }
 }

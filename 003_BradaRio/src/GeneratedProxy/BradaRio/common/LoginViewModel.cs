@@ -1,22 +1,17 @@
+using System;
 using System.Net.Http;
 using System.Reactive;
 using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Xamarin.Forms;
 using Plugin.Connectivity.Abstractions;
 using Splat;
 using Akavache;
-using BradaRio.Core;
 using BradaRio.Core.Interfaces;
-using BradaRio.Core.Models;
-using BradaRio.Infrastructure.Shared;
-using BradaRio.Infrastructure.Shared.Interface;
-using BradaRio.Common;
 using BradaRio.Models;
 using BradaRio.Services;
-using BradaRio.Services.Interfaces;
-using BradaRio.Services.Exceptions;
 using BradaRio.Utilities;
 
 
@@ -37,10 +32,37 @@ namespace BradaRio.ViewModels
         public string Username { get; set; }
         [Reactive]
         public string Password { get; set; }
-        public bool ShowUrlWarning { get; }
-        public string UrlWarning { get => _urlWarning; set => _urlWarning = value; }
+        public bool ShowUrlWarning => !string.IsNullOrEmpty(UrlWarning);
+        public string UrlWarning { get => _urlWarning; set { this.RaiseAndSetIfChanged(ref _urlWarning, value); this.RaisePropertyChanged(nameof(ShowUrlWarning)); } }
         public ReactiveCommand<Unit, Unit> LoadPreviousCredentials { get; }
         public ReactiveCommand<Unit, Unit> Login { get; }
         public ReactiveCommand<string, Unit> ChangeApiUrl { get; }
+
+        public LoginViewModel(IAuthenticationService authenticationService = null, IApiBaseUrlService apiBaseUrlService = null)
+        {
+            var authService = authenticationService ?? Locator.Current.GetService<IAuthenticationService>();
+            _baseApiService = apiBaseUrlService ?? Locator.Current.GetService<IApiBaseUrlService>();
+            Title = "Sign in";
+
+            var canLogin = this.WhenAnyValue(x => x.Username, x => x.Password, (user, pass) => !string.IsNullOrWhiteSpace(user) && !string.IsNullOrEmpty(pass));
+            Login = login = ReactiveCommand.CreateFromTask(() => authService.Login(Username.Trim(), Password), canLogin);
+            LoadPreviousCredentials = loadPreviousCredentials = ReactiveCommand.Create(() =>
+            {
+                Username = authService.CurrentUsername;
+                Password = authService.CurrentPassword;
+            });
+            ChangeApiUrl = changeApiUrl = ReactiveCommand.CreateFromTask<string>(async url =>
+            {
+                await _baseApiService.SetApiBaseUrlAsync(url);
+                WarnForUrl(await _baseApiService.GetApiBaseUrlAsync());
+            });
+            Login.ThrownExceptions.Merge(ChangeApiUrl.ThrownExceptions).Subscribe(ex => this.Log().Warn(ex, ex.Message));
+            _baseApiService?.GetApiBaseUrlAsync().ToObservable().Subscribe(WarnForUrl, ex => UrlWarning = ex.Message);
+        }
+
+        private void WarnForUrl(string url)
+        {
+            UrlWarning = Uri.TryCreate(url, UriKind.Absolute, out var uri) && uri.Scheme == Uri.UriSchemeHttps ? null : $"Not a secure server address: {url}";
+        }
     }
 }

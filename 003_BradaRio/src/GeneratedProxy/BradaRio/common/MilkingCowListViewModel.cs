@@ -3,31 +3,23 @@ using System.Reactive.Subjects;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Akavache;
-using Xamarin.IconFont;
-using Xamarin.IconFont.MaterialIcons;
-using Rg.Plugins.Popup.Services;
-using Mapster;
 using Splat;
-using BradaRio.Core;
 using BradaRio;
 using BradaRio.Models;
 using BradaRio.Views;
-using BradaRio.Common;
-using BradaRio.Core.Deployment;
-using BradaRio.Core.Mapping;
-using BradaRio.Core.Models;
-using BradaRio.Infrastructure.Shared.Interface;
-using BradaRio.Infrastructure.Shared.Service.Interface;
-using BradaRio.Resources;
 using BradaRio.Translations;
 using BradaRio.Utilities;
-using BradaRio.Utilities.Ui;
 
 
 namespace BradaRio.ViewModels
 {
     public class MilkingCowListViewModel : BaseAnimalListViewModel
     {
+        public MilkingCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+            : base(parentViewModel, a => a.IsCow && !a.IsDry)
+        {
+        }
+
         AnimalListFieldType firstField;
         AnimalListFieldType secondField;
         AnimalListFieldType thirdField;

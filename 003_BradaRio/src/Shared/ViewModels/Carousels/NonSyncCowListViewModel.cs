@@ -15,6 +15,11 @@ namespace BradaRio.ViewModels
     /// </summary>
     public class NonSyncCowListViewModel : BaseGenericAnimalListViewModel
     {
+    	public NonSyncCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+    		: base(parentViewModel, a => a.IsBeingSynced == false)
+    	{
+    	}
+
 
         private string _title;
         [ReactiveAttribute]

@@ -16,6 +16,11 @@ namespace BradaRio.ViewModels
 	/// </summary>
 	public class NotLinkedCowListViewModel : BaseAnimalListViewModel
 	{
+		public NotLinkedCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+			: base(parentViewModel, a => string.IsNullOrEmpty(a.DeviceIdentifier))
+		{
+		}
+
 		private string _title;
 		[ReactiveAttribute]
 		public override string Title

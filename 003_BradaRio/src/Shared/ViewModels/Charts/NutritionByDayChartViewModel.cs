@@ -1,5 +1,4 @@
 using BradaRio.ChartModels;
-using BradaRio.Config;
 using BradaRio.Models;
 using BradaRio.Services;
 using Polly;
@@ -11,6 +10,7 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
+using Splat;
 using Xamarin.Forms;
 
 namespace BradaRio.ViewModels
@@ -41,15 +41,39 @@ namespace BradaRio.ViewModels
 		public ReactiveCommand<Unit, NutritionPageModel> FetchChart { get; private set; }
 		public ReactiveCommand<Unit, NutritionPageModel> LoadChart { get; private set; }
 
-		System.Windows.Input.ICommand IChartViewModel.FetchChart { get; }
-		BaseChartModel IChartViewModel.ChartModel { get; }
+		System.Windows.Input.ICommand IChartViewModel.FetchChart => FetchChart;
+		BaseChartModel IChartViewModel.ChartModel => ChartModel;
 
 		private string CacheKey
 		{
 			get;
 		}
 		#endregion
+
+		[ReactiveAttribute]
+		public bool IsBusy { get; set; }
+
+		public GroupModel SelectedItem { get; set; }
+
+		public string InitialGroupId { get; set; }
+
+		public NutritionByDayChartViewModel(GroupModel group) : base(TimeSpan.FromDays(14))
+		{
+			Title = group?.Name;
+			SelectedItem = group;
+			InitialGroupId = group?.Id.ToString();
+			FetchChart = ReactiveCommand.CreateFromObservable(() =>
+			{
+				OnFetchChartCommand();
+				return this.WhenAnyValue(x => x.IsBusy).Where(busy => !busy).Take(1).Select(_ => Nutrition);
+			});
+			LoadChart = ReactiveCommand.CreateFromObservable(() => FetchChart.Execute());
+		}
 		
+		public IObservable<NutritionPageModel> GetGroupNutritionChartsData() => FetchChart.Execute();
+
+		public void GetChartDataByDay(NutritionPageModel nutritionPage) => OnLoadChartCommand(nutritionPage);
+
 		#region Actions
 
 		private void OnFetchChartCommand()
@@ -65,7 +89,8 @@ namespace BradaRio.ViewModels
 						retryAttempt => TimeSpan.FromMilliseconds(500))
 						.ExecuteAndCaptureAsync(async () =>
 						{
-							var data = await IBradaRioServiceAsync.GetNutritionAsync(SelectedItem.GroupId);
+							var data = await (await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance())
+								.GetNutritionByDay(SelectedItem.GroupId, DateTime.Today.AddDays(-14).ToString("yyyy-MM-dd"), DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
 							return data;
 
 						});
@@ -96,6 +121,8 @@ namespace BradaRio.ViewModels
 		private void OnLoadChartCommand(NutritionPageModel model)
 		{
 			Nutrition = model;
+			ChartModel.Clear();
+			ChartModel.SetNutritionData(model.Overview);
 		}
 
 		private void OnLoadChartCommandError(Exception exception)
@@ -106,13 +133,13 @@ namespace BradaRio.ViewModels
 
         private void OnGroupSelectedUpdate(NutritionPageModel x)
         {
-            FetchChart.Execute().Subscribe();
+            FetchChart.Execute().Subscribe(_ => { }, _ => { });
         }
 
         private void OnGroupInitialized(NutritionPageModel x)
         {
             SelectedItem = x.Groups.Groups.FirstOrDefault(e => e.GroupId == Convert.ToInt32(InitialGroupId));
-            FetchChart.Execute().Subscribe();
+            FetchChart.Execute().Subscribe(_ => { }, _ => { });
         }
         #endregion
     }

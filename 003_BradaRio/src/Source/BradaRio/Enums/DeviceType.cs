@@ -12,6 +12,9 @@ namespace BradaRio.Enums
 		[Description("Coordinator")]
 		Coordinator,
 		[Description("PC")]
-		PC
+		PC,
+		Emitter,
+		SmartReceiver,
+		Ruminact
 	}
 }

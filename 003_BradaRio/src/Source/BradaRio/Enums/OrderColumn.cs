@@ -29,7 +29,9 @@ namespace BradaRio.Enums
 		[LocalizedDescription(typeof(BradaRio.Translations.Translations), "Label_PregnancyDate")]
 		PregnancyDate = 0x09,
 		[LocalizedDescription(typeof(BradaRio.Translations.Translations), "Label_LastInseminationDate")]
-		InseminationDate = 0x0A
+		InseminationDate = 0x0A,
+		[LocalizedDescription(typeof(BradaRio.Translations.Translations), "Intensity")]
+		Intensity = 0x0B
 	}
 
 }

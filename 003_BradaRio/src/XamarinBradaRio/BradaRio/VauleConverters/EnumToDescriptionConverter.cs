@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.Reflection;
-using BradaRio.Localization;
+using System.ComponentModel;
 using Xamarin.Forms;
 
 namespace BradaRio.ValueConverters
@@ -31,12 +31,12 @@ namespace BradaRio.ValueConverters
                 return input.ToString();
             }
 
-            var attributes = member[0].GetCustomAttribute<TranslationAttribute>(false);
+            var attributes = member[0].GetCustomAttribute<DescriptionAttribute>(false);
             if (attributes == null)
             {
                 return input.ToString();
             }
-            return LanguageInitalizer.Language.GetTranslation(attributes.Key);
+            return attributes.Description;
         }
     }
 }

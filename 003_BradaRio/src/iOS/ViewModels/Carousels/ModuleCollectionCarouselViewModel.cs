@@ -1,8 +1,6 @@
 using BradaRio.Enums;
-using BradaRio.Managers;
 using BradaRio.Models;
 using BradaRio.Services;
-using BradaRio.Services.Interfaces;
 using Plugin.Connectivity.Abstractions;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
@@ -103,7 +101,7 @@ namespace BradaRio.ViewModels
 
 			var canExecute = this.WhenAnyValue(
 				x => x.OrderProperty,
-				selector: orderProperty => orderProperty != null);
+				selector: orderProperty => Enum.IsDefined(typeof(OrderColumn), orderProperty));
 
 			#endregion
 
@@ -137,15 +135,15 @@ namespace BradaRio.ViewModels
 			{
 				if (OrderProperty == OrderColumn.Intensity)
 				{
-					AllAnimalsReactiveList
+					ApplyOrder(AllAnimalsReactiveList
 						.OrderByDescending(x => x.Intensity)
-						.ToList();
+						.ToList());
 				}
 				else
 				{
-					AllAnimalsReactiveList
+					ApplyOrder(AllAnimalsReactiveList
 						.OrderBy(x => x.Internal_Number)
-						.ToList();
+						.ToList());
 				}
 				AllAnimalsReactiveOrderedList = AllAnimalsReactiveList.CreateDerivedCollection(selector: x => x);
 			}
@@ -194,7 +192,7 @@ namespace BradaRio.ViewModels
 				ReloadAllAnimalsFromDatabaseCommand.Execute().Subscribe();
 
 
-				if (_alertsSyncService is null)
+				if (_alertsSyncService is not null)
 				{
 					Log.Debug("ModuleCollectionCarousel is using it's own data_sync instance. Initiating...");
 					_alertsSyncService.InitializeAlerts();

@@ -5,11 +5,8 @@ using BradaRio.Models;
 using BradaRio.Services;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
-using MoreLinq;
 using BradaRio.Enums;
 using System.Runtime.CompilerServices;
-using AkavacheRx = Akavache.RxApp;
-using BradaRio.Repositories;
 using PCLDebug = System.Diagnostics.Debug;
 
 namespace BradaRio.Services

@@ -1,5 +1,3 @@
-using BradaRio.Data;
-using BradaRio.FindMyCow.Resources;
 using ReactiveUI;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
@@ -7,9 +5,6 @@ using Xamarin.Forms;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
 using BradaRio.Models;
-using KellermanSoftware.CompareNetObjects;
-using BradaRio.FindMyCow.Models;
-using BradaRio.Repositories;
 using Newtonsoft.Json;
 using System.Runtime.CompilerServices;
 
@@ -19,5 +14,6 @@ namespace BradaRio.Services
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		Task Trigger();
+		event System.EventHandler<WaitUntilTasksEventArgs> OnTriggered;
 	}
 }

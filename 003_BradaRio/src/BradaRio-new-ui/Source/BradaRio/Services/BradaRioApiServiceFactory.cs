@@ -6,14 +6,16 @@ using Polly;
 using ReactiveUI;
 using System.Reactive.Subjects;
 using Newtonsoft.Json;
-using BradaRio.Core.Data.Entities;
 using System.Runtime.CompilerServices;
 
 namespace BradaRio.Services
 {
-	public interface IBradaRioApiServiceFactory
+	public partial interface IBradaRioApiServiceFactory
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		Task<IIBradaRioService> GetInstance();
+		Task<IIBradaRioService> GetServiceAsync();
+		Task Reset();
+		Task SelectCompany(string companyId);
 	}
 }

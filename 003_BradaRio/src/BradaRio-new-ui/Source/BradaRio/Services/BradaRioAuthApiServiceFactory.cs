@@ -2,7 +2,6 @@ using BradaRio.Infrastructure;
 using Refit;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using AkavacheRx = Akavache.RxApp;
 using BradaRio.Models;
 using System.Runtime.CompilerServices;
 
@@ -19,5 +18,6 @@ namespace BradaRio.Services
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		Task<IBradaRioAuthApiService> GetInstance();
+		Task<AccessTokenModel> GetBradaRioAuthApiServiceAsync(string username, string password);
 	}
 }

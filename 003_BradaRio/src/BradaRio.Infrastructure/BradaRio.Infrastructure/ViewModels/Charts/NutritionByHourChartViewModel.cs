@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Reactive.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -34,15 +35,39 @@ namespace BradaRio.ViewModels
 
 		public ReactiveUI.ReactiveCommand<System.Reactive.Unit, NutritionPageModel> LoadChart { get; private set; }
 
-		string CacheKey => $"nutrition:{_authorizationService.ContactId}:{_chartRangeFormViewModel.StartOfPeriod}:{_activeGroupsViewModel.GroupIds[0]}";
+		string CacheKey => $"nutrition:{Group?.Id}:{DateTime.Today:yyyy-MM-dd}";
 
 		BaseChartModel IChartViewModel.ChartModel => ChartModel;
+
+		public NutritionByHourChartViewModel() : base(TimeSpan.FromDays(1))
+		{
+			FetchChart = ReactiveCommand.CreateFromTask(async () =>
+			{
+				var api = await ModuleLocator.ModuleLocator.Service;
+				return await api.GetNutritionByHour(Group.Id, RxPatterns.ApiDate(DateTime.Today), RxPatterns.ApiDate(DateTime.Today.AddDays(1)));
+			});
+			FetchChart.ThrownExceptions.Subscribe(HandleFetchChartExceptionFromCacheOrApi);
+			FetchChart.ObserveOn(RxApp.MainThreadScheduler).Subscribe(x => { Nutrition = x; HandleNewModel(); });
+			LoadChart = ReactiveCommand.CreateFromObservable(() => Akavache.BlobCache.LocalMachine.GetObject<NutritionPageModel>(CacheKey));
+			LoadChart.ThrownExceptions.Subscribe(HandleFetchChartException);
+			LoadChart.Subscribe(HandleInternetConnection);
+			this.WhenAnyValue(x => x.Nutrition).Subscribe(HandleNewModel);
+		}
+
+		public NutritionByHourChartViewModel(GroupModel group) : this()
+		{
+			Group = group;
+		}
+
+		public IObservable<NutritionPageModel> GetGroupNutritionChartsData() => FetchChart.Execute();
+
+		public void GetChartDataByHour(NutritionPageModel nutritionPage) => HandleNewModel(nutritionPage);
 
 		#region events
 
 		void ParseFormAndRefreshChart()
 		{
-			FetchChart.Execute(System.Reactive.Unit.Default);
+			FetchChart.Execute(System.Reactive.Unit.Default).Subscribe();
 		}
 
 		void HandleFetchChartException(Exception exception)
@@ -59,20 +84,20 @@ namespace BradaRio.ViewModels
 
 		void HandleNewModel()
 		{
-			ChartModel = new NutritionByHourChartModel(Nutrition);
-			Task.Run(() => _localStorageService.PutAsync(CacheKey, Nutrition));
+			ChartModel.SetNutritionData(Nutrition?.Overview ?? new System.Collections.Generic.List<GroupOverview>());
+			Akavache.BlobCache.LocalMachine.InsertObject(CacheKey, Nutrition);
 		}
 
 		void HandleNewModel(NutritionPageModel model)
 		{
-			ChartModel = new NutritionByHourChartModel(model == null ? Nutrition : model);
+			ChartModel.SetNutritionData((model == null ? Nutrition : model)?.Overview ?? new System.Collections.Generic.List<GroupOverview>());
 		}
 
 		void HandleFetchChartExceptionFromCacheOrApi(Exception exception)
 		{
 			if (exception is WebException webException && webException.Status == WebExceptionStatus.ConnectFailure)
 			{
-				LoadChart.Execute(System.Reactive.Unit.Default);
+				LoadChart.Execute(System.Reactive.Unit.Default).Subscribe();
 			}
 			else
 			{
@@ -86,7 +111,7 @@ namespace BradaRio.ViewModels
 
 			Task.Run(() =>
 			{
-				x.LastSynchronisation = $"({_translateExtension.Resolve(TranslationKeys.Offline)} : {x.LastSynchronisation})";
+				x.LastSynchronisation = $"({TranslationKeys.Offline} : {x.LastSynchronisation})";
 				Nutrition = x;
 			});
 		}
@@ -95,7 +120,7 @@ namespace BradaRio.ViewModels
 		{
 			Task.Run(() =>
 			{
-				x.LastSynchronisation = $"({_translateExtension.Resolve(TranslationKeys.Catching)} : {x.LastSynchronisation})";
+				x.LastSynchronisation = $"({TranslationKeys.Catching} : {x.LastSynchronisation})";
 				Nutrition = x;
 			});
 		}

@@ -18,6 +18,14 @@ using Splat;
 		[ReactiveAttribute]
 		public override string Icon { get; set; }
 
+		readonly IAuthorizationService _authorizationService = Locator.Current.GetService<IAuthorizationService>();
+		readonly DynamicFilteringViewModel _dynamicFilteringViewModel = new DynamicFilteringViewModel();
+		readonly ActiveGroupsViewModel _activeGroupsViewModel = new ActiveGroupsViewModel();
+
+		public OpenCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel) : base(parentViewModel)
+		{
+		}
+
 		void ParseForm(int unit)
 		{
 			double openCowsMinDil;
@@ -43,7 +51,7 @@ using Splat;
 			filtering += "{\"column\":{\"name\":\"OpenCows\",\"type\":\"Boolean\"},\"operator\":\"Equally\",\"value\":1},";
 			filtering += "{ \"column\":{ \"name\":\"Dil\",\"type\":\"Decimal\"},";
 			filtering += $"\"operator\":\"Between\",\"value\":{openCowsMinDil.ToString().Replace(',', '.')}}}";
-			filtering += $"{{\"name\":\"Test\", \"prefix\":\"{openCowsMaxDil.ToString().Replace(',', '.')}\"}}";
+			filtering += $",{{\"name\":\"Test\", \"prefix\":\"{openCowsMaxDil.ToString().Replace(',', '.')}\"}}";
 			filtering += "]";
 
 			var parsedObject = JsonConvert.DeserializeObject(_dynamicFilteringViewModel.JsonCamelCaseContractResolver + _dynamicFilteringViewModel.ParsedJsonFormFilters.Replace("\"filtering\"", filtering).Replace("\"sorting\"", sorting) + _dynamicFilteringViewModel.ParsedJsonFormGroup);

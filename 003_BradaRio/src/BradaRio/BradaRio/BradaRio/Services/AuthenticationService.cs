@@ -28,6 +28,9 @@ namespace BradaRio.Services
         private const string CacheKeySelectedCompany = "SelectedCompany";
         private const string CacheKeyAccessToken = "AccessToken";
 
+        private readonly System.Threading.SemaphoreSlim _tokenLock = new System.Threading.SemaphoreSlim(1, 1);
+        private AccessTokenModel _accessToken;
+
         #region Public properties
 
         public Task<bool> IsLoadedTask => _isLoadedTcs.Task;
@@ -142,9 +145,11 @@ namespace BradaRio.Services
             try
             {
                 var accessToken = await _authApiServiceFactory.GetBradaRioAuthApiServiceAsync(username, password).ConfigureAwait(false);
+                accessToken.Expires = DateTimeOffset.UtcNow.AddSeconds(accessToken.ExpiresIn);
+                _accessToken = accessToken;
                 var accessTokenAsJson = JsonConvert.SerializeObject(accessToken);
                 var protectedValue = CompanyModel.Default.ProtectedCache.EncryptString(accessTokenAsJson);
-                BlobCache.Secure.InsertObject(CacheKeyAccessToken, protectedValue);
+                BlobCache.Secure.InsertObject(CacheKeyAccessToken, protectedValue, accessToken.Expires);
             }
             catch (Exception ex)
             {
@@ -181,6 +186,8 @@ namespace BradaRio.Services
 
             CurrentUsername = null;
             CurrentPassword = null;
+            _accessToken = null;
+            BlobCache.Secure.Invalidate(CacheKeyAccessToken);
 
             // Clear security cache
             var iqSecuritiesSqlStatement = "DELETE FROM 'iqSecurity'";
@@ -252,6 +259,66 @@ namespace BradaRio.Services
             await SelectCompanyAsync(null, force).ConfigureAwait(false);
 
             OnDeselectedCompany?.Invoke(this, EventArgs.Empty);
+        }
+
+        public Task Login(string username, string password) => LoginAsync(username, password, true);
+
+        public Task Logout(bool force = false) => LogoutAsync(force);
+
+        public Task SelectCompany(CompanyModel company) => SelectCompanyAsync(company);
+
+        public Task DeselectCompany(bool force = false) => DeselectCompanyAsync(force);
+
+        public async Task<bool> IsAuthenticated() => await IsLoadedTask.ConfigureAwait(false) && IsLoggedIn;
+
+        public async Task<AuthenticationHolder> GetAuthenticationHolderAsync()
+        {
+            var isAuthenticated = await IsAuthenticated().ConfigureAwait(false);
+            return new AuthenticationHolder(isAuthenticated, CurrentCompany?.Identifier, isAuthenticated && IsCompanySelected);
+        }
+
+        // Refreshes the session: a new token when the kept one has expired.
+        public Task SynchronizeAsync() => GetValidAccessToken();
+
+        public async Task<string> GetValidAccessToken()
+        {
+            await _tokenLock.WaitAsync().ConfigureAwait(false);
+            try
+            {
+                if (_accessToken == null)
+                {
+                    try
+                    {
+                        var protectedValue = await BlobCache.Secure.GetObject<string>(CacheKeyAccessToken);
+                        _accessToken = JsonConvert.DeserializeObject<AccessTokenModel>(CompanyModel.Default.ProtectedCache.DecryptString(protectedValue));
+                    }
+                    catch (Exception ex) when (ex is KeyNotFoundException || ex is AuthenticationException)
+                    {
+                        this.Log().Warn("No kept access token.");
+                    }
+                }
+
+                if (_accessToken == null || _accessToken.Expires <= DateTimeOffset.UtcNow.AddMinutes(1))
+                {
+                    await IsLoadedTask.ConfigureAwait(false);
+                    if (IsLoggedIn == false)
+                    {
+                        throw new AuthenticationException(Text.UnableToAuthenticate);
+                    }
+
+                    var error = await LoginAsync(CurrentUsername, CurrentPassword).ConfigureAwait(false);
+                    if (error != null)
+                    {
+                        throw new AuthenticationException(error);
+                    }
+                }
+
+                return _accessToken.AccessToken;
+            }
+            finally
+            {
+                _tokenLock.Release();
+            }
         }
 
         #endregion

@@ -1,13 +1,10 @@
 using Akavache;
 using BradaRio.Core;
 using BradaRio.Core.Interfaces;
-using BradaRio.Infrastructures;
 using BradaRio.Migration.SQLite.Production;
-using BradaRio.Migration.SQLite.Production.Extensions;
 using BradaRio.Models;
 using BradaRio.Resources.Languages;
 using BradaRio.Translations;
-using FFImageLoading.Extensions;
 using Plugin.Connectivity;
 using Plugin.Connectivity.Abstractions;
 using ReactiveUI;
@@ -34,6 +31,19 @@ namespace BradaRio.Services
         public BackgroundSyncService()
         {
             SetupDetectReconnectingInternet();
+        }
+
+        #endregion
+
+        #region Public methods
+
+        public async Task Trigger()
+        {
+            var tasks = OnTriggered?.InvokeUntilExceptionAsync(this, WaitUntilTasksEventArgs.Empty);
+            if (tasks != null)
+            {
+                await Task.WhenAll(tasks).ConfigureAwait(false);
+            }
         }
 
         #endregion

@@ -1,5 +1,4 @@
 using BradaRio.Migration.SQLite.Production;
-using BradaRio.Core.Extensions;
 using Splat;
 using System;
 using System.Collections.Generic;
@@ -174,7 +173,7 @@ WHERE Finished = 0;");
                 }
                 catch (Exception ex)
                 {
-                    LogHost.Default.WarnException(Text.ErrorDuringPerfAnlyUpdatInfo, ex);
+                    LogHost.Default.Warn(ex, Text.ErrorDuringPerfAnlyUpdatInfo);
                 }
                 finally
                 {

@@ -1,16 +1,19 @@
 using BradaRio.Models;
-using BradaRio.Resources;
 using BradaRio.Utilities;
 using BradaRio.Views;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Splat;
-using POCOs = BradaRio.POCOs;
 
 namespace BradaRio.ViewModels
 {
     public class OpenYoungCowListViewModel : BaseAnimalListViewModel
     {
+        public OpenYoungCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+            : base(parentViewModel, a => !a.IsCow && !a.Pregnant)
+        {
+        }
+
         [Reactive] public override string Title { get; set; }
 
         [Reactive] public override string Icon { get; set; }

@@ -9,13 +9,13 @@ namespace BradaRio.Views
 {
     public partial class GroupNutritionListPage : ContentPage
     {
-        public GroupNutritionListViewModel ViewModel { get; set; }
+        public GroupNutritionListViewModel ViewModel { get => BindingContext as GroupNutritionListViewModel; set => BindingContext = value; }
 
         public GroupNutritionListPage()
         {
             InitializeComponent();
 
-            BindingContext = ViewModel;
+            ViewModel = ViewModel ?? new GroupNutritionListViewModel();
 
             GroupNutritionList.ItemTapped += GroupNutritionList_ItemTapped;
         }

@@ -3,9 +3,8 @@ using System.Collections.Specialized;
 using System.Diagnostics;
 using System.Reactive;
 using System.Reactive.Linq;
-using BradaRio.Infrastructure.Core.Services.RestApi;
-using BradaRio.Infrastructure.Shared.Services.Core;
 using BradaRio.ViewModels;
+using DynamicData.Binding;
 using ReactiveUI;
 using Splat;
 using Xamarin.Forms.Xaml;
@@ -21,7 +20,7 @@ namespace BradaRio.Views
 
         public ReactiveCommand<Unit, Unit> AnimalGroupFilterCommand { set; get; }
 
-        public ReactiveCommand<AlertButton, Unit> NavigateToChartCommand { set; get; }
+        public ReactiveCommand<AlertButton, AlertButton> NavigateToChartCommand { set; get; }
        
         public AnimalSearchListPage(BaseAnimalListViewModel viewModel)
         {
@@ -48,7 +47,7 @@ namespace BradaRio.Views
             NavigateToChartCommand = ViewModel.InitialiseAndExeuteNavigateToChartCommand();
 
             NavigateToChartCommand
-                .Select(b => Nav.NavigateTo<BaseBehaviourAroundEventChartPage, BaseBehaviourAroundEventChartPageViewModel>(new { eventName = b.Type.ToString(), title = b.Text, icon=b.Image }))
+                .Select(b => Nav.NavigateTo<BaseBehaviourAroundEventChartPage, BehaviourAroundEventViewModel>(new { eventName = b.CurrentAlertType.ToString(), title = b.CurrentAlertType.ToString(), icon = "chart" }))
                 .Switch()
                 .Subscribe(_ => { Trace.WriteLine("This is a breakpoint"); });
             NavigateToChartCommand

@@ -1,4 +1,3 @@
-using BradaRio.SemanticUi.Xam.Grids.Enums;
 using ReactiveUI;
 using Xamarin.Forms;
 
@@ -8,6 +7,7 @@ namespace BradaRio.Views
     {
         public BaseBehaviourAroundEventChartPage(string eventName, string title, string icon = "chart")
         {
+            Title = title;
 
         }
     }

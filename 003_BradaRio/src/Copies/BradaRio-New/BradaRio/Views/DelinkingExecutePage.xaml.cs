@@ -29,8 +29,8 @@ namespace BradaRio.Views
         private void BtnAgree_OnClicked(object sender, EventArgs e)
         {
             var viewModel = (DelinkingExecuteViewModel) BindingContext;
-            var cmdDelink = viewModel.DelinkingExecuteCommand;
-            cmdDelink.Execute();
+            var cmdDelink = viewModel.DelinkCow;
+            cmdDelink.Execute().Subscribe();
         }
 
         private void BtnCancel_OnClicked(object sender, EventArgs e)

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using BradaRio.Helpers;
-using BradaRio.Models.Events;
 using BradaRio.Utilities;
 using BradaRio.ViewModels;
 using ReactiveUI;
@@ -14,6 +13,8 @@ namespace BradaRio.Views
     {
         public event EventHandler Disposed;
 
+        public Func<string> HighlightSelector => () => CowSearchEntry.Text;
+
         public DelinkingSelectCowPage(DelinkingSelectCowViewModel viewModel)
         {
             BindingContext = viewModel;
@@ -21,7 +22,7 @@ namespace BradaRio.Views
             CowSearchEntry.Focused += CowSearchEntry_Focused;
             HexKeyboard.TextChanged += HexKeyboard_OnTextChanged;
             CowList.ItemTapped += CowList_ItemTapped;
-            DelinkingSelectCowVmAnimalDetail. SelectedObservable.Subscribe(_ => Nav.Navigate<DelinkingExecutePageViewModel>());
+            DelinkingSelectCowVmAnimalDetail. SelectedObservable.Subscribe(_ => Nav.Navigate<DelinkingExecuteViewModel>());
         }
 
         #region Events

@@ -27,8 +27,8 @@ namespace BradaRio.Views
         private void BtnAgree_OnClicked(object sender, EventArgs e)
         {
             var viewModel = (LinkingExecuteViewModel) BindingContext;
-            var cmdDelink = viewModel.LinkingExecuteCommand;
-            cmdDelink.Execute();
+            var cmdDelink = viewModel.LinkCowToSensor;
+            cmdDelink.Execute().Subscribe();
         }
 
         private void BtnCancel_OnClicked(object sender, EventArgs e)

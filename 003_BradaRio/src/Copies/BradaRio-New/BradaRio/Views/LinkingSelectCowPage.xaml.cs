@@ -1,6 +1,6 @@
 using System;
+using System.Linq;
 using BradaRio.Helpers;
-using BradaRio.Models.Events;
 using BradaRio.Utilities;
 using BradaRio.ViewModels;
 using ReactiveUI;
@@ -18,7 +18,7 @@ namespace BradaRio.Views
             BindingContext = viewModel;
             InitializeComponent();
 
-            LinkingSelectCowVmAnimalDetail.SelectedObservable.Subscribe(_ => Nav.Navigate<LinkingExecutePageViewModel>());
+            LinkingSelectCowVmAnimalDetail.SelectedObservable.Subscribe(_ => Nav.Navigate<LinkingExecuteViewModel>());
 
             CowSearchBar_Hex.TextChanged += CowSearchBar_OnTextChanged;
             CowList.ItemTapped += CowList_ItemTapped;
@@ -26,7 +26,8 @@ namespace BradaRio.Views
 
         private void CowSearchBar_OnTextChanged(object sender, TextChangedEventArgs e)
         {
-            CowList.ScrollTo(e.NewTextValue, 0, ScrollToPosition.Center, true);
+            var match = CowList.ItemsSource?.Cast<object>().FirstOrDefault(x => x.ToString().Contains(e.NewTextValue ?? ""));
+            if (match != null) CowList.ScrollTo(match, ScrollToPosition.Center, true);
         }
 
         private void CowList_ItemTapped(object sender, ItemTappedEventArgs e)

@@ -2,6 +2,7 @@ namespace BradaRio.ViewModels
 {
     using System;
     using System.Reactive;
+    using System.Reactive.Linq;
     using System.Threading.Tasks;
     using System.Windows.Input;
 
@@ -45,13 +46,13 @@ namespace BradaRio.ViewModels
         #region Public properties
 
         [Reactive]
-        public string Title { protected get; set; }
+        public string Title { get; set; }
 
         [Reactive]
-        public string Icon { protected get; set; }
+        public string Icon { get; set; }
 
         [Reactive]
-        public AnimalModel Animal { protected get; set; }
+        public AnimalModel Animal { get; set; }
 
         [Reactive]
         public BehaviourPageModel Behaviour { get; private set; }
@@ -70,18 +71,22 @@ namespace BradaRio.ViewModels
 
         void SendFetchedEvent(BehaviourPageModel behaviour)
         {
+            UpdateChartModel(behaviour);
         }
 
         void SendLoadedEvent(BehaviourPageModel behaviour)
         {
+            UpdateChartModel(behaviour);
         }
 
         void HandleFetchChartException(Exception exception)
         {
+            Title = exception.Message;
         }
 
         void HandleLoadChartException(Exception exception)
         {
+            Title = exception.Message;
         }
 
         string CacheKey => string.Format(
@@ -93,9 +98,9 @@ namespace BradaRio.ViewModels
         {
             try
             {
-                var cache = Splat.Locator.Current.GetService<IBlobCache>();
-                var api = (await Splat.Locator.Current.GetService<IBradaRioApiServiceFactory>().Get()).Animals;
-                var model = await api.GetBehavior(CacheKey);
+                var cache = Splat.Locator.Current.GetService<IBlobCache>() ?? BlobCache.LocalMachine;
+                var api = await Splat.Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance();
+                var model = await api.GetAnimalBehaviour(Animal.Id, DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd"), DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
 
                 await cache.InvalidateObject<BehaviourPageModel>(CacheKey);
                 await cache.InsertObject(CacheKey, model, TimeSpan.FromSeconds(100));
@@ -112,7 +117,7 @@ namespace BradaRio.ViewModels
         {
             try
             {
-                var cache = Splat.Locator.Current.GetService<IBlobCache>();
+                var cache = Splat.Locator.Current.GetService<IBlobCache>() ?? BlobCache.LocalMachine;
                 var model = await cache.GetObject<BehaviourPageModel>(CacheKey);
                 
                 return model;
@@ -125,6 +130,11 @@ namespace BradaRio.ViewModels
 
         void UpdateChartModel(BehaviourPageModel model)
         {
+            Behaviour = model;
+            ChartModel = ChartModel ?? new BehaviourChartModel();
+            ChartModel.Clear();
+            ChartModel.SetData(model?.Behaviour ?? new System.Collections.Generic.List<BehaviourModel>());
+            this.RaisePropertyChanged(nameof(ChartModel));
         }
 
         #endregion

@@ -8,6 +8,11 @@ namespace BradaRio.ViewModels
 
     public class CloseUpCowListViewModel : BaseAnimalListViewModel
     {
+        public CloseUpCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
+            : base(parentViewModel, a => a.DaysToCalving >= 0 && a.DaysToCalving <= Services.Configurator.CloseUpDays)
+        {
+        }
+
         #region Fields
 
         private AnimalListFieldType firstField;
@@ -23,10 +28,10 @@ namespace BradaRio.ViewModels
         #region Bindable properties
 
         [Reactive]
-        public override string Title { protected get; set; }
+        public override string Title { get; set; }
 
         [Reactive]
-        public override string Icon { protected get; set; }
+        public override string Icon { get; set; }
 
         #endregion
 

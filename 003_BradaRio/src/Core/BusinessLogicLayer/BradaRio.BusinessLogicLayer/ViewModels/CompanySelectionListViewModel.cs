@@ -1,12 +1,13 @@
 namespace BradaRio.ViewModels
 {
     using System;
+    using System.Linq;
     using System.Reactive;
+    using System.Reactive.Linq;
     using System.Reactive.Threading.Tasks;
     using System.Threading.Tasks;
     using BradaRio.Translations;
     using Xamarin.Forms;
-    using BradaRio.Repositories;
     using BradaRio.Models;
     using ReactiveUI.Legacy;
     using ReactiveUI;
@@ -47,16 +48,15 @@ namespace BradaRio.ViewModels
             var authorisationService = Splat.Locator.Current.GetService<IAuthorizationService>();
             var api = Splat.Locator.Current.GetService<IBradaRioApiServiceFactory>();
 
-            Title = Splat.Locator.Current.GetService<IConfigurationService>().CompanyScreen.Title;
+            Title = (Splat.Locator.Current.GetService<IConfigurationService>() ?? new ConfigurationService()).CompanyScreen.Title;
 
             async Task<CompaniesListModel> FetchCompanies()
             {
                 IsLoading = true;
 
-                var sharedApi = (await Splat.Locator.Current.GetService<IBradaRioApiServiceFactory>().Get())
-                    .Shared;
+                var sharedApi = await Splat.Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance();
 
-                return await sharedApi.GetCompaniesWhereUserHasAccess();
+                return await sharedApi.GetCompanies();
             }
 
 
@@ -70,18 +70,15 @@ namespace BradaRio.ViewModels
                     IsLoading = true;
 
                     await authServ.Logout();
-                    await authorizationService.Logout();
 
                     var cache = Splat.Locator.Current.GetService<Akavache.IBlobCache>();
 
                     await cache.InvalidateAll();
 
-                    IsLoading = true;
+                    IsLoading = false;
                     IsEmptyList = true;
 
                     FilteredCompanies.Clear();
-
-                    await apiService.Reset();
                 }
                 catch (Exception ex)
                 {
@@ -94,7 +91,7 @@ namespace BradaRio.ViewModels
             {
                 try
                 {
-                    await api.SelectCompany(company.CompanyId);
+                    await authService.SelectCompany(company);
                 }
                 catch
                 {
@@ -112,9 +109,11 @@ namespace BradaRio.ViewModels
             Companies = new ReactiveList<CompanyModel>();
             FilteredCompanies = new ReactiveList<CompanyModel>();
 
+            this.WhenAnyValue(x => x.SearchCompanyQuery).Subscribe(_ => FilterCompanies());
+
             FetchCompanies()
                 .ToObservable()
-                .Subscribe(LoadCompanies);
+                .Subscribe(LoadCompanies, ex => LoadCompanies(null));
         }
 
         #endregion
@@ -151,6 +150,7 @@ namespace BradaRio.ViewModels
             {
                 Companies.Clear();
                 Companies.AddRange(companiesPage.Companies);
+                FilterCompanies();
 
                 IsEmptyList = false;
             }
@@ -158,6 +158,13 @@ namespace BradaRio.ViewModels
             {
                 IsEmptyList = true;
             }
+        }
+
+        void FilterCompanies()
+        {
+            var query = SearchCompanyQuery?.Trim();
+            FilteredCompanies.Clear();
+            FilteredCompanies.AddRange(Companies.Where(c => string.IsNullOrEmpty(query) || (c.Name ?? string.Empty).IndexOf(query, StringComparison.OrdinalIgnoreCase) >= 0));
         }
     }
 }

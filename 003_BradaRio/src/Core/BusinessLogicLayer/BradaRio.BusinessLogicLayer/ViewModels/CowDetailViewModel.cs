@@ -1,5 +1,6 @@
 namespace BradaRio.ViewModels
 {
+    using System;
     using System.Collections.Generic;
     using BradaRio.Extensions;
     using BradaRio.Services;
@@ -26,6 +27,18 @@ namespace BradaRio.ViewModels
         public CowDetailViewModel()
         {
             Interop.CowAdded += OnCowAdded;
+
+            this.WhenAnyValue(x => x.CowToShow).Subscribe(cow =>
+            {
+                Title = cow == null ? null : $"#{cow.AnimalNr}";
+                Details = cow == null ? new List<KeyValuePair<string, string>>() : new List<KeyValuePair<string, string>>
+                {
+                    new KeyValuePair<string, string>("Animal number", cow.AnimalNr?.ToString()),
+                    new KeyValuePair<string, string>("Registration", cow.Identifier),
+                    new KeyValuePair<string, string>("Location", cow.ActualLocation),
+                    new KeyValuePair<string, string>("Sensor", cow.DeviceIdentifier),
+                };
+            });
         }
 
         public CowDetailViewModel(AnimalModel CowToShow) : this()
@@ -53,6 +66,23 @@ namespace BradaRio.ViewModels
 
         void OnCowAdded(AnimalModel cow)
         {
+            if (CowToShow != null && cow?.Id == CowToShow.Id)
+            {
+                CowToShow = cow;
+            }
         }
+    }
+}
+
+namespace BradaRio.Services
+{
+    using BradaRio.Models;
+
+    // Tells open views that an animal was added or changed on this device.
+    public static class Interop
+    {
+        public static event System.Action<AnimalModel> CowAdded;
+
+        public static void RaiseCowAdded(AnimalModel cow) => CowAdded?.Invoke(cow);
     }
 }

@@ -4,11 +4,9 @@ namespace BradaRio.ViewModels
     using System.Collections.Generic;
     using System.Linq;
     using System.Reactive;
-    using BradaRio.Translations;
     using ReactiveUI;
     using ReactiveUI.Fody.Helpers;
     using ReactiveUI.Legacy;
-    using BradaRio.Repositories;
     using BradaRio.Models;
     using BradaRio.Services;
     using System.Reactive.Linq;
@@ -37,6 +35,14 @@ namespace BradaRio.ViewModels
 
             previousCowCommand = ReactiveCommand.Create(DecrementPosition);
             nextCowCommand = ReactiveCommand.Create(IncrementPosition);
+
+            this.WhenAnyValue(x => x.Position).Subscribe(_ => RaisePropChangeForAnimalField());
+        }
+
+        public CowDetailsCollectionViewModel(IReadOnlyList<AnimalModel> animals, IObservable<GroupModel> group) : this()
+        {
+            SetAnimals(animals, animals.FirstOrDefault());
+            group.Where(g => g?.Animals?.Count > 0).Subscribe(g => SetAnimals(g.Animals, CurrentAnimal));
         }
 
         #endregion
@@ -51,9 +57,9 @@ namespace BradaRio.ViewModels
         [Reactive]
         public string Icon { set; get; }
 
-        public string Title => List[Position].ActualLocation;
+        public string Title => CurrentAnimal?.ActualLocation;
 
-        public AnimalModel CurrentAnimal => List[Position];
+        public AnimalModel CurrentAnimal => Position >= 0 && Position < List.Count ? List[Position] : null;
 
         [Reactive]
         public bool HasFertility { set; get; }
@@ -69,6 +75,7 @@ namespace BradaRio.ViewModels
 
         public void SetAnimals(IReadOnlyList<AnimalModel> list, AnimalModel intialAnimal)
         {
+            this.list.Clear();
             this.list.AddRange(list);
             var startertab = 0;
             startertab  = Enumerable.Range(0, this.List.Count)
@@ -81,10 +88,18 @@ namespace BradaRio.ViewModels
         #region Commands and handlers
         void DecrementPosition()
         {
+            Position = Math.Max(0, Position - 1);
         }
 
         void IncrementPosition()
         {
+            Position = Math.Min(List.Count - 1, Position + 1);
+        }
+
+        public void RaisePropChangeForAnimalField()
+        {
+            this.RaisePropertyChanged(nameof(CurrentAnimal));
+            this.RaisePropertyChanged(nameof(Title));
         }
 
         #endregion

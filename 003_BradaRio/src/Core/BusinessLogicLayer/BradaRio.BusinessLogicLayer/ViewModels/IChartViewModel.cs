@@ -1,24 +1,11 @@
 namespace BradaRio.ViewModels
 {
-    using System.Reactive;
-    using System.Windows.Input;
-
-    using ReactiveUI;
-
-    using BradaRio.ChartModels;
-    using BradaRio.Models;
-
-    public interface IChartViewModel<TModel>
+    public partial interface IChartViewModel<T>
         : IChartViewModel
-        where TModel : IModel
     {
-        new ReactiveCommand<Unit, TModel> FetchChart { get; }
     }
 
-    public interface IChartViewModel
+    public partial interface IChartViewModel
     {
-        ICommand FetchChart { get; }
-
-        BaseChartModel ChartModel { get; }
     }
 }

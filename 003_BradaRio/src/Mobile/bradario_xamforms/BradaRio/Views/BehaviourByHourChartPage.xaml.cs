@@ -1,6 +1,6 @@
 using BradaRio.Models;
 using BradaRio.Services;
-using BradaRio.Themes;
+using Acr.UserDialogs;
 using Splat;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -33,8 +33,8 @@ namespace BradaRio.Views
 				Device.BeginInvokeOnMainThread(() =>
 				{
                     SpinnerControl.IsRunning = false;
-				    var dialogService = Locator.Current.GetService<IDialogService>();
-				    dialogService.Alert("Error", "Could not retrieve behaviour data");
+				    var dialogService = Locator.Current.GetService<IUserDialogs>() ?? UserDialogs.Instance;
+				    dialogService.Alert("Could not retrieve behaviour data", "Error");
 				});
             };
 

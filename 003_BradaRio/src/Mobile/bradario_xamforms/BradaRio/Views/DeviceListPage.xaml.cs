@@ -1,7 +1,6 @@
 using BradaRio.Models;
 using BradaRio.Services;
 using BradaRio.ViewModels;
-using FFImageLoading.Forms;
 using System;
 using System.Linq;
 using System.Reactive.Linq;

@@ -70,6 +70,7 @@ namespace BradaRio.Views
             if (item != null && item.Handler != null)
             {
                 item.Handler.Invoke();
+                MenuItems.SelectedItem = null;
                 UpdateMenuItems();
             }
         }
@@ -94,7 +95,6 @@ namespace BradaRio.Views
         private async void ToggleInputMenu()
         {
 
-            _viewModel.IsAboutViewActive = true;
             await _viewModel.InputCommand.Execute();
 
             UpdateMenuItems();
@@ -153,7 +153,6 @@ namespace BradaRio.Views
 
         private async void NavigateToBehavioursAroundEvent()
         {
-            _viewModel.IsSettingsViewActive = true;
             await _viewModel.BehaviourAroundEventCommand.Execute();
 
             UpdateMenuItems();

@@ -4,7 +4,7 @@ using Xamarin.Forms.Xaml;
 using ReactiveUI;
 
 using System.Runtime.CompilerServices;
-using BradaRio.Themes;
+using Acr.UserDialogs;
 using BradaRio.Services;
 using BradaRio.Models;
 using Splat;
@@ -38,8 +38,8 @@ namespace BradaRio.Views
 				Device.BeginInvokeOnMainThread(() =>
 				{
                     SpinnerControl.IsRunning = false;
-				    var dialogService = Locator.Current.GetService<IDialogService>();
-				    dialogService.Alert("Error", "Could not retrieve behaviour data");
+				    var dialogService = Locator.Current.GetService<IUserDialogs>() ?? UserDialogs.Instance;
+				    dialogService.Alert("Could not retrieve temperature data", "Error");
 				});
             };
 

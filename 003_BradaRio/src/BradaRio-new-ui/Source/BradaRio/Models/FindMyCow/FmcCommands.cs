@@ -4,13 +4,9 @@ using Akavache;
 using PCLDebug = System.Diagnostics.Debug;
 using System.Reactive.Linq;
 using BradaRio.Services;
-using PCL = BradaRio.FindMyCow.Models;
 using Newtonsoft.Json;
-using BradaRio.FindMyCow.Data.Entities;
 using BradaRio.Infrastructure;
 using BradaRio.Enums;
-using BradaRio.Core.Data;
-using BradaRio.Core.Data.Entities;
 using System.Runtime.CompilerServices;
 
 namespace BradaRio.Models

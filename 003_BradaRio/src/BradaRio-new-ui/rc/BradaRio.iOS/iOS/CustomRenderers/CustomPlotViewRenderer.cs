@@ -11,6 +11,7 @@ namespace BradaRio.CustomRenderers
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void LayoutSubviews()
 		{
+			base.LayoutSubviews();
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public CustomPlotViewRenderer()

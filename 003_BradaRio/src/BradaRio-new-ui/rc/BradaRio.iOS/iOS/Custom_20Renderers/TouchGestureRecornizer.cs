@@ -13,6 +13,7 @@ namespace BradaRio.iOS.Custom_Renderers
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public TouchGestureRecornizer(UIView parent)
 		{
+			_parent = parent;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override void TouchesBegan(NSSet touches, UIEvent evt)

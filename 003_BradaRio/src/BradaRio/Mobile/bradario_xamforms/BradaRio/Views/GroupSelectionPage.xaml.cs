@@ -29,7 +29,7 @@ namespace BradaRio.Views
 
         private async void ConfirmGroupSelection( object sender, EventArgs e )
         {
-            var farm = ( POCOs.FarmModel)BindingContext;
+            var farm = BindingContext as POCOs.FarmModel;
 
             AppContext.CurrentFarm = farm;
 
@@ -51,13 +51,13 @@ namespace BradaRio.Views
                     {
                         AppContext.CurrentGroup = farm.Groups.IfThen( groups => groups.Count == 0, __ => null, groups => groups[ 0 ] );
                     }
+
+                    GroupSelectionMade.OnNext( true );
                 });
             } );
 
             if( Device.RuntimePlatform == Device.iOS )
                 NavigationPage.SetBackButtonTitle( this, null );
-
-            GroupSelectionMade.OnNext( true );
 
             await Navigation.PopModalAsync();
             if( Navigation.NavigationStack.Count == 0 )

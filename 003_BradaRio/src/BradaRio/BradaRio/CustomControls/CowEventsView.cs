@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using System.Reactive.Linq;
+using BradaRio.Enums;
+using BradaRio.ViewModels;
+using Xamarin.Forms;
+
+namespace BradaRio.CustomControls
+{
+    // Shows the events of one cow; IsAvailable tells whether its view model could load them.
+    public class CowEventsView : ContentView
+    {
+        public static readonly BindableProperty CowEventsListViewModelProperty =
+            BindableProperty.Create(nameof(CowEventsListViewModel), typeof(CowEventsViewModel), typeof(CowEventsView));
+
+        public CowEventsViewModel CowEventsListViewModel
+        {
+            get => (CowEventsViewModel) GetValue(CowEventsListViewModelProperty);
+            set => SetValue(CowEventsListViewModelProperty, value);
+        }
+
+        public List<CowEvent> SelectedEvents { get; } = new List<CowEvent>();
+
+        public IObservable<bool> IsAvailable()
+        {
+            return Observable.FromEventPattern<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs>(h => PropertyChanged += h, h => PropertyChanged -= h)
+                .Select(_ => CowEventsListViewModel).StartWith(CowEventsListViewModel)
+                .Where(vm => vm?.RefreshEvents != null).Take(1)
+                .SelectMany(vm => vm.RefreshEvents.Select(_ => true).Merge(vm.RefreshEvents.ThrownExceptions.Select(_ => false)).Take(1));
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Threading.Tasks;
+
+namespace BradaRio.Core.Interfaces
+{
+    public interface IApiBaseUrlService
+    {
+        event EventHandler OnBaseApiUrlchanged;
+
+        Task<string> GetApiBaseUrlAsync();
+
+        Task<string> GetBaseApiUrlAsync();
+
+        Task SetApiBaseUrlAsync(string url);
+    }
+}

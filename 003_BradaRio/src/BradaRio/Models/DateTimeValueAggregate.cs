@@ -1,0 +1,10 @@
+namespace BradaRio.Models
+{
+    public enum DateTimeValueAggregate
+    {
+        Average,
+        Max,
+        Min,
+        Sum
+    }
+}

@@ -1,0 +1,14 @@
+using System.Resources;
+
+namespace BradaRio.Translations
+{
+    // Strongly typed access to AppResources.resx (English).
+    public static class AppResources
+    {
+        public static ResourceManager ResourceManager { get; } = new ResourceManager(typeof(AppResources).FullName, typeof(AppResources).Assembly);
+
+        public static string mnenu_entry_cml => ResourceManager.GetString(nameof(mnenu_entry_cml));
+        public static string menu_entry_devices => ResourceManager.GetString(nameof(menu_entry_devices));
+        public static string fresh_cows_list_title => ResourceManager.GetString(nameof(fresh_cows_list_title));
+    }
+}

@@ -1,0 +1,7 @@
+namespace BradaRio.Services
+{
+    public interface IPlatformUtilites
+    {
+        void OpenBrowser(string url);
+    }
+}

@@ -1,0 +1,6 @@
+namespace BradaRio.Helpers;
+
+public static class MessengerKeys
+{
+    public const string PleaseLogin = nameof(PleaseLogin);
+}
