@@ -9,6 +9,8 @@ builder.WebHost.UseUrls($"http://127.0.0.1:{builder.Configuration["port"] ?? "50
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
 var app = builder.Build();
 var farm = new Farm(builder.Configuration["data"] ?? "farm.json");
+if (int.TryParse(builder.Configuration["parent"], out var parent)) // a test host that starts it: stop with it
+    _ = Task.Run(async () => { try { using var p = System.Diagnostics.Process.GetProcessById(parent); await p.WaitForExitAsync(); } catch (ArgumentException) { } Environment.Exit(0); });
 
 app.MapPost("/token", (Func<HttpContext, Task<IResult>>)farm.Token);
 void Api(string verb, string pattern, Func<Req, JToken> f) => app.MapMethods(pattern, new[] { verb }, (Func<HttpContext, Task<IResult>>)(c => farm.Handle(c, f)));
@@ -161,8 +163,15 @@ class Farm
         return Obj(("total", list.Count), ("page", page), ("pageSize", size), (name, new JArray(list.Skip(page * size).Take(size))));
     }
 
-    static bool Match(Req r, params JToken[] fields) =>
-        string.IsNullOrEmpty(r.Q("filter")) || fields.Any(x => x?.ToString().Contains(r.Q("filter"), StringComparison.OrdinalIgnoreCase) == true);
+    // A trailing * asks for fields starting with the rest; otherwise a field must contain the filter.
+    static bool Match(Req r, params JToken[] fields)
+    {
+        var f = r.Q("filter");
+        if (string.IsNullOrEmpty(f)) return true;
+        var prefix = f.EndsWith('*');
+        f = f.TrimEnd('*');
+        return fields.Any(x => x?.ToString() is string v && (prefix ? v.StartsWith(f, StringComparison.OrdinalIgnoreCase) : v.Contains(f, StringComparison.OrdinalIgnoreCase)));
+    }
 
     public JToken Companies(Req r)
     {
@@ -206,7 +215,7 @@ class Farm
         o["deviceIdentifier"] = a["macAddress"];
         o["isLinked"] = !string.IsNullOrEmpty((string)a["macAddress"]);
         o["actualLocation"] = GroupOf(r, a["groupId"])?["name"];
-        o["companyId"] = r.Cid;
+        o["companyId"] = r.A("companies").IndexOf(r.Company) + 1; // the app reads a number: the company's position
         o["organization"] = Obj(("name", r.Company["name"]));
         o["heatLevel"] = alert?["heatLevel"] ?? "Normal";
         o["healthLevel"] = alert?["healthLevel"] ?? "Normal";
@@ -326,9 +335,10 @@ class Farm
         return o;
     }
 
+    // A cow's behaviour as percent of each row's minutes (the app stacks it on a 0-100 % axis).
     public JToken Behaviour(Req r, bool perDay)
     {
-        var rows = BehaviourRows(r, AnimalId(r), perDay).Where(x => r.In(Iso(x.Time))).OrderBy(x => x.Time).Select(x => BehaviourDto("time", Iso(x.Time), x.V, false)).ToList();
+        var rows = BehaviourRows(r, AnimalId(r), perDay).Where(x => r.In(Iso(x.Time))).OrderBy(x => x.Time).Select(x => BehaviourDto("time", Iso(x.Time), x.V.Select(v => v * 100 / Math.Max(x.V.Sum(), 1)).ToArray(), false)).ToList();
         return Obj(("total", rows.Count), ("behaviour", new JArray(rows)));
     }
 

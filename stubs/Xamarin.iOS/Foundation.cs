@@ -16,16 +16,28 @@ namespace Foundation
     {
         static readonly BlockingCollection<Action> Queue = new BlockingCollection<Action>();
         static Thread _thread;
+        static CancellationTokenSource _stop;
 
         internal static bool IsMainThread => _thread == null || _thread == Thread.CurrentThread;
 
+        // A second Run (an app started again in the same process) first ends the running loop.
         internal static void Run(Action launch)
         {
+            var previous = _thread;
+            _stop?.Cancel();
+            previous?.Join();
+            var stop = _stop = new CancellationTokenSource();
             _thread = Thread.CurrentThread;
             launch();
-            foreach (var action in Queue.GetConsumingEnumerable())
+            try
             {
-                action();
+                foreach (var action in Queue.GetConsumingEnumerable(stop.Token))
+                {
+                    action();
+                }
+            }
+            catch (OperationCanceledException)
+            {
             }
         }
 
@@ -275,12 +287,22 @@ namespace Foundation
     {
         readonly string _path;
         readonly Dictionary<string, string> _values;
+        static NSUserDefaults _standard;
 
-        public static NSUserDefaults StandardUserDefaults { get; } = new NSUserDefaults();
-
-        NSUserDefaults()
+        public static NSUserDefaults StandardUserDefaults
         {
-            var folder = Environment.GetEnvironmentVariable("NSUSERDEFAULTS_DIR") ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), BundleFolder);
+            get
+            {
+                var folder = Environment.GetEnvironmentVariable("NSUSERDEFAULTS_DIR") ?? System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), BundleFolder);
+                return _standard?._folder == folder ? _standard : _standard = new NSUserDefaults(folder);
+            }
+        }
+
+        readonly string _folder;
+
+        NSUserDefaults(string folder)
+        {
+            _folder = folder;
             System.IO.Directory.CreateDirectory(folder);
             _path = System.IO.Path.Combine(folder, "NSUserDefaults.json");
             _values = System.IO.File.Exists(_path) ? System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string>>(System.IO.File.ReadAllText(_path)) : new Dictionary<string, string>();

@@ -95,31 +95,44 @@ namespace BradaRio.ViewModels
         }
     }
 
-    // Loads every animal page from the REST API; CallStatus tells whether the last call brought changes.
+    // Runs the sync (PeriodicWebserviceCall: the company's herd into the SQLite database) and reads the animals back from it;
+    // callers arriving while a load runs share it. CallStatus tells whether the last call brought changes.
     public class AnimalsWebserviceCall
     {
-        const int PageSize = 200;
+        readonly object _lock = new object();
+        Task<IList<AnimalModel>> _running;
+        PeriodicWebserviceCall _sync;
+        IAuthorizationService _syncAuthorization;
         string _lastIds;
 
         public PeriodicWebserviceCall.CallStatus CallStatus { get; private set; }
 
-        public async Task<IList<AnimalModel>> ExecuteAndLoadAnimalsAsync(IAuthorizationService authorization, string orderBy)
+        public Task<IList<AnimalModel>> ExecuteAndLoadAnimalsAsync(IAuthorizationService authorization, string orderBy)
         {
+            lock (_lock)
+            {
+                return _running != null && !_running.IsCompleted ? _running : _running = Task.Run(() => LoadAsync(authorization, orderBy));
+            }
+        }
+
+        async Task<IList<AnimalModel>> LoadAsync(IAuthorizationService authorization, string orderBy)
+        {
+            var remote = RxPatterns.IsConnected && authorization != null;
             try
             {
-                if (authorization != null) await authorization.IsLoadedTask.ConfigureAwait(false);
-                var api = await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance().ConfigureAwait(false);
-                var animals = new List<AnimalModel>();
-                for (var page = 0; ; page++)
+                if (remote && _syncAuthorization != authorization)
                 {
-                    var result = await api.GetAnimalPage(page, PageSize).ConfigureAwait(false);
-                    animals.AddRange(result?.Animals ?? new List<AnimalModel>());
-                    if (result?.Animals == null || result.Animals.Count < PageSize || animals.Count >= result.Total) break;
+                    _syncAuthorization = authorization;
+                    _sync = Locator.Current.GetService<PeriodicWebserviceCall>() ?? new PeriodicWebserviceCall(authorization, Locator.Current.GetService<IAuthenticationService>());
+                    _sync.IncrementalSyncCommand.ThrownExceptions.Subscribe(ex => LogHost.Default.Warn(ex, "Sync failed; the stored herd is shown"));
                 }
-                animals.ForEach(a => a.RecalculateIntensity());
+                remote = remote && await _sync.IncrementalSyncCommand.Execute().Catch(Observable.Return(false));
+                var animals = PeriodicWebserviceCall.LoadAnimals(await AppState.GetDatabase().ConfigureAwait(false));
                 var ordered = orderBy == "MotionIndex" ? animals.OrderByDescending(a => a.Intensity).ToList() : animals;
-                var ids = string.Join(",", ordered.Select(a => $"{a.IdAnimal}:{a.Intensity}:{a.DeviceIdentifier}"));
-                CallStatus = ids == _lastIds ? PeriodicWebserviceCall.CallStatus.RemoteSucceededWithoutChanges : PeriodicWebserviceCall.CallStatus.RemoteSucceededWithChanges;
+                var ids = string.Join(",", ordered.Select(a => $"{a.IdAnimal}:{a.Intensity}:{a.DeviceIdentifier}:{a.DaysInLactation}"));
+                CallStatus = ids == _lastIds
+                    ? remote ? PeriodicWebserviceCall.CallStatus.RemoteSucceededWithoutChanges : PeriodicWebserviceCall.CallStatus.None
+                    : remote ? PeriodicWebserviceCall.CallStatus.RemoteSucceededWithChanges : PeriodicWebserviceCall.CallStatus.LocalSucceededWithChanges;
                 _lastIds = ids;
                 return ordered;
             }

@@ -19,7 +19,7 @@ using TranslationExtension = BradaRio.Translations.TranslationExtension;
 
 namespace BradaRio.ViewModels
 {
-    public abstract class BaseAnimalListViewModel : ReactiveObject
+    public abstract class BaseAnimalListViewModel : ReactiveObject, IDisposable
     {
         private bool _initiallyLoaded;
 
@@ -42,6 +42,8 @@ namespace BradaRio.ViewModels
         private ReactiveCommand<Unit, Unit> _forceReload;
 
         private bool _currentlyLoading;
+
+        private readonly System.Reactive.Disposables.CompositeDisposable _timers = new System.Reactive.Disposables.CompositeDisposable();
         #endregion
 
         public abstract string Title { get; set; }
@@ -78,6 +80,7 @@ namespace BradaRio.ViewModels
 
         public ReactiveCommand<Unit, Unit> SortByAnimalCommand { get; }
 
+        [Reactive]
         public OrderColumn OrderProperty { get; set; }
 
         public IList<AnimalModel> AllAnimalsReactiveList => _loadedAnimals;
@@ -150,19 +153,19 @@ namespace BradaRio.ViewModels
                 await webserviceCall.ExecuteAndLoadAnimalsAsync(authorizationService, "MotionIndex").ConfigureAwait(false)
             );
             
-            Observable.Interval(TimeSpan.FromMinutes(2.5)).InvokeCommand(loadAnimals);
+            _timers.Add(Observable.Interval(TimeSpan.FromMinutes(2.5)).Select(_ => Unit.Default).InvokeCommand(loadAnimals));
             
-            Observable.Timer(TimeSpan.FromMilliseconds(400))
+            _timers.Add(Observable.Timer(TimeSpan.FromMilliseconds(400))
                 .Subscribe(
-                    onNext: b => loadAnimals.Execute().Subscribe(), 
-                    onError: ex => Console.Write(ex.Message));
+                    onNext: b => loadAnimals.Execute().Subscribe(_ => { }, _ => { }), 
+                    onError: ex => Console.Write(ex.Message)));
             
-            Observable.Interval(TimeSpan.FromSeconds(30))
+            _timers.Add(Observable.Interval(TimeSpan.FromSeconds(30))
                 .Where(b =>
                     webserviceCall.CallStatus == CallStatus.RemoteSucceededWithChanges ||
                     webserviceCall.CallStatus == CallStatus.LocalSucceededWithChanges ||
                     webserviceCall.CallStatus == CallStatus.RemoteDataIncompleteSucceededWithChanges)
-                .InvokeCommand(loadAnimals);
+                .Select(_ => Unit.Default).InvokeCommand(loadAnimals));
             
             loadAnimals.IsExecuting.Subscribe(b =>
             {
@@ -182,6 +185,14 @@ namespace BradaRio.ViewModels
                 UpdateList();
             });
             this.WhenAnyValue(x => x.SearchTerm).Skip(1).Subscribe(_ => UpdateList());
+            parentViewModel.WhenAnyValue(x => x.OrderProperty).Subscribe(order =>
+            {
+                OrderProperty = order;
+                _orderer = order == OrderColumn.Intensity
+                    ? (x, y) => y.Intensity.CompareTo(x.Intensity)
+                    : (x, y) => Nullable.Compare(x.AnimalNr, y.AnimalNr);
+                UpdateList();
+            });
             UpdateList();
             
             ForceReload = ReactiveCommand.CreateFromTask(async () =>
@@ -190,11 +201,14 @@ namespace BradaRio.ViewModels
             });
 
             _animalSelectionCommand.ThrownExceptions.Subscribe(ex => this.Log().Error(ex));
+            ForceReload.ThrownExceptions.Subscribe(ex => this.Log().Error(ex));
             NavigateToBehaviourChart.ThrownExceptions.Subscribe(ex => this.Log().Error(ex));
             NavigateToActivityChart.ThrownExceptions.Subscribe(ex => this.Log().Error(ex));
         }
 
         #endregion
+
+        public void Dispose() => _timers.Dispose();
 
         public ReactiveCommand<Unit, Unit> InitialiseAndExecuteAnimalGroupFilterCommand(IObservable<string> groupNames)
         {
@@ -202,12 +216,14 @@ namespace BradaRio.ViewModels
             var command = ReactiveCommand.CreateFromTask(async () =>
             {
                 var groups = await (await ModuleLocator.ModuleLocator.Service).GetGroups();
-                var ids = groups.Where(g => string.IsNullOrEmpty(groupName) || (g.Name ?? "").IndexOf(groupName, StringComparison.OrdinalIgnoreCase) >= 0)
-                    .SelectMany(g => g.Animals ?? new List<AnimalModel>()).Select(a => a.IdAnimal).ToList();
+                var matching = groups.Where(g => string.IsNullOrEmpty(groupName) || (g.Name ?? "").IndexOf(groupName, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+                var ids = matching.SelectMany(g => g.Animals ?? new List<AnimalModel>()).Select(a => a.IdAnimal).ToList();
                 var available = _loadedAnimals.Where(a => ids.Contains(a.IdAnimal) && !SelectedAnimals.Contains(a)).ToList();
                 AvailableAnimals.Clear();
                 AvailableAnimals.AddRange(available);
+                SelectedGroup = string.IsNullOrEmpty(groupName) ? null : new GroupModel { Name = groupName, Animals = matching.SelectMany(g => g.Animals ?? new List<AnimalModel>()).ToList() };
             });
+            this.WhenAnyValue(x => x.SelectedGroup).Skip(1).Subscribe(_ => UpdateList());
             groupNames.Do(name => groupName = name).Select(_ => Unit.Default).InvokeCommand(command);
             return command;
         }
@@ -217,15 +233,23 @@ namespace BradaRio.ViewModels
 
         protected void UpdateList()
         {
+            OnUpdatingList();
             var groupIds = SelectedGroup?.Animals?.Select(a => a.IdAnimal).ToList();
             var search = SearchTerm;
             var previous = _animalsList;
             AnimalsList = _loadedAnimals.CreateDerivedCollection(a => a,
-                a => (_expression?.Invoke(a) ?? true) && (groupIds == null || groupIds.Contains(a.IdAnimal)) && HasAlert(a)
+                a => Selects(a) && (groupIds == null || groupIds.Contains(a.IdAnimal)) && HasAlert(a)
                      && (string.IsNullOrEmpty(search) || (a.AnimalNr?.ToString().Contains(search) ?? false)), _orderer);
             previous?.Dispose();
             Count = _animalsList.Count;
         }
+
+        protected virtual void OnUpdatingList()
+        {
+        }
+
+        // The rule of this list: which animals it shows.
+        protected virtual bool Selects(AnimalModel animal) => _expression?.Invoke(animal) ?? true;
 
         private bool HasAlert(AnimalModel animal)
         {

@@ -65,8 +65,11 @@ namespace BradaRio.ViewModels
 
             _daysHistory = daysHistory;
 
-            Events = jsonService.Load<CowEventsPageModel>(CowEventsCacheKey, out var ignored1) ?? new CowEventsPageModel();
-            GroupEvents = jsonService.Load<GroupEventsPageModel>(GroupEventsCacheKey, out var ignored2) ?? new GroupEventsPageModel();
+            this.WhenAnyValue(x => x.Animal).Where(animal => animal != null).Subscribe(animal =>
+            {
+                Events = jsonService.Load<CowEventsPageModel>(CowEventsCacheKey, out var ignored1) ?? new CowEventsPageModel();
+                GroupEvents = jsonService.Load<GroupEventsPageModel>(GroupEventsCacheKey, out var ignored2) ?? new GroupEventsPageModel();
+            });
             
             _fetchCowEvents = ReactiveCommand.CreateFromTask(
                 async () =>
@@ -178,9 +181,14 @@ namespace BradaRio.ViewModels
                 this.Log().ErrorException(GroupEventsCacheKey, exception);
             });
 
-            this.WhenAnyValue(x => x.Events, x => x.GroupEvents).Subscribe(e => _chartModel.AddEvents(e.Item1?.CowEvents, e.Item2?.GroupEvents));
-            Observable.Timer(TimeSpan.FromMilliseconds(250)).InvokeCommand(_loadEvents);
-            Observable.Interval(TimeSpan.FromMinutes(2.5)).InvokeCommand(_loadEvents);
+            this.WhenAnyValue(x => x.Events, x => x.GroupEvents).Subscribe(e =>
+            {
+                _chartModel.AnimalNumber = _animal?.AnimalNr;
+                _chartModel.AddEvents(e.Item1?.CowEvents, e.Item2?.GroupEvents);
+            });
+            this.WhenAnyValue(x => x.Animal).Where(animal => animal != null).Select(_ => Unit.Default).InvokeCommand(_loadEvents);
+            Observable.Timer(TimeSpan.FromMilliseconds(250)).Select(_ => Unit.Default).InvokeCommand(_loadEvents);
+            Observable.Interval(TimeSpan.FromMinutes(2.5)).Select(_ => Unit.Default).InvokeCommand(_loadEvents);
         }
     }
 }

@@ -162,10 +162,10 @@ namespace BradaRio.ViewModels
 		private void ExecuteMapSuccess(ActivityChartDataModel x)
 		{
 			ChartModel.Clear();
-			ChartModel.SetActivityData(x.Active);
-			ChartModel.SetHeatData(x.Heat);
-			ChartModel.SetRuminationData(x.Rumination);
 			if (x.StartTime.HasValue && x.EndTime.HasValue) ChartModel.SetMinMax(x.StartTime.Value, x.EndTime.Value);
+			ChartModel.SetActivityData(x.Active ?? new List<DateTimeValue>());
+			ChartModel.SetHeatData(x.Heat ?? new List<DateTimeValue>());
+			ChartModel.SetRuminationData(x.Rumination ?? new List<DateTimeValue>());
 		}
 	}
 }

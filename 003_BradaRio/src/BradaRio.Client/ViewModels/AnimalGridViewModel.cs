@@ -1,3 +1,5 @@
+using BradaRio.Services;
+using Splat;
 using BradaRio.Models;
 using BradaRio.Resx;
 using ReactiveUI;
@@ -28,8 +30,8 @@ namespace BradaRio.ViewModels
 
 			this.AnimalsGrid = new ReactiveList<AnimalModel>();
 
-			(new List<AnimalModel>() { new AnimalModel(), new AnimalModel(), new AnimalModel(), new AnimalModel() })
-				.ToObservable()
+			Observable.FromAsync(() => RxPatterns.WebserviceCall.ExecuteAndLoadAnimalsAsync(Locator.Current.GetService<IAuthorizationService>(), "MotionIndex"))
+				.SelectMany(animals => animals)
 				.Subscribe(x => this.AnimalsGrid.Add(x), ex => { }, () => { });
 		}
 	}

@@ -20,6 +20,7 @@ namespace BradaRio.ViewModels
 
         public AnimalListViewModel(ModuleCollectionCarouselViewModel parentViewModel) : base(parentViewModel)
         {
+            Title = "All animals";
         }
 
         private void HandleAlertChange(int unit)

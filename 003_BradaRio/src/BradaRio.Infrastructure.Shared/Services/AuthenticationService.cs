@@ -48,7 +48,7 @@ namespace BradaRio.Services
 			get;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		Task Login(string username, string password);
+		Task<string> Login(string username, string password);
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		Task Logout(bool force = false);
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -83,6 +83,7 @@ namespace BradaRio.ViewModels
         private void UpdateChartOnSuccess(GroupEventsPageModel events)
         {
             GroupEvents = events;
+            _model.ClearEvents();
             _model.AddEvents(GroupEvents?.GroupEvents);
         }
     }

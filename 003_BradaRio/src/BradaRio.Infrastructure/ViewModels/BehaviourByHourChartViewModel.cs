@@ -68,7 +68,7 @@ namespace BradaRio.ViewModels
                 try
                 {
                     var service = await ModuleLocator.ModuleLocator.Service;
-                    var historyFrom = DateTime.Now.AddDays(-2);
+                    var historyFrom = DateTime.UtcNow.Date.AddDays(-2);
                     return await service.GetAnimalBehaviourByHour(Animal?.IdAnimal ?? 0, RxPatterns.ApiDate(historyFrom), RxPatterns.ApiDate(DateTime.Now));
                 }
                 catch (Exception e)
@@ -86,7 +86,7 @@ namespace BradaRio.ViewModels
                                                         {
                                                             try
                                                             {
-                                                                var historyFrom = DateTime.Now.AddDays(-2);
+                                                                var historyFrom = DateTime.UtcNow.Date.AddDays(-2);
                                                                 var service =
                                                                     await ModuleLocator.ModuleLocator.Service;
                                                                 return await service.GetAnimalBehaviourByHour(Animal.IdAnimal, RxPatterns.ApiDate(historyFrom), RxPatterns.ApiDate(DateTime.Now))
@@ -110,6 +110,7 @@ namespace BradaRio.ViewModels
         {
             Behaviour = model;
             ChartModel?.SetData(model?.Behaviour ?? new System.Collections.Generic.List<BehaviourModel>());
+            this.RaisePropertyChanged(nameof(ChartModel));
         }
 
         private void ShowAlert(BehaviourPageModel x) =>

@@ -74,7 +74,8 @@ namespace BradaRio.ViewModels
             Icon = "FeedingInverted.png";
             NavigateToNutritionChart = ReactiveCommand.CreateFromTask<GroupModel>(async (group) =>
             {
-                await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new NutritionByHourChartPage(group));
+                var main = Xamarin.Forms.Application.Current.MainPage;
+                await ((main as Xamarin.Forms.MasterDetailPage)?.Detail?.Navigation ?? main.Navigation).PushAsync(new NutritionChartCollectionPage(group));
             });
 
             NavigateToNutritionChart.ThrownExceptions.ObserveOn(RxApp.MainThreadScheduler).Subscribe(ex =>
@@ -99,7 +100,7 @@ namespace BradaRio.ViewModels
                         NutritionGroups = new ReactiveList<GroupModel>(nutritionGroups.CreateDerivedCollection(group => group, filter:(group)=>group.Animals.Any(), orderer:(x,y)=>new GroupNameComparer().Compare(x,y) ));
                     },
                 RxApp.TaskpoolScheduler
-            );
+            ).Subscribe(_ => { }, ex => this.Log().Error(ex, "Error while loading the nutrition groups!"));
         }
     }
 }

@@ -31,7 +31,8 @@ namespace BradaRio.ViewModels
 
         public HealthAlertListViewModel(ModuleCollectionCarouselViewModel parent) : base(parent)
         {
-            parent.WhenAnyValue(x => x.SelectedGroup).Subscribe(_ => UpdateList());
+            Title = "Health alerts";
+            parent.WhenAnyValue(x => x.SelectedGroup).Subscribe(group => SelectedGroup = group);
 
             this.WhenAnyValue(x => x.SelectedGroup).Subscribe(_ => UpdateList());
 

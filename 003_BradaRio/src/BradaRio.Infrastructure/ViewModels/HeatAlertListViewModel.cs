@@ -38,7 +38,8 @@ namespace BradaRio.ViewModels
 
         public HeatAlertListViewModel(ModuleCollectionCarouselViewModel parent) : base(parent)
         {
-            parent.WhenAnyValue(x => x.SelectedGroup).Subscribe(_ => UpdateList());
+            Title = "Heat alerts";
+            parent.WhenAnyValue(x => x.SelectedGroup).Subscribe(group => SelectedGroup = group);
 
             this.WhenAnyValue(x => x.SelectedGroup).Subscribe(_ => UpdateList());
 

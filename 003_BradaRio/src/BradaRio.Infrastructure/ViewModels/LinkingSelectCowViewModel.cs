@@ -52,6 +52,8 @@ namespace BradaRio.ViewModels
         }
         [Reactive]
         public bool IsRefreshing { set; get; } = false;
+        [Reactive]
+        public CowToShow SelectedCow { set; get; }
 
         /// <summary>
         /// Fetch the cows from local database
@@ -94,7 +96,7 @@ namespace BradaRio.ViewModels
                 {
                     _prevSearchTerm = SearchTerm;
 
-                    var list = (_allLinkableCows ?? new List<CowToShow>()).Where(w => w.AnimalNr?.ToString().Contains(SearchTerm) ?? false);
+                    var list = (_allLinkableCows ?? new List<CowToShow>()).Where(w => w.AnimalNr?.ToString().Contains(SearchTerm ?? string.Empty) ?? false);
 
                     if (list.Any())
                     {
@@ -127,7 +129,7 @@ namespace BradaRio.ViewModels
                     {
                         var modelList = modelBaseList as AnimalModel[] ?? modelBaseList.ToArray();
 
-                        _allLinkableCows = modelList.Select(animal =>
+                        _allLinkableCows = modelList.Where(animal => string.IsNullOrEmpty(animal.DeviceIdentifier)).OrderBy(animal => animal.AnimalNr).Select(animal =>
                         {
                             return new CowToShow()
                             {
@@ -138,6 +140,8 @@ namespace BradaRio.ViewModels
                         }).ToList();
 
                         CowsList = new ReactiveObservableCollection<CowToShow>(_allLinkableCows);
+                        IsEmptyList = _allLinkableCows.Count == 0;
+                        Title = $"({_allLinkableCows.Count})";
                     }
                 }
                 catch (Exception ex)
@@ -170,6 +174,8 @@ namespace BradaRio.ViewModels
                     _animalNr = value;
                 }
             }
+
+            public override string ToString() => AnimalNr?.ToString();
         }
     }
 }

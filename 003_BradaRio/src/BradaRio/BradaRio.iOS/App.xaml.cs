@@ -1,6 +1,7 @@
 using BradaRio.Services;
 using System;
 using System.Reactive;
+using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using Evsanix.BarcodePicker.Unified;
@@ -53,6 +54,41 @@ namespace BradaRio
 
         public App()
         {
+            InitializeComponent();
+            Base.Instance.Init();
+            _authenticationService = Locator.GetService<IAuthenticationService>();
+            _authorizationService = Locator.GetService<IAuthorizationService>();
+            PendingGoalPageSubject = new BehaviorSubject<string>(null);
+            ForceCurrentPage = ReactiveCommand.Create<string>(SetGoal);
+            LoadHomePage = ReactiveCommand.Create(() => Device.BeginInvokeOnMainThread(() =>
+            {
+                var home = new Views.MasterDetailHomePage(_authorizationService);
+                home.Appearing += OnHomePageLoad;
+                var menu = (home.BindingContext as ViewModels.MasterDetailHomePageViewModel)?.Menu;
+                if (menu != null)
+                {
+                    menu.OnSwitchCompany += OnSwitchCompany;
+                    menu.OnLogout += (s, e) => Device.BeginInvokeOnMainThread(OnAccountPage);
+                    EventHandler leave = (s, e) => Device.BeginInvokeOnMainThread(home.Dispose);
+                    menu.OnSwitchCompany += leave;
+                    menu.OnLogout += leave;
+                }
+                MainPage = home;
+            }));
+            LoadDataAndNavigateToHomePage = ReactiveCommand.CreateFromTask<CompanyModel>(async company =>
+            {
+                selectedCompany = company;
+                await _authorizationService.UpdateSecurity(null);
+                await LoadHomePage.Execute();
+            });
+            LoadDataAndNavigateToHomePage.ThrownExceptions.Subscribe(ex => this.Log().Warn(ex, "Unable to load the home page"));
+            MainPage = new ContentPage { Title = "BradaRio" };
+            _authenticationService.IsLoadedTask.ContinueWith(_ => Device.BeginInvokeOnMainThread(() =>
+            {
+                username = _authenticationService.CurrentUsername;
+                if (!_authenticationService.IsLoggedIn) OnAccountPage();
+                else Page_OnLogin(this, EventArgs.Empty);
+            }));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -63,6 +99,7 @@ namespace BradaRio
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void SetGoal(string goal)
         {
+            PendingGoalPageSubject.OnNext(goal);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -78,26 +115,45 @@ namespace BradaRio
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void OnHomePageLoad(object sender, EventArgs args)
         {
+            ((Page)sender).Appearing -= OnHomePageLoad;
+            this.Log().Info($"Home page of {selectedCompany?.Name}");
+            await _authenticationService.SynchronizeAsync();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnSelectCompany()
         {
+            var page = new Views.CompanySelectionPage();
+            page.ViewModel.CompanySelectionCommand.Subscribe(_ =>
+            {
+                if (_authenticationService.IsCompanySelected) LoadDataAndNavigateToHomePage.Execute(_authenticationService.CurrentCompany).Subscribe();
+            });
+            page.ViewModel.LogoutCommand.Subscribe(_ => Device.BeginInvokeOnMainThread(OnAccountPage));
+            this.Log().Info($"Page: company selection ({username})");
+            MainPage = new NavigationPage(page);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Page_OnLogin(object sender, EventArgs args)
         {
+            username = _authenticationService.CurrentUsername;
+            if (_authenticationService.IsCompanySelected) LoadDataAndNavigateToHomePage.Execute(_authenticationService.CurrentCompany).Subscribe();
+            else OnSelectCompany();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnAccountPage()
         {
+            var page = new Views.LoginPage(new ViewModels.LoginViewModel(_authenticationService));
+            page.OnLogin += (s, e) => Device.BeginInvokeOnMainThread(() => Page_OnLogin(s, e));
+            this.Log().Info("Page: sign in");
+            MainPage = new NavigationPage(page);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void OnSwitchCompany(object sender, EventArgs args)
         {
+            Device.BeginInvokeOnMainThread(OnSelectCompany);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

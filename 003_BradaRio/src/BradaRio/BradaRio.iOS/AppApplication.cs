@@ -8,6 +8,7 @@ namespace BradaRio
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static void Main(string[] args)
         {
+            UIApplication.Main(args, null, "AppDelegate");
         }
     }
 }

@@ -13,6 +13,14 @@ namespace BradaRio
         static Database()
         {
             _log = new DatabaseLogger();
+            Open();
+        }
+
+        // Opens the database in the app's data folder (again when that folder has changed).
+        public static void Open()
+        {
+            if (Connection?.DatabasePath == DatabasePath) return;
+            Directory.CreateDirectory(Akavache.BlobCache.DataDirectory);
             Connection = new SQLiteConnection(DatabasePath);
             Connection.CreateTable<VersionModel>();
             var version = Connection.Find<VersionModel>(nameof(CurrentTableVersion))?.Value ?? 0;
@@ -31,10 +39,7 @@ namespace BradaRio
         public const int CurrentTableVersion = 7;
         public static SQLiteConnection Connection;
 
-        private static string DatabasePath
-        {
-            get;
-        } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "BradaRio.db3");
+        private static string DatabasePath => Path.Combine(Akavache.BlobCache.DataDirectory, "BradaRio.db3");
 
         private class DatabaseLogger : Splat.IEnableLogger
         {

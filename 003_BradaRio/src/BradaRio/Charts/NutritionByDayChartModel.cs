@@ -104,6 +104,9 @@ namespace BradaRio.ChartModels
 					MaximumPadding = 0
 				});
 			}
+
+			((IPlotModel)Model).Update(true);
+			UpdateDateAxisMinMaxAndOverlayText();
 		}
 
 		private void UpdateDateAxisMinMaxAndOverlayText()

@@ -54,12 +54,15 @@ namespace BradaRio.ChartModels
 			
 			foreach (var value in nutritionData)
 			{
-				_ruminationSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.Ruminating / 3600.0));
-				_eatingSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.Eating / 3600.0));
-				_notActiveSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.NotActive / 3600.0));
-				_activeSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.Active / 3600.0));
-				_highActiveSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.HighActive / 3600.0));
+				_ruminationSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.Ruminating / 60.0));
+				_eatingSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.Eating / 60.0));
+				_notActiveSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.NotActive / 60.0));
+				_activeSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.Active / 60.0));
+				_highActiveSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), value.HighActive / 60.0));
 			}
+
+			((IPlotModel)Model).Update(true);
+			UpdateDateAxisMinMaxAndOverlayText();
 		}
 		
 		private void UpdateDateAxisMinMaxAndOverlayText()
@@ -67,6 +70,12 @@ namespace BradaRio.ChartModels
 			if (_dateAxis.ActualMinimum < 0)
 			{
 				AxisOverlayText = string.Empty;
+				return;
+			}
+
+			if (_ruminationSeries.Points.Count == 0)
+			{
+				AxisOverlayText = WordConstants.NoData;
 				return;
 			}
 

@@ -34,6 +34,7 @@ namespace BradaRio.ChartModels
 		
 		public void Clear()
 		{
+			fahrenheitEnabled = UserSettings.Instance.FahrenheitEnabled;
 			Model = new PlotModel { Title = AnalyticsPage.Temperature.ToString() };
 			CreateDateAxis();
 			CreateAnimalTemperatureAxis();
@@ -110,8 +111,9 @@ namespace BradaRio.ChartModels
 				Position = AxisPosition.Left,
 				Font = FontConstants.AxisFont,
 				FontSize = FontConstants.AxisFontSize,
-				AbsoluteMinimum = 25,
-				AbsoluteMaximum = 45,
+				AbsoluteMinimum = Shown(25),
+				AbsoluteMaximum = Shown(45),
+				Unit = fahrenheitEnabled ? "°F" : "°C",
 				MinorStep = 0.5,
 				MinimumMinorStep = 0.5,
 				MajorStep = 1,
@@ -149,7 +151,7 @@ namespace BradaRio.ChartModels
 				DataFieldY = "Value",
 				XAxisKey = _dateAxis.Key,
 				YAxisKey = _temperatureAxis.Key,
-				TrackerFormatString = $"{Environment.NewLine}{WordConstants.GroupOfAnimals}: {{4:0.0}}°C"
+				TrackerFormatString = $"{Environment.NewLine}{WordConstants.GroupOfAnimals}: {{4:0.0}}{(fahrenheitEnabled ? "°F" : "°C")}"
 			};
 
 			var defaultColor = (OxyColor) Xamarin.Forms.Color.FromRgb(0, 167, 167).ToOxyColor();
@@ -195,6 +197,9 @@ namespace BradaRio.ChartModels
 			AxisOverlayText += AxisDateTimeInfoHelper.GetDateTimeValueText(WordConstants.GroupTemperature, GroupTemperatureData, from, to, fahrenheitEnabled);
 		}
 		
+		// A temperature in °C as the user wants to see it.
+		private double Shown(double celsius) => fahrenheitEnabled ? celsius * 9 / 5 + 32 : celsius;
+
 		// Draws both temperature series of the page.
 		public void Init(TemperaturePageModel model)
 		{
@@ -230,7 +235,7 @@ namespace BradaRio.ChartModels
 
 			foreach (var value in animalTemperatureData)
 			{
-				_animalTemperatureSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), (value.Value ?? double.NaN) + 0.5));
+				_animalTemperatureSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), Shown(value.Value ?? double.NaN) + 0.5));
 			}
 		}
 		
@@ -241,7 +246,7 @@ namespace BradaRio.ChartModels
 			
 			foreach (var value in groupTemperatureData)
 			{
-				_groupTemperatureSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), (value.Value ?? double.NaN) + 0.5));
+				_groupTemperatureSeries.Points.Add(new DataPoint(DateTimeAxis.ToDouble(value.Time), Shown(value.Value ?? double.NaN) + 0.5));
 			}
 
 			UpdateDateAxisMinMaxAndOverlayText();

@@ -42,6 +42,16 @@ namespace BradaRio.Models
             (Animal.Alerts ?? new List<AlertModel>()).Select(alert => alert.HeatLevel).DefaultIfEmpty(AlertLevel.Normal).Max()
             .GetAttribute<DescriptionAttribute>()?.Description;
 
+        // The alert icon of the row: heat, health, both (any) or none.
+        public BradaRio.Views.AlertType AlertType
+        {
+            get
+            {
+                var types = (Animal.Alerts ?? new List<AlertModel>()).Select(a => a.AlertType).Where(t => t != BradaRio.Views.AlertType.None).Distinct().ToList();
+                return types.Count == 0 ? BradaRio.Views.AlertType.None : types.Count == 1 ? types[0] : BradaRio.Views.AlertType.Any;
+            }
+        }
+
         private static string Text(int? value) => value?.ToString() ?? "-";
 
         private static string DaysSince(DateTime? date) => Text(date == null ? (int?)null : (int)(DateTime.Today - date.Value.Date).TotalDays);

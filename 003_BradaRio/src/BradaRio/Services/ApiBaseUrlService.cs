@@ -10,11 +10,13 @@ namespace BradaRio.Services
     public class ApiBaseUrlService : IApiBaseUrlService
     {
         private readonly string _settingsPath;
+        private readonly string _defaultUrl;
         private string _url;
 
-        public ApiBaseUrlService(string settingsPath)
+        public ApiBaseUrlService(string settingsPath, string defaultUrl = null)
         {
             _settingsPath = settingsPath;
+            _defaultUrl = defaultUrl;
         }
 
         public event EventHandler OnBaseApiUrlchanged;
@@ -25,13 +27,14 @@ namespace BradaRio.Services
         {
             if (_url == null && File.Exists(_settingsPath))
                 _url = (string)JObject.Parse(await File.ReadAllTextAsync(_settingsPath).ConfigureAwait(false))["ApiBaseUrl"];
-            return _url;
+            return _url ?? _defaultUrl;
         }
 
         public async Task SetApiBaseUrlAsync(string url)
         {
             var settings = File.Exists(_settingsPath) ? JObject.Parse(await File.ReadAllTextAsync(_settingsPath).ConfigureAwait(false)) : new JObject();
             settings["ApiBaseUrl"] = url;
+            Directory.CreateDirectory(Path.GetDirectoryName(_settingsPath));
             await File.WriteAllTextAsync(_settingsPath, settings.ToString()).ConfigureAwait(false);
             _url = url;
             OnBaseApiUrlchanged?.Invoke(this, EventArgs.Empty);

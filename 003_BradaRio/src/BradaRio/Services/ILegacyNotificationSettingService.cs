@@ -10,6 +10,7 @@ namespace BradaRio.Services
         bool EnableSound { get; }
         bool EnableCowSound { get; }
 
+        Task<bool> HasLegacySettingsAsync();
         Task PurgeLegacySettings();
     }
 }

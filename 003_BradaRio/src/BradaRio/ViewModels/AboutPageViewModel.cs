@@ -1,4 +1,3 @@
-using BradaRio.Enums;
 using BradaRio.Services;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
@@ -57,13 +56,13 @@ namespace BradaRio.ViewModels
             this.Icon = "\uf05a";
             this.VersionNo = typeof(AboutPageViewModel).Assembly.GetName().Version?.ToString();
 
-            authorizationService.WhenAnyValue(x => x.CurrentSecurity)
+            authorizationService.WhenAnyValue(x => x.AppModuleEnableStatus)
                                 .Where(x => x != null)
                                 .Subscribe(x => 
                                 {
-                                    this.IsFertilityEnabled = authorizationService.HasModule(Modules.Vruchtbaarheid);
-                                    this.IsHealthEnabled = authorizationService.HasModule(Modules.Gezondheid);
-                                    this.IsNutritionEnabled = authorizationService.HasModule(Modules.Voeding);
+                                    this.IsFertilityEnabled = x.Fertility.IsEnabled;
+                                    this.IsHealthEnabled = x.HealthIndex.IsEnabled;
+                                    this.IsNutritionEnabled = x.Nutrition.IsEnabled;
                                 });
 
             this.OpenIcons8LinkCommand = ReactiveCommand.Create(() => DependencyService.Resolve<Services.IPlatformUtilites>().OpenBrowser("https://icons8.com"));

@@ -53,6 +53,7 @@ namespace BradaRio.ViewModels
             DelinkCow.Subscribe(x =>
             {
                 this.IsDelinkingSucceeded = true;
+                UpdateLocalDb();
             });
         }
         private async void UpdateLocalDb()

@@ -33,6 +33,8 @@ namespace BradaRio.ViewModels
         public bool IsRefreshing { get; set; }
         [Reactive]
         public int TotalResults { get; set; }
+        [Reactive]
+        public LinkedAnimalModel SelectedAnimal { get; set; }
         public ReactiveList<LinkedAnimalModel> SearchResults { get => this.searchResults; set => this.RaiseAndSetIfChanged(ref this.searchResults, value); }
         public ReactiveCommand<string, LinkedAnimalsPageModel> SearchCommand => this.search;
 

@@ -24,6 +24,7 @@ namespace BradaRio.ViewModels
         private string _prevSearchTerm = null;
         private List<DeviceModel> _deviceDatabase = new List<DeviceModel>();
         private IDisposable _searchSubscription;
+        private readonly DeviceModel _parentDevice;
 
         [Reactive]
         public string Title { get; set; }
@@ -46,13 +47,23 @@ namespace BradaRio.ViewModels
         public ICollection<DeviceModel> ReferenceDeviceList { get; private set; }
         public Command ForceReload { get; private set; }
 
-        public IEnumerable<ParentDeviceModel> ParentDevices => _deviceDatabase
-            .Where(d => string.IsNullOrEmpty(d.ParentDeviceId))
-            .Select(d => new ParentDeviceModel { Id = d.Id, Name = d.Name, DeviceType = d.DeviceType, Animal = d.Animal, Children = _deviceDatabase.Where(c => c.ParentDeviceId == d.Id).ToList() })
+        // The rows of this page: the top-level devices, or the children of the parent device.
+        public IEnumerable<ParentDeviceModel> ParentDevices => (DevicesList ?? Enumerable.Empty<DeviceModel>())
+            .Where(d => _parentDevice != null || string.IsNullOrEmpty(d.ParentDeviceId))
+            .Select(d => new ParentDeviceModel { Id = d.Id, Name = d.Name, ParentDeviceId = d.ParentDeviceId, DeviceType = d.DeviceType, Animal = d.Animal, Children = _deviceDatabase.Where(c => c.ParentDeviceId == d.Id).ToList() })
             .ToList();
 
-        public void ParentDeviceSelected(ParentDeviceModel parentDevice) =>
-            Push(new Views.DeviceListPage(new DeviceListViewModel(parentDevice, parentDevice.Children), Locator.Current.GetService<IAuthorizationService>()));
+        public void ParentDeviceSelected(ParentDeviceModel parentDevice)
+        {
+            if (parentDevice.Children.Any())
+            {
+                Push(new Views.DeviceListPage(new DeviceListViewModel(parentDevice, parentDevice.Children), Locator.Current.GetService<IAuthorizationService>()));
+            }
+            else
+            {
+                DeviceSelected(parentDevice);
+            }
+        }
 
         public void DeviceSelected(DeviceModel device)
         {
@@ -66,7 +77,7 @@ namespace BradaRio.ViewModels
             }
         }
 
-        private static async void Push(Page page) => await Application.Current.MainPage.Navigation.PushAsync(page);
+        private static async void Push(Page page) => await Views.Nav.Push(page);
 
         [SuppressMessage("ReSharper", "ObjectCreationAsStatement")]
         public DeviceListViewModel(
@@ -75,6 +86,8 @@ namespace BradaRio.ViewModels
             )
         {
             ReferenceDeviceList = referenceDeviceList;
+            _parentDevice = parentDevice;
+            this.WhenAnyValue(x => x.DevicesList).Subscribe(_ => this.RaisePropertyChanged(nameof(ParentDevices)));
 
             IObservable<bool> getCanExecuteObservably()
             {

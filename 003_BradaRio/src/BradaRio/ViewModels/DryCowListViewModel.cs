@@ -18,6 +18,7 @@ namespace BradaRio.ViewModels
         public DryCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
             : base(parentViewModel, a => a.IsDry)
         {
+            Title = "Dry cows";
         }
 
         private AnimalListFieldType first;

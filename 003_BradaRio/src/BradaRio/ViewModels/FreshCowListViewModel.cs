@@ -11,6 +11,7 @@ using ConfiguratorService = BradaRio.Services.ConfiguratorService;
 using BradaRio.Services;
 using BradaRio.Utilities;
 using Akavache;
+using System.Reactive.Concurrency;
 
 namespace BradaRio.ViewModels
 {
@@ -37,7 +38,7 @@ namespace BradaRio.ViewModels
                 /*
                  * Fetch the lastest software configurator values
                  */
-                ConfiguratorService.GetFarmParameters();
+                ConfiguratorService.GetFarmParameters().ContinueWith(_ => RxApp.MainThreadScheduler.Schedule(UpdateList));
                 Configurator.FreshCowsDilDefault = Configurator.FreshCowsDilDefault ?? NumberExtensions.MIN_DIL_VALUE_IN_SW_CONFIG;
                 Configurator.FreshCowsDilDefault = Configurator.FreshCowsDilDefault == -1 ? NumberExtensions.MIN_DIL_VALUE_IN_SW_CONFIG : Configurator.FreshCowsDilDefault;
             }

@@ -71,8 +71,10 @@ namespace BradaRio.ViewModels
             {
                 var viewModel = new PushNotificationSettingsViewModel(Locator.Current.GetService<IAuthorizationService>());
                 var view = ViewLocator.Current.ResolveView(viewModel) ?? throw new InvalidOperationException("No page registered for the notification settings");
+                var settings = Locator.Current.GetService<NotificationsSettingsService>()?.CurrentSettings;
+                if (settings != null) viewModel.LoadFromDto(settings);
                 view.ViewModel = viewModel;
-                await Application.Current.MainPage.Navigation.PushAsync((Page)view);
+                await ((Application.Current.MainPage as MasterDetailPage)?.Detail.Navigation ?? Application.Current.MainPage.Navigation).PushAsync((Page)view);
             });
 
             Locator.Current.GetService<IBradaRioApiServiceFactory>()?.GetInstance().ToObservable()

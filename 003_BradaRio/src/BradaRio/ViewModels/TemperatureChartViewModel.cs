@@ -113,6 +113,8 @@ namespace BradaRio.ViewModels
             this.Icon = "\uf2c9";
             ChartModel.Clear();
             ChartModel.Init(model);
+            ChartModel.AddEvents(Events?.CowEvents, GroupEvents?.GroupEvents);
+            this.RaisePropertyChanged(nameof(ChartModel));
             ChartModel.OnChartEvents = isEvent ? 1 : 0;
         }
 
@@ -129,8 +131,8 @@ namespace BradaRio.ViewModels
                 return;
             
             InitChart(x);
-            EventsStart = x.ChartData.First().EventStart;
-            EventsEnd = x.ChartData.Last().EventEnd;
+            EventsStart = x.ChartData.FirstOrDefault()?.EventStart;
+            EventsEnd = x.ChartData.LastOrDefault()?.EventEnd;
         }
 
 

@@ -8,6 +8,7 @@ namespace BradaRio.ViewModels
         public YoungCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
             : base(parentViewModel, a => !a.IsCow)
         {
+            Title = "Young stock";
         }
 
         [Reactive]

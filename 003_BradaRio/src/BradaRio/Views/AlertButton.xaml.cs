@@ -103,6 +103,11 @@ namespace BradaRio.Views
                         AlertType = bindingContext.AlertType;
                     }
                 }
+                else if (bindableObject?.BindingContext is AnimalListItemModel item)
+                {
+                    AlertType = item.AlertType;
+                    Animal = item.Animal;
+                }
                 else
                 {
                     Clear();

@@ -66,7 +66,11 @@ namespace BradaRio.Views
             BindingContextChanged += (sender, e) =>
             {
                 var bindableObject = sender as AnimalListItemView;
-                if (bindableObject?.BindingContext is AnimalListItemModel)
+                if (bindableObject?.BindingContext is AnimalModel animal)
+                {
+                    bindableObject.BindingContext = new AnimalListItemModel(animal);
+                }
+                else if (bindableObject?.BindingContext is AnimalListItemModel)
                 {
                     ReconfigureView();
                     ReloadData();
@@ -208,6 +212,11 @@ namespace BradaRio.Views
 
         private void ReloadData()
         {
+            if (BindingContext is AnimalListItemModel item)
+            {
+                AlertType = item.AlertType;
+                Animal = item.Animal;
+            }
         }
     }
 }

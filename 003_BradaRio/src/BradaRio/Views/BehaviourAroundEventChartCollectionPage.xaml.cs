@@ -26,6 +26,16 @@ namespace BradaRio.Views
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BehaviourAroundEventChartCollectionPage()
         {
+            Title = "Behaviour around event";
+            var position = BlobCache.UserAccount.GetLatestObject<ApplicationSettings>().BehaviourAroundEventCarouselPosition;
+            foreach (var eventName in new[] { CowEvent.Calving, CowEvent.DryOff, CowEvent.Heat })
+            {
+                Children.Add(new BaseBehaviourAroundEventChartPage(eventName.ToString(), eventName.ToString())
+                {
+                    BindingContext = new BehaviourAroundEventViewModel(eventName.ToString(), eventName.ToString(), "chart")
+                });
+            }
+            CurrentPage = Children[Math.Clamp(position, 0, Children.Count - 1)];
             CurrentPageChanged += (sender, e) => SetCurrentPage(Children.IndexOf(CurrentPage));
         }
 

@@ -42,17 +42,13 @@ namespace BradaRio.Views
 
             SetCurrentAnimal();
 
-            Children.Add(new ContentPage { Title = nameof(CurrenCollectionPage.CowDetails), BindingContext = ViewModel });
-            Children.Add(new CowEventsPage(intialAnimal));
-            Children.Add(new ContentPage { Title = nameof(CurrenCollectionPage.ActivityChart), BindingContext = ViewModel });
-            Children.Add(new BehaviourChartPage(intialAnimal));
-            Children.Add(new BehaviourByHourChartPage(intialAnimal));
-            Children.Add(new TemperatureChartPage(intialAnimal));
-            CurrentPage = Children[Math.Min((int) initialPage, Children.Count - 1)];
+            ShowAnimalTabs(initialPage);
+            ViewModel.WhenAnyValue(x => x.Position).Skip(1).Subscribe(_ => ShowAnimalTabs((CurrenCollectionPage) Math.Max(0, Children.IndexOf(CurrentPage))));
 
             Observable.FromEventPattern(h => this.CurrentPageChanged += h,
                                         h => this.CurrentPageChanged -= h)
                       .Select(_ => (CurrenCollectionPage) Children.IndexOf(CurrentPage))
+                      .Where(page => page >= 0)
                       .ObserveOn(RxApp.MainThreadScheduler)
                       .Subscribe(SetCurrentPage);
 
@@ -63,6 +59,13 @@ namespace BradaRio.Views
             _pageAnalyticsHelper = new PageAnalyticsHelper(this.GetType(), ViewModel.GetType());
         }
 
+
+        // Opens on the tab the user last looked at.
+        public CowDetailsCollectionPage(SecurityPageModel security, IReadOnlyList<AnimalModel> animalList, AnimalModel intialAnimal)
+            : this(security, animalList, intialAnimal,
+                   (CurrenCollectionPage) Math.Min(Math.Max(0, BlobCache.UserAccount.GetLatestObject<ApplicationSettings>().CowDetailsCarouselPosition), (int) CurrenCollectionPage.TemperatureChart))
+        {
+        }
 
         /// <summary>
         /// Overriden event appearing
@@ -84,6 +87,29 @@ namespace BradaRio.Views
             _pageAnalyticsHelper.LogExit();
 
             base.OnDisappearing();
+        }
+
+        // The tabs of the current animal, in the order CurrenCollectionPage names them; page is the tab to show.
+        private void ShowAnimalTabs(CurrenCollectionPage page)
+        {
+            var animal = ViewModel.CurrentAnimal;
+            Children.Clear();
+            if (animal == null)
+                return;
+            var details = new ListView();
+            details.SetBinding(ListView.ItemsSourceProperty, nameof(CowDetailViewModel.Details));
+            Children.Add(new ContentPage { Title = nameof(CurrenCollectionPage.CowDetails), Content = details, BindingContext = new CowDetailViewModel(animal) });
+            Children.Add(new CowEventsPage(animal));
+            var activity = new ActivityChartViewModel { Animal = animal };
+            var plot = new OxyPlot.Xamarin.Forms.PlotView();
+            plot.SetBinding(OxyPlot.Xamarin.Forms.PlotView.ModelProperty, "ChartModel.PlotModel");
+            Children.Add(new ContentPage { Title = nameof(CurrenCollectionPage.ActivityChart), Content = plot, BindingContext = activity });
+            activity.LoadChart.Execute().Subscribe(_ => { }, _ => { });
+            Children.Add(new BehaviourChartPage(animal));
+            Children.Add(new BehaviourByHourChartPage(animal));
+            Children.Add(new TemperatureChartPage(animal));
+            CurrentPage = Children[Math.Min((int) page, Children.Count - 1)];
+            SetTitle();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -24,10 +24,10 @@ namespace BradaRio.Views
         {
             InitializeComponent();
 
-            Master = new MenuPage(authorizationService);
-            Detail = new NavigationPage(new ModuleCollectionCarouselPage(authorizationService.CurrentSecurity) { ViewModel = new ModuleCollectionCarouselViewModel() });
-
             var viewmodel = new MasterDetailHomePageViewModel(authorizationService);
+
+            Master = new MenuPage(authorizationService) { ViewModel = viewmodel.Menu };
+            Detail = new NavigationPage(new ModuleCollectionCarouselPage(authorizationService.CurrentSecurity) { ViewModel = viewmodel.Modules });
 
             viewmodel.WhenAnyObservable(x => x.ActivationForViewFetcher.Activated)
                       .Subscribe(_ => Device.BeginInvokeOnMainThread(() => IsPresented = false));

@@ -71,6 +71,13 @@ namespace BradaRio.Views
                         x.PendingGoal.Subscribe(HandlePendingGoal);
 
                     BindingContext = x;
+
+                    this.CurrentPageChanged -= HandleCurrentPageChanged;
+                    Children.Clear();
+                    foreach (var list in x.Lists)
+                        Children.Add(new AnimalSearchListPage(list));
+                    this.CurrentPageChanged += HandleCurrentPageChanged;
+                    x.InitializeCommand.Execute().Subscribe(_ => { }, ex => this.Log().Error(ex));
                 });
         }
 
@@ -86,7 +93,7 @@ namespace BradaRio.Views
 
             this.CurrentPageChanged -= HandleCurrentPageChanged;
 
-            CurrentPage = this.Children.OfType<AnimalSearchListPage>().FirstOrDefault();
+            CurrentPage = this.Children.OfType<AnimalSearchListPage>().FirstOrDefault(p => p.ViewModel is AnimalListViewModel) ?? this.Children.OfType<AnimalSearchListPage>().FirstOrDefault();
 
             this.CurrentPageChanged += HandleCurrentPageChanged;
         }
@@ -103,7 +110,23 @@ namespace BradaRio.Views
                 case Goals.SwitchToSearch:
                     NavigateToAnimalSearchPage();
                     break;
+                case global::BradaRio.App.NotificationActionHeat:
+                    ShowList<HeatAlertListViewModel>();
+                    break;
+                case global::BradaRio.App.NotificationActionHealth:
+                    ShowList<HealthAlertListViewModel>();
+                    break;
+                case global::BradaRio.App.NotificationActionDevice:
+                    Navigation.PushAsync(new DeviceListPage(new DeviceListViewModel(), Locator.Current.GetService<IAuthorizationService>()));
+                    break;
             }
+        }
+
+        // A tapped notification opens its list (on top of whatever the user had open).
+        private async void ShowList<T>()
+        {
+            await Navigation.PopToRootAsync(false);
+            CurrentPage = Children.OfType<AnimalSearchListPage>().FirstOrDefault(p => p.ViewModel is T) ?? CurrentPage;
         }
 
         /// <summary>
@@ -112,7 +135,7 @@ namespace BradaRio.Views
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void OnAppearing()
         {
-            if (!this.Title?.StartsWith(Security.AppNameAbbreviated + " - ") ?? true)
+            if (Security != null && (!this.Title?.StartsWith(Security.AppNameAbbreviated + " - ") ?? true))
                 this.Title = Security.AppNameAbbreviated + " - " + this.Title;
 
             _analyticsHelper?.LogAppearing(_constructorTime);
@@ -192,6 +215,7 @@ namespace BradaRio.Views
 
             this.BindingContext = null;
             _pendingGoalSubscription?.Dispose();
+            ViewModel?.Dispose();
         }
 
     }

@@ -47,6 +47,8 @@ namespace BradaRio.Views
 
         public static Task GoBack() => Navigation.PopAsync();
 
+        public static Task Push(Page page) => Navigation.PushAsync(page);
+
         private static object Create(Type type, object arguments)
         {
             var values = arguments.GetType().GetProperties().ToDictionary(p => p.Name, p => p.GetValue(arguments));
@@ -121,7 +123,7 @@ namespace BradaRio.Views
         public static AnimalListFieldType FirstListField { get; set; } = AnimalListFieldType.FertilityState;
         public static AnimalListFieldType SecondListField { get; set; } = AnimalListFieldType.DaysInMilking;
         public static AnimalListFieldType ThirdListField { get; set; } = AnimalListFieldType.LactationNumber;
-        public static AnimalListFieldType FourthListField { get; set; } = AnimalListFieldType.None;
+        public static AnimalListFieldType FourthListField { get; set; } = AnimalListFieldType.Age;
         public static bool ShowAlertIndicators { get; set; } = true;
     }
 

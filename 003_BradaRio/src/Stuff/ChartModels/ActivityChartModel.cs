@@ -76,6 +76,8 @@ public class ActivityChartModel: BaseChartModelWithCowEvents
     {
         _dateAxis.Minimum = startTime.ToOADate();
         _dateAxis.Maximum = endTime.ToOADate();
+        _suspectOverlay.MinimumX = _heatOverlay.MinimumX = _dateAxis.Minimum;
+        _suspectOverlay.MaximumX = _heatOverlay.MaximumX = _dateAxis.Maximum;
 
         Clear();
         UpdateDateAxisMinMaxAndOverlayText();
@@ -92,6 +94,7 @@ public class ActivityChartModel: BaseChartModelWithCowEvents
         _activityAxis.Maximum = max;
         _heatOverlay.MaximumY = max;
         _heatAxis.Maximum = max;
+        OverlayText = _activitySeries.Points.Count + _ruminationSeries.Points.Count + _heatSeries.Points.Count == 0 ? WordConstants.NoData : null;
         PlotModel.InvalidatePlot(true);
     }
 

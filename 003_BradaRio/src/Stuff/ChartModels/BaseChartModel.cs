@@ -21,6 +21,9 @@ public partial class BaseChartModel
                 PlotModel.Annotations.Remove(_textOverlay);
             }
 
+            if (string.IsNullOrEmpty(value))
+                return;
+
             CreateTextOverlay();
 
             _textOverlay.Text = value;

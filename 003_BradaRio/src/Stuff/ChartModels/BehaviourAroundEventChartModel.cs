@@ -104,7 +104,8 @@ public class BehaviourAroundEventChartModel: BaseChartModel
     {
         var maxFeedFactor = 0.0;
 
-        behaviorsAroundEvent.ForEach(model =>
+        Clear();
+        behaviorsAroundEvent?.ForEach(model =>
         {
             _ruminatingSeries.Points.Add(new DataPoint((double)model.DaysAfterEvent, model.Ruminating));
             _eatingSeries.Points.Add(new DataPoint((double)model.DaysAfterEvent, model.Eating));
@@ -115,7 +116,7 @@ public class BehaviourAroundEventChartModel: BaseChartModel
             maxFeedFactor = Math.Max(maxFeedFactor, (double)model.Feedfactor);
         });
 
-        _hoursPerDayAxis.Maximum = Math.Max(Math.Max(_ruminatingSeries.Points.Select(p => p.Y).DefaultIfEmpty().Max(), _eatingSeries.Points.Select(p => p.Y).DefaultIfEmpty().Max()), maxFeedFactor);
+        _hoursPerDayAxis.Maximum = _ruminatingSeries.Points.Count == 0 ? BehaviorAroundEventModel.MinutesPerDay : Math.Max(Math.Max(_ruminatingSeries.Points.Select(p => p.Y).DefaultIfEmpty().Max(), _eatingSeries.Points.Select(p => p.Y).DefaultIfEmpty().Max()), maxFeedFactor);
         PlotModel.InvalidatePlot(true);
     }
 

@@ -33,9 +33,9 @@ namespace BradaRio.Services
                 var physicalGroups = (await service.Api.GetPhysicalGroups().ConfigureAwait(false)).Groups ?? new List<PhysicalGroupModel>();
                 db.RunInTransaction(() =>
                 {
+                    db.DeleteAll<AlertModel>(); // the server sends every current alert
                     if (fullSync)
                     {
-                        db.DeleteAll<AlertModel>();
                         db.DeleteAll<DeviceModel>();
                         db.DeleteAll<PhysicalGroupModel>();
                     }
@@ -137,6 +137,20 @@ namespace BradaRio.Services
             database.InsertAll(database.Table<SyncRecord>().Where(r => r.Kind == "animal").ToList()
                 .Select(r => JsonConvert.DeserializeObject<AnimalModel>(r.Json))
                 .SelectMany(a => (a.Alerts ?? new List<AlertModel>()).Select(alert => { alert.AnimalId = a.IdAnimal; return alert; })), "OR REPLACE"));
+
+        // The stored herd: each animal with its stored alerts, merged and weighed.
+        public static List<AnimalModel> LoadAnimals(SQLiteConnection db)
+        {
+            var alerts = db.Table<AlertModel>().ToList().ToLookup(a => a.AnimalId);
+            var animals = db.Table<SyncRecord>().Where(r => r.Kind == "animal").ToList().Select(r => JsonConvert.DeserializeObject<AnimalModel>(r.Json)).ToList();
+            foreach (var animal in animals)
+            {
+                animal.Alerts = (animal.Alerts ?? new List<AlertModel>()).Concat(alerts[animal.IdAnimal]).ToList();
+                animal.MergeRedundantAlerts();
+                animal.RecalculateIntensity();
+            }
+            return animals;
+        }
 
         HttpStatusCode StatusOf(Exception ex)
         {

@@ -21,6 +21,23 @@ namespace BradaRio.CustomControls
 
         public List<CowEvent> SelectedEvents { get; } = new List<CowEvent>();
 
+        // The events the list shows: those of the page's event filter.
+        public static readonly BindableProperty ShownEventsProperty =
+            BindableProperty.Create(nameof(ShownEvents), typeof(List<BradaRio.Models.CowEventModel>), typeof(CowEventsView));
+
+        public List<BradaRio.Models.CowEventModel> ShownEvents
+        {
+            get => (List<BradaRio.Models.CowEventModel>) GetValue(ShownEventsProperty);
+            set => SetValue(ShownEventsProperty, value);
+        }
+
+        public CowEventsView()
+        {
+            var list = new ListView();
+            list.SetBinding(ListView.ItemsSourceProperty, new Binding(nameof(ShownEvents), source: this));
+            Content = list;
+        }
+
         public IObservable<bool> IsAvailable()
         {
             return Observable.FromEventPattern<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs>(h => PropertyChanged += h, h => PropertyChanged -= h)

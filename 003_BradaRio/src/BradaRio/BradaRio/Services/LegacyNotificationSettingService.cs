@@ -38,7 +38,11 @@ namespace BradaRio.Services
 
             if (enableVibration.HasValue)
             {
-                HasLegacySettings = enableVibration.Value;
+                HasLegacySettings = true;
+                EnableVibration = enableVibration.Value;
+                EnableSound = await SecureStorage.LoadBoolAsync(SettingNotificationsEnableAudio).ConfigureAwait(false) ?? true;
+                EnableCowSound = await SecureStorage.LoadBoolAsync(SettingNotificationsEnableCowSound).ConfigureAwait(false) ?? false;
+                NotificationsTimeslotEnable = await SecureStorage.LoadBoolAsync(SettingNotificationsTimeslotEnable).ConfigureAwait(false) ?? false;
             }
 
             return HasLegacySettings;

@@ -59,10 +59,11 @@ namespace BradaRio.Services
             _keyValueStore = keyValueStore;
             _nativeNotifications = nativeNotifications;
             _analyticsService = analyticsService;
-            syncService.OnTriggered += SyncServiceOnOnTriggered;
+            syncService.OnTriggered += (s, e) => e.WaitUntil(() => SyncServiceOnOnTriggered(s, e));
             authenticationService.OnSelectedCompany += AuthServiceOnOnSelectedCompany;
             authenticationService.OnDeselectingCompany += AuthServiceOnOnDeselectingCompany;
             authenticationService.OnDeselectingCompanyCancelled += AuthServiceOnOnDeselectingCompanyCancelled;
+            authenticationService.IsLoadedTask.ContinueWith(_ => { if (authenticationService.IsCompanySelected) AuthServiceOnOnSelectedCompany(this, EventArgs.Empty); });
         }
 
         public void ReleaseExclusiveAccess()
@@ -71,7 +72,7 @@ namespace BradaRio.Services
             _semaphore.Release();
         }
 
-        private async void SyncServiceOnOnTriggered(object sender, EventArgs e)
+        private async System.Threading.Tasks.Task SyncServiceOnOnTriggered(object sender, EventArgs e)
         {
             if (_state == State.Uninitialized ||
                 _state == State.Unregistered)
@@ -148,7 +149,8 @@ namespace BradaRio.Services
                         notificationSettings.ServerId.Equals(Guid.Empty))
                     {
                         this.Log().Warn($"Nothing to sync. There is no Setting or Id {notificationSettings?.ServerId}.");
-                        notificationSettings = new NotificationSettingsDto();
+                        notificationSettings = new NotificationSettingsDto { DeviceToken = DeviceToken };
+                        await MigrateLegacySettingsAsync(notificationSettings).ConfigureAwait(false);
                         await api.SetNotificationSettingsAsync(notificationSettings).ConfigureAwait(false);
                     }
 
@@ -177,6 +179,10 @@ namespace BradaRio.Services
 
                     await Register(notificationSettings).ConfigureAwait(false);
                 }
+            }
+            catch (Exception ex)
+            {
+                this.Log().Error(ex, "Notification settings could not be synchronized");
             }
             finally
             {

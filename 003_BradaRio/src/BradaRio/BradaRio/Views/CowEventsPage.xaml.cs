@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Collections.Generic;
 using System.Reactive;
 using System.Reactive.Threading.Tasks;
 using BradaRio.Enums;
@@ -40,6 +41,10 @@ namespace BradaRio.Views
                         control.SelectedEvents.AddRange(viewModel.SelectedEvents);
                     }
                 });
+                AnimalEvents.SelectedEvents.Clear();
+                AnimalEvents.SelectedEvents.AddRange(control?.SelectedEvents ?? new List<CowEvent>());
+                AnimalEvents.ShownEvents = (control?.AnimalDetailList ?? viewModel.CowEvents)
+                    .Where(e => AnimalEvents.SelectedEvents.Contains(Enum.TryParse<CowEvent>(e.Name, true, out var kind) ? kind : CowEvent.Unknown)).ToList();
                 AnimalEvents.CowEventsListViewModel = viewModel;
                 BindingContext = AnimalEvents;
             }, exception => AnimalEvents.CowEventsListViewModel = viewModel );

@@ -25,7 +25,7 @@ namespace BradaRio.ViewModels
         public string Title { get; }
         [Reactive]
         public string Icon { get; set; }
-        public int CowId { set; private get; }
+        public int CowId { set; get; }
         [Reactive]
         public int? AnimalNr { get; set; }
         [Reactive]
@@ -34,6 +34,8 @@ namespace BradaRio.ViewModels
         public bool IsRefreshing { get; set; }
         [Reactive]
         public int TotalResults { get; set; }
+        [Reactive]
+        public LinkableDeviceDto SelectedDevice { get; set; }
         [Reactive]
         public ReactiveList<BradaRio.Models.LinkableDeviceDto> SearchResults { get; set; }
         private readonly ReactiveCommand<string, BradaRio.Models.LinkableDevicesDto> searchCommand;
@@ -59,6 +61,8 @@ namespace BradaRio.ViewModels
 
             this.WhenAnyValue(x => x.AnimalNr, x => x.TotalResults, (animalNr, total) => $"#{animalNr} ({total})")
                 .ToPropertyEx(this, x => x.Title);
+
+            SearchTerm = string.Empty;
         }
     }
 }

@@ -32,6 +32,8 @@ namespace BradaRio.ViewModels
         public string Username { get; set; }
         [Reactive]
         public string Password { get; set; }
+        [Reactive]
+        public string Error { get; set; }
         public bool ShowUrlWarning => !string.IsNullOrEmpty(UrlWarning);
         public string UrlWarning { get => _urlWarning; set { this.RaiseAndSetIfChanged(ref _urlWarning, value); this.RaisePropertyChanged(nameof(ShowUrlWarning)); } }
         public ReactiveCommand<Unit, Unit> LoadPreviousCredentials { get; }
@@ -45,7 +47,7 @@ namespace BradaRio.ViewModels
             Title = "Sign in";
 
             var canLogin = this.WhenAnyValue(x => x.Username, x => x.Password, (user, pass) => !string.IsNullOrWhiteSpace(user) && !string.IsNullOrEmpty(pass));
-            Login = login = ReactiveCommand.CreateFromTask(() => authService.Login(Username.Trim(), Password), canLogin);
+            Login = login = ReactiveCommand.CreateFromTask(async () => { Error = null; Error = await authService.Login(Username.Trim(), Password); }, canLogin);
             LoadPreviousCredentials = loadPreviousCredentials = ReactiveCommand.Create(() =>
             {
                 Username = authService.CurrentUsername;

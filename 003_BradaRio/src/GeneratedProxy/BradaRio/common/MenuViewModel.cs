@@ -47,6 +47,7 @@ namespace BradaRio.ViewModels
         [Reactive] public bool IsGroupNutritionListViewActive { get; set; }
         [Reactive] public bool IsDelinkingViewActive { get; set; }
         [Reactive] public bool IsLinkingViewActive { get; set; }
+        [Reactive] public bool IsBehaviourAroundEventViewActive { get; set; }
 
         public ReactiveCommand<Unit, Unit> InputCommand { get; }
         public ReactiveCommand<Unit, Unit> AboutCommand { get; }
@@ -79,13 +80,13 @@ namespace BradaRio.ViewModels
 
             InputCommand = ReactiveCommand.Create(() => { IsInputMenuExpanded = !IsInputMenuExpanded; });
             AboutCommand = Open(() => new AboutPage(authorization), x => x.IsAboutViewActive);
-            FindMyCowCommand = Open(() => (Page)ViewLocator.Current.ResolveView<object>(null, "FindMyCow"), x => x.IsFindMyCowViewActive);
+            FindMyCowCommand = ReactiveCommand.Create(() => DependencyService.Get<INativeNavigation>().OpenFindMyCow());
             DeviceListCommand = Open(() => new DeviceListPage(new DeviceListViewModel(), authorization), x => x.IsDeviceListViewActive);
             SettingsCommand = Open(() => new SettingsPage(authorization), x => x.IsSettingsViewActive);
             GroupNutritionListCommand = Open(() => new GroupNutritionListPage(), x => x.IsGroupNutritionListViewActive);
             DelinkingCommand = Open(() => new DelinkingSelectCowPage(new DelinkingSelectCowViewModel()), x => x.IsDelinkingViewActive);
             LinkingCommand = Open(() => new LinkingSelectCowPage(new LinkingSelectCowViewModel()), x => x.IsLinkingViewActive);
-            BehaviourAroundEventCommand = Open(() => new BehaviourAroundEventChartCollectionPage(), x => x.IsSettingsViewActive);
+            BehaviourAroundEventCommand = Open(() => new BehaviourAroundEventChartCollectionPage(), x => x.IsBehaviourAroundEventViewActive);
         }
 
         // Shows the page in the detail of the home page, and clears the menu's flag when the page is left.

@@ -18,6 +18,7 @@ namespace BradaRio.ViewModels
         public MilkingCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
             : base(parentViewModel, a => a.IsCow && !a.IsDry)
         {
+            Title = "Milking cows";
         }
 
         AnimalListFieldType firstField;

@@ -18,6 +18,7 @@ namespace BradaRio.ViewModels
     	public NonSyncCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
     		: base(parentViewModel, a => a.IsBeingSynced == false)
     	{
+    	    Title = "Not synced";
     	}
 
 

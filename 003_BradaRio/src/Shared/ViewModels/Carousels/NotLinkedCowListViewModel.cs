@@ -19,6 +19,7 @@ namespace BradaRio.ViewModels
 		public NotLinkedCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
 			: base(parentViewModel, a => string.IsNullOrEmpty(a.DeviceIdentifier))
 		{
+		    Title = "Not linked";
 		}
 
 		private string _title;
@@ -81,11 +82,11 @@ namespace BradaRio.ViewModels
 		{
 			if (OrderProperty == OrderColumn.Intensity)
 			{
-				AllAnimalsReactiveOrderedList = AllAnimalsReactiveList.Where(x => x.IsBeingSynced == false).OrderByDescending(x => x.Intensity).CreateDerivedCollection(selector: x => x);
+				AllAnimalsReactiveOrderedList = AllAnimalsReactiveList.Where(x => string.IsNullOrEmpty(x.DeviceIdentifier)).OrderByDescending(x => x.Intensity).CreateDerivedCollection(selector: x => x);
 			}
 			else
 			{
-				AllAnimalsReactiveOrderedList = AllAnimalsReactiveList.Where(x => x.IsBeingSynced == false).OrderBy(x => x.Internal_Number).CreateDerivedCollection(selector: x => x);
+				AllAnimalsReactiveOrderedList = AllAnimalsReactiveList.Where(x => string.IsNullOrEmpty(x.DeviceIdentifier)).OrderBy(x => x.Internal_Number).CreateDerivedCollection(selector: x => x);
 			}
 		}
 	}

@@ -60,6 +60,7 @@ namespace BradaRio.ViewModels
 		public NutritionByDayChartViewModel(GroupModel group) : base(TimeSpan.FromDays(14))
 		{
 			Title = group?.Name;
+			Group = group;
 			SelectedItem = group;
 			InitialGroupId = group?.Id.ToString();
 			FetchChart = ReactiveCommand.CreateFromObservable(() =>
@@ -122,7 +123,9 @@ namespace BradaRio.ViewModels
 		{
 			Nutrition = model;
 			ChartModel.Clear();
-			ChartModel.SetNutritionData(model.Overview);
+			ChartModel.SetNutritionData(model?.Overview ?? new System.Collections.Generic.List<GroupOverview>());
+			this.RaisePropertyChanged(nameof(ChartModel));
+			FetchGroupEvents.Execute().Subscribe(_ => { }, _ => { });
 		}
 
 		private void OnLoadChartCommandError(Exception exception)

@@ -57,41 +57,29 @@ namespace BradaRio.ViewModels
             AllAnimalsReactiveList.Clear();
         }
 
-        // The animals of the selected company, fetched from the server and kept in the local cache for offline use.
+        private IReadOnlyList<BaseAnimalListViewModel> _lists;
+
+        // The cow lists the carousel shows as its pages.
+        public IReadOnlyList<BaseAnimalListViewModel> Lists => _lists ??= new BaseAnimalListViewModel[]
+        {
+            new HeatAlertListViewModel(this), new HealthAlertListViewModel(this), new FreshCowListViewModel(this), new DryCowListViewModel(this),
+            new CloseUpCowListViewModel(this), new YoungCowListViewModel(this), new OpenYoungCowListViewModel(this), new MilkingCowListViewModel(this),
+            new OpenCowListViewModel(this), new NonSyncCowListViewModel(this), new NotLinkedCowListViewModel(this), new AnimalListViewModel(this)
+        };
+
+        // The selected company's herd in the app's SQLite database, filled by the sync (PeriodicWebserviceCall).
         private sealed class AnimalStore
         {
-            private const string AnimalsKey = "carousel_animals";
-            private List<AnimalModel> _animals;
+            public Task SynchronizeAsync() =>
+                RxPatterns.WebserviceCall.ExecuteAndLoadAnimalsAsync(Locator.Current.GetService<IAuthorizationService>(), "MotionIndex");
 
-            private static Task<IIBradaRioService> Api() => Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance();
+            public Task<List<AnimalModel>> UpdateAllNonStoredAnimalListsAndReturnAnimalModelsAsync(bool modifuniquequery = true) => GetAllAnimalsAsync(false);
 
-            public async Task SynchronizeAsync()
-            {
-                _animals = await (await Api()).GetAnimalModels();
-                await BlobCache.LocalMachine.InsertObject(AnimalsKey, _animals, TimeSpan.FromDays(30));
-            }
-
-            public async Task<List<AnimalModel>> UpdateAllNonStoredAnimalListsAndReturnAnimalModelsAsync(bool modifuniquequery = true)
-            {
-                return _animals ??= await BlobCache.LocalMachine.GetObject<List<AnimalModel>>(AnimalsKey)
-                    .Catch<List<AnimalModel>, Exception>(_ => Observable.Return(new List<AnimalModel>()));
-            }
-
-            public async Task<List<AnimalModel>> UpdateAllStoredAnimalListsAndReturnAnimalModelsAsync()
-            {
-                var animals = await UpdateAllNonStoredAnimalListsAndReturnAnimalModelsAsync();
-                if (CurrentConnection.IsConnected)
-                {
-                    var alerts = (await (await Api()).GetAlerts()).ToLookup(a => a.AnimalId);
-                    animals.ForEach(a => a.Alerts = alerts[a.AnimalId].ToList());
-                    await BlobCache.LocalMachine.InsertObject(AnimalsKey, animals, TimeSpan.FromDays(30));
-                }
-                return animals;
-            }
+            public Task<List<AnimalModel>> UpdateAllStoredAnimalListsAndReturnAnimalModelsAsync() => GetAllAnimalsAsync(false);
 
             public async Task<List<AnimalModel>> GetAllAnimalsAsync(bool checkalertslist)
             {
-                var animals = await UpdateAllNonStoredAnimalListsAndReturnAnimalModelsAsync();
+                var animals = PeriodicWebserviceCall.LoadAnimals(await AppState.GetDatabase().ConfigureAwait(false));
                 return checkalertslist ? animals.Where(a => a.Alerts != null).ToList() : animals;
             }
         }

@@ -106,6 +106,7 @@ namespace BradaRio.ViewModels
 			#endregion
 
 			OrderPropertyChangedCommand = ReactiveCommand.Create(OnOrderPropertyChanged, canExecute);
+			this.WhenAnyValue(x => x.OrderProperty).Skip(1).Select(_ => Unit.Default).InvokeCommand(OrderPropertyChangedCommand);
 
 			_compositeDisposable = new CompositeDisposable();
 
@@ -124,6 +125,7 @@ namespace BradaRio.ViewModels
 		public void Dispose()
 		{
 			OnDataReady = null;
+			foreach (var list in _lists ?? new BaseAnimalListViewModel[0]) list.Dispose();
 			_compositeDisposable?.Dispose();
 			_compositeDisposable = null;
 		}

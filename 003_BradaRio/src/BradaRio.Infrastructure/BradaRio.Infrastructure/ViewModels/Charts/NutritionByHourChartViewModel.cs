@@ -39,15 +39,18 @@ namespace BradaRio.ViewModels
 
 		BaseChartModel IChartViewModel.ChartModel => ChartModel;
 
-		public NutritionByHourChartViewModel() : base(TimeSpan.FromDays(1))
+		// The hours of the last week, as far back as the group events.
+		const int HistoryDays = 7;
+
+		public NutritionByHourChartViewModel() : base(TimeSpan.FromDays(HistoryDays))
 		{
 			FetchChart = ReactiveCommand.CreateFromTask(async () =>
 			{
 				var api = await ModuleLocator.ModuleLocator.Service;
-				return await api.GetNutritionByHour(Group.Id, RxPatterns.ApiDate(DateTime.Today), RxPatterns.ApiDate(DateTime.Today.AddDays(1)));
+				return await api.GetNutritionByHour(Group.Id, RxPatterns.ApiDate(DateTime.Today.AddDays(1 - HistoryDays)), RxPatterns.ApiDate(DateTime.Today.AddDays(1)));
 			});
 			FetchChart.ThrownExceptions.Subscribe(HandleFetchChartExceptionFromCacheOrApi);
-			FetchChart.ObserveOn(RxApp.MainThreadScheduler).Subscribe(x => { Nutrition = x; HandleNewModel(); });
+			FetchChart.ObserveOn(RxApp.MainThreadScheduler).Subscribe(x => { Nutrition = x; HandleNewModel(); FetchGroupEvents.Execute().Subscribe(_ => { }, _ => { }); });
 			LoadChart = ReactiveCommand.CreateFromObservable(() => Akavache.BlobCache.LocalMachine.GetObject<NutritionPageModel>(CacheKey));
 			LoadChart.ThrownExceptions.Subscribe(HandleFetchChartException);
 			LoadChart.Subscribe(HandleInternetConnection);
@@ -57,6 +60,7 @@ namespace BradaRio.ViewModels
 		public NutritionByHourChartViewModel(GroupModel group) : this()
 		{
 			Group = group;
+			Title = group?.Name;
 		}
 
 		public IObservable<NutritionPageModel> GetGroupNutritionChartsData() => FetchChart.Execute();

@@ -4,6 +4,7 @@ using BradaRio.Services;
 using BradaRio.Translations;
 using BradaRio.Utilities;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Splat;
@@ -24,6 +25,17 @@ using Splat;
 
 		public OpenCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel) : base(parentViewModel)
 		{
+		    Title = "Open cows";
+		}
+
+		protected override void OnUpdatingList() => ParseForm(0);
+
+		// Open cows: milking, not pregnant, with days in lactation inside the window the filter form (ParseForm) holds.
+		protected override bool Selects(AnimalModel animal)
+		{
+			var window = (_activeGroupsViewModel.Filter as JObject)?["filtering"]?[1]?["value"];
+			return animal.IsCow && !animal.IsDry && !animal.Pregnant && window != null
+				&& animal.DaysInLactation >= (double)window[0] && animal.DaysInLactation <= (double)window[1];
 		}
 
 		void ParseForm(int unit)
@@ -32,13 +44,13 @@ using Splat;
 			double openCowsMaxDil;
 			if (unit == 0)
 			{
-				openCowsMinDil = _authorizationService.LimitContactModel.OpenCowsMinDil_cm ?? 5;
-				openCowsMaxDil = _authorizationService.LimitContactModel.OpenCowsMaxDil_cm ?? 6;
+				openCowsMinDil = _authorizationService?.LimitContactModel?.OpenCowsMinDil_cm ?? 5;
+				openCowsMaxDil = _authorizationService?.LimitContactModel?.OpenCowsMaxDil_cm ?? 6;
 			}
 			else
 			{
-				openCowsMinDil = _authorizationService.LimitContactModel.OpenCowsMinDil_intcm ?? 5;
-				openCowsMaxDil = _authorizationService.LimitContactModel.OpenCowsMaxDil_intcm ?? 6;
+				openCowsMinDil = _authorizationService?.LimitContactModel?.OpenCowsMinDil_intcm ?? 5;
+				openCowsMaxDil = _authorizationService?.LimitContactModel?.OpenCowsMaxDil_intcm ?? 6;
 			}
 
 
@@ -50,7 +62,7 @@ using Splat;
 			string filtering = "\"filtering\":[";
 			filtering += "{\"column\":{\"name\":\"OpenCows\",\"type\":\"Boolean\"},\"operator\":\"Equally\",\"value\":1},";
 			filtering += "{ \"column\":{ \"name\":\"Dil\",\"type\":\"Decimal\"},";
-			filtering += $"\"operator\":\"Between\",\"value\":{openCowsMinDil.ToString().Replace(',', '.')}}}";
+			filtering += $"\"operator\":\"Between\",\"value\":[{openCowsMinDil.ToString().Replace(',', '.')},{openCowsMaxDil.ToString().Replace(',', '.')}]}}";
 			filtering += $",{{\"name\":\"Test\", \"prefix\":\"{openCowsMaxDil.ToString().Replace(',', '.')}\"}}";
 			filtering += "]";
 

@@ -33,7 +33,9 @@ namespace BradaRio.Services
 
         #region Public properties
 
-        public Task<bool> IsLoadedTask => _isLoadedTcs.Task;
+        public Task<bool> IsLoadedTask => _reloaded.ContinueWith(t => true);
+
+        private readonly Task _reloaded;
 
         public bool IsLoggedIn => (String.IsNullOrEmpty(CurrentUsername) == false && String.IsNullOrEmpty(CurrentPassword) == false);
 
@@ -133,7 +135,7 @@ namespace BradaRio.Services
         public AuthenticationService(IBradaRioAuthApiServiceFactory authApiServiceFactory)
         {
             _authApiServiceFactory = authApiServiceFactory;
-            ReloadCredentials();
+            _reloaded = ReloadCredentials();
         }
 
         #endregion
@@ -261,7 +263,7 @@ namespace BradaRio.Services
             OnDeselectedCompany?.Invoke(this, EventArgs.Empty);
         }
 
-        public Task Login(string username, string password) => LoginAsync(username, password, true);
+        public Task<string> Login(string username, string password) => LoginAsync(username, password, true);
 
         public Task Logout(bool force = false) => LogoutAsync(force);
 
@@ -325,9 +327,9 @@ namespace BradaRio.Services
 
         #region Heps
 
-        private void ReloadCredentials()
+        private Task ReloadCredentials()
         {
-            Task.Run(async () =>
+            return Task.Run(async () =>
             {
                 try
                 {

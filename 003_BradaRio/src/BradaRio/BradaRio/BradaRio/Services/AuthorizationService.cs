@@ -39,9 +39,9 @@ namespace BradaRio.Services
 
         public bool IsPaid => CurrentSecurity?.IsPaid == true;
 
-        public bool IsLoggedInShepherd => _authenticationService.IsLoggedIn && HasPermission(Permissions.FindMyCow);
+        public bool IsLoggedInShepherd => _authenticationService.IsLoggedIn && HasModule(Modules.FindMyCow) && HasPermission(Permissions.FindMyCow);
 
-        public bool IsLoggedInCompanyAdmin => _authenticationService.IsLoggedIn && HasPermission(Permissions.Koppelen);
+        public bool IsLoggedInCompanyAdmin => _authenticationService.IsLoggedIn && HasModule(Modules.Koppelen) && HasPermission(Permissions.Koppelen);
 
         public bool IsLoggedInSuperUser => _authenticationService.IsLoggedIn && HasPermission(Permissions.SupportOverzichten);
 

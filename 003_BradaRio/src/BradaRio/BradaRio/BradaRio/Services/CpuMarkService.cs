@@ -73,7 +73,7 @@ WHERE Finished = 0;");
 
         private void BackgroundSyncService_OnTriggered(object sender, WaitUntilTasksEventArgs e)
         {
-            Task.Run(async () =>
+            e.WaitUntil(() => Task.Run(async () =>
             {
                 if (await IsLoadedTask.ConfigureAwait(false) != true) return;
 
@@ -102,7 +102,7 @@ WHERE Finished = 0;");
                 {
                     this.Log().ErrorException(ex.Message, ex);
                 }
-            });
+            }));
         }
 
         private void CalculateMark()

@@ -12,6 +12,7 @@ namespace BradaRio.ViewModels
         public OpenYoungCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
             : base(parentViewModel, a => !a.IsCow && !a.Pregnant)
         {
+            Title = "Open young stock";
         }
 
         [Reactive] public override string Title { get; set; }

@@ -74,6 +74,8 @@ namespace BradaRio.Views
         private void AnimalsList_ItemTapped(object sender, Xamarin.Forms.ItemTappedEventArgs e)
         {
             AnimalsList.ScrollTo(e.Item, Xamarin.Forms.ScrollToPosition.Center, true);
+            if (e.Item is Models.AnimalModel animal)
+                ViewModel.AnimalSelectionCommand.Execute(animal).Subscribe(_ => { }, ex => this.Log().Error(ex));
         }
     }
 }

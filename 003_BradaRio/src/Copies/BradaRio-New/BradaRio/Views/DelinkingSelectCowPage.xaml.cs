@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Reactive.Linq;
 using BradaRio.Helpers;
 using BradaRio.Utilities;
 using BradaRio.ViewModels;
@@ -18,11 +19,15 @@ namespace BradaRio.Views
         public DelinkingSelectCowPage(DelinkingSelectCowViewModel viewModel)
         {
             BindingContext = viewModel;
+            Resources["HighlightSelector"] = this;
             InitializeComponent();
             CowSearchEntry.Focused += CowSearchEntry_Focused;
             HexKeyboard.TextChanged += HexKeyboard_OnTextChanged;
             CowList.ItemTapped += CowList_ItemTapped;
-            DelinkingSelectCowVmAnimalDetail. SelectedObservable.Subscribe(_ => Nav.Navigate<DelinkingExecuteViewModel>());
+            DelinkingSelectCowVmAnimalDetail. SelectedObservable
+                .Select(_ => viewModel.SelectedAnimal)
+                .Where(animal => animal != null)
+                .Subscribe(animal => Nav.Push(new DelinkingExecutePage(new DelinkingExecuteViewModel { CowId = (int)animal.Id })));
         }
 
         #region Events
@@ -55,11 +60,12 @@ namespace BradaRio.Views
             base.OnSizeAllocated(width, height);
         }
 
-        private void ScanButton_Clicked(object sender, EventArgs e)
+        private async void ScanButton_Clicked(object sender, EventArgs e)
         {
             try
             {
                 CowSearchEntry.Focus();
+                CowSearchEntry.Text = await BarcodeScanUtil.GetEarTagFromBarcodeAsync();
             }
             catch (Exception exception)
             {

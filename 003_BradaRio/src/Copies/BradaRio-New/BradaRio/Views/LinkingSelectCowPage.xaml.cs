@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reactive.Linq;
 using BradaRio.Helpers;
 using BradaRio.Utilities;
 using BradaRio.ViewModels;
@@ -18,7 +19,10 @@ namespace BradaRio.Views
             BindingContext = viewModel;
             InitializeComponent();
 
-            LinkingSelectCowVmAnimalDetail.SelectedObservable.Subscribe(_ => Nav.Navigate<LinkingExecuteViewModel>());
+            LinkingSelectCowVmAnimalDetail.SelectedObservable
+                .Select(_ => viewModel.SelectedCow)
+                .Where(cow => cow != null)
+                .Subscribe(cow => Nav.Push(new LinkingSelectSensorPage(new LinkingSelectSensorViewModel { CowId = cow.Id, AnimalNr = cow.AnimalNr })));
 
             CowSearchBar_Hex.TextChanged += CowSearchBar_OnTextChanged;
             CowList.ItemTapped += CowList_ItemTapped;
@@ -35,9 +39,16 @@ namespace BradaRio.Views
             CowList.ScrollTo(e.Item, ScrollToPosition.Center, animate: true);
         }
 
+        private async void ScanButton_Clicked(object sender, EventArgs e)
+        {
+            CowSearchBar_Hex.Text = await BarcodeScanUtil.GetEarTagFromBarcodeAsync();
+        }
+
+        // Each time the page shows, the linkable cows are fetched again (a linked cow leaves the list).
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            ((LinkingSelectCowViewModel)BindingContext).CowsFetchCommand.Execute().Subscribe(_ => { }, _ => { });
         }
 
         public void Dispose()

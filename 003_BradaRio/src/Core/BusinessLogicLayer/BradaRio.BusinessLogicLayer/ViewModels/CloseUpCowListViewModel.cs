@@ -11,6 +11,7 @@ namespace BradaRio.ViewModels
         public CloseUpCowListViewModel(ModuleCollectionCarouselViewModel parentViewModel)
             : base(parentViewModel, a => a.DaysToCalving >= 0 && a.DaysToCalving <= Services.Configurator.CloseUpDays)
         {
+            Title = "Close-up cows";
         }
 
         #region Fields

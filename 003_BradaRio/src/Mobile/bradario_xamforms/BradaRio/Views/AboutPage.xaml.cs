@@ -28,8 +28,11 @@ namespace BradaRio.Views
             LabelVersion.Text = String.Format("Version {0}", version);
 
             LabelFarm.Text = authenticatedUserModel.SelectedFarm.FarmName;
+            BindingContext = ViewModel = new AboutPageViewModel(authorizationService);
         }
 
         #endregion
+
+        public AboutPageViewModel ViewModel { get; }
 	}
 }

@@ -1,4 +1,7 @@
 using BradaRio.Models;
+using BradaRio.ViewModels;
+using System;
+using ReactiveUI;
 using BradaRio.Services;
 using Acr.UserDialogs;
 using Splat;
@@ -17,18 +20,16 @@ namespace BradaRio.Views
             InitializeComponent();
 
            
-            BehaviourPageModel bModel = new BehaviourPageModel(Animal);
+            var viewModel = new BehaviourChartViewModel(Animal);
             SpinnerControl.IsRunning = true;
-            bModel.OnSuccess = (models) =>
+            viewModel.LoadChart.Subscribe(models =>
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     SpinnerControl.IsRunning = false;
                 });
-            };
-
-
-            bModel.OnFailure = (error) =>
+            });
+            viewModel.LoadChart.ThrownExceptions.Subscribe(error =>
             {
 				Device.BeginInvokeOnMainThread(() =>
 				{
@@ -36,9 +37,10 @@ namespace BradaRio.Views
 				    var dialogService = Locator.Current.GetService<IUserDialogs>() ?? UserDialogs.Instance;
 				    dialogService.Alert("Could not retrieve behaviour data", "Error");
 				});
-            };
+            });
 
-            BindingContext = bModel;
+            BindingContext = viewModel;
+            viewModel.LoadChart.Execute().Subscribe(_ => { }, _ => { });
         }
         #endregion
     }

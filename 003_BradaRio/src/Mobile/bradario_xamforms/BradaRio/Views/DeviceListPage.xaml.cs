@@ -49,7 +49,7 @@ namespace BradaRio.Views
             }
 
             //Non parent devices
-            var device = e.Item as DeviceModel;
+            var device = parentDevice == null ? e.Item as DeviceModel : null;
 
             if (device != null)
             {

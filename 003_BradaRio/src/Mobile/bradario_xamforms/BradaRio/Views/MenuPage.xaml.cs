@@ -2,6 +2,8 @@ using BradaRio.Services;
 using BradaRio.ViewModels;
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using BradaRio.Enums;
 using System.Reactive.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -14,6 +16,7 @@ namespace BradaRio.Views
         #region Fields
 
         private MenuViewModel _viewModel;
+        private readonly List<MenuPageItem> _menuItems;
         #endregion
 
         public MenuViewModel ViewModel
@@ -22,6 +25,7 @@ namespace BradaRio.Views
             {
                 _viewModel = value;
                 BindingContext = value;    
+                UpdateMenuItems();
             }
         }
 
@@ -39,14 +43,23 @@ namespace BradaRio.Views
             if (authorizationService.IsLoggedInCompanyAdmin || authorizationService.IsLoggedInSuperUser)
             {
                 menuItems.Add(new MenuPageItem { Title = Strings.Label_Menu_DeviceList_Title, Icon = ImageResources.GetImage(Images.Menu_Devices), Handler = NavigateToDeviceListPage });
-                menuItems.Add(new MenuPageItem { Title = Strings.Label_Menu_DelinkingList_Title, Icon = ImageResources.GetImage(Images.Menu_Devices), Handler = NavigateToDelinkingPage });
+                menuItems.Add(new MenuPageItem { Title = Strings.Label_Menu_Input_Title, Icon = ImageResources.GetImage(Images.Menu_Devices), Handler = ToggleInputMenu });
+                if (authorizationService.HasPermission(Permissions.Ontkoppelen) || authorizationService.IsLoggedInSuperUser)
+                {
+                    menuItems.Add(new MenuPageItem { Title = Strings.Label_Menu_DelinkingList_Title, Icon = ImageResources.GetImage(Images.Menu_Devices), Handler = NavigateToDelinkingPage, Indented = true });
+                }
 
-                menuItems.Add(new MenuPageItem { Title = Strings.Label_Menu_LinkingList_Title, Icon = ImageResources.GetImage(Images.Menu_Devices), Handler = NavigateToLinkingPage });
+                menuItems.Add(new MenuPageItem { Title = Strings.Label_Menu_LinkingList_Title, Icon = ImageResources.GetImage(Images.Menu_Devices), Handler = NavigateToLinkingPage, Indented = true });
             }
 
-            if (authorizationService.IsLoggedInSuperUser)
+            var nutrition = authorizationService.HasModule(Modules.Voeding);
+            if (authorizationService.IsLoggedInSuperUser || (nutrition && authorizationService.HasPermission(Permissions.VoedingGroepsoverzicht)))
             {
                 menuItems.Add(new MenuPageItem { Title = Strings.Label_Menu_Group_Nutrition_List, Icon = ImageResources.GetImage(Images.Menu_Devices), Handler = NavigateToGroupNutritionListPage });
+            }
+            if (authorizationService.IsLoggedInSuperUser || (nutrition && authorizationService.HasPermission(Permissions.VoedingGedragRondomGebeurtenis)))
+            {
+                menuItems.Add(new MenuPageItem { Title = Strings.Label_Menu_BehaviourAroundEvent_Title, Icon = ImageResources.GetImage(Images.Menu_Devices), Handler = NavigateToBehavioursAroundEvent });
             }
 
             var settingsPageItem = new MenuPageItem { Title = Strings.Label_Menu_Settings_Title, Icon = ImageResources.GetImage(Images.Menu_Settings), Handler = NavigateToSettingsPage };
@@ -54,8 +67,10 @@ namespace BradaRio.Views
 
             var aboutPageItem = new MenuPageItem { Title = Strings.Label_Menu_About_Title, Icon = ImageResources.GetImage(Images.Menu_About), Handler = NavigateToAboutPage };
             menuItems.Add(aboutPageItem);
+            menuItems.Add(new MenuPageItem { Title = Strings.Label_Menu_SwitchCompany_Title, Icon = ImageResources.GetImage(Images.Menu_Settings), Handler = SwitchCompany });
+            menuItems.Add(new MenuPageItem { Title = Strings.Label_Menu_Logout_Title, Icon = ImageResources.GetImage(Images.Menu_Settings), Handler = Logout });
             
-            MenuItems.ItemsSource = menuItems;
+            MenuItems.ItemsSource = _menuItems = menuItems;
             MenuItems.SelectedItem = aboutPageItem;
             MenuItems.ItemSelected += OnMenuItemSelected;
         }
@@ -75,8 +90,12 @@ namespace BradaRio.Views
             }
         }
 
+        // The input entries (linking, delinking) are shown while the input menu is expanded; the selection is cleared.
         private void UpdateMenuItems()
         {
+            var expanded = _viewModel?.IsInputMenuExpanded == true;
+            MenuItems.ItemsSource = _menuItems.Where(i => !i.Indented || expanded).ToList();
+            MenuItems.SelectedItem = null;
         }
 
         protected override void OnAppearing()

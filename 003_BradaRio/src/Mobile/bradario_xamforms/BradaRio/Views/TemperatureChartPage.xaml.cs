@@ -7,6 +7,8 @@ using System.Runtime.CompilerServices;
 using Acr.UserDialogs;
 using BradaRio.Services;
 using BradaRio.Models;
+using BradaRio.ViewModels;
+using System;
 using Splat;
 
 
@@ -22,18 +24,16 @@ namespace BradaRio.Views
             InitializeComponent();
 
            
-            TemperaturePageModel bModel = new TemperaturePageModel(Animal);
+            var viewModel = new TemperatureChartViewModel(Animal);
             SpinnerControl.IsRunning = true;
-            bModel.OnSuccess = (models) =>
+            viewModel.LoadChart.Subscribe(models =>
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     SpinnerControl.IsRunning = false;
                 });
-            };
-
-
-            bModel.OnFailure = (error) =>
+            });
+            viewModel.LoadChart.ThrownExceptions.Subscribe(error =>
             {
 				Device.BeginInvokeOnMainThread(() =>
 				{
@@ -41,9 +41,10 @@ namespace BradaRio.Views
 				    var dialogService = Locator.Current.GetService<IUserDialogs>() ?? UserDialogs.Instance;
 				    dialogService.Alert("Could not retrieve temperature data", "Error");
 				});
-            };
+            });
 
-            BindingContext = bModel;
+            BindingContext = viewModel;
+            viewModel.LoadChart.Execute().Subscribe(_ => { }, _ => { });
         }
         #endregion
     }

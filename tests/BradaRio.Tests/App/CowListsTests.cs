@@ -1,0 +1,174 @@
+using System;
+using System.Linq;
+using System.Reactive.Linq;
+using BradaRio.Enums;
+using BradaRio.Models;
+using BradaRio.Services;
+using BradaRio.ViewModels;
+using BradaRio.Views;
+using ReactiveUI;
+using Splat;
+using Xamarin.Forms;
+using Xunit;
+
+namespace BradaRio.Tests.App
+{
+    [Collection("App")]
+    public class CowListsTests
+    {
+        // Signs in as farmer, chooses C1 and waits for the home page's carousel with its lists loaded.
+        static (AppHost Host, ModuleCollectionCarouselPage Page) Home()
+        {
+            var host = new AppHost();
+            var login = host.WaitForPage<LoginPage>();
+            host.OnMain(() =>
+            {
+                login.UsernameEntry.Text = "farmer";
+                login.PasswordEntry.Text = "secret";
+                login.LoginButton.SendClicked();
+            });
+            var companies = host.WaitForPage<CompanySelectionPage>();
+            host.WaitUntil(() => companies.ViewModel.FilteredCompanies.Count == 2, "the companies");
+            host.OnMain(() => companies.ViewModel.CompanySelectionCommand.Execute(companies.ViewModel.FilteredCompanies.First(c => c.Identifier == "C1")).Subscribe(_ => { }, _ => { }));
+            var page = host.WaitForPage<ModuleCollectionCarouselPage>();
+            host.WaitUntil(() => List<AnimalListViewModel>(page).AnimalsList?.Count == 9, "the herd");
+            return (host, page);
+        }
+
+        static AnimalSearchListPage PageOf<T>(ModuleCollectionCarouselPage page) => page.Children.OfType<AnimalSearchListPage>().First(p => p.ViewModel is T);
+
+        static T List<T>(ModuleCollectionCarouselPage page) => (T)(object)PageOf<T>(page).ViewModel;
+
+        static int[] Numbers(AppHost host, BaseAnimalListViewModel list) => host.OnMain(() => list.AnimalsList.Select(a => a.AnimalNr ?? 0).ToArray());
+
+        static int[] Sorted(AppHost host, BaseAnimalListViewModel list) => Numbers(host, list).OrderBy(n => n).ToArray();
+
+        [Fact]
+        public void TheHerdIsStoredAndPullToRefreshReloadsIt()
+        {
+            var (host, page) = Home();
+            using var _ = host;
+            Assert.Equal(9, BradaRio.Database.Connection.ExecuteScalar<int>("SELECT COUNT(*) FROM records WHERE Kind = 'animal'"));
+            var notLinked = List<NotLinkedCowListViewModel>(page);
+            Assert.Equal(new[] { 107, 108 }, Sorted(host, notLinked));
+            host.Service<IBradaRioApiServiceFactory>().GetInstance().Result.DelinkCow(1).Wait();
+            var view = PageOf<NotLinkedCowListViewModel>(page).AnimalsList;
+            host.OnMain(() => view.BeginRefresh());
+            host.WaitUntil(() => Sorted(host, notLinked).SequenceEqual(new[] { 101, 107, 108 }) && !view.IsRefreshing, "cow 101 unlinked after the refresh");
+        }
+
+        [Fact]
+        public void WithoutTheServerTheStoredHerdIsShown()
+        {
+            var (host, _) = Home();
+            host.Dispose();
+            host.Restart();
+            var page = host.WaitForPage<ModuleCollectionCarouselPage>();
+            host.WaitUntil(() => List<AnimalListViewModel>(page).AnimalsList?.Count == 9, "the stored herd");
+            host.WaitUntil(() => Sorted(host, List<HeatAlertListViewModel>(page)).SequenceEqual(new[] { 101, 103 }), "the stored alerts");
+        }
+
+        [Fact]
+        public void TheCarouselOrdersRemembersAndFollowsTheSearchGoal()
+        {
+            var (host, page) = Home();
+            using var _ = host;
+            Assert.Equal(12, host.OnMain(() => page.Children.Count));
+            var all = List<AnimalListViewModel>(page);
+            host.OnMain(() => page.ViewModel.OrderProperty = OrderColumn.AnimalNr);
+            host.WaitUntil(() => Numbers(host, all).SequenceEqual(Enumerable.Range(101, 9)), "animal-number order");
+            host.OnMain(() => page.ViewModel.OrderProperty = OrderColumn.Intensity);
+            host.WaitUntil(() => !Numbers(host, all).SequenceEqual(Enumerable.Range(101, 9)) && all.AnimalsList.Zip(all.AnimalsList.Skip(1)).All(p => p.First.Intensity >= p.Second.Intensity), "intensity order");
+            host.OnMain(() => page.CurrentPage = page.Children[3]);
+            host.WaitUntil(() => Akavache.BlobCache.UserAccount.GetLatestObject<ApplicationSettings>().AnimalModuleCarouselPosition == 3, "the position remembered");
+            host.OnMain(() => ((BradaRio.App)Application.Current).ForceCurrentPage.Execute(Goals.SwitchToSearch).Subscribe());
+            host.WaitUntil(() => (page.CurrentPage as AnimalSearchListPage)?.ViewModel is AnimalListViewModel, "the search page");
+        }
+
+        [Fact]
+        public void AlertListsShowTheSelectedGroupsHeatAndHealthAlerts()
+        {
+            var (host, page) = Home();
+            using var _ = host;
+            var heat = List<HeatAlertListViewModel>(page);
+            var health = List<HealthAlertListViewModel>(page);
+            host.WaitUntil(() => Sorted(host, heat).SequenceEqual(new[] { 101, 103 }) && Sorted(host, health).SequenceEqual(new[] { 102, 109 }), "the alerts");
+            var groups = host.Service<IBradaRioApiServiceFactory>().GetInstance().Result.GetGroups().Result;
+            host.OnMain(() => page.ViewModel.SelectedGroup = groups.First(g => g.Name == "High yield"));
+            host.WaitUntil(() => Sorted(host, heat).SequenceEqual(new[] { 101, 103 }) && Sorted(host, health).SequenceEqual(new[] { 102 }), "the group's alerts");
+        }
+
+        [Fact]
+        public void EachCategoryListShowsTheCowsItsRuleSelects()
+        {
+            var (host, page) = Home();
+            using var _ = host;
+            void Expect<T>(params int[] numbers) where T : BaseAnimalListViewModel =>
+                host.WaitUntil(() => Sorted(host, List<T>(page)).SequenceEqual(numbers), typeof(T).Name);
+            Expect<FreshCowListViewModel>(103, 109);
+            Expect<DryCowListViewModel>(104, 105);
+            Expect<CloseUpCowListViewModel>(105);
+            Expect<YoungCowListViewModel>(106, 108);
+            Expect<OpenYoungCowListViewModel>(106, 108);
+            Expect<MilkingCowListViewModel>(101, 102, 103, 107, 109);
+            Expect<OpenCowListViewModel>(107);
+            Expect<NonSyncCowListViewModel>(Enumerable.Range(101, 9).ToArray());
+            Expect<NotLinkedCowListViewModel>(107, 108);
+            var grid = host.OnMain(() => new AnimalGridViewModel());
+            host.WaitUntil(() => grid.AnimalsGrid.Count == 9, "the animal grid");
+        }
+
+        [Fact]
+        public void RowsShowTheChosenFieldsAndTheAlertIcon()
+        {
+            var (host, page) = Home();
+            using var _ = host;
+            var list = PageOf<HeatAlertListViewModel>(page).AnimalsList;
+            host.WaitUntil(() => list.TemplatedItems.Count == 2, "the heat rows");
+            var row = host.OnMain(() => (AnimalListItemView)((ViewCell)list.TemplatedItems.First(c => ((AnimalModel)c.BindingContext).AnimalNr == 103)).View);
+            var item = host.OnMain(() => (AnimalListItemModel)row.BindingContext);
+            string Text(Grid cell) => host.OnMain(() => cell.Children.OfType<Label>().Single().Text);
+            Assert.Equal(item.FertilityState, Text(row.FirstFieldRight));
+            Assert.Equal(item.Animal.DaysInLactation.ToString(), Text(row.SecondFieldRight));
+            Assert.Equal("1", Text(row.ThirdFieldRight));
+            Assert.Equal(item.Age, Text(row.FourthFieldRight));
+            Assert.Equal(AlertType.Heat, host.OnMain(() => row.Alert.CurrentAlertType));
+        }
+
+        [Fact]
+        public void SearchByNumberAndGroupFilterNarrowTheList()
+        {
+            var (host, page) = Home();
+            using var _ = host;
+            var view = PageOf<AnimalListViewModel>(page);
+            var all = (AnimalListViewModel)view.ViewModel;
+            host.OnMain(() => view.SearchBar.Text = "107");
+            host.WaitUntil(() => Sorted(host, all).SequenceEqual(new[] { 107 }), "cow 107 found");
+            host.OnMain(() => view.SearchBar.Text = "999");
+            host.WaitUntil(() => all.Count == 0 && view.AnimalsList.TemplatedItems.Count == 0, "nothing found");
+            host.OnMain(() => view.SearchBar.Text = "");
+            host.WaitUntil(() => all.Count == 9, "the whole herd again");
+            host.OnMain(() => view.SearchBar_Group.Text = "Dry");
+            host.WaitUntil(() => Sorted(host, all).SequenceEqual(new[] { 104, 105 }), "the dry group");
+        }
+
+        class DetailsPage : ContentPage, IViewFor<AnimalPageModel>
+        {
+            public AnimalPageModel ViewModel { get; set; }
+            object IViewFor.ViewModel { get => ViewModel; set => ViewModel = (AnimalPageModel)value; }
+        }
+
+        [Fact]
+        public void TappingARowOpensTheCowsPage()
+        {
+            var (host, page) = Home();
+            using var _ = host;
+            Locator.CurrentMutable.Register(() => new DetailsPage(), typeof(IViewFor<AnimalPageModel>));
+            var view = PageOf<AnimalListViewModel>(page);
+            host.OnMain(() => page.CurrentPage = view);
+            var tapped = host.OnMain(() => { view.AnimalsList.NotifyRowTapped(0); return (AnimalModel)view.AnimalsList.SelectedItem; });
+            var details = host.WaitForPage<DetailsPage>();
+            Assert.Equal(tapped.IdAnimal, host.OnMain(() => details.ViewModel.AnimalId));
+        }
+    }
+}

@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Linq;
+using BradaRio.ChartModels;
+using BradaRio.Models;
+using BradaRio.Services;
+using BradaRio.ViewModels;
+using BradaRio.Views;
+using OxyPlot;
+using OxyPlot.Annotations;
+using OxyPlot.Series;
+using OxyPlot.Xamarin.Forms;
+using Xamarin.Forms;
+using Xunit;
+
+namespace BradaRio.Tests.App
+{
+    [Collection("App")]
+    public class GroupNutritionTests
+    {
+        // Signs in as farmer and chooses company C1, as the user does.
+        static AppHost SignInC1()
+        {
+            var host = new AppHost();
+            var login = host.WaitForPage<LoginPage>();
+            host.OnMain(() =>
+            {
+                login.UsernameEntry.Text = "farmer";
+                login.PasswordEntry.Text = "secret";
+                login.LoginButton.SendClicked();
+            });
+            var companies = host.WaitForPage<CompanySelectionPage>();
+            host.WaitUntil(() => companies.ViewModel.FilteredCompanies.Count == 2, "the companies");
+            host.OnMain(() => companies.ViewModel.CompanySelectionCommand.Execute(companies.ViewModel.FilteredCompanies.First(c => c.Identifier == "C1")).Subscribe(_ => { }, _ => { }));
+            host.WaitUntil(() => Application.Current.MainPage is MasterDetailHomePage, "the home page");
+            return host;
+        }
+
+        static MasterDetailHomePageViewModel Home(AppHost host) => host.OnMain(() => (MasterDetailHomePageViewModel)Application.Current.MainPage.BindingContext);
+
+        static IIBradaRioService Api(AppHost host) => host.Service<IBradaRioApiServiceFactory>().GetInstance().Result;
+
+        // The menu's entry opens the list; a tap on the group's row opens its charts.
+        static NutritionChartCollectionPage OpenGroup(AppHost host, string name)
+        {
+            var menu = Home(host).Menu;
+            host.OnMain(() => menu.GroupNutritionListCommand.Execute().Subscribe(_ => { }, _ => { }));
+            var list = host.WaitForPage<GroupNutritionListPage>();
+            host.WaitUntil(() => list.ViewModel.NutritionGroups?.Count == 2, "the nutrition groups");
+            Assert.Equal(new[] { "High yield", "Low yield" }, host.OnMain(() => list.ViewModel.NutritionGroups.Select(g => g.Name).ToArray()));
+            host.OnMain(() => ((ListView)list.Content).NotifyRowTapped(list.ViewModel.NutritionGroups.ToList().FindIndex(g => g.Name == name)));
+            return host.WaitForPage<NutritionChartCollectionPage>();
+        }
+
+        static PlotModel Plot(AppHost host, Page tab) => host.OnMain(() => ((tab as ContentPage)?.Content as PlotView)?.Model);
+
+        static List<double[]> Points(PlotModel plot) => plot.Series.OfType<LineSeries>().Select(s => s.Points.Select(p => Math.Round(p.Y, 6)).ToArray()).ToList();
+
+        static List<double[]> Expected(IEnumerable<GroupOverview> rows, bool feed) =>
+            new Func<GroupOverview, double>[] { o => o.Ruminating / 60, o => o.Eating / 60, o => o.NotActive / 60, o => o.Active / 60, o => o.HighActive / 60, o => o.FeedFactor }
+                .Take(feed ? 6 : 5).Select(f => rows.Select(o => Math.Round(f(o), 6)).ToArray()).ToList();
+
+        static string Events(PlotModel plot) => string.Join("|", plot.Annotations.OfType<LineAnnotation>().Select(a => a.Text));
+
+        static string Overlay(PlotModel plot) => string.Join("|", plot.Annotations.OfType<RectangleAnnotation>().Select(a => a.Text));
+
+        [Theory]
+        [InlineData("High yield", "Ration change")]
+        [InlineData("Low yield", null)]
+        public void AGroupShowsItsDayAndHourChartsWithItsEvents(string name, string ownEvent)
+        {
+            using var host = SignInC1();
+            var page = OpenGroup(host, name);
+            var group = host.OnMain(() => page.Group);
+            Assert.Equal(name, group.Name);
+            var today = DateTime.Today;
+            var day = Api(host).GetNutritionByDay(group.Id, today.AddDays(-14).ToString("yyyy-MM-dd"), today.AddDays(1).ToString("yyyy-MM-dd")).Result.Overview;
+            var hour = Api(host).GetNutritionByHour(group.Id, RxPatterns.ApiDate(today.AddDays(-6)), RxPatterns.ApiDate(today.AddDays(1))).Result.Overview;
+            Assert.Equal(ownEvent == null, day.Count == 0);
+            foreach (var (tab, rows, feed) in new[] { (0, day, true), (1, hour, false) })
+            {
+                var child = host.OnMain(() => page.Children[tab]);
+                host.WaitUntil(() => Events(Plot(host, child)).Contains("Hoof trimming") && Points(Plot(host, child))[0].Length == rows.Count, $"the {name} chart {tab}");
+                var plot = Plot(host, child);
+                Assert.Equal(Expected(rows, feed), host.OnMain(() => Points(plot)));
+                Assert.Equal(ownEvent != null, host.OnMain(() => Events(plot)).Contains("Ration change"));
+                Assert.Equal(rows.Count == 0, host.OnMain(() => Overlay(plot)).Contains("No data"));
+            }
+        }
+
+        [Fact]
+        public void TheFeedFactorGetsItsOwnAxisOnlyWhenLarge()
+        {
+            var chart = new NutritionByDayChartModel();
+            LineSeries Feed() => chart.Model.Series.OfType<LineSeries>().Last();
+            GroupOverview Row(int day, double feed) => new GroupOverview { Time = new DateTime(2026, 12, day), Ruminating = 480, Eating = 300, FeedFactor = feed };
+            chart.SetNutritionData(new List<GroupOverview> { Row(8, 1.5), Row(9, 2) });
+            Assert.Equal("Hours", Feed().YAxisKey);
+            Assert.DoesNotContain("No data", chart.AxisOverlayText);
+            chart.SetNutritionData(new List<GroupOverview> { Row(8, 1.5), Row(9, 30) });
+            Assert.Equal("FeedFactor", Feed().YAxisKey);
+            Assert.Equal(2, Feed().Points.Count);
+        }
+
+        static void AssertBehaviour(AppHost host, BehaviourAroundEventViewModel vm)
+        {
+            host.WaitUntil(() => vm.Behaviour != null, $"the {vm.EventName} chart");
+            var now = DateTimeOffset.Now;
+            var rows = Api(host).GetBehaviorAroundEvent(vm.EventName, RxPatterns.ApiDate(now.AddMonths(-12)), RxPatterns.ApiDate(now)).Result.BehaviorsAroundEvent;
+            var ruminating = host.OnMain(() => vm.ChartModel.PlotModel.Series.OfType<LineSeries>().ElementAt(1).Points.Select(p => (p.X, p.Y)).ToArray());
+            Assert.Equal(rows.Select(r => ((double)r.DaysAfterEvent, r.Ruminating)).ToArray(), ruminating);
+        }
+
+        [Fact]
+        public void BehaviourAroundEventOpensFromTheMenuAndFromTheCowList()
+        {
+            using var host = SignInC1();
+            var home = Home(host);
+            host.OnMain(() => home.Menu.BehaviourAroundEventCommand.Execute().Subscribe(_ => { }, _ => { }));
+            var page = host.WaitForPage<BehaviourAroundEventChartCollectionPage>();
+            var tabs = host.OnMain(() => page.Children.Select(c => (BehaviourAroundEventViewModel)c.BindingContext).ToList());
+            Assert.Equal(new[] { "Calving", "DryOff", "Heat" }, tabs.Select(t => t.EventName));
+            tabs.ForEach(vm => AssertBehaviour(host, vm));
+            Assert.NotEmpty(tabs[0].Behaviour.BehaviorsAroundEvent);
+            Assert.Empty(tabs[2].Behaviour.BehaviorsAroundEvent);
+            host.OnMain(() => page.CurrentPage = page.Children[2]);
+            Assert.Equal(2, host.OnMain(() => { var again = new BehaviourAroundEventChartCollectionPage(); return again.Children.IndexOf(again.CurrentPage); }));
+
+            host.OnMain(() =>
+            {
+                var list = new AnimalSearchListPage(new YoungCowListViewModel(home.Modules));
+                list.NavigateToChartCommand.Execute(new AlertButton { AlertType = AlertType.Heat }).Subscribe(_ => { }, _ => { });
+            });
+            var chart = host.WaitForPage<BaseBehaviourAroundEventChartPage>();
+            var heat = host.OnMain(() => (BehaviourAroundEventViewModel)chart.BindingContext);
+            Assert.Equal("Heat", heat.EventName);
+            AssertBehaviour(host, heat);
+            Assert.Same(heat.ChartModel.PlotModel, host.OnMain(() => ((PlotView)chart.Content).Model));
+        }
+    }
+}

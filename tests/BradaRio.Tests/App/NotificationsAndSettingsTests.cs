@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reactive.Linq;
+using BradaRio.Core.Interfaces;
+using BradaRio.Services;
+using BradaRio.ViewModels;
+using BradaRio.Views;
+using Foundation;
+using Newtonsoft.Json.Linq;
+using UIKit;
+using UserNotifications;
+using Xamarin.Forms;
+using Xunit;
+
+namespace BradaRio.Tests.App
+{
+    [Collection("App")]
+    public class NotificationsAndSettingsTests
+    {
+        static void SignIn(AppHost host)
+        {
+            var login = host.WaitForPage<LoginPage>();
+            host.OnMain(() =>
+            {
+                login.UsernameEntry.Text = "farmer";
+                login.PasswordEntry.Text = "secret";
+                login.LoginButton.SendClicked();
+            });
+        }
+
+        static void ChooseC1(AppHost host)
+        {
+            var companies = host.WaitForPage<CompanySelectionPage>();
+            host.WaitUntil(() => companies.ViewModel.FilteredCompanies.Count == 2, "the companies");
+            host.OnMain(() => companies.ViewModel.CompanySelectionCommand.Execute(companies.ViewModel.FilteredCompanies.First(c => c.Identifier == "C1")).Subscribe(_ => { }, _ => { }));
+        }
+
+        static ModuleCollectionCarouselPage Home(AppHost host)
+        {
+            SignIn(host);
+            ChooseC1(host);
+            return host.WaitForPage<ModuleCollectionCarouselPage>();
+        }
+
+        static SettingsPage OpenSettings(AppHost host)
+        {
+            host.OnMain(() => ((MasterDetailHomePageViewModel)Application.Current.MainPage.BindingContext).Menu.SettingsCommand.Execute().Subscribe());
+            return host.WaitForPage<SettingsPage>();
+        }
+
+        // This installation's notification settings for C1 as the server keeps them (null until there).
+        static JObject OnServer(AppHost host)
+        {
+            try
+            {
+                var id = NotificationSettingsApiExtensions.GetInstallationIdAsync().Result;
+                return JObject.Parse(File.ReadAllText(Path.Combine(host.DataDir, "farm.json")))["notificationSettings"]
+                    .OfType<JObject>().FirstOrDefault(n => (string)n["company"] == "C1" && (string)n["azureInstallationId"] == id);
+            }
+            catch (Exception e) when (e is IOException || e is Newtonsoft.Json.JsonException) { return null; }
+        }
+
+        static NSDictionary Info(string type) => NSDictionary.FromObjectsAndKeys(new object[] { type }, new object[] { global::BradaRio.App.NotificationActionKey });
+
+        static UNNotification Notification(string type) =>
+            new UNNotification(new UNNotificationRequest(Guid.NewGuid().ToString(), new UNNotificationContent { UserInfo = Info(type) }));
+
+        [Fact]
+        public void SettingsShowTheRealValuesAndFahrenheitChangesTemperatures()
+        {
+            using var host = new AppHost();
+            Home(host);
+            var page = OpenSettings(host);
+            Assert.Equal("farmer", host.OnMain(() => page.ViewModel.LoggedInUser));
+            Assert.Equal(host.ApiUrl, host.OnMain(() => page.ViewModel.ApiURL).TrimEnd('/'));
+            var converter = new BradaRio.ValueConverters.SettingDoubleConverter();
+            Assert.Equal(38.5, (double)converter.Convert(38.5, typeof(double), null, null), 3);
+            host.OnMain(() => ((StackLayout)page.Content).Children.OfType<Switch>().Single().IsToggled = true);
+            Assert.True(BradaRio.UserSettings.Instance.FahrenheitEnabled);
+            Assert.Equal(101.3, (double)converter.Convert(38.5, typeof(double), null, null), 3);
+            Assert.Equal(38.5, (double)converter.ConvertBack(101.3, typeof(double), null, null), 3);
+        }
+
+        [Fact]
+        public void NotificationSettingsAreSavedOnTheServerAndComeBackAfterARestart()
+        {
+            using var host = new AppHost();
+            Home(host);
+            host.WaitUntil(() => host.Service<NotificationsSettingsService>().CurrentSettings != null && OnServer(host) != null, "the company's settings");
+            var settings = OpenSettings(host);
+            host.OnMain(() => ((StackLayout)settings.Content).Children.OfType<Button>().Single().SendClicked());
+            var page = host.WaitForPage<PushNotificationSettingsPage>();
+            Assert.True(host.OnMain(() => page.HeatSwitch.IsToggled));
+            host.OnMain(() =>
+            {
+                page.HeatSwitch.IsToggled = false;
+                page.SoundSwitch.IsToggled = false;
+                page.SaveButton.SendClicked();
+            });
+            host.WaitUntil(() => OnServer(host) is JObject s && (bool)s["heatNotificationsEnabled"] == false && (bool)s["soundsEnabled"] == false, "the settings on the server");
+            host.Restart();
+            host.WaitForPage<ModuleCollectionCarouselPage>();
+            host.WaitUntil(() => host.Service<NotificationsSettingsService>().CurrentSettings is { HeatNotificationsEnabled: false, SoundsEnabled: false, HealthNotificationsEnabled: true }, "the saved settings after the restart");
+            Assert.Contains(Microsoft.AppCenter.Analytics.Analytics.Events, e => e.Name == "NotificationSettingsSaved");
+        }
+
+        [Fact]
+        public void LegacySettingsAreMigratedOnce()
+        {
+            using var host = new AppHost();
+            SignIn(host);
+            host.WaitForPage<CompanySelectionPage>();
+            Akavache.BlobCache.Secure.InsertObject("SettingNotificationsEnableVibration", "True").Wait();
+            Akavache.BlobCache.Secure.InsertObject("SettingNotificationsEnableAudio", "False").Wait();
+            ChooseC1(host);
+            host.WaitUntil(() => OnServer(host) is JObject s && (bool)s["soundsEnabled"] == false && (bool)s["localVibrationNotifications"], "the migrated settings on the server");
+            host.WaitUntil(() => SecureStorage.LoadBoolAsync("SettingNotificationsEnableVibration").Result == null, "the legacy settings removed");
+        }
+
+        [Fact]
+        public void ANotificationOpensTheMatchingList()
+        {
+            using var host = new AppHost();
+            var home = Home(host);
+            var app = UIApplication.SharedApplication;
+            var center = UNUserNotificationCenter.Current;
+            host.WaitUntil(() => app.IsRegisteredForRemoteNotifications && host.Service<NotificationsSettingsService>().CurrentSettings?.DeviceToken?.Length == 64, "the device token in the settings");
+
+            host.OnMain(() => center.Present(Notification("Heat")));
+            var delivered = 0;
+            center.GetDeliveredNotifications(n => delivered = n.Length + 1);
+            host.WaitUntil(() => delivered == 2, "the notification shown");
+            Assert.IsType<ModuleCollectionCarouselPage>(host.CurrentPage);
+            host.OnMain(() => app.Delegate.OnActivated(app));
+            center.GetDeliveredNotifications(n => delivered = n.Length);
+            host.WaitUntil(() => delivered == 0, "the notifications cleared");
+
+            var completed = false;
+            host.OnMain(() => center.Delegate.DidReceiveNotificationResponse(center, new UNNotificationResponse(Notification("Health"), UNNotificationResponse.DefaultActionIdentifier), () => completed = true));
+            host.WaitUntil(() => completed && (home.CurrentPage as AnimalSearchListPage)?.ViewModel is HealthAlertListViewModel, "the health list");
+            host.OnMain(() => center.Delegate.DidReceiveNotificationResponse(center, new UNNotificationResponse(Notification("Health"), "NOTIFICATION_ACTION_OPEN_HEAT"), () => { }));
+            host.WaitUntil(() => (home.CurrentPage as AnimalSearchListPage)?.ViewModel is HeatAlertListViewModel, "the heat list");
+            host.WaitUntil(() => Microsoft.AppCenter.Analytics.Analytics.Events.Any(e => e.Name == "NotificationOpened" && e.Properties["type"] == "Heat"), "the analytics event");
+
+            UIBackgroundFetchResult? result = null;
+            host.OnMain(() =>
+            {
+                app.Delegate.DidEnterBackground(app);
+                app.Delegate.DidReceiveRemoteNotification(app, Info("Device"), r => result = r);
+            });
+            host.Timeout = TimeSpan.FromSeconds(60);
+            host.WaitForPage<DeviceListPage>();
+            host.WaitUntil(() => result == UIBackgroundFetchResult.NewData, "the fetch the notification started");
+        }
+
+        [Fact]
+        public void ABackgroundFetchRunsTheSyncAndStoresABenchmark()
+        {
+            using var host = new AppHost();
+            Home(host);
+            host.Timeout = TimeSpan.FromSeconds(60);
+            Assert.Equal(900, UIApplication.SharedApplication.MinimumBackgroundFetchInterval);
+            UIBackgroundFetchResult? result = null;
+            host.OnMain(() => UIApplication.SharedApplication.Delegate.PerformFetch(UIApplication.SharedApplication, r => result = r));
+            host.WaitUntil(() => result != null, "the background fetch");
+            Assert.Equal(UIBackgroundFetchResult.NewData, result);
+            var history = host.Service<IKeyValueStoreService>().GetValueAsync<List<long>>("CpuMarkService__keyValueStore", () => null).Result;
+            Assert.NotEmpty(history);
+            Assert.True(BradaRio.Database.Connection.ExecuteScalar<int>("SELECT COUNT(*) FROM iqdevCpuMark") > 0);
+        }
+    }
+}
