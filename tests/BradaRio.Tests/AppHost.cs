@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
+using BradaRio.Views;
 using Splat;
 using UIKit;
 using Xamarin.Forms;
@@ -72,6 +73,29 @@ namespace BradaRio.Tests
             T result = default;
             OnMain(() => { result = func(); });
             return result;
+        }
+
+        // Signs in as the example data's user on the sign-in page, as a user does, and waits for the company list.
+        public CompanySelectionPage SignIn()
+        {
+            var login = WaitForPage<LoginPage>();
+            OnMain(() =>
+            {
+                login.UsernameEntry.Text = "farmer";
+                login.PasswordEntry.Text = "secret";
+                login.LoginButton.SendClicked();
+            });
+            var page = WaitForPage<CompanySelectionPage>();
+            WaitUntil(() => page.ViewModel.FilteredCompanies.Count == 2, "the companies");
+            return page;
+        }
+
+        // Chooses the company on the selection page and waits for the home page.
+        public MasterDetailHomePage ChooseCompany(CompanySelectionPage page, string identifier = "C1")
+        {
+            OnMain(() => page.ViewModel.CompanySelectionCommand.Execute(page.ViewModel.FilteredCompanies.First(c => c.Identifier == identifier)).Subscribe(_ => { }, _ => { }));
+            WaitUntil(() => Application.Current.MainPage is MasterDetailHomePage, "the home page");
+            return OnMain(() => (MasterDetailHomePage)Application.Current.MainPage);
         }
 
         // The page the user sees: the top of MainPage's navigation (modal pages first).

@@ -135,18 +135,18 @@ namespace BradaRio.ViewModels
             var authorizationService = Locator.Current.GetService<IAuthorizationService>();
 
             AnimalSelectionCommand = ReactiveCommand.CreateFromObservable(
-                (AnimalModel animal) => parentViewModel.NavigateToContentPage.Execute(
-                        new AnimalPageModel(animal.AnimalID, TranslationExtension.Translate("animal_details_title")))
+                (AnimalModel animal) => parentViewModel.NavigateToContentPage.Execute((AnimalsList,
+                        new AnimalPageModel(animal.AnimalID, TranslationExtension.Translate("animal_details_title"))))
                     .Select(unit => Unit.Default));
 
             NavigateToBehaviourChart = ReactiveCommand.CreateFromObservable(
-                (AnimalModel animal) => parentViewModel.NavigateToContentPage.Execute(
-                        new BehaviourPageModel(animal.AnimalID, TranslationExtension.Translate("animal_details_title")))
+                (AnimalModel animal) => parentViewModel.NavigateToContentPage.Execute((AnimalsList,
+                        new BehaviourPageModel(animal.AnimalID, TranslationExtension.Translate("animal_details_title"))))
                     .Select(unit => Unit.Default));
 
             NavigateToActivityChart = ReactiveCommand.CreateFromObservable(
-                (AnimalModel animal) => parentViewModel.NavigateToContentPage.Execute(
-                        new ActivityPageModel(animal.AnimalID, TranslationExtension.Translate("animal_details_title")))
+                (AnimalModel animal) => parentViewModel.NavigateToContentPage.Execute((AnimalsList,
+                        new ActivityPageModel(animal.AnimalID, TranslationExtension.Translate("animal_details_title"))))
                     .Select(unit => Unit.Default));
 
             var loadAnimals = ReactiveCommand.CreateFromTask(async () =>

@@ -16,20 +16,6 @@ namespace BradaRio.Tests.App
     [Collection("App")]
     public class CompanyAndMenuTests
     {
-        static CompanySelectionPage SignIn(AppHost host)
-        {
-            var login = host.WaitForPage<LoginPage>();
-            host.OnMain(() =>
-            {
-                login.UsernameEntry.Text = "farmer";
-                login.PasswordEntry.Text = "secret";
-                login.LoginButton.SendClicked();
-            });
-            var page = host.WaitForPage<CompanySelectionPage>();
-            host.WaitUntil(() => page.ViewModel.FilteredCompanies.Count == 2, "the companies");
-            return page;
-        }
-
         // Taps the company's row on the selection page and waits for the home page.
         static MasterDetailHomePage Choose(AppHost host, CompanySelectionPage page, string name)
         {
@@ -52,7 +38,7 @@ namespace BradaRio.Tests.App
         public void ChoosingACompanyOpensTheHomePageAndIsKept()
         {
             using var host = new AppHost();
-            var page = SignIn(host);
+            var page = host.SignIn();
             host.OnMain(() => page.FindByName<SearchBar>("SearchEntry").Text = "two");
             Assert.Equal(new[] { "Farm Two" }, host.OnMain(() => page.ViewModel.FilteredCompanies.Select(c => c.Name).ToArray()));
             host.OnMain(() => page.FindByName<SearchBar>("SearchEntry").Text = "");
@@ -69,7 +55,7 @@ namespace BradaRio.Tests.App
         public void PermissionsModulesAndPaymentFollowTheServer()
         {
             using var host = new AppHost();
-            Choose(host, SignIn(host), "Farm Two");
+            Choose(host, host.SignIn(), "Farm Two");
             var authorization = host.Service<IAuthorizationService>();
             host.WaitUntil(() => authorization.HasModule(Modules.Gezondheid), "C2's security");
             Assert.False(authorization.HasModule(Modules.Voeding));
@@ -92,7 +78,7 @@ namespace BradaRio.Tests.App
         public void EveryMenuEntryOpensItsTarget()
         {
             using var host = new AppHost();
-            var home = Choose(host, SignIn(host), "Hoeve De Linde");
+            var home = Choose(host, host.SignIn(), "Hoeve De Linde");
             var menu = Menu(host, home);
             Assert.Equal(new[] { "Find my cow", "Devices", "Input", "Group nutrition", "Behaviour around event", "Settings", "About", "Switch company", "Log out" }, Entries(host, menu));
             Tap(host, menu, "Input");
@@ -119,7 +105,7 @@ namespace BradaRio.Tests.App
         {
             lock (Page.PendingDialogs) Page.PendingDialogs.Clear();
             using var host = new AppHost();
-            var home = Choose(host, SignIn(host), "Hoeve De Linde");
+            var home = Choose(host, host.SignIn(), "Hoeve De Linde");
             Tap(host, Menu(host, home), "Switch company");
             var page = host.WaitForPage<CompanySelectionPage>();
             Assert.False(host.Service<IAuthenticationService>().IsCompanySelected);
@@ -150,7 +136,7 @@ namespace BradaRio.Tests.App
         public void TheAboutPageShowsTheSessionAndOpensTheIcons8Link()
         {
             using var host = new AppHost();
-            var menu = Menu(host, Choose(host, SignIn(host), "Hoeve De Linde"));
+            var menu = Menu(host, Choose(host, host.SignIn(), "Hoeve De Linde"));
             Tap(host, menu, "About");
             var about = host.WaitForPage<AboutPage>();
             string Label(string name) => host.OnMain(() => about.FindByName<Label>(name).Text);

@@ -24,17 +24,7 @@ namespace BradaRio.Tests.App
         static (AppHost Host, CowDetailsCollectionPage Page) Open(int animalNr, CurrenCollectionPage tab)
         {
             var host = new AppHost();
-            var login = host.WaitForPage<LoginPage>();
-            host.OnMain(() =>
-            {
-                login.UsernameEntry.Text = "farmer";
-                login.PasswordEntry.Text = "secret";
-                login.LoginButton.SendClicked();
-            });
-            var companies = host.WaitForPage<CompanySelectionPage>();
-            host.WaitUntil(() => companies.ViewModel.FilteredCompanies.Count == 2, "the companies");
-            host.OnMain(() => companies.ViewModel.CompanySelectionCommand.Execute(companies.ViewModel.FilteredCompanies.First(c => c.Identifier == "C1")).Subscribe(_ => { }, _ => { }));
-            host.WaitUntil(() => host.Service<IAuthenticationService>().IsCompanySelected, "company C1");
+            host.ChooseCompany(host.SignIn());
             var animals = host.Service<IBradaRioApiServiceFactory>().GetInstance().Result.GetAnimalModels().Result.OrderBy(a => a.AnimalNr).ToList();
             var page = host.OnMain(() => new CowDetailsCollectionPage(new SecurityPageModel(), animals, animals.First(a => a.AnimalNr == animalNr), tab));
             return (host, page);

@@ -6,8 +6,6 @@ using BradaRio.Models;
 using BradaRio.Services;
 using BradaRio.ViewModels;
 using BradaRio.Views;
-using ReactiveUI;
-using Splat;
 using Xamarin.Forms;
 using Xunit;
 
@@ -20,16 +18,7 @@ namespace BradaRio.Tests.App
         static (AppHost Host, ModuleCollectionCarouselPage Page) Home()
         {
             var host = new AppHost();
-            var login = host.WaitForPage<LoginPage>();
-            host.OnMain(() =>
-            {
-                login.UsernameEntry.Text = "farmer";
-                login.PasswordEntry.Text = "secret";
-                login.LoginButton.SendClicked();
-            });
-            var companies = host.WaitForPage<CompanySelectionPage>();
-            host.WaitUntil(() => companies.ViewModel.FilteredCompanies.Count == 2, "the companies");
-            host.OnMain(() => companies.ViewModel.CompanySelectionCommand.Execute(companies.ViewModel.FilteredCompanies.First(c => c.Identifier == "C1")).Subscribe(_ => { }, _ => { }));
+            host.ChooseCompany(host.SignIn());
             var page = host.WaitForPage<ModuleCollectionCarouselPage>();
             host.WaitUntil(() => List<AnimalListViewModel>(page).AnimalsList?.Count == 9, "the herd");
             return (host, page);
@@ -152,23 +141,21 @@ namespace BradaRio.Tests.App
             host.WaitUntil(() => Sorted(host, all).SequenceEqual(new[] { 104, 105 }), "the dry group");
         }
 
-        class DetailsPage : ContentPage, IViewFor<AnimalPageModel>
-        {
-            public AnimalPageModel ViewModel { get; set; }
-            object IViewFor.ViewModel { get => ViewModel; set => ViewModel = (AnimalPageModel)value; }
-        }
-
         [Fact]
         public void TappingARowOpensTheCowsPage()
         {
             var (host, page) = Home();
             using var _ = host;
-            Locator.CurrentMutable.Register(() => new DetailsPage(), typeof(IViewFor<AnimalPageModel>));
             var view = PageOf<AnimalListViewModel>(page);
             host.OnMain(() => page.CurrentPage = view);
             var tapped = host.OnMain(() => { view.AnimalsList.NotifyRowTapped(0); return (AnimalModel)view.AnimalsList.SelectedItem; });
-            var details = host.WaitForPage<DetailsPage>();
-            Assert.Equal(tapped.IdAnimal, host.OnMain(() => details.ViewModel.AnimalId));
+            var details = host.WaitForPage<CowDetailsCollectionPage>();
+            Assert.Same(tapped, host.OnMain(() => details.ViewModel.CurrentAnimal));
+            Assert.Equal(host.OnMain(() => view.ViewModel.AnimalsList.ToList()), host.OnMain(() => details.ViewModel.List.ToList()));
+            CurrenCollectionPage Tab(CowDetailsCollectionPage p) => host.OnMain(() => (CurrenCollectionPage)p.Children.IndexOf(p.CurrentPage));
+            Assert.Equal(CurrenCollectionPage.CowDetails, Tab(details));
+            host.OnMain(() => view.ViewModel.NavigateToBehaviourChart.Execute(tapped).Subscribe());
+            host.WaitUntil(() => host.CurrentPage is CowDetailsCollectionPage p && p != details && Tab(p) == CurrenCollectionPage.BehaviourChart, "the behaviour tab");
         }
     }
 }

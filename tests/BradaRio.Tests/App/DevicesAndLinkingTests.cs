@@ -33,17 +33,7 @@ namespace BradaRio.Tests.App
 
         static T SignInAndOpen<T>(AppHost host, Func<MenuViewModel, ReactiveUI.ReactiveCommand<Unit, Unit>> entry) where T : Page
         {
-            var login = host.WaitForPage<LoginPage>();
-            host.OnMain(() =>
-            {
-                login.UsernameEntry.Text = "farmer";
-                login.PasswordEntry.Text = "secret";
-                login.LoginButton.SendClicked();
-            });
-            var companies = host.WaitForPage<CompanySelectionPage>();
-            host.WaitUntil(() => companies.ViewModel.FilteredCompanies.Count == 2, "the companies");
-            host.OnMain(() => companies.ViewModel.CompanySelectionCommand.Execute(companies.ViewModel.FilteredCompanies.First(c => c.Identifier == "C1")).Subscribe(_ => { }, _ => { }));
-            host.WaitUntil(() => host.Service<IAuthenticationService>().IsCompanySelected && !(host.CurrentPage is CompanySelectionPage), "company C1");
+            host.ChooseCompany(host.SignIn());
             host.OnMain(() => entry(new MenuViewModel()).Execute().Subscribe(_ => { }, _ => { }));
             return host.WaitForPage<T>();
         }

@@ -23,17 +23,7 @@ namespace BradaRio.Tests.App
         static AppHost SignInC1()
         {
             var host = new AppHost();
-            var login = host.WaitForPage<LoginPage>();
-            host.OnMain(() =>
-            {
-                login.UsernameEntry.Text = "farmer";
-                login.PasswordEntry.Text = "secret";
-                login.LoginButton.SendClicked();
-            });
-            var companies = host.WaitForPage<CompanySelectionPage>();
-            host.WaitUntil(() => companies.ViewModel.FilteredCompanies.Count == 2, "the companies");
-            host.OnMain(() => companies.ViewModel.CompanySelectionCommand.Execute(companies.ViewModel.FilteredCompanies.First(c => c.Identifier == "C1")).Subscribe(_ => { }, _ => { }));
-            host.WaitUntil(() => Application.Current.MainPage is MasterDetailHomePage, "the home page");
+            host.ChooseCompany(host.SignIn());
             return host;
         }
 

@@ -19,28 +19,9 @@ namespace BradaRio.Tests.App
     [Collection("App")]
     public class NotificationsAndSettingsTests
     {
-        static void SignIn(AppHost host)
-        {
-            var login = host.WaitForPage<LoginPage>();
-            host.OnMain(() =>
-            {
-                login.UsernameEntry.Text = "farmer";
-                login.PasswordEntry.Text = "secret";
-                login.LoginButton.SendClicked();
-            });
-        }
-
-        static void ChooseC1(AppHost host)
-        {
-            var companies = host.WaitForPage<CompanySelectionPage>();
-            host.WaitUntil(() => companies.ViewModel.FilteredCompanies.Count == 2, "the companies");
-            host.OnMain(() => companies.ViewModel.CompanySelectionCommand.Execute(companies.ViewModel.FilteredCompanies.First(c => c.Identifier == "C1")).Subscribe(_ => { }, _ => { }));
-        }
-
         static ModuleCollectionCarouselPage Home(AppHost host)
         {
-            SignIn(host);
-            ChooseC1(host);
+            host.ChooseCompany(host.SignIn());
             return host.WaitForPage<ModuleCollectionCarouselPage>();
         }
 
@@ -110,11 +91,10 @@ namespace BradaRio.Tests.App
         public void LegacySettingsAreMigratedOnce()
         {
             using var host = new AppHost();
-            SignIn(host);
-            host.WaitForPage<CompanySelectionPage>();
+            var companies = host.SignIn();
             Akavache.BlobCache.Secure.InsertObject("SettingNotificationsEnableVibration", "True").Wait();
             Akavache.BlobCache.Secure.InsertObject("SettingNotificationsEnableAudio", "False").Wait();
-            ChooseC1(host);
+            host.ChooseCompany(companies);
             host.WaitUntil(() => OnServer(host) is JObject s && (bool)s["soundsEnabled"] == false && (bool)s["localVibrationNotifications"], "the migrated settings on the server");
             host.WaitUntil(() => SecureStorage.LoadBoolAsync("SettingNotificationsEnableVibration").Result == null, "the legacy settings removed");
         }

@@ -18,7 +18,7 @@ namespace BradaRio.ViewModels
 {
     public partial class ModuleCollectionCarouselViewModel
     {
-        private ReactiveCommand<object, Unit> _navigateToContentPage;
+        private ReactiveCommand<(IReadOnlyList<AnimalModel> Animals, object PageModel), Unit> _navigateToContentPage;
         private ReactiveCommand<Unit, Unit> _loadAnimalListCommand;
         private readonly AnimalStore LocalDatabase = new AnimalStore();
 
@@ -31,14 +31,21 @@ namespace BradaRio.ViewModels
         public ReactiveCommand<Unit, Unit> LoadAnimalListCommand =>
             _loadAnimalListCommand ??= ReactiveCommand.CreateFromTask(ReloadAllAnimalsFromDatabase);
 
-        // Pushes the page registered (Splat: IViewFor<TPageModel>) for the given page model.
-        public ReactiveCommand<object, Unit> NavigateToContentPage =>
-            _navigateToContentPage ??= ReactiveCommand.CreateFromTask<object, Unit>(async pageModel =>
+        // Opens the cow details of the page model's animal on the tab it names, with the tapped list's animals for previous/next.
+        public ReactiveCommand<(IReadOnlyList<AnimalModel> Animals, object PageModel), Unit> NavigateToContentPage =>
+            _navigateToContentPage ??= ReactiveCommand.CreateFromTask<(IReadOnlyList<AnimalModel> Animals, object PageModel), Unit>(async args =>
             {
-                var view = ViewLocator.Current.ResolveView(pageModel) ?? throw new InvalidOperationException($"No page registered for {pageModel?.GetType().Name}");
-                view.ViewModel = pageModel;
+                var (id, tab) = args.PageModel switch
+                {
+                    BehaviourPageModel b => (b.AnimalId, Views.CurrenCollectionPage.BehaviourChart),
+                    ActivityPageModel a => (a.AnimalId, Views.CurrenCollectionPage.ActivityChart),
+                    AnimalPageModel d => (d.AnimalId, Views.CurrenCollectionPage.CowDetails),
+                    _ => throw new InvalidOperationException($"No page for {args.PageModel?.GetType().Name}")
+                };
+                var animals = args.Animals.ToList();
+                var page = new Views.CowDetailsCollectionPage(Locator.Current.GetService<IAuthorizationService>().CurrentSecurity, animals, animals.First(a => a.IdAnimal == id), tab);
                 var navigation = (Application.Current.MainPage as MasterDetailPage)?.Detail.Navigation ?? Application.Current.MainPage.Navigation;
-                await navigation.PushAsync((Page)view);
+                await navigation.PushAsync(page);
                 return Unit.Default;
             });
 
