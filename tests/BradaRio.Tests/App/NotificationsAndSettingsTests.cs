@@ -149,6 +149,31 @@ namespace BradaRio.Tests.App
             var history = host.Service<IKeyValueStoreService>().GetValueAsync<List<long>>("CpuMarkService__keyValueStore", () => null).Result;
             Assert.NotEmpty(history);
             Assert.True(BradaRio.Database.Connection.ExecuteScalar<int>("SELECT COUNT(*) FROM iqdevCpuMark") > 0);
+
+            // Coming back online triggers the same sync (the alerts' first load also raises OnSynchronized: wait for it first).
+            var data = host.Service<DataSyncService>();
+            host.WaitUntil(() => data.AlertedAnimals.Count > 0, "the alerts loaded");
+            var synced = false;
+            data.OnSynchronized += (s, e) => synced = true;
+            Plugin.Connectivity.CrossConnectivity.Host.IsConnected = false;
+            Plugin.Connectivity.CrossConnectivity.Host.IsConnected = true;
+            host.WaitUntil(() => synced, "the sync after reconnecting");
+        }
+
+        [Fact]
+        public void TheNotificationServiceExtensionDeliversTheContent()
+        {
+            // As the host would: the class registered under the extension's principal class name, then the 005 subclass.
+            var types = typeof(global::BradaRio.App).Assembly.GetTypes();
+            var registered = types.Single(t => t.GetCustomAttributes(typeof(RegisterAttribute), false).OfType<RegisterAttribute>().Any(r => r.Name == "NotificationService"));
+            foreach (var type in new[] { registered, types.Single(t => t.FullName == "BradaRio.iOS.NotificationServiceExtension.Dummy") })
+            {
+                var request = Notification("Heat").Request;
+                UNNotificationContent delivered = null;
+                ((UNNotificationServiceExtension)Activator.CreateInstance(type)).DidReceiveNotificationRequest(request, c => delivered = c);
+                Assert.Same(request.Content, delivered);
+                Assert.Equal("Heat", delivered.UserInfo[global::BradaRio.App.NotificationActionKey].ToString());
+            }
         }
     }
 }
