@@ -39,7 +39,7 @@ namespace BradaRio.Tests.App
             using var _ = host;
             Assert.Equal(9, BradaRio.Database.Connection.ExecuteScalar<int>("SELECT COUNT(*) FROM records WHERE Kind = 'animal'"));
             var notLinked = List<NotLinkedCowListViewModel>(page);
-            Assert.Equal(new[] { 107, 108 }, Sorted(host, notLinked));
+            host.WaitUntil(() => Sorted(host, notLinked).SequenceEqual(new[] { 107, 108 }), "the unlinked cows");
             host.Service<IBradaRioApiServiceFactory>().GetInstance().Result.DelinkCow(1).Wait();
             var view = PageOf<NotLinkedCowListViewModel>(page).AnimalsList;
             host.OnMain(() => view.BeginRefresh());

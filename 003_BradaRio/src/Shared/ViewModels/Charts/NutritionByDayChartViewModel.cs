@@ -73,7 +73,13 @@ namespace BradaRio.ViewModels
 		
 		public IObservable<NutritionPageModel> GetGroupNutritionChartsData() => FetchChart.Execute();
 
-		public void GetChartDataByDay(NutritionPageModel nutritionPage) => OnLoadChartCommand(nutritionPage);
+		public void GetChartDataByDay(NutritionPageModel nutritionPage)
+		{
+			ChartModel.Clear();
+			ChartModel.SetNutritionData(nutritionPage?.Overview ?? new System.Collections.Generic.List<GroupOverview>());
+			this.RaisePropertyChanged(nameof(ChartModel));
+			FetchGroupEvents.Execute().Subscribe(_ => { }, _ => { });
+		}
 
 		#region Actions
 
@@ -122,10 +128,6 @@ namespace BradaRio.ViewModels
 		private void OnLoadChartCommand(NutritionPageModel model)
 		{
 			Nutrition = model;
-			ChartModel.Clear();
-			ChartModel.SetNutritionData(model?.Overview ?? new System.Collections.Generic.List<GroupOverview>());
-			this.RaisePropertyChanged(nameof(ChartModel));
-			FetchGroupEvents.Execute().Subscribe(_ => { }, _ => { });
 		}
 
 		private void OnLoadChartCommandError(Exception exception)

@@ -30,7 +30,7 @@ namespace BradaRio.Views
         {
             var viewModel = (DelinkingExecuteViewModel) BindingContext;
             var cmdDelink = viewModel.DelinkCow;
-            cmdDelink.Execute().Subscribe();
+            cmdDelink.Execute().Subscribe(_ => { }, _ => { }); // errors arrive through ThrownExceptions
         }
 
         private void BtnCancel_OnClicked(object sender, EventArgs e)

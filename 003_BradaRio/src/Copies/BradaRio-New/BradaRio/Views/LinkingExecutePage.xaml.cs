@@ -28,7 +28,7 @@ namespace BradaRio.Views
         {
             var viewModel = (LinkingExecuteViewModel) BindingContext;
             var cmdDelink = viewModel.LinkCowToSensor;
-            cmdDelink.Execute().Subscribe();
+            cmdDelink.Execute().Subscribe(_ => { }, _ => { }); // errors arrive through ThrownExceptions
         }
 
         private void BtnCancel_OnClicked(object sender, EventArgs e)
