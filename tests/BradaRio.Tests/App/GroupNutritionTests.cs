@@ -71,11 +71,9 @@ namespace BradaRio.Tests.App
             foreach (var (tab, rows, feed) in new[] { (0, day, true), (1, hour, false) })
             {
                 var child = host.OnMain(() => page.Children[tab]);
-                host.WaitUntil(() => Events(Plot(host, child)).Contains("Hoof trimming") && Points(Plot(host, child))[0].Length == rows.Count, $"the {name} chart {tab}");
-                var plot = Plot(host, child);
-                Assert.Equal(Expected(rows, feed), host.OnMain(() => Points(plot)));
-                Assert.Equal(ownEvent != null, host.OnMain(() => Events(plot)).Contains("Ration change"));
-                Assert.Equal(rows.Count == 0, host.OnMain(() => Overlay(plot)).Contains("No data"));
+                // The chart is drawn again when the page's own load arrives: wait until it shows the whole answer.
+                host.WaitUntil(() => Plot(host, child) is PlotModel plot && Events(plot).Contains("Hoof trimming") && Points(plot).Count == Expected(rows, feed).Count && Points(plot).Zip(Expected(rows, feed)).All(p => p.First.SequenceEqual(p.Second))
+                    && Events(plot).Contains("Ration change") == (ownEvent != null) && Overlay(plot).Contains("No data") == (rows.Count == 0), $"the {name} chart {tab}");
             }
         }
 
