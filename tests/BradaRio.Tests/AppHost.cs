@@ -66,7 +66,20 @@ namespace BradaRio.Tests
 
         public T Service<T>() => Splat.Locator.Current.GetService<T>();
 
-        public void OnMain(Action action) => UIApplication.SharedApplication.InvokeOnMainThread(action);
+        // Runs the action on the main thread and waits for it, bounded by Timeout: a blocked main loop fails the test.
+        public void OnMain(Action action)
+        {
+            System.Runtime.ExceptionServices.ExceptionDispatchInfo error = null;
+            var done = new ManualResetEventSlim();
+            UIApplication.SharedApplication.BeginInvokeOnMainThread(() =>
+            {
+                try { action(); }
+                catch (Exception e) { error = System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e); }
+                finally { done.Set(); }
+            });
+            if (!done.Wait(Timeout)) throw new TimeoutException($"The main thread did not run the action within {Timeout.TotalSeconds}s.");
+            error?.Throw();
+        }
 
         public T OnMain<T>(Func<T> func)
         {
