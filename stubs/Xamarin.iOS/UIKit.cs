@@ -7,6 +7,9 @@ using System.Security.Cryptography;
 using System.Text;
 using CoreGraphics;
 using Foundation;
+using ReactiveUI;
+using Splat;
+using Splat.ModeDetection;
 
 namespace UIKit
 {
@@ -66,6 +69,9 @@ namespace UIKit
                 .First(t => typeof(UIApplicationDelegate).IsAssignableFrom(t) && (t.GetCustomAttribute<RegisterAttribute>()?.Name ?? t.Name) == delegateClassName);
             MainLoop.Run(() =>
             {
+                // As ReactiveUI's iOS platform registration does on the device (which runs no test runner): reactive work for the main thread runs on this loop.
+                ModeDetector.OverrideModeDetector(Mode.Run);
+                RxApp.MainThreadScheduler = MainLoopScheduler.Instance;
                 var app = SharedApplication;
                 app.Delegate = (UIApplicationDelegate)Activator.CreateInstance(type);
                 app.Delegate.FinishedLaunching(app, new NSDictionary());

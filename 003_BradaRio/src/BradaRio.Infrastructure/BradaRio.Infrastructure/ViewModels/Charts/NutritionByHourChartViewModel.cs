@@ -50,11 +50,12 @@ namespace BradaRio.ViewModels
 				return await api.GetNutritionByHour(Group.Id, RxPatterns.ApiDate(DateTime.Today.AddDays(1 - HistoryDays)), RxPatterns.ApiDate(DateTime.Today.AddDays(1)));
 			});
 			FetchChart.ThrownExceptions.Subscribe(HandleFetchChartExceptionFromCacheOrApi);
-			FetchChart.ObserveOn(RxApp.MainThreadScheduler).Subscribe(x => { Nutrition = x; HandleNewModel(); FetchGroupEvents.Execute().Subscribe(_ => { }, _ => { }); });
+			// The page draws what a fetch brings (GetChartDataByHour); the cached data is drawn when the fetch fails.
+			FetchChart.ObserveOn(RxApp.MainThreadScheduler).Subscribe(x => { Nutrition = x; Akavache.BlobCache.LocalMachine.InsertObject(CacheKey, x); FetchGroupEvents.Execute().Subscribe(_ => { }, _ => { }); });
 			LoadChart = ReactiveCommand.CreateFromObservable(() => Akavache.BlobCache.LocalMachine.GetObject<NutritionPageModel>(CacheKey));
 			LoadChart.ThrownExceptions.Subscribe(HandleFetchChartException);
+			LoadChart.Subscribe(HandleNewModel);
 			LoadChart.Subscribe(HandleInternetConnection);
-			this.WhenAnyValue(x => x.Nutrition).Subscribe(HandleNewModel);
 		}
 
 		public NutritionByHourChartViewModel(GroupModel group) : this()
