@@ -1,10 +1,12 @@
 // Stand-in for the BradaRio REST API server (not served here): POST /token and every endpoint of IIBradaRioService,
 // all answers computed from the JSON farm data file given with --data; POST/PUT/DELETE change it and write it back.
+// isPaid is always false, except for a company set paid by POST /test/paid/{companyId}, mapped only with --test (the tests).
 using System.Globalization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-var builder = WebApplication.CreateBuilder(args);
+var test = args.Contains("--test");
+var builder = WebApplication.CreateBuilder(args.Where(a => a != "--test").ToArray());
 builder.WebHost.UseUrls($"http://127.0.0.1:{builder.Configuration["port"] ?? "5080"}");
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
 var app = builder.Build();
@@ -48,7 +50,7 @@ Api("POST", "/private/fmc/actionlog", farm.FmcActionLog);
 Api("GET", "/private/fmc/reasons", farm.FmcReasons);
 Api("POST", "/private/fmc/reasons", farm.FmcReasons);
 Api("DELETE", "/private/fmc/reasons/{id}", farm.FmcReasons);
-Api("POST", "/test/paid/{companyId}", farm.SetPaid);
+if (test) Api("POST", "/test/paid/{companyId}", farm.SetPaid);
 app.Run();
 
 class ApiError : Exception
@@ -81,6 +83,7 @@ class Farm
     readonly string _path;
     readonly JObject _data;
     readonly Dictionary<string, (string User, DateTime Expires)> _tokens = new();
+    readonly HashSet<string> _paid = new(); // companies a test's call set paid: in memory only, never in the data file
 
     public Farm(string path)
     {
@@ -184,14 +187,13 @@ class Farm
     public JObject Security(Req r)
     {
         var s = r.A("security").OfType<JObject>().FirstOrDefault(x => (string)x["user"] == (string)r.User["userName"] && (string)x["company"] == r.Cid);
-        return Obj(("permissions", s?["permissions"] ?? new JArray()), ("modules", s?["modules"] ?? new JArray()), ("isPaid", (bool?)s?["isPaid"] ?? false));
+        return Obj(("permissions", s?["permissions"] ?? new JArray()), ("modules", s?["modules"] ?? new JArray()), ("isPaid", _paid.Contains(r.Cid)));
     }
 
     public JToken SetPaid(Req r)
     {
-        var s = r.A("security").OfType<JObject>().FirstOrDefault(x => (string)x["user"] == (string)r.User["userName"] && (string)x["company"] == r.Route("companyId"));
-        if (s == null) r.A("security").Add(s = Obj(("user", (string)r.User["userName"]), ("company", r.Route("companyId")), ("modules", new JArray()), ("permissions", new JArray())));
-        s["isPaid"] = r.Q("paid") != "false";
+        if (r.Q("paid") != "false") _paid.Add(r.Route("companyId"));
+        else _paid.Remove(r.Route("companyId"));
         return Security(r);
     }
 

@@ -42,7 +42,7 @@ namespace BradaRio.Tests
             ApiUrl = $"http://127.0.0.1:{port}";
             var configuration = Path.GetFileName(Path.GetDirectoryName(System.AppContext.BaseDirectory.TrimEnd('/')));
             var psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var a in new[] { Path.Combine(Root, "stubs/Server/bin", configuration, "net10.0/BradaRio.Server.dll"), "--port", port.ToString(), "--data", farm, "--parent", Environment.ProcessId.ToString() }) psi.ArgumentList.Add(a);
+            foreach (var a in new[] { Path.Combine(Root, "stubs/Server/bin", configuration, "net10.0/BradaRio.Server.dll"), "--port", port.ToString(), "--data", farm, "--parent", Environment.ProcessId.ToString(), "--test" }) psi.ArgumentList.Add(a);
             _server = Process.Start(psi);
             _server.BeginOutputReadLine();
             _server.BeginErrorReadLine();
