@@ -72,6 +72,7 @@ public class Page : VisualElement
     public FileImageSource Icon { get => (FileImageSource)GetValue(IconProperty); set => SetValue(IconProperty, value); }
     public Thickness Padding { get; set; }
     public INavigation Navigation { get; }
+    public IList<ToolbarItem> ToolbarItems { get; } = new List<ToolbarItem>();
     public bool IsAppeared => _appeared;
     public event EventHandler Appearing, Disappearing;
 

@@ -6,6 +6,7 @@ using BradaRio.CustomControls;
 using BradaRio.Enums;
 using BradaRio.Models;
 using BradaRio.Services;
+using BradaRio.ViewModels;
 using BradaRio.Views;
 using Newtonsoft.Json;
 using OxyPlot;
@@ -38,7 +39,7 @@ namespace BradaRio.Tests.App
         static string Overlay(PlotModel plot) => string.Join("|", plot.Annotations.OfType<RectangleAnnotation>().Select(a => a.Text));
 
         [Fact]
-        public void TheTabsFollowTheCowAndTheRememberedTab()
+        public void ThePagesNextAndPreviousMoveBetweenTheListsCowsOnTheSameTab()
         {
             var (host, page) = Open(101, CurrenCollectionPage.TemperatureChart);
             using var _ = host;
@@ -46,14 +47,30 @@ namespace BradaRio.Tests.App
             Assert.IsType<TemperatureChartPage>(host.OnMain(() => page.CurrentPage));
             var details = host.OnMain(() => (ListView)((ContentPage)page.Children[0]).Content);
             host.WaitUntil(() => details.ItemsSource?.Cast<KeyValuePair<string, string>>().Any(kv => kv.Value == "101") == true, "cow 101's details");
-            host.OnMain(() => page.ViewModel.NextCowCommand.Execute().Subscribe());
-            host.WaitUntil(() => page.ViewModel.CurrentAnimal.AnimalNr == 102 && page.CurrentPage is TemperatureChartPage, "cow 102 on the same tab");
+            host.OnMain(() => page.ToolbarItems.Single(t => t.Text == "Next").SendClicked());
+            host.WaitUntil(() => page.ViewModel.CurrentAnimal.AnimalNr == 102 && page.CurrentPage is TemperatureChartPage && page.Title == "102", "cow 102 on the same tab");
             var next = host.OnMain(() => (ListView)((ContentPage)page.Children[0]).Content);
             host.WaitUntil(() => next.ItemsSource?.Cast<KeyValuePair<string, string>>().Any(kv => kv.Value == "102") == true, "cow 102's details");
-            host.OnMain(() => page.CurrentPage = page.Children[(int) CurrenCollectionPage.BehaviourChart]);
-            host.WaitUntil(() => Akavache.BlobCache.UserAccount.GetLatestObject<ApplicationSettings>().CowDetailsCarouselPosition == (int) CurrenCollectionPage.BehaviourChart, "the tab remembered");
-            var reopened = host.OnMain(() => new CowDetailsCollectionPage(new SecurityPageModel(), page.ViewModel.List, page.ViewModel.CurrentAnimal));
-            Assert.IsType<BehaviourChartPage>(host.OnMain(() => reopened.CurrentPage));
+            host.OnMain(() => page.ToolbarItems.Single(t => t.Text == "Previous").SendClicked());
+            host.WaitUntil(() => page.ViewModel.CurrentAnimal.AnimalNr == 101 && page.CurrentPage is TemperatureChartPage && page.Title == "101", "cow 101 again");
+        }
+
+        [Fact]
+        public void ARowTapOpensTheCowOnTheTabLastLookedAt()
+        {
+            using var host = new AppHost();
+            host.ChooseCompany(host.SignIn());
+            var home = host.WaitForPage<ModuleCollectionCarouselPage>();
+            var view = host.OnMain(() => home.Children.OfType<AnimalSearchListPage>().First(p => p.ViewModel is AnimalListViewModel));
+            host.WaitUntil(() => view.ViewModel.AnimalsList?.Count == 9, "the herd");
+            host.OnMain(() => { home.CurrentPage = view; view.AnimalsList.NotifyRowTapped(0); });
+            var first = host.WaitForPage<CowDetailsCollectionPage>();
+            host.OnMain(() => first.CurrentPage = first.Children[(int) CurrenCollectionPage.TemperatureChart]);
+            host.WaitUntil(() => Akavache.BlobCache.UserAccount.GetLatestObject<ApplicationSettings>().CowDetailsCarouselPosition == (int) CurrenCollectionPage.TemperatureChart, "the tab remembered");
+            host.OnMain(() => first.Navigation.PopAsync());
+            host.WaitForPage<ModuleCollectionCarouselPage>();
+            host.OnMain(() => view.AnimalsList.NotifyRowTapped(1));
+            host.WaitUntil(() => host.CurrentPage is CowDetailsCollectionPage p && p != first && p.ViewModel.CurrentAnimal != first.ViewModel.CurrentAnimal && p.CurrentPage is TemperatureChartPage, "the other cow on the temperature tab");
         }
 
         [Fact]

@@ -106,5 +106,8 @@ namespace BradaRio.Models
         {
             Intensity = (Alerts ?? new List<AlertModel>()).Sum(a => (double)a.HealthLevel + (double)a.HeatLevel + (a.HeatAlertValue ?? 0) / 100);
         }
+
+        // The animal as a page title shows it: its animal number.
+        public override string ToString() => AnimalNr?.ToString();
     }
 }

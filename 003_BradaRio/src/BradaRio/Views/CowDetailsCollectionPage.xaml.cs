@@ -44,6 +44,8 @@ namespace BradaRio.Views
 
             ShowAnimalTabs(initialPage);
             ViewModel.WhenAnyValue(x => x.Position).Skip(1).Subscribe(_ => ShowAnimalTabs((CurrenCollectionPage) Math.Max(0, Children.IndexOf(CurrentPage))));
+            ToolbarItems.Add(new ToolbarItem { Text = "Previous", Command = ViewModel.PreviousCowCommand });
+            ToolbarItems.Add(new ToolbarItem { Text = "Next", Command = ViewModel.NextCowCommand });
 
             Observable.FromEventPattern(h => this.CurrentPageChanged += h,
                                         h => this.CurrentPageChanged -= h)
@@ -98,16 +100,16 @@ namespace BradaRio.Views
                 return;
             var details = new ListView();
             details.SetBinding(ListView.ItemsSourceProperty, nameof(CowDetailViewModel.Details));
-            Children.Add(new ContentPage { Title = nameof(CurrenCollectionPage.CowDetails), Content = details, BindingContext = new CowDetailViewModel(animal) });
-            Children.Add(new CowEventsPage(animal));
+            Children.Add(new ContentPage { Title = BradaRio.Translations.AppResources.animal_details_title, Content = details, BindingContext = new CowDetailViewModel(animal) });
+            Children.Add(new CowEventsPage(animal) { Title = BradaRio.Translations.AppResources.animal_events_title });
             var activity = new ActivityChartViewModel { Animal = animal };
             var plot = new OxyPlot.Xamarin.Forms.PlotView();
             plot.SetBinding(OxyPlot.Xamarin.Forms.PlotView.ModelProperty, "ChartModel.PlotModel");
-            Children.Add(new ContentPage { Title = nameof(CurrenCollectionPage.ActivityChart), Content = plot, BindingContext = activity });
+            Children.Add(new ContentPage { Title = BradaRio.Resx.AppResources.ChartActivity_Title, Content = plot, BindingContext = activity });
             activity.LoadChart.Execute().Subscribe(_ => { }, _ => { });
-            Children.Add(new BehaviourChartPage(animal));
-            Children.Add(new BehaviourByHourChartPage(animal));
-            Children.Add(new TemperatureChartPage(animal));
+            Children.Add(new BehaviourChartPage(animal) { Title = BradaRio.Translations.AppResources.animal_behaviour_title });
+            Children.Add(new BehaviourByHourChartPage(animal) { Title = BradaRio.Translations.AppResources.animal_behaviour_by_hour_title });
+            Children.Add(new TemperatureChartPage(animal) { Title = BradaRio.ChartModels.WordConstants.Temperature });
             CurrentPage = Children[Math.Min((int) page, Children.Count - 1)];
             SetTitle();
         }

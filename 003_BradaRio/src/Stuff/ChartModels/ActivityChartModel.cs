@@ -76,8 +76,6 @@ public class ActivityChartModel: BaseChartModelWithCowEvents
     {
         _dateAxis.Minimum = startTime.ToOADate();
         _dateAxis.Maximum = endTime.ToOADate();
-        _suspectOverlay.MinimumX = _heatOverlay.MinimumX = _dateAxis.Minimum;
-        _suspectOverlay.MaximumX = _heatOverlay.MaximumX = _dateAxis.Maximum;
 
         Clear();
         UpdateDateAxisMinMaxAndOverlayText();

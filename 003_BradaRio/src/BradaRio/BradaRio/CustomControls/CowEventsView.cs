@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reactive.Linq;
 using BradaRio.Enums;
+using BradaRio.Models;
 using BradaRio.ViewModels;
 using Xamarin.Forms;
 
@@ -35,6 +36,20 @@ namespace BradaRio.CustomControls
         {
             var list = new ListView();
             list.SetBinding(ListView.ItemsSourceProperty, new Binding(nameof(ShownEvents), source: this));
+            list.HasUnevenRows = true;
+            list.ItemTemplate = new DataTemplate(() =>
+            {
+                Label Field(string path, string format = null)
+                {
+                    var label = new Label();
+                    label.SetBinding(Label.TextProperty, new Binding(path, stringFormat: format));
+                    return label;
+                }
+
+                // A row shows the event's date, name and result, then its remark and sire.
+                var summary = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { Field(nameof(CowEventModel.Date), "{0:d}"), Field(nameof(CowEventModel.NameDescription)), Field(nameof(CowEventModel.ResultDescription)) } };
+                return new ViewCell { View = new StackLayout { Children = { summary, Field(nameof(CowEventModel.Remark)), Field(nameof(CowEventModel.SireName)) } } };
+            });
             Content = list;
         }
 

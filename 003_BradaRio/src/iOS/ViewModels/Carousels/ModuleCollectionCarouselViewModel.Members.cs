@@ -43,7 +43,11 @@ namespace BradaRio.ViewModels
                     _ => throw new InvalidOperationException($"No page for {args.PageModel?.GetType().Name}")
                 };
                 var animals = args.Animals.ToList();
-                var page = new Views.CowDetailsCollectionPage(Locator.Current.GetService<IAuthorizationService>().CurrentSecurity, animals, animals.First(a => a.IdAnimal == id), tab);
+                var security = Locator.Current.GetService<IAuthorizationService>().CurrentSecurity;
+                // A row tap opens the cow on the tab the user last looked at; the chart commands open their own tab.
+                var page = args.PageModel is AnimalPageModel
+                    ? new Views.CowDetailsCollectionPage(security, animals, animals.First(a => a.IdAnimal == id))
+                    : new Views.CowDetailsCollectionPage(security, animals, animals.First(a => a.IdAnimal == id), tab);
                 var navigation = (Application.Current.MainPage as MasterDetailPage)?.Detail.Navigation ?? Application.Current.MainPage.Navigation;
                 await navigation.PushAsync(page);
                 return Unit.Default;
