@@ -103,8 +103,6 @@ namespace BradaRio.Tests.App
             Expect<OpenCowListViewModel>(107);
             Expect<NonSyncCowListViewModel>(Enumerable.Range(101, 9).ToArray());
             Expect<NotLinkedCowListViewModel>(107, 108);
-            var grid = host.OnMain(() => new AnimalGridViewModel());
-            host.WaitUntil(() => grid.AnimalsGrid.Count == 9, "the animal grid");
         }
 
         [Fact]

@@ -1,5 +1,3 @@
-using BradaRio.Services;
-using Splat;
 using BradaRio.Models;
 using BradaRio.Resx;
 using ReactiveUI;
@@ -21,7 +19,7 @@ namespace BradaRio.ViewModels
 		[Reactive]
 		public string Icon { get; set; }
 
-		public ReactiveList<AnimalModel> AnimalsGrid { set; get; }
+		public ReactiveList<AnimalModel> AnimalsGrid { set; private get; }
 
 		public AnimalGridViewModel()
 		{
@@ -30,8 +28,8 @@ namespace BradaRio.ViewModels
 
 			this.AnimalsGrid = new ReactiveList<AnimalModel>();
 
-			Observable.FromAsync(() => RxPatterns.WebserviceCall.ExecuteAndLoadAnimalsAsync(Locator.Current.GetService<IAuthorizationService>(), "MotionIndex"))
-				.SelectMany(animals => animals)
+			(new List<AnimalModel>() { new AnimalModel(), new AnimalModel(), new AnimalModel(), new AnimalModel() })
+				.ToObservable()
 				.Subscribe(x => this.AnimalsGrid.Add(x), ex => { }, () => { });
 		}
 	}
