@@ -58,6 +58,33 @@ namespace BradaRio.Tests.App
         }
 
         [Fact]
+        public void WithoutTheServerTappingACowOpensIt()
+        {
+            var (host, _) = Home();
+            host.Dispose();
+            host.Restart();
+            var page = host.WaitForPage<ModuleCollectionCarouselPage>();
+            var view = PageOf<AnimalListViewModel>(page);
+            host.WaitUntil(() => view.AnimalsList.TemplatedItems.Count == 9, "the stored herd");
+            var tapped = host.OnMain(() => { page.CurrentPage = view; view.AnimalsList.NotifyRowTapped(0); return view.AnimalsList.SelectedItem; });
+            var details = host.WaitForPage<CowDetailsCollectionPage>();
+            Assert.Same(tapped, host.OnMain(() => details.ViewModel.CurrentAnimal));
+        }
+
+        [Fact]
+        public void WithoutTheServerTheFreshListFollowsTheStoredFarmParameters()
+        {
+            var (host, _) = Home();
+            host.Dispose();
+            // A restarted app has not read the farm parameters yet.
+            Configurator.FreshCowsDilDefault = null;
+            Configurator.FreshCowsMinDaysInMilk = Configurator.FreshCowsMaxDaysInMilk = 0;
+            host.Restart();
+            var page = host.WaitForPage<ModuleCollectionCarouselPage>();
+            host.WaitUntil(() => Sorted(host, List<FreshCowListViewModel>(page)).SequenceEqual(new[] { 103, 109 }), "the fresh cows");
+        }
+
+        [Fact]
         public void TheCarouselOrdersRemembersAndFollowsTheSearchGoal()
         {
             var (host, page) = Home();

@@ -1,8 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BradaRio.Core.Interfaces;
 using BradaRio.Services;
+using Newtonsoft.Json;
 using Splat;
 
 namespace BradaRio.Models
@@ -24,15 +26,28 @@ namespace BradaRio.Models
 
     public class SecurityPageFactory
     {
-        // GET /private/security for the signed-in user and the selected company.
+        // GET /private/security for the signed-in user and the selected company; kept in the iqSecurity table,
+        // so that without the server the security data last loaded is used (as the stored herd is).
         public async Task<SecurityPageModel> CreateSecurityPageAsync()
         {
-            var api = await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance().ConfigureAwait(false);
-            var page = await api.GetSecurity().ConfigureAwait(false);
-            var baseUrl = Locator.Current.GetService<IApiBaseUrlService>();
-            if (page != null && baseUrl != null)
-                page.ApiURL = await baseUrl.GetApiBaseUrlAsync().ConfigureAwait(false);
-            return page;
+            var db = BradaRio.Database.Connection;
+            db.CreateTable<SecurityCacheModel>();
+            try
+            {
+                var api = await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance().ConfigureAwait(false);
+                var page = await api.GetSecurity().ConfigureAwait(false);
+                var baseUrl = Locator.Current.GetService<IApiBaseUrlService>();
+                if (page != null && baseUrl != null)
+                    page.ApiURL = await baseUrl.GetApiBaseUrlAsync().ConfigureAwait(false);
+                if (page != null)
+                    db.InsertOrReplace(new SecurityCacheModel { Json = JsonConvert.SerializeObject(page) });
+                return page;
+            }
+            catch (Exception ex) when (db.Find<SecurityCacheModel>(0) is SecurityCacheModel stored)
+            {
+                LogHost.Default.Warn(ex, "Unable to load the security data, using the stored data.");
+                return JsonConvert.DeserializeObject<SecurityPageModel>(stored.Json);
+            }
         }
     }
 }

@@ -1,5 +1,8 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
+using BradaRio.Migration.SQLite.Production;
+using BradaRio.Models;
 using Splat;
 
 namespace BradaRio.Services
@@ -20,9 +23,21 @@ namespace BradaRio.Services
     {
         public static async Task GetFarmParameters()
         {
-            var settings = await (await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance()).GetSettings();
-            var parameters = settings.Categories?.FirstOrDefault(c => c.Name == "FarmParameters")?.Settings;
-            int? Get(string type) => (int?)parameters?.FirstOrDefault(p => p.Type == type)?.Value;
+            Func<string, int?> Get;
+            try
+            {
+                var settings = await (await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance()).GetSettings();
+                var parameters = settings.Categories?.FirstOrDefault(c => c.Name == "FarmParameters")?.Settings;
+                Get = type => (int?)parameters?.FirstOrDefault(p => p.Type == type)?.Value;
+            }
+            catch (Exception ex)
+            {
+                // Without the server: the farm parameters the last sync stored (as LimitContactModel reads them).
+                LogHost.Default.Warn(ex, "Unable to load the farm parameters, using the stored ones.");
+                Factory.SQLite.Connection.CreateTable<Setting>();
+                var stored = Factory.SQLite.Connection.Table<Setting>().Where(s => s.Category == "FarmParameters").ToList();
+                Get = type => (int?)stored.FirstOrDefault(p => p.Type == type)?.Value;
+            }
 
             Configurator.FreshCowsDilDefault = Get("FreshCowsMinDil") ?? Configurator.FreshCowsDilDefault;
             Configurator.FreshCowsMinDaysInMilk = Configurator.FreshCowsDilDefault ?? Utilities.NumberExtensions.MIN_DIL_VALUE_IN_SW_CONFIG;

@@ -239,7 +239,7 @@ namespace BradaRio.Services
     // The sync's own settings, kept in a file beside the database.
     public class Settings
     {
-        static readonly string FilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "sync-settings.json");
+        static readonly string FilePath = Path.Combine(Akavache.BlobCache.DataDirectory, "sync-settings.json");
         public static Settings Current { get; } = File.Exists(FilePath) ? JsonConvert.DeserializeObject<Settings>(File.ReadAllText(FilePath)) : new Settings();
 
         DateTime _nextSync, _dataSync;

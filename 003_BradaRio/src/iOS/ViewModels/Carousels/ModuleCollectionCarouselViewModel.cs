@@ -110,6 +110,11 @@ namespace BradaRio.ViewModels
 
 			_compositeDisposable = new CompositeDisposable();
 
+			NavigateToContentPage
+				.ThrownExceptions
+				.Subscribe(e => Log.Error(e, "Error while executing NavigateToContentPage"))
+				.DisposeWith(_compositeDisposable);
+
 			var initializeSubs = InitializeCommand
 				.IsExecuting
 				.Where(isExecuting => isExecuting == false)
