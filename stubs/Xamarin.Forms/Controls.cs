@@ -194,6 +194,14 @@ public abstract class Cell : Element
 {
     public event EventHandler Tapped;
     internal void SendTapped() => Tapped?.Invoke(this, EventArgs.Empty);
+    ObservableCollection<MenuItem> _contextActions;
+    public IList<MenuItem> ContextActions => _contextActions ??= Owned<MenuItem>();
+
+    protected override void OnBindingContextChanged()
+    {
+        foreach (var m in _contextActions ?? Enumerable.Empty<MenuItem>()) SetInheritedBindingContext(m, BindingContext);
+        base.OnBindingContextChanged();
+    }
 }
 
 [ContentProperty("View")]

@@ -176,6 +176,7 @@ public class VisualElement : Element
 
 public class View : VisualElement
 {
+    public IList<IGestureRecognizer> GestureRecognizers { get; } = new List<IGestureRecognizer>();
     public LayoutOptions HorizontalOptions { get; set; } = LayoutOptions.Fill;
     public LayoutOptions VerticalOptions { get; set; } = LayoutOptions.Fill;
     public Thickness Margin { get; set; }

@@ -91,11 +91,15 @@ namespace BradaRio.Tests.App
             using var _ = host;
             Assert.Equal(12, host.OnMain(() => page.Children.Count));
             var all = List<AnimalListViewModel>(page);
-            host.OnMain(() => page.ViewModel.OrderProperty = OrderColumn.AnimalNr);
+            var view = PageOf<AnimalListViewModel>(page);
+            host.OnMain(() => view.OrderPicker.SelectedIndex = (int)OrderColumn.AnimalNr);
             host.WaitUntil(() => Numbers(host, all).SequenceEqual(Enumerable.Range(101, 9)), "animal-number order");
-            host.OnMain(() => page.ViewModel.OrderProperty = OrderColumn.Intensity);
+            host.OnMain(() => view.OrderPicker.SelectedIndex = (int)OrderColumn.Intensity);
             host.WaitUntil(() => !Numbers(host, all).SequenceEqual(Enumerable.Range(101, 9)) && all.AnimalsList.Zip(all.AnimalsList.Skip(1)).All(p => p.First.Intensity >= p.Second.Intensity), "intensity order");
+            host.OnMain(() => view.SortByAnimalButton.SendClicked());
+            host.WaitUntil(() => Numbers(host, all).SequenceEqual(Enumerable.Range(101, 9)), "the list sorted by animal number");
             host.OnMain(() => page.CurrentPage = page.Children[3]);
+            host.OnMain(() => Assert.Equal("BR - " + page.Children[3].Title, page.Title));
             host.WaitUntil(() => Akavache.BlobCache.UserAccount.GetLatestObject<ApplicationSettings>().AnimalModuleCarouselPosition == 3, "the position remembered");
             host.OnMain(() => ((BradaRio.App)Application.Current).ForceCurrentPage.Execute(Goals.SwitchToSearch).Subscribe());
             host.WaitUntil(() => (page.CurrentPage as AnimalSearchListPage)?.ViewModel is AnimalListViewModel, "the search page");
@@ -147,6 +151,11 @@ namespace BradaRio.Tests.App
             Assert.Equal("1", Text(row.ThirdFieldRight));
             Assert.Equal(item.Age, Text(row.FourthFieldRight));
             Assert.Equal(AlertType.Heat, host.OnMain(() => row.Alert.CurrentAlertType));
+            host.OnMain(() => row.Alert.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(row.Alert));
+            host.WaitForPage<BaseBehaviourAroundEventChartPage>();
+            host.OnMain(() => ((ViewCell)list.TemplatedItems.First(c => c.BindingContext == item.Animal)).ContextActions[1].Activate());
+            host.WaitUntil(() => host.CurrentPage is CowDetailsCollectionPage p && p.ViewModel.CurrentAnimal == item.Animal
+                && p.Children.IndexOf(p.CurrentPage) == (int)CurrenCollectionPage.ActivityChart, "the cow's activity tab");
         }
 
         [Fact]

@@ -115,6 +115,12 @@ namespace BradaRio.Views
             };
         }
 
+        // A tap on the button runs its command with the button (the list page's NavigateToChartCommand).
+        private void HandleTapped(object sender, System.EventArgs e)
+        {
+            Command?.Execute(this);
+        }
+
         private void HandleProperyChange(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "UserAcknowledgedAlert")

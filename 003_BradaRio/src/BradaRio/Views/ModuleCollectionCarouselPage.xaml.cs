@@ -156,6 +156,19 @@ namespace BradaRio.Views
             base.OnDisappearing();
         }
 
+        /// <summary>
+        /// The page's own title is the list shown, after the app's initials
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void OnCurrentPageChanged()
+        {
+            this.Title = CurrentPage?.Title;
+            if (Security != null)
+                this.Title = Security.AppNameAbbreviated + " - " + this.Title;
+
+            base.OnCurrentPageChanged();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async Task SortLists()
         {

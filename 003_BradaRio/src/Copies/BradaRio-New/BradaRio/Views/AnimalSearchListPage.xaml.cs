@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Diagnostics;
+using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
+using BradaRio.Enums;
+using BradaRio.Extensions;
 using BradaRio.ViewModels;
 using DynamicData.Binding;
 using ReactiveUI;
@@ -21,6 +26,10 @@ namespace BradaRio.Views
         public ReactiveCommand<Unit, Unit> AnimalGroupFilterCommand { set; get; }
 
         public ReactiveCommand<AlertButton, AlertButton> NavigateToChartCommand { set; get; }
+
+        // The orders of the carousel's lists (OrderColumn), by their descriptions: the order picker's index is the column.
+        public static IList<string> OrderColumns { get; } =
+            Enum.GetValues(typeof(OrderColumn)).Cast<OrderColumn>().Select(c => c.GetAttribute<DescriptionAttribute>()?.Description ?? c.ToString()).ToList();
        
         public AnimalSearchListPage(BaseAnimalListViewModel viewModel)
         {
@@ -76,6 +85,25 @@ namespace BradaRio.Views
             AnimalsList.ScrollTo(e.Item, Xamarin.Forms.ScrollToPosition.Center, true);
             if (e.Item is Models.AnimalModel animal)
                 ViewModel.AnimalSelectionCommand.Execute(animal).Subscribe(_ => { }, ex => this.Log().Error(ex));
+        }
+
+        // Each row's alert button opens the behaviour around its alert's event.
+        private void AnimalListItemView_OnBindingContextChanged(object sender, EventArgs e)
+        {
+            ((AnimalListItemView) sender).Command = NavigateToChartCommand;
+        }
+
+        // A row's context actions open the cow on its behaviour or activity tab.
+        private void NavigateToBehaviourChart_OnClicked(object sender, EventArgs e)
+        {
+            if (((Xamarin.Forms.MenuItem) sender).BindingContext is Models.AnimalModel animal)
+                ViewModel.NavigateToBehaviourChart.Execute(animal).Subscribe(_ => { }, ex => this.Log().Error(ex));
+        }
+
+        private void NavigateToActivityChart_OnClicked(object sender, EventArgs e)
+        {
+            if (((Xamarin.Forms.MenuItem) sender).BindingContext is Models.AnimalModel animal)
+                ViewModel.NavigateToActivityChart.Execute(animal).Subscribe(_ => { }, ex => this.Log().Error(ex));
         }
     }
 }
