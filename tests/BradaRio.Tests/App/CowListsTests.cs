@@ -58,17 +58,48 @@ namespace BradaRio.Tests.App
         }
 
         [Fact]
+        public void WithoutTheServerTappingACowOpensIt()
+        {
+            var (host, _) = Home();
+            host.Dispose();
+            host.Restart();
+            var page = host.WaitForPage<ModuleCollectionCarouselPage>();
+            var view = PageOf<AnimalListViewModel>(page);
+            host.WaitUntil(() => view.AnimalsList.TemplatedItems.Count == 9, "the stored herd");
+            var tapped = host.OnMain(() => { page.CurrentPage = view; view.AnimalsList.NotifyRowTapped(0); return view.AnimalsList.SelectedItem; });
+            var details = host.WaitForPage<CowDetailsCollectionPage>();
+            Assert.Same(tapped, host.OnMain(() => details.ViewModel.CurrentAnimal));
+        }
+
+        [Fact]
+        public void WithoutTheServerTheFreshListFollowsTheStoredFarmParameters()
+        {
+            var (host, _) = Home();
+            host.Dispose();
+            // A restarted app has not read the farm parameters yet.
+            Configurator.FreshCowsDilDefault = null;
+            Configurator.FreshCowsMinDaysInMilk = Configurator.FreshCowsMaxDaysInMilk = 0;
+            host.Restart();
+            var page = host.WaitForPage<ModuleCollectionCarouselPage>();
+            host.WaitUntil(() => Sorted(host, List<FreshCowListViewModel>(page)).SequenceEqual(new[] { 103, 109 }), "the fresh cows");
+        }
+
+        [Fact]
         public void TheCarouselOrdersRemembersAndFollowsTheSearchGoal()
         {
             var (host, page) = Home();
             using var _ = host;
             Assert.Equal(12, host.OnMain(() => page.Children.Count));
             var all = List<AnimalListViewModel>(page);
-            host.OnMain(() => page.ViewModel.OrderProperty = OrderColumn.AnimalNr);
+            var view = PageOf<AnimalListViewModel>(page);
+            host.OnMain(() => view.OrderPicker.SelectedIndex = (int)OrderColumn.AnimalNr);
             host.WaitUntil(() => Numbers(host, all).SequenceEqual(Enumerable.Range(101, 9)), "animal-number order");
-            host.OnMain(() => page.ViewModel.OrderProperty = OrderColumn.Intensity);
+            host.OnMain(() => view.OrderPicker.SelectedIndex = (int)OrderColumn.Intensity);
             host.WaitUntil(() => !Numbers(host, all).SequenceEqual(Enumerable.Range(101, 9)) && all.AnimalsList.Zip(all.AnimalsList.Skip(1)).All(p => p.First.Intensity >= p.Second.Intensity), "intensity order");
+            host.OnMain(() => view.SortByAnimalButton.SendClicked());
+            host.WaitUntil(() => Numbers(host, all).SequenceEqual(Enumerable.Range(101, 9)), "the list sorted by animal number");
             host.OnMain(() => page.CurrentPage = page.Children[3]);
+            host.OnMain(() => Assert.Equal("BR - " + page.Children[3].Title, page.Title));
             host.WaitUntil(() => Akavache.BlobCache.UserAccount.GetLatestObject<ApplicationSettings>().AnimalModuleCarouselPosition == 3, "the position remembered");
             host.OnMain(() => ((BradaRio.App)Application.Current).ForceCurrentPage.Execute(Goals.SwitchToSearch).Subscribe());
             host.WaitUntil(() => (page.CurrentPage as AnimalSearchListPage)?.ViewModel is AnimalListViewModel, "the search page");
@@ -103,8 +134,6 @@ namespace BradaRio.Tests.App
             Expect<OpenCowListViewModel>(107);
             Expect<NonSyncCowListViewModel>(Enumerable.Range(101, 9).ToArray());
             Expect<NotLinkedCowListViewModel>(107, 108);
-            var grid = host.OnMain(() => new AnimalGridViewModel());
-            host.WaitUntil(() => grid.AnimalsGrid.Count == 9, "the animal grid");
         }
 
         [Fact]
@@ -122,6 +151,11 @@ namespace BradaRio.Tests.App
             Assert.Equal("1", Text(row.ThirdFieldRight));
             Assert.Equal(item.Age, Text(row.FourthFieldRight));
             Assert.Equal(AlertType.Heat, host.OnMain(() => row.Alert.CurrentAlertType));
+            host.OnMain(() => row.Alert.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(row.Alert));
+            host.WaitForPage<BaseBehaviourAroundEventChartPage>();
+            host.OnMain(() => ((ViewCell)list.TemplatedItems.First(c => c.BindingContext == item.Animal)).ContextActions[1].Activate());
+            host.WaitUntil(() => host.CurrentPage is CowDetailsCollectionPage p && p.ViewModel.CurrentAnimal == item.Animal
+                && p.Children.IndexOf(p.CurrentPage) == (int)CurrenCollectionPage.ActivityChart, "the cow's activity tab");
         }
 
         [Fact]
