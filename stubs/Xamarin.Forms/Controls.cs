@@ -182,6 +182,12 @@ public class Picker : View
     void Reselect() => SelectedIndex = Current.IndexOf(SelectedItem);
 }
 
+public class TimePicker : View
+{
+    public static readonly BindableProperty TimeProperty = Of<TimePicker>(nameof(Time), typeof(TimeSpan), TimeSpan.Zero, BindingMode.TwoWay);
+    public TimeSpan Time { get => (TimeSpan)GetValue(TimeProperty); set => SetValue(TimeProperty, value); }
+}
+
 public class DataTemplate
 {
     readonly Func<object> _factory;

@@ -31,6 +31,26 @@ namespace BradaRio.Tests.App
             return host.WaitForPage<SettingsPage>();
         }
 
+        static PushNotificationSettingsPage OpenNotificationSettings(AppHost host)
+        {
+            var settings = OpenSettings(host);
+            host.OnMain(() => ((StackLayout)settings.Content).Children.OfType<Button>().Single().SendClicked());
+            return host.WaitForPage<PushNotificationSettingsPage>();
+        }
+
+        // Switches company through the menu and waits for the chosen company's home page.
+        static ModuleCollectionCarouselPage SwitchCompany(AppHost host, string identifier)
+        {
+            host.OnMain(() => ((MasterDetailHomePageViewModel)Application.Current.MainPage.BindingContext).Menu.SwitchCompanyCommand.Execute().Subscribe());
+            var page = host.WaitForPage<CompanySelectionPage>();
+            host.WaitUntil(() => page.ViewModel.FilteredCompanies.Count == 2, "the companies");
+            host.ChooseCompany(page, identifier);
+            return host.WaitForPage<ModuleCollectionCarouselPage>();
+        }
+
+        // UTC hour of today's local time `hour`, as the app stores a chosen hour.
+        static int Utc(int hour) => DateTime.Today.AddHours(hour).ToUniversalTime().Hour;
+
         // This installation's notification settings for C1 as the server keeps them (null until there).
         static JObject OnServer(AppHost host)
         {
@@ -56,6 +76,11 @@ namespace BradaRio.Tests.App
             var page = OpenSettings(host);
             Assert.Equal("farmer", host.OnMain(() => page.ViewModel.LoggedInUser));
             Assert.Equal(host.ApiUrl, host.OnMain(() => page.ViewModel.ApiURL).TrimEnd('/'));
+            var categories = host.OnMain(() => ((StackLayout)page.Content).Children.OfType<ListView>().Single());
+            host.WaitUntil(() => categories.TemplatedItems.Count == 2, "the management settings");
+            var farm = host.OnMain(() => (StackLayout)((ViewCell)categories.TemplatedItems[0]).View);
+            Assert.Equal("FarmParameters", host.OnMain(() => farm.Children.OfType<Label>().Single().Text));
+            Assert.Contains(host.OnMain(() => farm.Children.OfType<ListView>().Single().TemplatedItems.Cast<TextCell>().Select(c => (c.Text, c.Detail)).ToList()), s => s == ("VoluntaryWaitingPeriod", "50"));
             var converter = new BradaRio.ValueConverters.SettingDoubleConverter();
             Assert.Equal(38.5, (double)converter.Convert(38.5, typeof(double), null, null), 3);
             host.OnMain(() => ((StackLayout)page.Content).Children.OfType<Switch>().Single().IsToggled = true);
@@ -70,9 +95,7 @@ namespace BradaRio.Tests.App
             using var host = new AppHost();
             Home(host);
             host.WaitUntil(() => host.Service<NotificationsSettingsService>().CurrentSettings != null && OnServer(host) != null, "the company's settings");
-            var settings = OpenSettings(host);
-            host.OnMain(() => ((StackLayout)settings.Content).Children.OfType<Button>().Single().SendClicked());
-            var page = host.WaitForPage<PushNotificationSettingsPage>();
+            var page = OpenNotificationSettings(host);
             Assert.True(host.OnMain(() => page.HeatSwitch.IsToggled));
             host.OnMain(() =>
             {
@@ -80,10 +103,26 @@ namespace BradaRio.Tests.App
                 page.SoundSwitch.IsToggled = false;
                 page.SaveButton.SendClicked();
             });
+            // Only switches changed: the levels stay the loaded ones (0, the management settings).
             host.WaitUntil(() => OnServer(host) is JObject s && (bool)s["heatNotificationsEnabled"] == false && (bool)s["soundsEnabled"] == false, "the settings on the server");
+            Assert.Equal((0, 0), ((int)OnServer(host)["minimumHealthState"], (int)OnServer(host)["minimumHeatState"]));
+            host.WaitUntil(() => page.SaveButton.IsEnabled, "the save done");
+            host.OnMain(() =>
+            {
+                page.HealthLevelPicker.SelectedIndex = 2;
+                page.HeatLevelPicker.SelectedIndex = 1;
+                page.StartTimePicker.Time = TimeSpan.FromHours(7);
+                page.EndTimePicker.Time = TimeSpan.FromHours(21);
+                page.SaveButton.SendClicked();
+            });
+            host.WaitUntil(() => OnServer(host) is JObject s && (int)s["minimumHealthState"] == 3 && (int)s["minimumHeatState"] == 2
+                && (int)s["notificationTimeWindowStartUTC"] == Utc(7) && (int)s["notificationTimeWindowEndUTC"] == Utc(21), "the levels and hours on the server");
             host.Restart();
             host.WaitForPage<ModuleCollectionCarouselPage>();
             host.WaitUntil(() => host.Service<NotificationsSettingsService>().CurrentSettings is { HeatNotificationsEnabled: false, SoundsEnabled: false, HealthNotificationsEnabled: true }, "the saved settings after the restart");
+            page = OpenNotificationSettings(host);
+            Assert.Equal((2, 1, TimeSpan.FromHours(7), TimeSpan.FromHours(21)),
+                host.OnMain(() => (page.HealthLevelPicker.SelectedIndex, page.HeatLevelPicker.SelectedIndex, page.StartTimePicker.Time, page.EndTimePicker.Time)));
             Assert.Contains(Microsoft.AppCenter.Analytics.Analytics.Events, e => e.Name == "NotificationSettingsSaved");
         }
 
@@ -94,8 +133,11 @@ namespace BradaRio.Tests.App
             var companies = host.SignIn();
             Akavache.BlobCache.Secure.InsertObject("SettingNotificationsEnableVibration", "True").Wait();
             Akavache.BlobCache.Secure.InsertObject("SettingNotificationsEnableAudio", "False").Wait();
+            Akavache.BlobCache.Secure.InsertObject("SettingNotificationsTimeslotStart", "06:00:00").Wait();
+            Akavache.BlobCache.Secure.InsertObject("SettingNotificationsTimeslotEnd", "22:00:00").Wait();
             host.ChooseCompany(companies);
-            host.WaitUntil(() => OnServer(host) is JObject s && (bool)s["soundsEnabled"] == false && (bool)s["localVibrationNotifications"], "the migrated settings on the server");
+            host.WaitUntil(() => OnServer(host) is JObject s && (bool)s["soundsEnabled"] == false && (bool)s["localVibrationNotifications"]
+                && (int)s["notificationTimeWindowStartUTC"] == Utc(6) && (int)s["notificationTimeWindowEndUTC"] == Utc(22), "the migrated settings on the server");
             host.WaitUntil(() => SecureStorage.LoadBoolAsync("SettingNotificationsEnableVibration").Result == null, "the legacy settings removed");
         }
 
@@ -133,6 +175,13 @@ namespace BradaRio.Tests.App
             host.Timeout = TimeSpan.FromSeconds(60);
             host.WaitForPage<DeviceListPage>();
             host.WaitUntil(() => result == UIBackgroundFetchResult.NewData, "the fetch the notification started");
+
+            // A handled notification is not replayed by another company's home page, which opens the next one.
+            var other = SwitchCompany(host, "C2");
+            host.OnMain(() => center.Delegate.DidReceiveNotificationResponse(center, new UNNotificationResponse(Notification("Health"), UNNotificationResponse.DefaultActionIdentifier), () => { }));
+            host.WaitUntil(() => (other.CurrentPage as AnimalSearchListPage)?.ViewModel is HealthAlertListViewModel, "the other company's health list");
+            SwitchCompany(host, "C1");
+            host.WaitUntil(() => host.Service<NotificationsSettingsService>().CurrentSettings != null, "the app running on (a replayed notification ended it)");
         }
 
         [Fact]

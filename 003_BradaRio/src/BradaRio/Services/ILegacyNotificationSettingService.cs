@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 
 namespace BradaRio.Services
@@ -6,6 +7,8 @@ namespace BradaRio.Services
     {
         bool HasLegacySettings { get; }
         bool NotificationsTimeslotEnable { get; }
+        TimeSpan? NotificationsTimeslotStart { get; }
+        TimeSpan? NotificationsTimeslotEnd { get; }
         bool EnableVibration { get; }
         bool EnableSound { get; }
         bool EnableCowSound { get; }

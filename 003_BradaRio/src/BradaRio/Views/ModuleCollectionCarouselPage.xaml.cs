@@ -68,7 +68,8 @@ namespace BradaRio.Views
                     _pendingGoalSubscription?.Dispose();
 
                     _pendingGoalSubscription =
-                        x.PendingGoal.Subscribe(HandlePendingGoal);
+                        Observable.FromEventPattern(this, nameof(Appearing)).Take(1).SelectMany(_ => x.PendingGoal).Where(goal => goal != null)
+                            .Do(_ => (Application.Current as global::BradaRio.App)?.PendingGoalPageSubject.OnNext(null)).Subscribe(HandlePendingGoal);
 
                     BindingContext = x;
 

@@ -1,3 +1,4 @@
+using BradaRio.ValueConverters;
 using BradaRio.ViewModels;
 using ReactiveUI;
 using Xamarin.Forms;
@@ -15,6 +16,10 @@ namespace BradaRio.Views
         public Switch TimeWindowSwitch { get; } = Toggle(nameof(PushNotificationSettingsViewModel.UseTimeWindow));
         public Switch SoundSwitch { get; } = Toggle(nameof(PushNotificationSettingsViewModel.SoundEnabled));
         public Switch CowSoundSwitch { get; } = Toggle(nameof(PushNotificationSettingsViewModel.CowSoundEnabled));
+        public Picker HeatLevelPicker { get; } = Choice(nameof(PushNotificationSettingsViewModel.HeatLevelOptions), nameof(PushNotificationSettingsViewModel.SelectedMinHeatLevelOption));
+        public Picker HealthLevelPicker { get; } = Choice(nameof(PushNotificationSettingsViewModel.HealthLevelOptions), nameof(PushNotificationSettingsViewModel.SelectedMinHealthLevelOption));
+        public TimePicker StartTimePicker { get; } = Time(nameof(PushNotificationSettingsViewModel.StartTime));
+        public TimePicker EndTimePicker { get; } = Time(nameof(PushNotificationSettingsViewModel.EndTime));
         public Button SaveButton { get; } = new Button { Text = "Save" };
 
         public PushNotificationSettingsPage()
@@ -25,7 +30,7 @@ namespace BradaRio.Views
             SaveButton.SetBinding(Button.CommandProperty, nameof(PushNotificationSettingsViewModel.SaveCommand));
             Content = new StackLayout
             {
-                Children = { HeatSwitch, HealthSwitch, GroupSwitch, SystemSwitch, TemperatureSwitch, TimeWindowSwitch, timeWindow, SoundSwitch, CowSoundSwitch, SaveButton }
+                Children = { HeatSwitch, HeatLevelPicker, HealthSwitch, HealthLevelPicker, GroupSwitch, SystemSwitch, TemperatureSwitch, TimeWindowSwitch, timeWindow, StartTimePicker, EndTimePicker, SoundSwitch, CowSoundSwitch, SaveButton }
             };
         }
 
@@ -34,6 +39,23 @@ namespace BradaRio.Views
             var toggle = new Switch();
             toggle.SetBinding(Switch.IsToggledProperty, property, BindingMode.TwoWay);
             return toggle;
+        }
+
+        // The options in `items`, the chosen one in `selected`.
+        static Picker Choice(string items, string selected)
+        {
+            var picker = new Picker();
+            picker.SetBinding(Picker.ItemsSourceProperty, items);
+            picker.SetBinding(Picker.SelectedItemProperty, selected, BindingMode.TwoWay);
+            return picker;
+        }
+
+        // The time of day of a DateTime property; a chosen time is today at that time.
+        static TimePicker Time(string property)
+        {
+            var picker = new TimePicker();
+            picker.SetBinding(TimePicker.TimeProperty, property, BindingMode.TwoWay, new TimeOfDayConverter());
+            return picker;
         }
 
         public PushNotificationSettingsViewModel ViewModel

@@ -167,10 +167,10 @@ namespace BradaRio.ViewModels
 			                                    dto.SendLimitedNotifications == null));
 
 			SelectedMinHealthLevelOption = dto.MinimumHealthState == (int) MinimumHealthLevels.ManagementSettings
-				? _healthLevelOptions[0]
+				? EnumTypeToKeyValuePairFilter.GetKeyValuePairsFromEnum(typeof(MinimumHealthLevels))[0]
 				: _healthLevelOptions.FirstOrDefault(entry => entry.Value == dto.MinimumHealthState.ToString());
 			SelectedMinHeatLevelOption = dto.MinimumHeatState == (int) MinimumHeatLevels.ManagementSettings
-				? _heatLevelOptions[0]
+				? EnumTypeToKeyValuePairFilter.GetKeyValuePairsFromEnum(typeof(MinimumHeatLevels))[0]
 				: _heatLevelOptions.FirstOrDefault(entry => entry.Value == dto.MinimumHeatState.ToString());
 
 			UseTimeWindow = dto.UseTimeWindow;
@@ -179,12 +179,12 @@ namespace BradaRio.ViewModels
 			int endTimeHourUtc = dto.NotificationTimeWindowEndUTC;
 			PushNotificationsBetween = $"{TranslationKeys.PushNotificationTimeWindowBetween} {startTimeHourUtc} {TranslationKeys.And} {endTimeHourUtc} {TranslationKeys.HourOfDay}";
 
-			if (DateTime.TryParse($"{DateTime.Today.Add(TimeSpan.FromHours(startTimeHourUtc))} UTC", out DateTime startTime))
+			if (DateTime.TryParse($"{DateTime.Today.Add(TimeSpan.FromHours(startTimeHourUtc))} GMT", out DateTime startTime))
 			{
 				StartTime = startTime.ToLocalTime();
 			}
 
-			if (DateTime.TryParse($"{DateTime.Today.Add(TimeSpan.FromHours(endTimeHourUtc))} UTC", out DateTime endTime))
+			if (DateTime.TryParse($"{DateTime.Today.Add(TimeSpan.FromHours(endTimeHourUtc))} GMT", out DateTime endTime))
 			{
 				EndTime = endTime.ToLocalTime();
 			}

@@ -21,8 +21,8 @@ namespace BradaRio.Services
         public bool HasLegacySettings { get; private set; }
 
         public bool NotificationsTimeslotEnable { get; private set; }
-        public TimeSpan NotificationsTimeslotStart { get; private set; }
-        public TimeSpan NotificationsTimeslotEnd { get; private set; }
+        public TimeSpan? NotificationsTimeslotStart { get; private set; }
+        public TimeSpan? NotificationsTimeslotEnd { get; private set; }
         public bool EnableVibration { get; private set; }
         public bool EnableSound { get; private set; }
         public bool EnableCowSound { get; private set; }
@@ -43,6 +43,8 @@ namespace BradaRio.Services
                 EnableSound = await SecureStorage.LoadBoolAsync(SettingNotificationsEnableAudio).ConfigureAwait(false) ?? true;
                 EnableCowSound = await SecureStorage.LoadBoolAsync(SettingNotificationsEnableCowSound).ConfigureAwait(false) ?? false;
                 NotificationsTimeslotEnable = await SecureStorage.LoadBoolAsync(SettingNotificationsTimeslotEnable).ConfigureAwait(false) ?? false;
+                NotificationsTimeslotStart = await SecureStorage.LoadTimeSpanAsync(SettingNotificationsTimeslotStart).ConfigureAwait(false);
+                NotificationsTimeslotEnd = await SecureStorage.LoadTimeSpanAsync(SettingNotificationsTimeslotEnd).ConfigureAwait(false);
             }
 
             return HasLegacySettings;

@@ -74,6 +74,8 @@ namespace BradaRio.Services
             settings.PingByCellNumberSoundEnabled = _legacyNotificationSettingService.EnableCowSound;
             settings.LocalVibrationNotifications = _legacyNotificationSettingService.EnableVibration;
             settings.UseTimeWindow = _legacyNotificationSettingService.NotificationsTimeslotEnable;
+            if (_legacyNotificationSettingService.NotificationsTimeslotStart is TimeSpan start) settings.NotificationTimeWindowStartUTC = DateTime.Today.Add(start).ToUniversalTime().Hour;
+            if (_legacyNotificationSettingService.NotificationsTimeslotEnd is TimeSpan end) settings.NotificationTimeWindowEndUTC = DateTime.Today.Add(end).ToUniversalTime().Hour;
             this.Log().Info("Notification settings: legacy settings migrated.");
             await _legacyNotificationSettingService.PurgeLegacySettings().ConfigureAwait(false);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Akavache;
@@ -14,6 +15,18 @@ namespace BradaRio.Services
             try
             {
                 return bool.TryParse(await BlobCache.Secure.GetObject<string>(key), out var value) ? value : (bool?)null;
+            }
+            catch (KeyNotFoundException)
+            {
+                return null;
+            }
+        }
+
+        public static async Task<TimeSpan?> LoadTimeSpanAsync(string key)
+        {
+            try
+            {
+                return TimeSpan.TryParse(await BlobCache.Secure.GetObject<string>(key), CultureInfo.InvariantCulture, out var value) ? value : (TimeSpan?)null;
             }
             catch (KeyNotFoundException)
             {
