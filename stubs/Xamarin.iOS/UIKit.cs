@@ -132,6 +132,7 @@ namespace UIKit
     public class UIView : NSObject
     {
         readonly List<UIGestureRecognizer> _gestureRecognizers = new List<UIGestureRecognizer>();
+        readonly List<UIView> _subviews = new List<UIView>();
 
         public UIView()
         {
@@ -147,6 +148,10 @@ namespace UIKit
         public bool TranslatesAutoresizingMaskIntoConstraints { get; set; } = true;
 
         public UIGestureRecognizer[] GestureRecognizers => _gestureRecognizers.ToArray();
+
+        public UIView[] Subviews => _subviews.ToArray();
+
+        public void AddSubview(UIView view) => _subviews.Add(view);
 
         public void AddGestureRecognizer(UIGestureRecognizer gestureRecognizer)
         {
@@ -220,11 +225,23 @@ namespace UIKit
         Normal = 0,
     }
 
+    [Flags]
+    public enum UIControlEvent : ulong
+    {
+        TouchUpInside = 1 << 6,
+    }
+
     public class UIButton : UIView
     {
         public static UIButton FromType(UIButtonType type) => new UIButton();
 
         public event EventHandler TouchUpInside;
+
+        // A tap reaches the button only when the host (a test) sends it.
+        public void SendActionForControlEvents(UIControlEvent events)
+        {
+            if (events.HasFlag(UIControlEvent.TouchUpInside)) TouchUpInside?.Invoke(this, EventArgs.Empty);
+        }
 
         public string CurrentTitle { get; private set; }
 

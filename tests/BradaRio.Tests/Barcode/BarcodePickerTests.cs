@@ -92,6 +92,40 @@ namespace BradaRio.Tests.Barcode
         }
 
         [Fact]
+        public async Task SessionStopScanningStopsTheCamera()
+        {
+            var reason = new TaskCompletionSource<DidStopReason>();
+            void OnStop(DidStopReason r) => reason.TrySetResult(r);
+            void OnScan(ScanSession session) => session.StopScanning();
+            _picker.DidStop += OnStop;
+            EvsanixService.BarcodePicker.DidScan += OnScan;
+            await EvsanixService.BarcodePicker.StartScanningAsync();
+            var native = NativePicker.Current;
+            Assert.True(native.Capture(new ObtaVel.iOS.Barcode("528000123456", "ean13")));
+            Assert.Equal(DidStopReason.Programmatic, await reason.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+            Assert.False(native.Active);
+            Assert.False(native.Capture(new ObtaVel.iOS.Barcode("528000654321", "ean13")));
+            EvsanixService.BarcodePicker.DidScan -= OnScan;
+            _picker.DidStop -= OnStop;
+            await _picker.Stop(true);
+        }
+
+        [Fact]
+        public async Task BackButtonStopsTheScan()
+        {
+            var reason = new TaskCompletionSource<DidStopReason>();
+            void OnStop(DidStopReason r) => reason.TrySetResult(r);
+            _picker.DidStop += OnStop;
+            await _picker.StartScanningAsync();
+            var back = _top.PresentedViewController.View.Subviews.OfType<UIButton>().Single(b => b.CurrentTitle == "Back");
+            back.SendActionForControlEvents(UIControlEvent.TouchUpInside);
+            Assert.Equal(DidStopReason.CancelledInUserInterface, await reason.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+            Assert.False(NativePicker.Current.Active);
+            _picker.DidStop -= OnStop;
+            await _picker.Stop(true);
+        }
+
+        [Fact]
         public async Task LicenceNeedsTheMissingKeyYetScanningWorks()
         {
             Assert.Throws<TypeInitializationException>(() => EvsanixService.EvsanixLicense);

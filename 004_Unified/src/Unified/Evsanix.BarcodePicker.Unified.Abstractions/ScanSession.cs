@@ -19,25 +19,25 @@ namespace Evsanix.BarcodePicker.Unified
     internal event Action ScanPaused
     {
       [MethodImpl(MethodImplOptions.NoInlining)]
-      add { }
+      add { _scanPaused += value; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      remove { }
+      remove { _scanPaused -= value; }
     }
 
     internal event Action ScanStoped
     {
       [MethodImpl(MethodImplOptions.NoInlining)]
-      add { }
+      add { _scanStoped += value; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      remove { }
+      remove { _scanStoped -= value; }
     }
 
     internal event Action<Barcode> CodeRejected
     {
       [MethodImpl(MethodImplOptions.NoInlining)]
-      add { }
+      add { _codeRejected += value; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      remove { }
+      remove { _codeRejected -= value; }
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -59,6 +59,7 @@ namespace Evsanix.BarcodePicker.Unified
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void StopScanning()
     {
+      _scanStoped?.Invoke();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)] 

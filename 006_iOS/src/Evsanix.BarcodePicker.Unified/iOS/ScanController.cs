@@ -38,7 +38,7 @@ namespace Evsanix.BarcodePicker.Unified
 
         async void OnSessionScanStoped()
         {
-
+            await StopScanning(_isNavigationController, DidStopReason.Programmatic);
         }
 
         void OnSessionScanPaused()
@@ -48,7 +48,7 @@ namespace Evsanix.BarcodePicker.Unified
 
         void SetupConstraints()
         {
-
+            View.AddSubview(_backButton);
         }
 
         private ScanSession _currentSession;
@@ -58,6 +58,9 @@ namespace Evsanix.BarcodePicker.Unified
         void DidScan(object sender, BarcodePickerDidScanEventArgs e)
         {
             _currentSession = new ScanSession(_lastNativeSession = e.Session);
+            _currentSession.ScanStoped += OnSessionScanStoped;
+            _currentSession.ScanPaused += OnSessionScanPaused;
+            _currentSession.CodeRejected += OnSessionCodeRejected;
             _pickerService.InvokeDidScan(_currentSession);
         }
 
