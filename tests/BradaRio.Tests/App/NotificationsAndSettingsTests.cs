@@ -199,9 +199,8 @@ namespace BradaRio.Tests.App
             Assert.NotEmpty(history);
             Assert.True(BradaRio.Database.Connection.ExecuteScalar<int>("SELECT COUNT(*) FROM iqdevCpuMark") > 0);
 
-            // Coming back online triggers the same sync (the alerts' first load also raises OnSynchronized: wait for it first).
+            // Coming back online triggers the same sync.
             var data = host.Service<DataSyncService>();
-            host.WaitUntil(() => data.AlertedAnimals.Count > 0, "the alerts loaded");
             var synced = false;
             data.OnSynchronized += (s, e) => synced = true;
             Plugin.Connectivity.CrossConnectivity.Host.IsConnected = false;

@@ -9,13 +9,17 @@ namespace BradaRio.ValueConverters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var isFahrenheit = UserSettings.Instance.FahrenheitEnabled;
+            if (value is Double d && isFahrenheit )
+            {
+                return ((double) d * 1.8) + 32;
+            }
+
             if (value == null)
             {
                 return (double) 0;
             }
-
-            var d = System.Convert.ToDouble(value, culture);
-            return isFahrenheit ? (d * 1.8) + 32 : d;
+            
+            return (double) value;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
