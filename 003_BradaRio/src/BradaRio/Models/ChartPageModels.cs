@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
@@ -22,32 +21,6 @@ namespace BradaRio.Models
 
         [JsonIgnore]
         public string Title { get; }
-    }
-
-    public class ActivityPageModel
-    {
-        public ActivityPageModel(int animalId, string title)
-        {
-            AnimalId = animalId;
-            Title = title;
-        }
-
-        public int AnimalId { get; }
-
-        public string Title { get; }
-    }
-
-    public class BehaviourDataModel
-    {
-        public BehaviourDataModel(List<BehaviourModel> behaviour)
-        {
-            ActivitiesData = behaviour.Select(b => new DateTimeValue { Time = b.Time, Value = b.Active + b.HighActive }).ToList();
-            RuminatingData = behaviour.Select(b => new DateTimeValue { Time = b.Time, Value = b.Ruminating }).ToList();
-        }
-
-        public List<DateTimeValue> ActivitiesData { get; }
-
-        public List<DateTimeValue> RuminatingData { get; }
     }
 
     public partial class BehaviourPageModel
@@ -91,12 +64,5 @@ namespace BradaRio.Models
         public List<TemperaturePeriod> ChartData => (AnimalTemperatures ?? new List<DateTimeValue>())
             .Select((t, i) => new TemperaturePeriod { EventStart = t.Time, EventEnd = i + 1 < AnimalTemperatures.Count ? AnimalTemperatures[i + 1].Time : t.Time })
             .ToList();
-    }
-
-    public class TemperaturePeriod
-    {
-        public DateTime? EventStart { get; set; }
-
-        public DateTime? EventEnd { get; set; }
     }
 }

@@ -1,24 +1,21 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using BradaRio.Models;
 using Newtonsoft.Json;
-using Plugin.Connectivity;
 using Refit;
-using Splat;
 using SQLite;
-using Xamarin.Forms;
 
 namespace BradaRio.Services
 {
     // The offline sync: the selected company's data from the REST API into the app's SQLite database.
     public partial class PeriodicWebserviceCall
     {
+        public enum CallStatus { None, RemoteSucceededWithChanges, RemoteSucceededWithoutChanges, LocalSucceededWithChanges, RemoteDataIncompleteSucceededWithChanges, Failed }
+
         async Task SyncPages(OfflineBradaRioApi service, IUserDialogs dialogs, bool fullSync, bool showDialog, bool showScrollingProgress, IAuthorizationService authorizationService, bool inBackground)
         {
             if (showDialog && !inBackground) dialogs.ShowLoading(showScrollingProgress ? "0%" : null);
@@ -169,149 +166,5 @@ namespace BradaRio.Services
                 Log.Warn(ex, "Upload failed");
             }
         }
-    }
-
-    // One downloaded animal or group, kept as its JSON.
-    [Table("records")]
-    public class SyncRecord
-    {
-        [PrimaryKey]
-        public string Key { get; set; }
-        public string Kind { get; set; }
-        public string Json { get; set; }
-
-        public static SyncRecord Of(AnimalModel a) => new SyncRecord { Key = "animal:" + a.IdAnimal, Kind = "animal", Json = JsonConvert.SerializeObject(a) };
-        public static SyncRecord Of(GroupModel g) => new SyncRecord { Key = "group:" + g.Id, Kind = "group", Json = JsonConvert.SerializeObject(g) };
-    }
-
-    // The client the sync uses: the one API factory's client plus the database it fills.
-    public class OfflineBradaRioApi
-    {
-        public IIBradaRioService Api { get; set; }
-        public SQLiteConnection Database { get; set; }
-        public OfflineBradaRioApi Animal => this;
-
-        public async Task<List<AnimalModel>> GetChangedAnimals(DateTime since, string fields)
-        {
-            var result = new List<AnimalModel>();
-            for (var page = 0; ; page++)
-            {
-                var res = await Api.GetModifiedAnimalPage(page, 500, since.ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture)).ConfigureAwait(false);
-                result.AddRange(res?.Animals ?? new List<AnimalModel>());
-                if (res?.Animals == null || res.Animals.Count == 0 || result.Count >= res.Total) return result;
-            }
-        }
-
-        // The stand-in server keeps no sync date, so the app keeps it.
-        public Task PostLastSyncDateValue(DateTime value)
-        {
-            Settings.Current.DataSync = value;
-            return Task.CompletedTask;
-        }
-    }
-
-    public static class ServiceFactory
-    {
-        public static async Task<OfflineBradaRioApi> OfflineBradaRioApi(SQLiteConnection database, bool useCachedClient) =>
-            new OfflineBradaRioApi { Api = await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance().ConfigureAwait(false), Database = database };
-    }
-
-    public enum NetworkAccess { None, Internet }
-
-    public static class AppState
-    {
-        public static bool IsNetworkSyncRunning { get; set; }
-        public static SQLiteConnection OfflineDatabase { get; set; }
-        public static NetworkAccess CurrentNetworkAccessProfile => CrossConnectivity.Current.IsConnected ? NetworkAccess.Internet : NetworkAccess.None;
-
-        public static Task<SQLiteConnection> GetDatabase()
-        {
-            var db = BradaRio.Database.Connection;
-            db.CreateTable<SyncRecord>();
-            db.CreateTable<AlertModel>();
-            db.CreateTable<DeviceModel>();
-            db.CreateTable<Setting>();
-            db.CreateTable<PhysicalGroupModel>();
-            return Task.FromResult(db);
-        }
-    }
-
-    // The sync's own settings, kept in a file beside the database.
-    public class Settings
-    {
-        static readonly string FilePath = Path.Combine(Akavache.BlobCache.DataDirectory, "sync-settings.json");
-        public static Settings Current { get; } = File.Exists(FilePath) ? JsonConvert.DeserializeObject<Settings>(File.ReadAllText(FilePath)) : new Settings();
-
-        DateTime _nextSync, _dataSync;
-        DateTime? _pauseSyncTime;
-        int _syncFrequency = 5, _animalTotal;
-        bool _hasChanged, _isDemoUser;
-
-        public DateTime NextSync { get => _nextSync; set => Save(_nextSync = value); }
-        public DateTime DataSync { get => _dataSync; set => Save(_dataSync = value); }
-        public DateTime? PauseSyncTime { get => _pauseSyncTime; set => Save(_pauseSyncTime = value); }
-        public int SyncFrequency { get => _syncFrequency; set => Save(_syncFrequency = value); }
-        public int AnimalTotal { get => _animalTotal; set => Save(_animalTotal = value); }
-        public bool HasChanged { get => _hasChanged; set => Save(_hasChanged = value); }
-        public bool IsDemoUser { get => _isDemoUser; set => Save(_isDemoUser = value); }
-
-        void Save(object _)
-        {
-            lock (FilePath) File.WriteAllText(FilePath, JsonConvert.SerializeObject(this));
-        }
-    }
-
-    public static class PercentageHelper
-    {
-        // How much of the company's herd (as last counted on the server) the database holds.
-        public static Task<int> PercentageOfAnimalsSynced() => Task.Run(() =>
-        {
-            var stored = BradaRio.Database.Connection.ExecuteScalar<int>("SELECT COUNT(*) FROM records WHERE Kind = 'animal'");
-            return Settings.Current.AnimalTotal == 0 ? 100 : Math.Min(100, stored * 100 / Settings.Current.AnimalTotal);
-        });
-    }
-
-    public static class SyncExtensions
-    {
-        public static bool Validate(this AnimalModel animal) => animal != null && animal.IdAnimal > 0;
-
-        public static bool Are<T>(this IEnumerable<T> items) => items != null && items.Any();
-
-        public static Task InsertOrReplaceAllAsync(this SQLiteConnection db, IEnumerable<AnimalModel> animals) =>
-            Task.Run(() => db.InsertAll(animals.Select(SyncRecord.Of), "OR REPLACE"));
-
-        public static Task InsertOrReplaceAll<T>(this IEnumerable<T> rows) => Task.Run(() => BradaRio.Database.Connection.InsertAll(rows, "OR REPLACE"));
-
-        public static Task<List<T>> ToListAsync<T>(this TableQuery<T> query) => Task.Run(query.ToList);
-    }
-
-    // What the sync tells the pages, sent through MessagingCenter under the message's type name.
-    public class MessagingHub
-    {
-        public static MessagingHub Current { get; } = new MessagingHub();
-
-        public void SendMessage<T>(T message) => MessagingCenter.Send(this, typeof(T).Name, message);
-    }
-
-    public class GroupsUpdated { }
-
-    public class WebSyncComplete
-    {
-        public int PercentComplete { get; set; }
-        public bool ShowNoChange { get; set; }
-        public long Duration { get; set; }
-    }
-
-    public class NetworkStatus
-    {
-        public bool IsBusy { get; set; }
-        public bool MobileNetworkAvailable { get; set; }
-        public bool MobileNetworkConnected { get; set; }
-        public int PercentComplete { get; set; }
-    }
-
-    public class RefreshDemoAlert
-    {
-        public SQLiteConnection Database { get; set; }
     }
 }

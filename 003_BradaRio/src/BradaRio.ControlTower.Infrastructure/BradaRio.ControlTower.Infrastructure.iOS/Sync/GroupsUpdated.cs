@@ -1,0 +1,4 @@
+namespace BradaRio.Services
+{
+    public class GroupsUpdated { }
+}

@@ -1,0 +1,9 @@
+using SQLite;
+
+namespace BradaRio.Services
+{
+    public class RefreshDemoAlert
+    {
+        public SQLiteConnection Database { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace BradaRio.ViewModels
+{
+    // The open-cow list's form: a JSON template whose "filtering" and "sorting" placeholders ParseForm fills.
+    public class DynamicFilteringViewModel
+    {
+        public string JsonCamelCaseContractResolver { get; set; } = "";
+        public string ParsedJsonFormFilters { get; set; } = "{\"filtering\",\"sorting\"";
+        public string ParsedJsonFormGroup { get; set; } = "}";
+    }
+}

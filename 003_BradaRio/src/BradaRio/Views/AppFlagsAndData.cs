@@ -1,0 +1,7 @@
+namespace BradaRio.Views
+{
+    public static class AppFlagsAndData
+    {
+        public static ScanType LastScanType { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace BradaRio.Views
+{
+    public enum BehaviourAroundEventChartCollectionPageState
+    {
+        EnterParameter,
+        Display
+    }
+}

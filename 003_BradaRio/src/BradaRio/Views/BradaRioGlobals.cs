@@ -1,0 +1,7 @@
+namespace BradaRio.Views
+{
+    public static class BradaRioGlobals
+    {
+        public const string PersistantApplicationSettingsKey = "PersistantApplicationSettings";
+    }
+}

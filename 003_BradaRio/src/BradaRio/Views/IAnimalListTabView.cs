@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace BradaRio.Views
+{
+    public interface IAnimalListTabView
+    {
+        Task SortLists();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace BradaRio.Views
+{
+    public interface IDisposedCallback
+    {
+        event EventHandler Disposed;
+    }
+}

@@ -1,0 +1,6 @@
+namespace BradaRio.Views
+{
+    public class LinkingBomb
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace BradaRio.Views
+{
+    public interface ModularPageWithAnimalList
+    {
+        IAnimalListTabView AnimalListTabView { get; }
+    }
+}

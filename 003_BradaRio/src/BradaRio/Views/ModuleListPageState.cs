@@ -1,0 +1,7 @@
+namespace BradaRio.Views
+{
+    public enum ModuleListPageState
+    {
+        Search
+    }
+}

@@ -1,0 +1,9 @@
+namespace BradaRio.Views
+{
+    public enum ScanType
+    {
+        None,
+        BLL,
+        QR
+    }
+}
