@@ -21,48 +21,32 @@ public interface IValueConverter
 public sealed class BindableProperty
 {
     public delegate void BindingPropertyChangedDelegate(BindableObject bindable, object oldValue, object newValue);
-    public delegate bool ValidateValueDelegate(BindableObject bindable, object value);
-    public delegate object CoerceValueDelegate(BindableObject bindable, object value);
-    public delegate object CreateDefaultValueDelegate(BindableObject bindable);
 
     public string PropertyName { get; private set; }
     public Type ReturnType { get; private set; }
-    public Type DeclaringType { get; private set; }
     public object DefaultValue { get; private set; }
     public BindingMode DefaultBindingMode { get; private set; }
-    public bool IsAttached { get; private set; }
-    internal BindingPropertyChangedDelegate Changed, Changing;
-    internal ValidateValueDelegate Validate;
-    internal CoerceValueDelegate Coerce;
-    internal CreateDefaultValueDelegate DefaultCreator;
+    internal BindingPropertyChangedDelegate Changed;
+    internal Func<BindableObject, object, object> Coerce;
 
     public static BindableProperty Create(string propertyName, Type returnType, Type declaringType, object defaultValue = null,
-        BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null,
-        BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangedDelegate propertyChanging = null,
-        CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
+        BindingMode defaultBindingMode = BindingMode.OneWay, BindingPropertyChangedDelegate propertyChanged = null)
     {
-        if (defaultValue == null && returnType.IsValueType && defaultValueCreator == null) defaultValue = Activator.CreateInstance(returnType);
+        if (defaultValue == null && returnType.IsValueType) defaultValue = Activator.CreateInstance(returnType);
         return new BindableProperty
         {
-            PropertyName = propertyName, ReturnType = returnType, DeclaringType = declaringType, DefaultValue = defaultValue,
-            DefaultBindingMode = defaultBindingMode == BindingMode.Default ? BindingMode.OneWay : defaultBindingMode,
-            Validate = validateValue, Changed = propertyChanged, Changing = propertyChanging, Coerce = coerceValue, DefaultCreator = defaultValueCreator
+            PropertyName = propertyName, ReturnType = returnType, DefaultValue = defaultValue,
+            DefaultBindingMode = defaultBindingMode == BindingMode.Default ? BindingMode.OneWay : defaultBindingMode, Changed = propertyChanged
         };
     }
 
-    public static BindableProperty CreateAttached(string propertyName, Type returnType, Type declaringType, object defaultValue = null,
-        BindingMode defaultBindingMode = BindingMode.OneWay, ValidateValueDelegate validateValue = null,
-        BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangedDelegate propertyChanging = null,
-        CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
+    internal static BindableProperty Of<T>(string name, Type type, object defaultValue = null, BindingMode mode = BindingMode.OneWay, Action<T, object, object> changed = null,
+        Func<BindableObject, object, object> coerce = null) where T : BindableObject
     {
-        var p = Create(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, propertyChanging, coerceValue, defaultValueCreator);
-        p.IsAttached = true;
+        var p = Create(name, type, typeof(T), defaultValue, mode, changed == null ? null : (b, o, n) => changed((T)b, o, n));
+        p.Coerce = coerce;
         return p;
     }
-
-    internal static BindableProperty Of<T>(string name, Type type, object defaultValue = null, BindingMode mode = BindingMode.OneWay, Action<T, object, object> changed = null,
-        CoerceValueDelegate coerce = null) where T : BindableObject =>
-        Create(name, type, typeof(T), defaultValue, mode, propertyChanged: changed == null ? null : (b, o, n) => changed((T)b, o, n), coerceValue: coerce);
 
     internal static BindableProperty Find(Type type, string name)
     {
@@ -82,7 +66,6 @@ public abstract class BindableObject : INotifyPropertyChanged
     bool _contextInherited;
 
     public event PropertyChangedEventHandler PropertyChanged;
-    public event PropertyChangingEventHandler PropertyChanging;
     public event EventHandler BindingContextChanged;
 
     public object BindingContext
@@ -93,12 +76,7 @@ public abstract class BindableObject : INotifyPropertyChanged
 
     public object GetValue(BindableProperty property)
     {
-        lock (_values)
-        {
-            if (_values.TryGetValue(property, out var v)) return v;
-            if (property.DefaultCreator == null) return property.DefaultValue;
-            return _values[property] = property.DefaultCreator(this);
-        }
+        lock (_values) return _values.TryGetValue(property, out var v) ? v : property.DefaultValue;
     }
 
     public bool IsSet(BindableProperty property) { lock (_values) return _values.ContainsKey(property); }
@@ -112,32 +90,18 @@ public abstract class BindableObject : INotifyPropertyChanged
 
     internal void SetValueCore(BindableProperty property, object value, bool fromBinding)
     {
-        if (property.Validate != null && !property.Validate(this, value)) throw new ArgumentException("Value is an invalid value for " + property.PropertyName, nameof(value));
         if (property.Coerce != null) value = property.Coerce(this, value);
         object old;
         lock (_values)
         {
             var had = _values.TryGetValue(property, out old);
-            if (!had) old = property.DefaultCreator == null ? property.DefaultValue : null;
-            if (had && Equals(old, value)) return;
-            if (!had && Equals(old, value) && property.DefaultCreator == null) { _values[property] = value; return; }
+            if (!had) old = property.DefaultValue;
+            if (Equals(old, value)) { if (!had) _values[property] = value; return; }
+            _values[property] = value;
         }
-        property.Changing?.Invoke(this, old, value);
-        OnPropertyChanging(property.PropertyName);
-        lock (_values) _values[property] = value;
         property.Changed?.Invoke(this, old, value);
         OnPropertyChanged(property.PropertyName);
         if (!fromBinding && _bindings.TryGetValue(property, out var b)) b.PushToSource();
-    }
-
-    public void ClearValue(BindableProperty property)
-    {
-        object old;
-        lock (_values) { if (!_values.TryGetValue(property, out old)) return; _values.Remove(property); }
-        var now = GetValue(property);
-        if (Equals(old, now)) return;
-        property.Changed?.Invoke(this, old, now);
-        OnPropertyChanged(property.PropertyName);
     }
 
     public void SetBinding(BindableProperty targetProperty, BindingBase binding)
@@ -168,26 +132,21 @@ public abstract class BindableObject : INotifyPropertyChanged
 
     protected virtual void OnBindingContextChanged() => BindingContextChanged?.Invoke(this, EventArgs.Empty);
     protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-    protected virtual void OnPropertyChanging([CallerMemberName] string propertyName = null) => PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
 }
 
 public abstract class BindingBase
 {
     public BindingMode Mode { get; set; }
     public string StringFormat { get; set; }
-    public object TargetNullValue { get; set; }
-    public object FallbackValue { get; set; }
 }
 
 public sealed class Binding : BindingBase
 {
-    public const string SelfPath = ".";
-    public Binding() { }
     public Binding(string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null, object converterParameter = null, string stringFormat = null, object source = null)
     {
         Path = path; Mode = mode; Converter = converter; ConverterParameter = converterParameter; StringFormat = stringFormat; Source = source;
     }
-    public string Path { get; set; } = SelfPath;
+    public string Path { get; set; }
     public IValueConverter Converter { get; set; }
     public object ConverterParameter { get; set; }
     public object Source { get; set; }
@@ -286,11 +245,10 @@ sealed class BindingExpression
         var ok = Resolve(out var value, out _, out _);
         if (Mode == BindingMode.OneWayToSource) { PushToSource(); return; }
         object result;
-        if (!ok) result = Binding.FallbackValue ?? _property.DefaultValue;
+        if (!ok) result = _property.DefaultValue;
         else
         {
             if (Binding.Converter != null) value = Binding.Converter.Convert(value, _property.ReturnType, Binding.ConverterParameter, CultureInfo.CurrentUICulture);
-            if (value == null && Binding.TargetNullValue != null) value = Binding.TargetNullValue;
             if (Binding.StringFormat != null && value != null) value = string.Format(CultureInfo.CurrentUICulture, Binding.StringFormat, value);
             if (!TypeConversion.TryConvert(value, _property.ReturnType, out result)) return;
         }
@@ -320,8 +278,8 @@ sealed class BindingExpression
 public static class BindableObjectExtensions
 {
     public static void SetBinding(this BindableObject self, BindableProperty targetProperty, string path, BindingMode mode = BindingMode.Default,
-        IValueConverter converter = null, string stringFormat = null)
-        => self.SetBinding(targetProperty, new Binding(path, mode, converter, stringFormat: stringFormat));
+        IValueConverter converter = null)
+        => self.SetBinding(targetProperty, new Binding(path, mode, converter));
 }
 
 static class TypeConversion

@@ -13,34 +13,26 @@ using static Xamarin.Forms.BindableProperty;
 namespace Xamarin.Forms;
 
 public enum TextAlignment { Start, Center, End }
-[Flags] public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
-public enum NamedSize { Default, Micro, Small, Medium, Large, Body, Header, Title, Subtitle, Caption }
-public enum ScrollToPosition { MakeVisible, Start, Center, End }
-public enum Aspect { AspectFit, AspectFill, Fill }
+[Flags] public enum FontAttributes { None = 0, Bold = 1 }
+public enum ScrollToPosition { MakeVisible, Center }
 
 public class TextChangedEventArgs : EventArgs
 {
-    public TextChangedEventArgs(string oldTextValue, string newTextValue) { OldTextValue = oldTextValue; NewTextValue = newTextValue; }
-    public string OldTextValue { get; }
+    public TextChangedEventArgs(string newTextValue) { NewTextValue = newTextValue; }
     public string NewTextValue { get; }
 }
 
 public class Span : BindableObject
 {
     public string Text { get; set; }
-    public Color TextColor { get; set; }
     public FontAttributes FontAttributes { get; set; }
 }
 
-[ContentProperty("Spans")]
 public class FormattedString
 {
     public IList<Span> Spans { get; } = new List<Span>();
-    public static implicit operator FormattedString(string text) => new FormattedString { Spans = { new Span { Text = text } } };
-    public override string ToString() => string.Concat(Spans.Select(s => s.Text));
 }
 
-[ContentProperty("Text")]
 public class Label : View
 {
     public static readonly BindableProperty TextProperty = Of<Label>(nameof(Text), typeof(string));
@@ -49,7 +41,6 @@ public class Label : View
     public FormattedString FormattedText { get => (FormattedString)GetValue(FormattedTextProperty); set => SetValue(FormattedTextProperty, value); }
     public Color TextColor { get; set; }
     public double FontSize { get; set; } = 17;
-    public FontAttributes FontAttributes { get; set; }
     public TextAlignment HorizontalTextAlignment { get; set; }
     public TextAlignment VerticalTextAlignment { get; set; }
 }
@@ -67,9 +58,6 @@ public class Button : View
     public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
     public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
     public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-    public Color TextColor { get; set; }
-    public double FontSize { get; set; } = 17;
-    public ImageSource ImageSource { get; set; }
     public event EventHandler Clicked;
     void CanExecuteChanged(object s, EventArgs e) => IsEnabled = Command?.CanExecute(CommandParameter) ?? true;
 
@@ -85,20 +73,15 @@ public class Button : View
 public abstract class InputView : View
 {
     public static readonly BindableProperty TextProperty = Of<InputView>(nameof(Text), typeof(string), null, BindingMode.TwoWay,
-        (b, o, n) => b.TextChanged?.Invoke(b, new TextChangedEventArgs((string)o, (string)n)));
+        (b, o, n) => b.TextChanged?.Invoke(b, new TextChangedEventArgs((string)n)));
     public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
     public string Placeholder { get; set; }
-    public Color TextColor { get; set; }
-    public double FontSize { get; set; } = 17;
-    public TextAlignment HorizontalTextAlignment { get; set; }
     public event EventHandler<TextChangedEventArgs> TextChanged;
 }
 
 public class Entry : InputView
 {
     public bool IsPassword { get; set; }
-    public event EventHandler Completed;
-    public void SendCompleted() => Completed?.Invoke(this, EventArgs.Empty);
 }
 
 public class SearchBar : InputView
@@ -106,25 +89,17 @@ public class SearchBar : InputView
     public static readonly BindableProperty SearchCommandProperty = Of<SearchBar>(nameof(SearchCommand), typeof(ICommand));
     public ICommand SearchCommand { get => (ICommand)GetValue(SearchCommandProperty); set => SetValue(SearchCommandProperty, value); }
     public event EventHandler SearchButtonPressed;
-
-    public void OnSearchButtonPressed()
-    {
-        if (SearchCommand?.CanExecute(Text) == true) SearchCommand.Execute(Text);
-        SearchButtonPressed?.Invoke(this, EventArgs.Empty);
-    }
 }
 
 public class ActivityIndicator : View
 {
     public static readonly BindableProperty IsRunningProperty = Of<ActivityIndicator>(nameof(IsRunning), typeof(bool), false);
     public bool IsRunning { get => (bool)GetValue(IsRunningProperty); set => SetValue(IsRunningProperty, value); }
-    public Color Color { get; set; }
 }
 
 public abstract class ImageSource : Element
 {
     public static ImageSource FromFile(string file) => new FileImageSource { File = file };
-    public static ImageSource FromUri(Uri uri) => new UriImageSource { Uri = uri };
 
     // Looked up in the given or calling assembly, else in every loaded one; a missing image is a blank placeholder (a null stream).
     public static ImageSource FromResource(string resource, Assembly sourceAssembly = null)
@@ -135,18 +110,14 @@ public abstract class ImageSource : Element
         return new StreamImageSource { Resource = resource, Stream = () => asm.GetManifestResourceStream(resource) };
     }
 
-    public static implicit operator ImageSource(string source) =>
-        Uri.TryCreate(source, UriKind.Absolute, out var uri) && uri.Scheme != "file" ? FromUri(uri) : FromFile(source);
+    public static implicit operator ImageSource(string source) => FromFile(source);
 }
 
 public sealed class FileImageSource : ImageSource
 {
     public string File { get; set; }
     public static implicit operator FileImageSource(string file) => new FileImageSource { File = file };
-    public override string ToString() => File;
 }
-
-public sealed class UriImageSource : ImageSource { public Uri Uri { get; set; } }
 
 public sealed class StreamImageSource : ImageSource
 {
@@ -158,27 +129,19 @@ public class Image : View
 {
     public static readonly BindableProperty SourceProperty = Of<Image>(nameof(Source), typeof(ImageSource), changed: (b, o, n) => b.Adopt((Element)o, (Element)n));
     public ImageSource Source { get => (ImageSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
-    public Aspect Aspect { get; set; }
 }
 
 public class Picker : View
 {
     public static readonly BindableProperty ItemsSourceProperty = Of<Picker>(nameof(ItemsSource), typeof(IList), changed: (b, o, n) => b.Reselect());
     public static readonly BindableProperty SelectedIndexProperty = Of<Picker>(nameof(SelectedIndex), typeof(int), -1, BindingMode.TwoWay, (b, o, n) =>
-    {
-        b.SelectedItem = (int)n < 0 ? null : b.Current[(int)n];
-        b.SelectedIndexChanged?.Invoke(b, EventArgs.Empty);
-    }, (b, v) => Math.Min(Math.Max((int)v, -1), ((Picker)b).Current.Count - 1));
+        b.SelectedItem = (int)n < 0 ? null : b.Current[(int)n], (b, v) => Math.Min(Math.Max((int)v, -1), ((Picker)b).Current.Count - 1));
     public static readonly BindableProperty SelectedItemProperty = Of<Picker>(nameof(SelectedItem), typeof(object), null, BindingMode.TwoWay,
         (b, o, n) => b.SelectedIndex = b.Current.IndexOf(n));
-    public Picker() { ((ObservableCollection<string>)Items).CollectionChanged += (s, e) => Reselect(); }
-    public string Title { get; set; }
-    public IList<string> Items { get; } = new ObservableCollection<string>();
     public IList ItemsSource { get => (IList)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
     public int SelectedIndex { get => (int)GetValue(SelectedIndexProperty); set => SetValue(SelectedIndexProperty, value); }
     public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
-    public event EventHandler SelectedIndexChanged;
-    IList Current => ItemsSource ?? (IList)Items;
+    IList Current => ItemsSource ?? Array.Empty<object>();
     void Reselect() => SelectedIndex = Current.IndexOf(SelectedItem);
 }
 
@@ -191,15 +154,12 @@ public class TimePicker : View
 public class DataTemplate
 {
     readonly Func<object> _factory;
-    public DataTemplate(Type type) { _factory = () => Activator.CreateInstance(type); }
     public DataTemplate(Func<object> loadTemplate) { _factory = loadTemplate; }
     public object CreateContent() => _factory();
 }
 
 public abstract class Cell : Element
 {
-    public event EventHandler Tapped;
-    internal void SendTapped() => Tapped?.Invoke(this, EventArgs.Empty);
     ObservableCollection<MenuItem> _contextActions;
     public IList<MenuItem> ContextActions => _contextActions ??= Owned<MenuItem>();
 
@@ -232,33 +192,22 @@ public class ImageCell : TextCell
     public ImageSource ImageSource { get => (ImageSource)GetValue(ImageSourceProperty); set => SetValue(ImageSourceProperty, value); }
 }
 
-public class ToggledEventArgs : EventArgs
-{
-    public ToggledEventArgs(bool value) { Value = value; }
-    public bool Value { get; }
-}
-
 public class Switch : View
 {
-    public static readonly BindableProperty IsToggledProperty = Of<Switch>(nameof(IsToggled), typeof(bool), false, BindingMode.TwoWay,
-        (b, o, n) => b.Toggled?.Invoke(b, new ToggledEventArgs((bool)n)));
+    public static readonly BindableProperty IsToggledProperty = Of<Switch>(nameof(IsToggled), typeof(bool), false, BindingMode.TwoWay);
     public bool IsToggled { get => (bool)GetValue(IsToggledProperty); set => SetValue(IsToggledProperty, value); }
-    public event EventHandler<ToggledEventArgs> Toggled;
 }
 
 public class ItemTappedEventArgs : EventArgs
 {
-    public ItemTappedEventArgs(object group, object item, int itemIndex = -1) { Group = group; Item = item; ItemIndex = itemIndex; }
-    public object Group { get; }
+    public ItemTappedEventArgs(object item) { Item = item; }
     public object Item { get; }
-    public int ItemIndex { get; }
 }
 
 public class SelectedItemChangedEventArgs : EventArgs
 {
-    public SelectedItemChangedEventArgs(object selectedItem, int selectedItemIndex = -1) { SelectedItem = selectedItem; SelectedItemIndex = selectedItemIndex; }
+    public SelectedItemChangedEventArgs(object selectedItem) { SelectedItem = selectedItem; }
     public object SelectedItem { get; }
-    public int SelectedItemIndex { get; }
 }
 
 // One cell per item (from ItemTemplate, BindingContext = the item), rebuilt when the source changes.
@@ -272,7 +221,7 @@ public class ListView : View
     });
     public static readonly BindableProperty ItemTemplateProperty = Of<ListView>(nameof(ItemTemplate), typeof(DataTemplate), changed: (b, o, n) => b.Rebuild());
     public static readonly BindableProperty SelectedItemProperty = Of<ListView>(nameof(SelectedItem), typeof(object), null, BindingMode.OneWayToSource,
-        (b, o, n) => b.ItemSelected?.Invoke(b, new SelectedItemChangedEventArgs(n, b.Items.IndexOf(n))));
+        (b, o, n) => b.ItemSelected?.Invoke(b, new SelectedItemChangedEventArgs(n)));
     public static readonly BindableProperty IsRefreshingProperty = Of<ListView>(nameof(IsRefreshing), typeof(bool), false, BindingMode.TwoWay);
     public static readonly BindableProperty RefreshCommandProperty = Of<ListView>(nameof(RefreshCommand), typeof(ICommand));
     readonly List<Cell> _cells = new List<Cell>();
@@ -284,13 +233,9 @@ public class ListView : View
     public ICommand RefreshCommand { get => (ICommand)GetValue(RefreshCommandProperty); set => SetValue(RefreshCommandProperty, value); }
     public bool IsPullToRefreshEnabled { get; set; }
     public bool HasUnevenRows { get; set; }
-    public int RowHeight { get; set; } = -1;
     public IReadOnlyList<Cell> TemplatedItems => _cells;
-    // The last ScrollTo request (item, group, position), as the platform list would receive it.
-    public (object Item, object Group, ScrollToPosition Position)? LastScrollTo { get; private set; }
     public event EventHandler<ItemTappedEventArgs> ItemTapped;
     public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
-    public event EventHandler Refreshing;
     protected internal override IEnumerable<Element> LogicalChildren => _cells;
     List<object> Items => ItemsSource?.Cast<object>().ToList() ?? new List<object>();
     void OnCollectionChanged(object s, NotifyCollectionChangedEventArgs e) => Rebuild();
@@ -314,19 +259,16 @@ public class ListView : View
     {
         var item = Items[index];
         SelectedItem = item;
-        if (index < _cells.Count) _cells[index].SendTapped();
-        ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, item, index));
+        ItemTapped?.Invoke(this, new ItemTappedEventArgs(item));
     }
 
     // A pull-to-refresh gesture.
     public void BeginRefresh()
     {
         IsRefreshing = true;
-        Refreshing?.Invoke(this, EventArgs.Empty);
         if (RefreshCommand?.CanExecute(null) == true) RefreshCommand.Execute(null);
     }
 
-    public void EndRefresh() => IsRefreshing = false;
-    public void ScrollTo(object item, ScrollToPosition position, bool animate) => ScrollTo(item, null, position, animate);
-    public void ScrollTo(object item, object group, ScrollToPosition position, bool animate) => LastScrollTo = (item, group, position);
+    // Nothing is drawn, so there is nothing to scroll.
+    public void ScrollTo(object item, ScrollToPosition position, bool animate) { }
 }

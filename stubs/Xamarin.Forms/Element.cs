@@ -28,16 +28,13 @@ public abstract class Element : BindableObject
         set
         {
             if (_parent == value) return;
-            OnPropertyChanging();
             _parent = value;
             if (value != null) SetInheritedBindingContext(this, value.BindingContext);
-            OnParentSet();
             OnPropertyChanged();
         }
     }
 
     protected internal virtual IEnumerable<Element> LogicalChildren => Enumerable.Empty<Element>();
-    protected virtual void OnParentSet() { }
 
     protected virtual void OnChildAdded(Element child)
     {
@@ -81,33 +78,14 @@ class ChildCollection<T> : ObservableCollection<T>
     protected override void ClearItems() { Removed = this.ToList(); base.ClearItems(); }
 }
 
-public class ResourceDictionary : Dictionary<string, object>
-{
-    public ResourceDictionary() : base(StringComparer.Ordinal) { }
-}
+public class ResourceDictionary : Dictionary<string, object> { }
 
-public class FocusEventArgs : EventArgs
-{
-    public FocusEventArgs(VisualElement visualElement, bool isFocused) { VisualElement = visualElement; IsFocused = isFocused; }
-    public VisualElement VisualElement { get; }
-    public bool IsFocused { get; }
-}
+public class FocusEventArgs : EventArgs { }
 
-public abstract class Behavior : BindableObject
-{
-    protected Behavior(Type associatedType) { AssociatedType = associatedType; }
-    protected Type AssociatedType { get; }
-    internal void Attach(BindableObject o) => OnAttachedTo(o);
-    internal void Detach(BindableObject o) => OnDetachingFrom(o);
-    protected virtual void OnAttachedTo(BindableObject bindable) { }
-    protected virtual void OnDetachingFrom(BindableObject bindable) { }
-}
+public abstract class Behavior : BindableObject { }
 
 public abstract class Behavior<T> : Behavior where T : BindableObject
 {
-    protected Behavior() : base(typeof(T)) { }
-    protected override void OnAttachedTo(BindableObject bindable) => OnAttachedTo((T)bindable);
-    protected override void OnDetachingFrom(BindableObject bindable) => OnDetachingFrom((T)bindable);
     protected virtual void OnAttachedTo(T bindable) { }
     protected virtual void OnDetachingFrom(T bindable) { }
 }
@@ -117,58 +95,22 @@ public class VisualElement : Element
     public static readonly BindableProperty IsVisibleProperty = Of<VisualElement>(nameof(IsVisible), typeof(bool), true);
     public static readonly BindableProperty IsEnabledProperty = Of<VisualElement>(nameof(IsEnabled), typeof(bool), true);
     public static readonly BindableProperty OpacityProperty = Of<VisualElement>(nameof(Opacity), typeof(double), 1d);
-    public static readonly BindableProperty IsFocusedProperty = Of<VisualElement>(nameof(IsFocused), typeof(bool));
     ResourceDictionary _resources;
-    IList<Behavior> _behaviors;
+    bool _focused;
 
     public bool IsVisible { get => (bool)GetValue(IsVisibleProperty); set => SetValue(IsVisibleProperty, value); }
     public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty); set => SetValue(IsEnabledProperty, value); }
     public double Opacity { get => (double)GetValue(OpacityProperty); set => SetValue(OpacityProperty, value); }
     public double WidthRequest { get; set; } = -1d;
-    public double HeightRequest { get; set; } = -1d;
-    public Color BackgroundColor { get; set; }
-    public bool IsFocused => (bool)GetValue(IsFocusedProperty);
-    public double Width { get; private set; } = -1;
-    public double Height { get; private set; } = -1;
-    public ResourceDictionary Resources { get => _resources ??= new ResourceDictionary(); set => _resources = value; }
-    public event EventHandler<FocusEventArgs> Focused, Unfocused;
-
-    public IList<Behavior> Behaviors
-    {
-        get
-        {
-            if (_behaviors != null) return _behaviors;
-            var c = new ObservableCollection<Behavior>();
-            c.CollectionChanged += (s, e) =>
-            {
-                if (e.OldItems != null) foreach (Behavior b in e.OldItems) b.Detach(this);
-                if (e.NewItems != null) foreach (Behavior b in e.NewItems) b.Attach(this);
-            };
-            return _behaviors = c;
-        }
-    }
+    public ResourceDictionary Resources => _resources ??= new ResourceDictionary();
+    public event EventHandler<FocusEventArgs> Focused;
 
     public bool Focus()
     {
-        if (IsFocused) return true;
-        SetValueCore(IsFocusedProperty, true, false);
-        Focused?.Invoke(this, new FocusEventArgs(this, true));
+        if (_focused) return true;
+        _focused = true;
+        Focused?.Invoke(this, new FocusEventArgs());
         return true;
-    }
-
-    public void Unfocus()
-    {
-        if (!IsFocused) return;
-        SetValueCore(IsFocusedProperty, false, false);
-        Unfocused?.Invoke(this, new FocusEventArgs(this, false));
-    }
-
-    // Stands for the platform's layout pass: records the size and calls OnSizeAllocated.
-    public void Layout(double width, double height)
-    {
-        if (width == Width && height == Height) return;
-        Width = width; Height = height;
-        OnSizeAllocated(width, height);
     }
 
     protected virtual void OnSizeAllocated(double width, double height) { }
@@ -177,15 +119,10 @@ public class VisualElement : Element
 public class View : VisualElement
 {
     public IList<IGestureRecognizer> GestureRecognizers { get; } = new List<IGestureRecognizer>();
-    public LayoutOptions HorizontalOptions { get; set; } = LayoutOptions.Fill;
-    public LayoutOptions VerticalOptions { get; set; } = LayoutOptions.Fill;
-    public Thickness Margin { get; set; }
+    public LayoutOptions VerticalOptions { get; set; }
 }
 
-public abstract class Layout : View
-{
-    public Thickness Padding { get; set; }
-}
+public abstract class Layout : View { }
 
 [ContentProperty("Children")]
 public abstract class Layout<T> : Layout where T : View
@@ -208,44 +145,15 @@ public enum StackOrientation { Vertical, Horizontal }
 public class StackLayout : Layout<View>
 {
     public StackOrientation Orientation { get; set; }
-    public double Spacing { get; set; } = 6d;
 }
 
-public enum GridUnitType { Absolute, Star, Auto }
-
-public struct GridLength
-{
-    public GridLength(double value, GridUnitType type = GridUnitType.Absolute) { Value = value; GridUnitType = type; }
-    public double Value { get; }
-    public GridUnitType GridUnitType { get; }
-    public static GridLength Auto => new GridLength(1, GridUnitType.Auto);
-    public static GridLength Star => new GridLength(1, GridUnitType.Star);
-    public static implicit operator GridLength(double value) => new GridLength(value);
-}
-
-public class RowDefinition : BindableObject { public GridLength Height { get; set; } = GridLength.Star; }
-public class ColumnDefinition : BindableObject { public GridLength Width { get; set; } = GridLength.Star; }
-public class RowDefinitionCollection : List<RowDefinition> { }
-public class ColumnDefinitionCollection : List<ColumnDefinition> { }
-
+// Row and column are attached properties the XAML sets; nothing is laid out.
 public class Grid : Layout<View>
 {
-    public static readonly BindableProperty RowProperty = BindableProperty.CreateAttached("Row", typeof(int), typeof(Grid), 0);
-    public static readonly BindableProperty ColumnProperty = BindableProperty.CreateAttached("Column", typeof(int), typeof(Grid), 0);
-    public static readonly BindableProperty RowSpanProperty = BindableProperty.CreateAttached("RowSpan", typeof(int), typeof(Grid), 1);
-    public static readonly BindableProperty ColumnSpanProperty = BindableProperty.CreateAttached("ColumnSpan", typeof(int), typeof(Grid), 1);
-    public RowDefinitionCollection RowDefinitions { get; set; } = new RowDefinitionCollection();
-    public ColumnDefinitionCollection ColumnDefinitions { get; set; } = new ColumnDefinitionCollection();
-    public double RowSpacing { get; set; } = 6d;
-    public double ColumnSpacing { get; set; } = 6d;
-    public static int GetRow(BindableObject b) => (int)b.GetValue(RowProperty);
-    public static void SetRow(BindableObject b, int value) => b.SetValue(RowProperty, value);
-    public static int GetColumn(BindableObject b) => (int)b.GetValue(ColumnProperty);
-    public static void SetColumn(BindableObject b, int value) => b.SetValue(ColumnProperty, value);
-    public static int GetRowSpan(BindableObject b) => (int)b.GetValue(RowSpanProperty);
-    public static void SetRowSpan(BindableObject b, int value) => b.SetValue(RowSpanProperty, value);
-    public static int GetColumnSpan(BindableObject b) => (int)b.GetValue(ColumnSpanProperty);
-    public static void SetColumnSpan(BindableObject b, int value) => b.SetValue(ColumnSpanProperty, value);
+    public static readonly BindableProperty RowProperty = BindableProperty.Create("Row", typeof(int), typeof(Grid), 0);
+    public static readonly BindableProperty ColumnProperty = BindableProperty.Create("Column", typeof(int), typeof(Grid), 0);
+    public static readonly BindableProperty RowSpanProperty = BindableProperty.Create("RowSpan", typeof(int), typeof(Grid), 1);
+    public static readonly BindableProperty ColumnSpanProperty = BindableProperty.Create("ColumnSpan", typeof(int), typeof(Grid), 1);
 }
 
 public static class NameScopeExtensions

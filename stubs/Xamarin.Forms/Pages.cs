@@ -11,13 +11,10 @@ namespace Xamarin.Forms;
 public class Application : Element
 {
     Page _mainPage;
-    ResourceDictionary _resources;
 
     public Application() { Current = this; }
 
     public static Application Current { get; set; }
-
-    public ResourceDictionary Resources { get => _resources ??= new ResourceDictionary(); set => _resources = value; }
 
     public Page MainPage
     {
@@ -26,10 +23,7 @@ public class Application : Element
         {
             if (_mainPage == value) return;
             var old = _mainPage;
-            foreach (var m in NavigationProxy.Modals.ToList()) { m.SendDisappearing(); m.Parent = null; }
-            NavigationProxy.Modals.Clear();
             old?.SendDisappearing();
-            OnPropertyChanging();
             _mainPage = value;
             Adopt(old, value);
             OnPropertyChanged();
@@ -38,16 +32,9 @@ public class Application : Element
     }
 
     protected internal override IEnumerable<Element> LogicalChildren => _mainPage == null ? Enumerable.Empty<Element>() : new[] { _mainPage };
-    protected virtual void OnStart() { }
-    protected virtual void OnSleep() { }
-    protected virtual void OnResume() { }
-    public void SendStart() => OnStart();
-    public void SendSleep() => OnSleep();
-    public void SendResume() => OnResume();
 }
 
-// An alert a page asked for. Also sent through MessagingCenter (Page.AlertSignalName) and
-// listed in Page.PendingDialogs until answered with SetResult, as the device's user would.
+// An alert a page asked for, listed in Page.PendingDialogs until answered with SetResult, as the device's user would.
 public class AlertArguments
 {
     public AlertArguments(string title, string message, string accept, string cancel) { Title = title; Message = message; Accept = accept; Cancel = cancel; }
@@ -61,7 +48,6 @@ public class AlertArguments
 
 public class Page : VisualElement
 {
-    public const string AlertSignalName = "Xamarin.SendAlert";
     public static readonly List<object> PendingDialogs = new List<object>();
     public static readonly BindableProperty TitleProperty = Of<Page>(nameof(Title), typeof(string));
     public static readonly BindableProperty IconProperty = Of<Page>(nameof(Icon), typeof(FileImageSource));
@@ -70,17 +56,14 @@ public class Page : VisualElement
     public Page() { Navigation = new NavigationProxy(this); }
     public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
     public FileImageSource Icon { get => (FileImageSource)GetValue(IconProperty); set => SetValue(IconProperty, value); }
-    public Thickness Padding { get; set; }
     public INavigation Navigation { get; }
     public IList<ToolbarItem> ToolbarItems { get; } = new List<ToolbarItem>();
-    public bool IsAppeared => _appeared;
     public event EventHandler Appearing, Disappearing;
 
     public Task<bool> DisplayAlert(string title, string message, string accept, string cancel)
     {
         var args = new AlertArguments(title, message, accept, cancel);
         lock (PendingDialogs) PendingDialogs.Add(args);
-        MessagingCenter.Send(this, AlertSignalName, args);
         return args.Result.Task;
     }
 
@@ -133,17 +116,13 @@ public interface INavigation
     Task<Page> PopAsync(bool animated);
     Task PopToRootAsync();
     Task PopToRootAsync(bool animated);
-    Task PushModalAsync(Page page);
-    Task PushModalAsync(Page page, bool animated);
     Task<Page> PopModalAsync();
-    Task<Page> PopModalAsync(bool animated);
 }
 
-// A page's Navigation: the stack of the nearest NavigationPage above it (or itself); modal pages form one app-wide stack.
+// A page's Navigation: the stack of the nearest NavigationPage above it (or itself); nothing here pushes a modal page.
 // Without a NavigationPage, push and pop fail as they do on iOS.
 sealed class NavigationProxy : INavigation
 {
-    internal static readonly List<Page> Modals = new List<Page>();
     readonly Page _owner;
     public NavigationProxy(Page owner) { _owner = owner; }
 
@@ -158,60 +137,24 @@ sealed class NavigationProxy : INavigation
 
     NavigationPage Need => Nav ?? throw new InvalidOperationException("PushAsync is not supported globally on iOS, please use a NavigationPage.");
     public IReadOnlyList<Page> NavigationStack => Nav?.Stack.ToList() ?? new List<Page>();
-    public IReadOnlyList<Page> ModalStack { get { lock (Modals) return Modals.ToList(); } }
+    public IReadOnlyList<Page> ModalStack => new List<Page>();
     public Task PushAsync(Page page) => PushAsync(page, true);
     public Task PushAsync(Page page, bool animated) { Need.Push(page); return Task.CompletedTask; }
     public Task<Page> PopAsync() => PopAsync(true);
     public Task<Page> PopAsync(bool animated) => Task.FromResult(Need.Pop());
     public Task PopToRootAsync() => PopToRootAsync(true);
     public Task PopToRootAsync(bool animated) { Need.PopToRoot(); return Task.CompletedTask; }
-    public Task PushModalAsync(Page page) => PushModalAsync(page, true);
-    public Task<Page> PopModalAsync() => PopModalAsync(true);
-
-    static Page Top => Modals.LastOrDefault() ?? Application.Current?.MainPage;
-
-    public Task PushModalAsync(Page page, bool animated)
-    {
-        lock (Modals)
-        {
-            var top = Top;
-            Modals.Add(page);
-            page.Parent = Application.Current;
-            top?.SendDisappearing();
-            page.SendAppearing();
-        }
-        return Task.CompletedTask;
-    }
-
-    public Task<Page> PopModalAsync(bool animated)
-    {
-        lock (Modals)
-        {
-            if (Modals.Count == 0) throw new InvalidOperationException("PopModalAsync failed because the ModalStack is empty.");
-            var page = Modals[Modals.Count - 1];
-            Modals.RemoveAt(Modals.Count - 1);
-            page.SendDisappearing();
-            page.Parent = null;
-            Top?.SendAppearing();
-            return Task.FromResult(page);
-        }
-    }
+    public Task<Page> PopModalAsync() => throw new InvalidOperationException("PopModalAsync failed because the ModalStack is empty.");
 }
 
 public class NavigationPage : Page
 {
-    public static readonly BindableProperty BackButtonTitleProperty = BindableProperty.CreateAttached("BackButtonTitle", typeof(string), typeof(NavigationPage));
-    public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(NavigationPage), true);
+    public static readonly BindableProperty BackButtonTitleProperty = BindableProperty.Create("BackButtonTitle", typeof(string), typeof(NavigationPage));
     internal readonly List<Page> Stack = new List<Page>();
 
     public NavigationPage() { }
     public NavigationPage(Page root) { Push(root); }
-    public static string GetBackButtonTitle(BindableObject page) => (string)page.GetValue(BackButtonTitleProperty);
     public static void SetBackButtonTitle(BindableObject page, string value) => page.SetValue(BackButtonTitleProperty, value);
-    public static bool GetHasNavigationBar(BindableObject page) => (bool)page.GetValue(HasNavigationBarProperty);
-    public static void SetHasNavigationBar(BindableObject page, bool value) => page.SetValue(HasNavigationBarProperty, value);
-    public Color BarBackgroundColor { get; set; }
-    public Color BarTextColor { get; set; }
     public Page CurrentPage => Stack.LastOrDefault();
     public Page RootPage => Stack.FirstOrDefault();
     protected internal override IEnumerable<Element> LogicalChildren => Stack.ToList();
@@ -276,7 +219,6 @@ public abstract class MultiPage<T> : Page where T : Page
         {
             if (_current == value) return;
             var old = _current;
-            OnPropertyChanging();
             _current = value;
             OnPropertyChanged();
             Switch(old, value);
@@ -287,20 +229,16 @@ public abstract class MultiPage<T> : Page where T : Page
     protected virtual void OnCurrentPageChanged() => CurrentPageChanged?.Invoke(this, EventArgs.Empty);
 }
 
-[ContentProperty("Children")]
 public class TabbedPage : MultiPage<Page> { }
 
-[ContentProperty("Children")]
 public class CarouselPage : MultiPage<ContentPage> { }
 
 public class MasterDetailPage : Page
 {
-    public static readonly BindableProperty IsPresentedProperty = Of<MasterDetailPage>(nameof(IsPresented), typeof(bool), false, BindingMode.TwoWay,
-        (b, o, n) => b.IsPresentedChanged?.Invoke(b, EventArgs.Empty));
+    public static readonly BindableProperty IsPresentedProperty = Of<MasterDetailPage>(nameof(IsPresented), typeof(bool), false, BindingMode.TwoWay);
     Page _master, _detail;
 
     public bool IsPresented { get => (bool)GetValue(IsPresentedProperty); set => SetValue(IsPresentedProperty, value); }
-    public event EventHandler IsPresentedChanged;
     protected internal override IEnumerable<Element> LogicalChildren => new[] { _master, _detail }.Where(p => p != null);
     internal override IEnumerable<Page> VisibleChildren => LogicalChildren.Cast<Page>();
 
@@ -316,7 +254,6 @@ public class MasterDetailPage : Page
     {
         if (field == value) return;
         var old = field;
-        OnPropertyChanging(name);
         field = value;
         Adopt(old, value);
         OnPropertyChanged(name);

@@ -82,29 +82,23 @@ namespace Foundation
 
     public sealed class NSObjectFlag
     {
-        public static readonly NSObjectFlag Empty = null;
     }
 
     public class NSObject : IDisposable
     {
-        static long _lastHandle;
         readonly Dictionary<string, NSObject> _values = new Dictionary<string, NSObject>();
 
         public NSObject()
         {
-            Handle = new IntPtr(Interlocked.Increment(ref _lastHandle));
         }
 
-        protected NSObject(NSObjectFlag x) : this()
+        protected NSObject(NSObjectFlag x)
         {
         }
 
         protected internal NSObject(IntPtr handle)
         {
-            Handle = handle;
         }
-
-        public IntPtr Handle { get; }
 
         public virtual void SetValueForKey(NSObject value, NSString key)
         {
@@ -160,7 +154,6 @@ namespace Foundation
         public override int GetHashCode() => _value?.GetHashCode() ?? 0;
 
         public static implicit operator string(NSString str) => str?._value;
-        public static explicit operator NSString(string str) => str == null ? null : new NSString(str);
     }
 
     public class NSUrl : NSObject
@@ -177,17 +170,6 @@ namespace Foundation
 
     public class NSError : NSObject
     {
-        public NSError(NSString domain, nint code, NSDictionary userInfo = null)
-        {
-            Domain = domain;
-            Code = code;
-            UserInfo = userInfo ?? new NSDictionary();
-        }
-
-        public string Domain { get; }
-        public nint Code { get; }
-        public NSDictionary UserInfo { get; }
-        public string LocalizedDescription => UserInfo["NSLocalizedDescription"]?.ToString() ?? $"The operation couldn't be completed. ({Domain} error {Code}.)";
     }
 
     public class NSNumber : NSObject
@@ -197,31 +179,18 @@ namespace Foundation
         public NSNumber(int value) { _value = value; }
         public NSNumber(ushort value) { _value = value; }
         public NSNumber(bool value) { _value = value; }
-        public NSNumber(long value) { _value = value; }
-        public NSNumber(double value) { _value = value; }
         internal NSNumber(IConvertible value) { _value = value; }
 
         public int Int32Value => _value.ToInt32(null);
-        public uint UInt32Value => _value.ToUInt32(null);
-        public long Int64Value => _value.ToInt64(null);
-        public double DoubleValue => _value.ToDouble(null);
-        public bool BoolValue => _value.ToBoolean(null);
 
         public override string ToString() => _value.ToString(null);
     }
 
     public class NSSet : NSObject
     {
-        readonly NSObject[] _objects;
-
         public NSSet(params NSObject[] objs)
         {
-            _objects = objs.Distinct().ToArray();
         }
-
-        public nuint Count => (nuint)_objects.Length;
-
-        public T[] ToArray<T>() where T : NSObject => _objects.OfType<T>().ToArray();
     }
 
     public class NSSet<TKey> : NSSet where TKey : NSObject
@@ -231,7 +200,7 @@ namespace Foundation
         }
     }
 
-    public class NSDictionary : NSObject, IEnumerable<KeyValuePair<NSObject, NSObject>>
+    public class NSDictionary : NSObject
     {
         readonly Dictionary<NSObject, NSObject> _items = new Dictionary<NSObject, NSObject>();
 
@@ -243,18 +212,7 @@ namespace Foundation
             return dictionary;
         }
 
-        public NSObject this[string key] => ObjectForKey(new NSString(key));
-        public NSObject this[NSString key] => ObjectForKey(key);
-        public NSObject this[NSObject key] => ObjectForKey(key);
-
-        public NSObject ObjectForKey(NSObject key) => key != null && _items.TryGetValue(key, out var value) ? value : null;
-        public bool ContainsKey(NSObject key) => key != null && _items.ContainsKey(key);
-        public NSObject[] Keys => _items.Keys.ToArray();
-        public NSObject[] Values => _items.Values.ToArray();
-        public nuint Count => (nuint)_items.Count;
-
-        public IEnumerator<KeyValuePair<NSObject, NSObject>> GetEnumerator() => _items.GetEnumerator();
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+        public NSObject this[string key] => _items.TryGetValue(new NSString(key), out var value) ? value : null;
     }
 
     public class NSData : NSObject
@@ -262,8 +220,6 @@ namespace Foundation
         byte[] _bytes = Array.Empty<byte>();
 
         public static NSData FromArray(byte[] buffer) => new NSData { _bytes = (byte[])buffer.Clone() };
-
-        public nuint Length => (nuint)_bytes.Length;
 
         public byte[] ToArray() => (byte[])_bytes.Clone();
     }
@@ -362,19 +318,15 @@ namespace Foundation
     {
         public RegisterAttribute() { }
         public RegisterAttribute(string name) { Name = name; }
-        public RegisterAttribute(string name, bool isWrapper) { Name = name; IsWrapper = isWrapper; }
+        public RegisterAttribute(string name, bool isWrapper) { Name = name; }
 
         public string Name { get; }
-        public bool IsWrapper { get; }
     }
 
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Constructor)]
     public sealed class ExportAttribute : Attribute
     {
-        public ExportAttribute(string selector) { Selector = selector; }
-        public ExportAttribute(string selector, ObjCRuntime.ArgumentSemantic semantic) { Selector = selector; ArgumentSemantic = semantic; }
-
-        public string Selector { get; }
-        public ObjCRuntime.ArgumentSemantic ArgumentSemantic { get; }
+        public ExportAttribute(string selector) { }
+        public ExportAttribute(string selector, ObjCRuntime.ArgumentSemantic semantic) { }
     }
 }

@@ -13,10 +13,7 @@ namespace ObjCRuntime
     {
         protected BaseWrapper(IntPtr handle, bool owns)
         {
-            Handle = handle;
         }
-
-        public IntPtr Handle { get; }
     }
 }
 
@@ -28,16 +25,5 @@ namespace CoreGraphics
 
     public struct CGRect
     {
-        public CGRect(double x, double y, double width, double height)
-        {
-            (X, Y, Width, Height) = (x, y, width, height);
-        }
-
-        public static readonly CGRect Empty;
-
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Width { get; set; }
-        public double Height { get; set; }
     }
 }

@@ -21,9 +21,6 @@ namespace UIKit
 
         public UIWindow KeyWindow { get; internal set; }
 
-        public const double BackgroundFetchIntervalMinimum = 0;
-        public const double BackgroundFetchIntervalNever = double.MaxValue;
-
         public static NSString OpenSettingsUrlString { get; } = new NSString("app-settings:");
 
         readonly List<NSUrl> _openedUrls = new List<NSUrl>();
@@ -34,11 +31,9 @@ namespace UIKit
             get { lock (_openedUrls) { return _openedUrls.ToArray(); } }
         }
 
-        public UIApplicationState ApplicationState { get; private set; } = UIApplicationState.Inactive;
-
         public nint ApplicationIconBadgeNumber { get; set; }
 
-        public double MinimumBackgroundFetchInterval { get; private set; } = BackgroundFetchIntervalNever;
+        public double MinimumBackgroundFetchInterval { get; private set; } = double.MaxValue;
 
         public bool IsRegisteredForRemoteNotifications { get; private set; }
 
@@ -75,23 +70,13 @@ namespace UIKit
                 var app = SharedApplication;
                 app.Delegate = (UIApplicationDelegate)Activator.CreateInstance(type);
                 app.Delegate.FinishedLaunching(app, new NSDictionary());
-                app.ApplicationState = UIApplicationState.Active;
                 app.Delegate.OnActivated(app);
             });
         }
     }
 
-    public enum UIApplicationState
-    {
-        Active,
-        Inactive,
-        Background,
-    }
-
     public class UIApplicationDelegate : NSObject
     {
-        public virtual UIWindow Window { get; set; }
-
         public virtual bool FinishedLaunching(UIApplication application, NSDictionary launchOptions) => true;
 
         public virtual void OnActivated(UIApplication application)
@@ -137,34 +122,13 @@ namespace UIKit
 
     public class UIView : NSObject
     {
-        readonly List<UIGestureRecognizer> _gestureRecognizers = new List<UIGestureRecognizer>();
         readonly List<UIView> _subviews = new List<UIView>();
 
-        public UIView()
-        {
-        }
-
-        public UIView(CGRect frame)
-        {
-            Frame = frame;
-        }
-
-        public CGRect Frame { get; set; }
-
         public bool TranslatesAutoresizingMaskIntoConstraints { get; set; } = true;
-
-        public UIGestureRecognizer[] GestureRecognizers => _gestureRecognizers.ToArray();
 
         public UIView[] Subviews => _subviews.ToArray();
 
         public void AddSubview(UIView view) => _subviews.Add(view);
-
-        public void AddGestureRecognizer(UIGestureRecognizer gestureRecognizer)
-        {
-            gestureRecognizer.View?._gestureRecognizers.Remove(gestureRecognizer);
-            _gestureRecognizers.Add(gestureRecognizer);
-            gestureRecognizer.View = this;
-        }
     }
 
     public class UIEvent : NSObject
@@ -174,8 +138,6 @@ namespace UIKit
     // Touches reach a recognizer only when the host (a test) calls these.
     public class UIGestureRecognizer : NSObject
     {
-        public UIView View { get; internal set; }
-
         public virtual void TouchesBegan(NSSet touches, UIEvent evt)
         {
         }
@@ -193,26 +155,8 @@ namespace UIKit
         }
     }
 
-    // The device's screen, in points: an iPhone 8 (375 x 667 at scale 2).
-    public class UIScreen : NSObject
-    {
-        public static UIScreen MainScreen { get; } = new UIScreen();
-
-        public CGRect Bounds { get; } = new CGRect(0, 0, 375, 667);
-
-        public double Scale => 2;
-    }
-
     public class UIWindow : UIView
     {
-        public UIWindow()
-        {
-        }
-
-        public UIWindow(CGRect frame) : base(frame)
-        {
-        }
-
         public UIViewController RootViewController { get; set; }
 
         public void MakeKeyAndVisible() => UIApplication.SharedApplication.KeyWindow = this;
@@ -220,9 +164,7 @@ namespace UIKit
 
     public enum UIButtonType
     {
-        Custom,
-        System,
-        RoundedRect = System,
+        RoundedRect = 1,
     }
 
     [Flags]
@@ -256,44 +198,6 @@ namespace UIKit
 
     public class UIColor : NSObject
     {
-        UIColor(double red, double green, double blue, double alpha)
-        {
-            (Red, Green, Blue, Alpha) = (red, green, blue, alpha);
-        }
-
-        public static UIColor White => new UIColor(1, 1, 1, 1);
-        public static UIColor Black => new UIColor(0, 0, 0, 1);
-        public static UIColor Clear => new UIColor(0, 0, 0, 0);
-
-        public static UIColor FromRGB(int red, int green, int blue) => FromRGBA(red, green, blue, 255);
-        public static UIColor FromRGBA(int red, int green, int blue, int alpha) => new UIColor(red / 255.0, green / 255.0, blue / 255.0, alpha / 255.0);
-        public static UIColor FromRGB(double red, double green, double blue) => new UIColor(red, green, blue, 1);
-        public static UIColor FromRGBA(double red, double green, double blue, double alpha) => new UIColor(red, green, blue, alpha);
-
-        public double Red { get; }
-        public double Green { get; }
-        public double Blue { get; }
-        public double Alpha { get; }
-
-        public override bool Equals(object obj) => obj is UIColor c && (c.Red, c.Green, c.Blue, c.Alpha) == (Red, Green, Blue, Alpha);
-        public override int GetHashCode() => HashCode.Combine(Red, Green, Blue, Alpha);
-        public override string ToString() => $"UIExtendedSRGBColorSpace {Red:0.######} {Green:0.######} {Blue:0.######} {Alpha:0.######}";
-    }
-
-    public class UIFont : NSObject
-    {
-        UIFont(string name, double pointSize)
-        {
-            Name = name;
-            PointSize = pointSize;
-        }
-
-        public static UIFont FromName(string name, double size) => new UIFont(name, size);
-        public static UIFont SystemFontOfSize(double size) => new UIFont(".SFUI-Regular", size);
-        public static UIFont BoldSystemFontOfSize(double size) => new UIFont(".SFUI-Semibold", size);
-
-        public string Name { get; }
-        public double PointSize { get; }
     }
 
     public struct UIOffset
@@ -303,7 +207,6 @@ namespace UIKit
     public enum UIModalPresentationStyle
     {
         FullScreen = 0,
-        Automatic = -2,
     }
 
     public class UINavigationItem : NSObject
@@ -332,7 +235,7 @@ namespace UIKit
 
         public UINavigationItem NavigationItem { get; } = new UINavigationItem();
 
-        public UIModalPresentationStyle ModalPresentationStyle { get; set; } = UIModalPresentationStyle.Automatic;
+        public UIModalPresentationStyle ModalPresentationStyle { get; set; }
 
         public UIViewController PresentedViewController { get; private set; }
 
@@ -342,19 +245,11 @@ namespace UIKit
         {
         }
 
-        public virtual void ViewWillAppear(bool animated)
-        {
-        }
-
         public virtual void ViewDidAppear(bool animated)
         {
         }
 
         public virtual void ViewWillDisappear(bool animated)
-        {
-        }
-
-        public virtual void ViewDidDisappear(bool animated)
         {
         }
 
@@ -367,7 +262,6 @@ namespace UIKit
             PresentedViewController = viewControllerToPresent;
             viewControllerToPresent.PresentingViewController = this;
             _ = viewControllerToPresent.View;
-            viewControllerToPresent.ViewWillAppear(animated);
             viewControllerToPresent.ViewDidAppear(animated);
             completionHandler?.Invoke();
         }
@@ -381,7 +275,6 @@ namespace UIKit
                 presented.ViewWillDisappear(animated);
                 presenter.PresentedViewController = null;
                 presented.PresentingViewController = null;
-                presented.ViewDidDisappear(animated);
             }
             completionHandler?.Invoke();
         }
@@ -391,9 +284,6 @@ namespace UIKit
     {
         public UINavigationController(UIViewController rootViewController)
         {
-            ViewControllers = new[] { rootViewController };
         }
-
-        public UIViewController[] ViewControllers { get; private set; }
     }
 }

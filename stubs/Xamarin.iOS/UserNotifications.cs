@@ -13,8 +13,6 @@ namespace UserNotifications
         Badge = 1,
         Sound = 2,
         Alert = 4,
-        List = 8,
-        Banner = 16,
     }
 
     [Flags]
@@ -24,18 +22,12 @@ namespace UserNotifications
         Badge = 1,
         Sound = 2,
         Alert = 4,
-        CarPlay = 8,
-        CriticalAlert = 16,
-        ProvidesAppNotificationSettings = 32,
-        Provisional = 64,
     }
 
     [Flags]
     public enum UNNotificationActionOptions
     {
         None = 0,
-        AuthenticationRequired = 1,
-        Destructive = 2,
         Foreground = 4,
     }
 
@@ -43,39 +35,23 @@ namespace UserNotifications
     public enum UNNotificationCategoryOptions
     {
         None = 0,
-        CustomDismissAction = 1,
-        AllowInCarPlay = 2,
     }
 
+    // Nothing here reads a category or its actions back (the system would show them with a notification).
     public class UNNotificationAction : NSObject
     {
-        public static UNNotificationAction FromIdentifier(string identifier, string title, UNNotificationActionOptions options) =>
-            new UNNotificationAction { Identifier = identifier, Title = title, Options = options };
-
-        public string Identifier { get; private set; }
-        public string Title { get; private set; }
-        public UNNotificationActionOptions Options { get; private set; }
+        public static UNNotificationAction FromIdentifier(string identifier, string title, UNNotificationActionOptions options) => new UNNotificationAction();
     }
 
     public class UNNotificationCategory : NSObject
     {
         public static UNNotificationCategory FromIdentifier(string identifier, UNNotificationAction[] actions, string[] intentIdentifiers, UNNotificationCategoryOptions options) =>
-            new UNNotificationCategory { Identifier = identifier, Actions = actions, IntentIdentifiers = intentIdentifiers, Options = options };
-
-        public string Identifier { get; private set; }
-        public UNNotificationAction[] Actions { get; private set; }
-        public string[] IntentIdentifiers { get; private set; }
-        public UNNotificationCategoryOptions Options { get; private set; }
-        public override bool Equals(object obj) => obj is UNNotificationCategory other && other.Identifier == Identifier;
-        public override int GetHashCode() => Identifier?.GetHashCode() ?? 0;
+            new UNNotificationCategory();
     }
 
     public class UNNotificationContent : NSObject
     {
         public NSDictionary UserInfo { get; set; } = new NSDictionary();
-        public string Title { get; set; }
-        public string Body { get; set; }
-        public string CategoryIdentifier { get; set; }
     }
 
     public class UNNotificationRequest : NSObject
@@ -117,8 +93,7 @@ namespace UserNotifications
         public static NSString DismissActionIdentifier { get; } = new NSString("com.apple.UNNotificationDismissActionIdentifier");
 
         public bool IsDefaultAction => ActionIdentifier == DefaultActionIdentifier;
-        public bool IsDismissAction => ActionIdentifier == DismissActionIdentifier;
-        public bool IsCustomAction => !IsDefaultAction && !IsDismissAction;
+        public bool IsCustomAction => !IsDefaultAction && ActionIdentifier != DismissActionIdentifier;
     }
 
     // Notifications reach the delegate only when the host (a test) calls Present or the delegate itself.
@@ -126,30 +101,23 @@ namespace UserNotifications
     public class UNUserNotificationCenter : NSObject
     {
         readonly List<UNNotification> _delivered = new List<UNNotification>();
-        NSSet<UNNotificationCategory> _categories = new NSSet<UNNotificationCategory>();
 
         public static UNUserNotificationCenter Current { get; } = new UNUserNotificationCenter();
 
         public UNUserNotificationCenterDelegate Delegate { get; set; }
 
-        public UNAuthorizationOptions AuthorizedOptions { get; private set; }
+        public void RequestAuthorization(UNAuthorizationOptions options, Action<bool, NSError> completionHandler) => Task.Run(() => completionHandler(true, null));
 
-        public void RequestAuthorization(UNAuthorizationOptions options, Action<bool, NSError> completionHandler)
+        public void SetNotificationCategories(NSSet<UNNotificationCategory> categories)
         {
-            AuthorizedOptions |= options;
-            Task.Run(() => completionHandler(true, null));
         }
-
-        public void SetNotificationCategories(NSSet<UNNotificationCategory> categories) => _categories = categories;
-
-        public void GetNotificationCategories(Action<NSSet<UNNotificationCategory>> completionHandler) => Task.Run(() => completionHandler(_categories));
 
         // Asks the delegate how to present the notification; shown ones stay delivered (in Notification Centre) until removed.
         public void Present(UNNotification notification)
         {
             Delegate?.WillPresentNotification(this, notification, presentation =>
             {
-                if ((presentation & (UNNotificationPresentationOptions.Alert | UNNotificationPresentationOptions.Banner | UNNotificationPresentationOptions.List)) == 0) return;
+                if ((presentation & UNNotificationPresentationOptions.Alert) == 0) return;
                 lock (_delivered) { _delivered.Add(notification); }
             });
         }

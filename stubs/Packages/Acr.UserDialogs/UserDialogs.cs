@@ -44,14 +44,6 @@ namespace Acr.UserDialogs
             get { lock (_shown) return _shown.ToList(); }
         }
 
-        public static string LoadingTitle { get; private set; }
-        public static bool IsLoading { get; private set; }
-
-        public static void ClearShown()
-        {
-            lock (_shown) _shown.Clear();
-        }
-
         private static ShownDialog Show(string kind, string message, string title = null)
         {
             var dialog = new ShownDialog(kind, message, title);
@@ -63,17 +55,10 @@ namespace Acr.UserDialogs
 
         public IDisposable Alert(string message, string title = null, string okText = null) => Dismissable(Show("Alert", message, title));
 
-        public void ShowLoading(string title = null)
-        {
-            Show("Loading", null, title);
-            LoadingTitle = title;
-            IsLoading = true;
-        }
+        public void ShowLoading(string title = null) => Show("Loading", null, title);
 
         public void HideLoading()
         {
-            IsLoading = false;
-            LoadingTitle = null;
         }
 
         public void ShowError(string message, int timeoutMillis = 2000) => Show("Error", message);

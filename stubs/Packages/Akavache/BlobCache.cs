@@ -30,12 +30,10 @@ namespace Akavache
         private static readonly Lazy<ISecureBlobCache> _local = new Lazy<ISecureBlobCache>(() => new FileBlobCache("LocalMachine"));
         private static readonly Lazy<ISecureBlobCache> _user = new Lazy<ISecureBlobCache>(() => new FileBlobCache("UserAccount"));
         private static readonly Lazy<ISecureBlobCache> _secure = new Lazy<ISecureBlobCache>(() => new FileBlobCache("Secure"));
-        private static readonly Lazy<ISecureBlobCache> _memory = new Lazy<ISecureBlobCache>(() => new FileBlobCache(null));
 
         public static IBlobCache LocalMachine => _local.Value;
         public static IBlobCache UserAccount => _user.Value;
         public static ISecureBlobCache Secure => _secure.Value;
-        public static ISecureBlobCache InMemory => _memory.Value;
 
         public static string DataDirectory
         {
@@ -80,10 +78,10 @@ namespace Akavache
         {
             lock (this)
             {
-                if (_entries == null || (_name != null && _loadedFrom != FilePath))
+                if (_entries == null || _loadedFrom != FilePath)
                 {
-                    _loadedFrom = _name == null ? null : FilePath;
-                    _entries = _name != null && File.Exists(FilePath)
+                    _loadedFrom = FilePath;
+                    _entries = File.Exists(FilePath)
                         ? JsonConvert.DeserializeObject<Dictionary<string, Entry>>(File.ReadAllText(FilePath)) ?? new Dictionary<string, Entry>()
                         : new Dictionary<string, Entry>();
                 }
@@ -93,7 +91,7 @@ namespace Akavache
                     save = true;
                 }
                 var result = action(_entries);
-                if (save && _name != null)
+                if (save)
                 {
                     Directory.CreateDirectory(BlobCache.DataDirectory);
                     var tmp = FilePath + ".tmp";

@@ -5,15 +5,11 @@ using System.Linq;
 
 namespace Microsoft.AppCenter
 {
+    // Analytics and Crashes keep what they are given whether started or not.
     public static class AppCenter
     {
-        public static string AppSecret { get; private set; }
-        public static IReadOnlyList<Type> StartedServices { get; private set; } = Array.Empty<Type>();
-
         public static void Start(string appSecret, params Type[] services)
         {
-            AppSecret = appSecret;
-            StartedServices = StartedServices.Concat(services ?? Array.Empty<Type>()).Distinct().ToList();
         }
     }
 }

@@ -3,7 +3,6 @@ namespace Plugin.DeviceInfo.Abstractions
 {
     public enum Platform
     {
-        Unknown,
         Android,
         iOS
     }

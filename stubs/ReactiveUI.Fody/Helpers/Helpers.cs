@@ -1,7 +1,6 @@
 // Stand-in for ReactiveUI.Fody.Helpers (not served here): [Reactive], [ObservableAsProperty] and ToPropertyEx, written from the app's callers.
 using System;
 using System.Linq.Expressions;
-using System.Reactive.Concurrency;
 using System.Reflection;
 
 namespace ReactiveUI.Fody.Helpers
@@ -20,8 +19,7 @@ namespace ReactiveUI.Fody.Helpers
     {
         // The weaver gives each [ObservableAsProperty] property a field "$Name" (ObservableAsPropertyHelper<T>) that its getter reads;
         // the helper subscribes only once that field is set, so the first value is already readable.
-        public static ObservableAsPropertyHelper<TRet> ToPropertyEx<TObj, TRet>(this IObservable<TRet> item, TObj source, Expression<Func<TObj, TRet>> property,
-            TRet initialValue = default, bool deferSubscription = false, IScheduler scheduler = null)
+        public static ObservableAsPropertyHelper<TRet> ToPropertyEx<TObj, TRet>(this IObservable<TRet> item, TObj source, Expression<Func<TObj, TRet>> property)
             where TObj : class, IReactiveObject
         {
             var body = property.Body is UnaryExpression u ? u.Operand : property.Body;
@@ -35,12 +33,9 @@ namespace ReactiveUI.Fody.Helpers
             {
                 throw new InvalidOperationException($"{source.GetType().FullName}.{name} has no [ObservableAsProperty] field; is the ReactiveUI weaver run on its assembly?");
             }
-            var helper = item.ToProperty(source, name, initialValue, true, scheduler);
+            var helper = item.ToProperty(source, name, default(TRet), true);
             field.SetValue(source, helper);
-            if (!deferSubscription)
-            {
-                _ = helper.Value;
-            }
+            _ = helper.Value;
             return helper;
         }
     }

@@ -7,14 +7,8 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
-
         // Device.BeginInvokeOnMainThread now posts to UIApplication's main loop.
-        public static void Init()
-        {
-            Device.MainThreadDispatcher = a => UIApplication.SharedApplication.BeginInvokeOnMainThread(a);
-            IsInitialized = true;
-        }
+        public static void Init() => Device.MainThreadDispatcher = a => UIApplication.SharedApplication.BeginInvokeOnMainThread(a);
     }
 }
 
@@ -24,7 +18,6 @@ namespace Xamarin.Forms.Platform.iOS
     {
         Application _application;
         UIWindow _window;
-        bool _suspended;
 
         protected void LoadApplication(Application application)
         {
@@ -39,7 +32,6 @@ namespace Xamarin.Forms.Platform.iOS
             _window = new UIWindow();
             ShowMainPage();
             _window.MakeKeyAndVisible();
-            _application.SendStart();
             return true;
         }
 
@@ -49,26 +41,6 @@ namespace Xamarin.Forms.Platform.iOS
             var page = _application.MainPage;
             _window.RootViewController = page == null ? null : new UIViewController { Title = page.Title };
             page?.SendAppearing();
-        }
-
-        public override void OnActivated(UIApplication uiApplication)
-        {
-            if (!_suspended) return;
-            _suspended = false;
-            _application?.SendResume();
-        }
-
-        public override void DidEnterBackground(UIApplication uiApplication)
-        {
-            _suspended = true;
-            _application?.SendSleep();
-        }
-
-        public override void WillEnterForeground(UIApplication uiApplication)
-        {
-            if (!_suspended) return;
-            _suspended = false;
-            _application?.SendResume();
         }
     }
 }

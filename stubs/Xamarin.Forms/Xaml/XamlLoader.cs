@@ -11,13 +11,13 @@ using System.Xml.Linq;
 
 namespace Xamarin.Forms.Xaml;
 
-[Flags] public enum XamlCompilationOptions { Skip = 1, Compile = 2 }
+[Flags] public enum XamlCompilationOptions { Compile = 2 }
 
+// The XAML is loaded at run time here, whatever a page asks.
 [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Module | AttributeTargets.Class, Inherited = false)]
 public sealed class XamlCompilationAttribute : Attribute
 {
-    public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) { XamlCompilationOptions = xamlCompilationOptions; }
-    public XamlCompilationOptions XamlCompilationOptions { get; set; }
+    public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions) { }
 }
 
 public class XamlParseException : Exception
@@ -38,40 +38,14 @@ public static class Extensions
 
 public static class XamlValues
 {
-    static readonly Dictionary<NamedSize, double> Sizes = new Dictionary<NamedSize, double>
-    {
-        [NamedSize.Default] = 17, [NamedSize.Micro] = 12, [NamedSize.Small] = 14, [NamedSize.Medium] = 17, [NamedSize.Large] = 22,
-        [NamedSize.Body] = 17, [NamedSize.Header] = 17, [NamedSize.Title] = 28, [NamedSize.Subtitle] = 22, [NamedSize.Caption] = 12
-    };
-
-    static double[] Numbers(string s) => s.Split(',').Select(p => double.Parse(p, CultureInfo.InvariantCulture)).ToArray();
-
-    static GridLength Length(string s)
-    {
-        s = s.Trim();
-        if (s.Equals("Auto", StringComparison.OrdinalIgnoreCase)) return GridLength.Auto;
-        if (s.EndsWith("*")) return new GridLength(s.Length == 1 ? 1 : double.Parse(s.TrimEnd('*'), CultureInfo.InvariantCulture), GridUnitType.Star);
-        return new GridLength(double.Parse(s, CultureInfo.InvariantCulture));
-    }
-
-    static object Static(Type t, string name) =>
-        (object)t.GetField(name, BindingFlags.Public | BindingFlags.Static)?.GetValue(null) ?? t.GetProperty(name, BindingFlags.Public | BindingFlags.Static)?.GetValue(null);
-
     // Converts an attribute's text to the member's type, as Xamarin.Forms' type converters do.
     public static object FromString(string s, Type t)
     {
         t = Nullable.GetUnderlyingType(t) ?? t;
         if (t == typeof(string) || t == typeof(object)) return s;
         if (t.IsEnum) return Enum.Parse(t, s.Replace('|', ','), true);
-        if (t == typeof(double) && !double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out _) && Enum.TryParse<NamedSize>(s, true, out var ns)) return Sizes[ns];
         if (t == typeof(bool)) return bool.Parse(s);
-        if (t == typeof(Color)) return s.StartsWith("#") ? Color.FromHex(s) : Static(t, s.Replace("Color.", "")) ?? throw new FormatException("Unknown color " + s);
-        if (t == typeof(Thickness)) { var n = Numbers(s); return n.Length == 1 ? new Thickness(n[0]) : n.Length == 2 ? new Thickness(n[0], n[1]) : new Thickness(n[0], n[1], n[2], n[3]); }
-        if (t == typeof(LayoutOptions)) return Static(t, s.Replace(t.Name + ".", "")) ?? throw new FormatException($"Unknown {t.Name} {s}");
-        if (t == typeof(GridLength)) return Length(s);
-        if (t == typeof(RowDefinitionCollection)) { var c = new RowDefinitionCollection(); c.AddRange(s.Split(',').Select(p => new RowDefinition { Height = Length(p) })); return c; }
-        if (t == typeof(ColumnDefinitionCollection)) { var c = new ColumnDefinitionCollection(); c.AddRange(s.Split(',').Select(p => new ColumnDefinition { Width = Length(p) })); return c; }
-        if (t == typeof(TimeSpan)) return TimeSpan.Parse(s, CultureInfo.InvariantCulture);
+        if (t == typeof(LayoutOptions)) return t.GetField(s.Replace(t.Name + ".", ""), BindingFlags.Public | BindingFlags.Static)?.GetValue(null) ?? throw new FormatException($"Unknown {t.Name} {s}");
         var op = t.GetMethods(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == t && m.GetParameters()[0].ParameterType == typeof(string));
         if (op != null) return op.Invoke(null, new object[] { s });
         if (typeof(IConvertible).IsAssignableFrom(t)) return Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
@@ -82,7 +56,7 @@ public static class XamlValues
 sealed class XamlLoader
 {
     const string FormsNs = "http://xamarin.com/schemas/2014/forms";
-    const string X2009 = "http://schemas.microsoft.com/winfx/2009/xaml", X2006 = "http://schemas.microsoft.com/winfx/2006/xaml";
+    const string X2009 = "http://schemas.microsoft.com/winfx/2009/xaml";
     static readonly Dictionary<string, Type> TypeCache = new Dictionary<string, Type>();
     readonly object _root;
     readonly List<ResourceDictionary> _resources = new List<ResourceDictionary>();
@@ -90,7 +64,7 @@ sealed class XamlLoader
     public XamlLoader(object root) { _root = root; }
     XamlLoader Fork() { var l = new XamlLoader(_root); l._resources.AddRange(_resources); return l; }
     static Assembly Load(AssemblyName name) { try { return Assembly.Load(name); } catch (Exception) { return null; } }
-    static bool IsX(string ns) => ns == X2009 || ns == X2006;
+    static bool IsX(string ns) => ns == X2009;
     static XamlParseException Error(XObject at, string msg, Exception inner = null) => new XamlParseException(msg, at, inner);
 
     Type ResolveType(XElement scope, string xmlns, string name, XObject at)
@@ -102,8 +76,7 @@ sealed class XamlLoader
             Type t = null;
             if (xmlns == FormsNs) t = new[] { typeof(Element).Assembly }.Concat(AppDomain.CurrentDomain.GetAssemblies())
                 .Where(a => !a.IsDynamic).Select(a => a.GetType("Xamarin.Forms." + name)).FirstOrDefault(x => x != null);
-            else if (IsX(xmlns)) t = Type.GetType("System." + name);
-            else if (xmlns.StartsWith("clr-namespace:") || xmlns.StartsWith("using:"))
+            else if (xmlns.StartsWith("clr-namespace:"))
             {
                 var parts = xmlns.Substring(xmlns.IndexOf(':') + 1).Split(';');
                 var full = parts[0].Trim() + "." + name;
@@ -119,16 +92,6 @@ sealed class XamlLoader
         }
     }
 
-    Type ElementType(XElement e)
-    {
-        var t = ResolveType(e, e.Name.NamespaceName, e.Name.LocalName, e);
-        var args = XAttr(e, "TypeArguments")?.Value;
-        if (args == null) return t;
-        var ts = args.Split(',').Select(a => PrefixedType(e, a.Trim(), e)).ToArray();
-        if (!t.IsGenericTypeDefinition) t = ResolveType(e, e.Name.NamespaceName, e.Name.LocalName + "`" + ts.Length, e);
-        return t.MakeGenericType(ts);
-    }
-
     Type PrefixedType(XElement scope, string qname, XObject at)
     {
         var i = qname.IndexOf(':');
@@ -137,7 +100,7 @@ sealed class XamlLoader
         return ResolveType(scope, ns.NamespaceName, qname.Substring(i + 1), at);
     }
 
-    static XAttribute XAttr(XElement e, string name) => e.Attribute(XName.Get(name, X2009)) ?? e.Attribute(XName.Get(name, X2006));
+    static XAttribute XAttr(XElement e, string name) => e.Attribute(XName.Get(name, X2009));
 
     object Create(XElement e, Dictionary<string, object> scope)
     {
@@ -154,8 +117,7 @@ sealed class XamlLoader
                 return o;
             });
         }
-        var t = ElementType(e);
-        if (t.IsPrimitive || t == typeof(string)) return XamlValues.FromString(e.Value.Trim(), t);
+        var t = ResolveType(e, e.Name.NamespaceName, e.Name.LocalName, e);
         object obj;
         try { obj = Activator.CreateInstance(t); }
         catch (MissingMethodException ex) { throw Error(e, $"{t} has no parameterless constructor", ex); }
@@ -177,11 +139,9 @@ sealed class XamlLoader
         if (resEl != null)
         {
             var dict = (ResourceDictionary)obj.GetType().GetProperty("Resources").GetValue(obj);
-            foreach (var c in resEl.Elements())
-                if (c.Name.LocalName == "ResourceDictionary") Fill(dict, c, scope); else AddResource(dict, c, scope);
+            foreach (var c in resEl.Elements()) AddResource(dict, c, scope);
             _resources.Add(dict); pushed++;
         }
-        else if (obj is ResourceDictionary rd) { Fill(rd, e, scope); return; }
 
         foreach (var a in e.Attributes())
         {
@@ -201,30 +161,15 @@ sealed class XamlLoader
         {
             if (c == resEl || IsX(c.Name.NamespaceName)) continue;
             var dot = c.Name.LocalName.IndexOf('.');
-            if (dot > 0)
-            {
-                var prop = c.Name.LocalName.Substring(dot + 1);
-                var ownerType = ResolveType(e, c.Name.NamespaceName, c.Name.LocalName.Substring(0, dot), c);
-                var values = c.Elements().Select(x => Create(x, scope)).ToList();
-                if (!ownerType.IsAssignableFrom(obj.GetType())) { SetAttached(obj, ownerType, prop, values.Single(), c); continue; }
-                SetOrAdd(obj, prop, values, c);
-            }
+            if (dot > 0) SetOrAdd(obj, c.Name.LocalName.Substring(dot + 1), c.Elements().Select(x => Create(x, scope)).ToList(), c);
             else
             {
                 var child = Create(c, scope);
                 if (contentName != null) SetOrAdd(obj, contentName, new List<object> { child }, c);
-                else if (obj is IList list) list.Add(child);
                 else throw Error(c, $"{obj.GetType().Name} has no content property for {c.Name.LocalName}");
             }
         }
-        var text = string.Concat(e.Nodes().OfType<XText>().Select(x => x.Value)).Trim();
-        if (text.Length > 0 && contentName != null) SetMember(obj, contentName, text, e, scope, e);
         _resources.RemoveRange(_resources.Count - pushed, pushed);
-    }
-
-    void Fill(ResourceDictionary dict, XElement e, Dictionary<string, object> scope)
-    {
-        foreach (var c in e.Elements()) AddResource(dict, c, scope);
     }
 
     void AddResource(ResourceDictionary dict, XElement c, Dictionary<string, object> scope)
@@ -301,11 +246,9 @@ sealed class XamlLoader
         throw Error(at, $"Cannot assign {value?.GetType().Name} to {t.Name}");
     }
 
-    // Markup extensions: {Binding}, {StaticResource}, {DynamicResource}, {x:Static}, {x:Reference}, {x:Null}, {x:Type}.
+    // Markup extensions: {Binding}, {StaticResource}, {x:Static}, {x:Reference}.
     object Value(string text, XElement e, Dictionary<string, object> scope, XObject at)
     {
-        if (text.StartsWith("{}")) return text.Substring(2);
-        if (text.Length > 1 && text.StartsWith("'") && text.EndsWith("'")) return text.Substring(1, text.Length - 2);
         if (!text.StartsWith("{")) return text;
         var body = text.Trim().Substring(1, text.Trim().Length - 2).Trim();
         var sp = body.IndexOfAny(new[] { ' ', ',' });
@@ -323,13 +266,8 @@ sealed class XamlLoader
                     named.TryGetValue("Converter", out var conv) ? (IValueConverter)conv : null,
                     named.TryGetValue("ConverterParameter", out var cp) ? cp : null,
                     named.TryGetValue("StringFormat", out var sf) ? (string)sf : null,
-                    named.TryGetValue("Source", out var src) ? src : null)
-                {
-                    TargetNullValue = named.TryGetValue("TargetNullValue", out var tn) ? tn : null,
-                    FallbackValue = named.TryGetValue("FallbackValue", out var fb) ? fb : null
-                };
+                    named.TryGetValue("Source", out var src) ? src : null);
             case "StaticResource":
-            case "DynamicResource":
                 return Resource((string)First("Key"), at);
             case "x:Static":
                 var member = (string)First("Member");
@@ -342,8 +280,6 @@ sealed class XamlLoader
             case "x:Reference":
                 var rn = (string)First("Name");
                 return scope.TryGetValue(rn, out var r) ? r : throw Error(at, $"Can not find the object referenced by `{rn}`");
-            case "x:Null": return null;
-            case "x:Type": return PrefixedType(e, (string)First("TypeName"), at);
             default: throw Error(at, "Unknown markup extension " + ext);
         }
     }
@@ -352,7 +288,6 @@ sealed class XamlLoader
     {
         for (var i = _resources.Count - 1; i >= 0; i--) if (_resources[i].TryGetValue(key, out var v)) return v;
         if (_root is VisualElement ve && ve.Resources.TryGetValue(key, out var rv)) return rv;
-        if (Application.Current?.Resources.TryGetValue(key, out var av) == true) return av;
         throw Error(at, $"StaticResource not found for key {key}");
     }
 

@@ -66,10 +66,10 @@ namespace ObtaVel.iOS
     {
         readonly List<Barcode> _allRecognized = new List<Barcode>();
 
-        // The key is kept as given; no key at all is valid here.
-        public static string LicenseKey { get; private set; }
-
-        public static void SetLicenseKey(string licenseKey) => LicenseKey = licenseKey;
+        // Any key, or none, is valid here.
+        public static void SetLicenseKey(string licenseKey)
+        {
+        }
 
         // The picker that holds the camera: the last one created and not yet disposed.
         public static BarcodePicker Current { get; private set; }
