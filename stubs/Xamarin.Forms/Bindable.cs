@@ -168,7 +168,7 @@ sealed class BindingExpression
         _target = target; _property = property; Binding = binding;
         Mode = binding.Mode == BindingMode.Default ? property.DefaultBindingMode : binding.Mode;
         var path = (binding.Path ?? ".").Trim();
-        _parts = path == "." || path == "" ? new string[0] : path.Replace("[", ".[").Split('.', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()).ToArray();
+        _parts = path == "." || path == "" ? new string[0] : path.Split('.', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()).ToArray();
     }
 
     object Source => Binding.Source ?? _target.BindingContext;
@@ -190,12 +190,8 @@ sealed class BindingExpression
             owner = value; last = _parts[i];
             if (owner is INotifyPropertyChanged npc && Mode != BindingMode.OneTime)
             {
-                var name = last.StartsWith("[") ? "Item" : last;
-                PropertyChangedEventHandler h = (s, e) =>
-                {
-                    var n = e.PropertyName;
-                    if (string.IsNullOrEmpty(n) || n == name || (name == "Item" && n.StartsWith("Item["))) Apply();
-                };
+                var name = last;
+                PropertyChangedEventHandler h = (s, e) => { if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == name) Apply(); };
                 npc.PropertyChanged += h;
                 _subs.Add((npc, h));
             }
@@ -210,29 +206,9 @@ sealed class BindingExpression
 
     static int Depth(Type t, Type d) { int n = 0; for (; t != null && t != d; t = t.BaseType) n++; return n; }
 
-    static (PropertyInfo, object) Indexer(object o, string part)
-    {
-        var key = part.Trim('[', ']');
-        foreach (var p in o.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
-        {
-            var ps = p.GetIndexParameters();
-            if (ps.Length != 1) continue;
-            if (ps[0].ParameterType == typeof(string)) return (p, key);
-            if (int.TryParse(key, out var i) && ps[0].ParameterType == typeof(int)) return (p, i);
-        }
-        return (null, null);
-    }
-
     static bool TryGet(object o, string part, out object value)
     {
         value = null;
-        if (part.StartsWith("["))
-        {
-            var (ip, key) = Indexer(o, part);
-            if (ip != null) { try { value = ip.GetValue(o, new[] { key }); return true; } catch (Exception e) when (e.InnerException is ArgumentOutOfRangeException || e.InnerException is KeyNotFoundException) { return false; } }
-            if (o is IList l && int.TryParse(part.Trim('[', ']'), out var idx)) { if (idx >= l.Count) return false; value = l[idx]; return true; }
-            return false;
-        }
         var p = Prop(o.GetType(), part);
         if (p == null) return false;
         value = p.GetValue(o);
@@ -263,14 +239,12 @@ sealed class BindingExpression
         if (!Resolve(out _, out var owner, out var last) && owner == null) return;
         if (owner == null) return;
         var value = _target.GetValue(_property);
-        PropertyInfo p; object[] index = null;
-        if (last.StartsWith("[")) { var (ip, key) = Indexer(owner, last); p = ip; index = new[] { key }; }
-        else p = owner.GetType().GetProperty(last, BindingFlags.Public | BindingFlags.Instance) ?? Prop(owner.GetType(), last);
+        var p = owner.GetType().GetProperty(last, BindingFlags.Public | BindingFlags.Instance) ?? Prop(owner.GetType(), last);
         if (p?.SetMethod == null || !p.SetMethod.IsPublic) return;
         if (Binding.Converter != null) value = Binding.Converter.ConvertBack(value, p.PropertyType, Binding.ConverterParameter, CultureInfo.CurrentUICulture);
         if (!TypeConversion.TryConvert(value, p.PropertyType, out var converted)) return;
         _applying = true;
-        try { p.SetValue(owner, converted, index); }
+        try { p.SetValue(owner, converted); }
         finally { _applying = false; }
     }
 }

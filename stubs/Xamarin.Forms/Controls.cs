@@ -47,7 +47,6 @@ public class Label : View
 
 public class Button : View
 {
-    public static readonly BindableProperty TextProperty = Of<Button>(nameof(Text), typeof(string));
     public static readonly BindableProperty CommandParameterProperty = Of<Button>(nameof(CommandParameter), typeof(object), changed: (b, o, n) => b.CanExecuteChanged(null, null));
     public static readonly BindableProperty CommandProperty = Of<Button>(nameof(Command), typeof(ICommand), changed: (b, o, n) =>
     {
@@ -55,7 +54,7 @@ public class Button : View
         if (n is ICommand nc) nc.CanExecuteChanged += b.CanExecuteChanged;
         b.CanExecuteChanged(null, null);
     });
-    public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
+    public string Text { get; set; }
     public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
     public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
     public event EventHandler Clicked;
@@ -86,15 +85,13 @@ public class Entry : InputView
 
 public class SearchBar : InputView
 {
-    public static readonly BindableProperty SearchCommandProperty = Of<SearchBar>(nameof(SearchCommand), typeof(ICommand));
-    public ICommand SearchCommand { get => (ICommand)GetValue(SearchCommandProperty); set => SetValue(SearchCommandProperty, value); }
+    public ICommand SearchCommand { get; set; }
     public event EventHandler SearchButtonPressed;
 }
 
 public class ActivityIndicator : View
 {
-    public static readonly BindableProperty IsRunningProperty = Of<ActivityIndicator>(nameof(IsRunning), typeof(bool), false);
-    public bool IsRunning { get => (bool)GetValue(IsRunningProperty); set => SetValue(IsRunningProperty, value); }
+    public bool IsRunning { get; set; }
 }
 
 public abstract class ImageSource : Element

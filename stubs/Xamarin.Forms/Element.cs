@@ -93,14 +93,12 @@ public abstract class Behavior<T> : Behavior where T : BindableObject
 public class VisualElement : Element
 {
     public static readonly BindableProperty IsVisibleProperty = Of<VisualElement>(nameof(IsVisible), typeof(bool), true);
-    public static readonly BindableProperty IsEnabledProperty = Of<VisualElement>(nameof(IsEnabled), typeof(bool), true);
-    public static readonly BindableProperty OpacityProperty = Of<VisualElement>(nameof(Opacity), typeof(double), 1d);
     ResourceDictionary _resources;
     bool _focused;
 
     public bool IsVisible { get => (bool)GetValue(IsVisibleProperty); set => SetValue(IsVisibleProperty, value); }
-    public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty); set => SetValue(IsEnabledProperty, value); }
-    public double Opacity { get => (double)GetValue(OpacityProperty); set => SetValue(OpacityProperty, value); }
+    public bool IsEnabled { get; set; } = true;
+    public double Opacity { get; set; } = 1d;
     public double WidthRequest { get; set; } = -1d;
     public ResourceDictionary Resources => _resources ??= new ResourceDictionary();
     public event EventHandler<FocusEventArgs> Focused;

@@ -50,12 +50,11 @@ public class Page : VisualElement
 {
     public static readonly List<object> PendingDialogs = new List<object>();
     public static readonly BindableProperty TitleProperty = Of<Page>(nameof(Title), typeof(string));
-    public static readonly BindableProperty IconProperty = Of<Page>(nameof(Icon), typeof(FileImageSource));
     bool _appeared;
 
     public Page() { Navigation = new NavigationProxy(this); }
     public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
-    public FileImageSource Icon { get => (FileImageSource)GetValue(IconProperty); set => SetValue(IconProperty, value); }
+    public FileImageSource Icon { get; set; }
     public INavigation Navigation { get; }
     public IList<ToolbarItem> ToolbarItems { get; } = new List<ToolbarItem>();
     public event EventHandler Appearing, Disappearing;
@@ -235,10 +234,9 @@ public class CarouselPage : MultiPage<ContentPage> { }
 
 public class MasterDetailPage : Page
 {
-    public static readonly BindableProperty IsPresentedProperty = Of<MasterDetailPage>(nameof(IsPresented), typeof(bool), false, BindingMode.TwoWay);
     Page _master, _detail;
 
-    public bool IsPresented { get => (bool)GetValue(IsPresentedProperty); set => SetValue(IsPresentedProperty, value); }
+    public bool IsPresented { get; set; }
     protected internal override IEnumerable<Element> LogicalChildren => new[] { _master, _detail }.Where(p => p != null);
     internal override IEnumerable<Page> VisibleChildren => LogicalChildren.Cast<Page>();
 

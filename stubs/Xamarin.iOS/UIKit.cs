@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
-using CoreGraphics;
 using Foundation;
 using ReactiveUI;
 using Splat;
