@@ -1,6 +1,5 @@
 // Stand-in for Xamarin.Forms (not served here): BindableObject, BindableProperty and bindings, written from the app's callers.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;

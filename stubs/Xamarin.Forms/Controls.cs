@@ -6,7 +6,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Input;
 using static Xamarin.Forms.BindableProperty;
 
@@ -98,13 +97,11 @@ public abstract class ImageSource : Element
 {
     public static ImageSource FromFile(string file) => new FileImageSource { File = file };
 
-    // Looked up in the given or calling assembly, else in every loaded one; a missing image is a blank placeholder (a null stream).
-    public static ImageSource FromResource(string resource, Assembly sourceAssembly = null)
+    // Looked up in every loaded assembly; a missing image is a blank placeholder (a null stream).
+    public static ImageSource FromResource(string resource)
     {
-        sourceAssembly ??= Assembly.GetCallingAssembly();
-        var asm = new[] { sourceAssembly }.Concat(AppDomain.CurrentDomain.GetAssemblies())
-            .FirstOrDefault(a => !a.IsDynamic && a.GetManifestResourceNames().Contains(resource)) ?? sourceAssembly;
-        return new StreamImageSource { Resource = resource, Stream = () => asm.GetManifestResourceStream(resource) };
+        var asm = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => !a.IsDynamic && a.GetManifestResourceNames().Contains(resource));
+        return new StreamImageSource { Resource = resource, Stream = () => asm?.GetManifestResourceStream(resource) };
     }
 
     public static implicit operator ImageSource(string source) => FromFile(source);

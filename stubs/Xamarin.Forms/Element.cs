@@ -1,12 +1,10 @@
 // Stand-in for Xamarin.Forms (not served here): the element tree, views and layouts, written from the app's callers.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using static Xamarin.Forms.BindableProperty;
-using System.Windows.Input;
 
 namespace Xamarin.Forms;
 
