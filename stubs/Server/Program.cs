@@ -389,7 +389,7 @@ class Farm
     }
 
     JObject GroupDto(Req r, JObject g) =>
-        Obj(("id", g["id"]), ("name", g["name"]), ("groupLabel", g["label"] ?? g["name"]), ("parentId", g["parentId"]),
+        Obj(("id", g["id"]), ("name", g["name"]), ("groupLabel", (string)g["label"] ?? (string)g["name"]), ("parentId", g["parentId"]),
             ("animals", new JArray(GroupAnimals(r, (long)g["id"]).Select(a => AnimalDto(r, a)))));
 
     public JToken Groups(Req r) => new JArray(r.Own("groups").Select(g => GroupDto(r, g)));
