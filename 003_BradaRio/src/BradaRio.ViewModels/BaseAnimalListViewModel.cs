@@ -215,7 +215,16 @@ namespace BradaRio.ViewModels
             string groupName = null;
             var command = ReactiveCommand.CreateFromTask(async () =>
             {
-                var groups = await (await ModuleLocator.ModuleLocator.Service).GetGroups();
+                List<GroupModel> groups;
+                try
+                {
+                    groups = await (await ModuleLocator.ModuleLocator.Service).GetGroups();
+                }
+                catch (Exception ex)
+                {
+                    this.Log().Warn(ex, "Groups not loaded; the stored groups are used");
+                    groups = LoadGroups(await AppState.GetDatabase());
+                }
                 var matching = groups.Where(g => string.IsNullOrEmpty(groupName) || (g.Name ?? "").IndexOf(groupName, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
                 var ids = matching.SelectMany(g => g.Animals ?? new List<AnimalModel>()).Select(a => a.IdAnimal).ToList();
                 var available = _loadedAnimals.Where(a => ids.Contains(a.IdAnimal) && !SelectedAnimals.Contains(a)).ToList();

@@ -85,6 +85,32 @@ namespace BradaRio.Tests.App
         }
 
         [Fact]
+        public void NotSyncedShowsTheCowsTheDataMarksAsNotBeingSyncedAlsoWithoutTheServer()
+        {
+            var (host, page) = Home();
+            var notSynced = new[] { 104, 105, 106, 107, 108, 109 };
+            host.WaitUntil(() => Sorted(host, List<NonSyncCowListViewModel>(page)).SequenceEqual(notSynced), "the cows not being synced");
+            host.Dispose();
+            host.Restart();
+            page = host.WaitForPage<ModuleCollectionCarouselPage>();
+            host.WaitUntil(() => Sorted(host, List<NonSyncCowListViewModel>(page)).SequenceEqual(notSynced), "the stored cows not being synced");
+        }
+
+        [Fact]
+        public void WithoutTheServerTheGroupSearchUsesTheStoredGroups()
+        {
+            var (host, _) = Home();
+            host.Dispose();
+            host.Restart();
+            var page = host.WaitForPage<ModuleCollectionCarouselPage>();
+            var view = PageOf<AnimalListViewModel>(page);
+            var all = (AnimalListViewModel)view.ViewModel;
+            host.WaitUntil(() => all.Count == 9, "the stored herd");
+            host.OnMain(() => view.SearchBar_Group.Text = "Dry");
+            host.WaitUntil(() => Sorted(host, all).SequenceEqual(new[] { 104, 105 }), "the stored dry group");
+        }
+
+        [Fact]
         public void TheCarouselOrdersRemembersAndFollowsTheSearchGoal()
         {
             var (host, page) = Home();
@@ -132,7 +158,6 @@ namespace BradaRio.Tests.App
             Expect<OpenYoungCowListViewModel>(106, 108);
             Expect<MilkingCowListViewModel>(101, 102, 103, 107, 109);
             Expect<OpenCowListViewModel>(107);
-            Expect<NonSyncCowListViewModel>(Enumerable.Range(101, 9).ToArray());
             Expect<NotLinkedCowListViewModel>(107, 108);
         }
 

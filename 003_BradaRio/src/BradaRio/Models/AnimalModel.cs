@@ -88,7 +88,7 @@ namespace BradaRio.Models
         [JsonIgnore]
         public double Intensity { get; private set; }
 
-        [JsonIgnore]
+        [JsonProperty("isBeingSynced")]
         public bool IsBeingSynced { get; set; }
 
         [JsonIgnore]

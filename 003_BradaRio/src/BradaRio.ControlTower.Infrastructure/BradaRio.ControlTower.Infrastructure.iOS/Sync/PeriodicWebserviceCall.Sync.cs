@@ -149,6 +149,10 @@ namespace BradaRio.Services
             return animals;
         }
 
+        // The stored groups, each with its animals.
+        public static List<GroupModel> LoadGroups(SQLiteConnection db) =>
+            db.Table<SyncRecord>().Where(r => r.Kind == "group").ToList().Select(r => JsonConvert.DeserializeObject<GroupModel>(r.Json)).ToList();
+
         HttpStatusCode StatusOf(Exception ex)
         {
             Log.Warn(ex, "Sync failed");
