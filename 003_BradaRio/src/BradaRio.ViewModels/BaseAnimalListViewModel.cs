@@ -223,7 +223,7 @@ namespace BradaRio.ViewModels
                 catch (Exception ex)
                 {
                     this.Log().Warn(ex, "Groups not loaded; the stored groups are used");
-                    groups = LoadGroups(await AppState.GetDatabase());
+                    groups = LoadRecords<GroupModel>(await AppState.GetDatabase(), "group");
                 }
                 var matching = groups.Where(g => string.IsNullOrEmpty(groupName) || (g.Name ?? "").IndexOf(groupName, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
                 var ids = matching.SelectMany(g => g.Animals ?? new List<AnimalModel>()).Select(a => a.IdAnimal).ToList();

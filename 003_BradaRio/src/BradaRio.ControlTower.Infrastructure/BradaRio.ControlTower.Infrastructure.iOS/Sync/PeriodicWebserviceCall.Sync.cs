@@ -131,15 +131,14 @@ namespace BradaRio.Services
 
         // Flags the alerts table with the alerts the stored animals carry.
         Task SetLeverPatientFlag(SQLiteConnection database) => Task.Run(() =>
-            database.InsertAll(database.Table<SyncRecord>().Where(r => r.Kind == "animal").ToList()
-                .Select(r => JsonConvert.DeserializeObject<AnimalModel>(r.Json))
+            database.InsertAll(LoadRecords<AnimalModel>(database, "animal")
                 .SelectMany(a => (a.Alerts ?? new List<AlertModel>()).Select(alert => { alert.AnimalId = a.IdAnimal; return alert; })), "OR REPLACE"));
 
         // The stored herd: each animal with its stored alerts, merged and weighed.
         public static List<AnimalModel> LoadAnimals(SQLiteConnection db)
         {
             var alerts = db.Table<AlertModel>().ToList().ToLookup(a => a.AnimalId);
-            var animals = db.Table<SyncRecord>().Where(r => r.Kind == "animal").ToList().Select(r => JsonConvert.DeserializeObject<AnimalModel>(r.Json)).ToList();
+            var animals = LoadRecords<AnimalModel>(db, "animal");
             foreach (var animal in animals)
             {
                 animal.Alerts = (animal.Alerts ?? new List<AlertModel>()).Concat(alerts[animal.IdAnimal]).ToList();
@@ -149,9 +148,9 @@ namespace BradaRio.Services
             return animals;
         }
 
-        // The stored groups, each with its animals.
-        public static List<GroupModel> LoadGroups(SQLiteConnection db) =>
-            db.Table<SyncRecord>().Where(r => r.Kind == "group").ToList().Select(r => JsonConvert.DeserializeObject<GroupModel>(r.Json)).ToList();
+        // The stored records of one kind ("animal", "group"), as the sync stored them.
+        public static List<T> LoadRecords<T>(SQLiteConnection db, string kind) =>
+            db.Table<SyncRecord>().Where(r => r.Kind == kind).ToList().Select(r => JsonConvert.DeserializeObject<T>(r.Json)).ToList();
 
         HttpStatusCode StatusOf(Exception ex)
         {
