@@ -117,6 +117,8 @@ namespace BradaRio.Tests.App
             var tab = host.OnMain(() => page.Children[5]);
             host.WaitUntil(() => Plot(host, tab) is PlotModel p && Ys(p, 0).Count == 8, "cow 101's temperatures");
             Assert.Equal(38.7 + 0.5, Ys(Plot(host, tab), 0)[0], 3);
+            var degrees = Plot(host, tab).Axes.First(a => a.Position == OxyPlot.Axes.AxisPosition.Left);
+            Assert.Equal(new[] { "37", "38", "39", "40" }, new double[] { 37, 38, 39, 40 }.Select(degrees.LabelFormatter));
             host.OnMain(() => BradaRio.UserSettings.Instance.FahrenheitEnabled = true);
             var animal = host.OnMain(() => page.ViewModel.CurrentAnimal);
             var fahrenheit = host.OnMain(() => new TemperatureChartPage(animal));

@@ -124,7 +124,7 @@ namespace BradaRio.ChartModels
 				AxisTickToLabelDistance = PlotConstants.AxisTextBoxMargin,
 				ExtraGridlineColor = OxyColors.Red,
 				ExtraGridlines = new double[] { 0 },
-				LabelFormatter = value => Math.Round(value - 0.5).ToString()
+				LabelFormatter = value => Math.Round(value - 0.5, MidpointRounding.AwayFromZero).ToString()
 			};
 			
 			Model.Axes.Add(_temperatureAxis);
