@@ -98,6 +98,8 @@ namespace BradaRio.Tests.App
             var rows = Api(host).GetBehaviorAroundEvent(vm.EventName, RxPatterns.ApiDate(now.AddMonths(-12)), RxPatterns.ApiDate(now)).Result.BehaviorsAroundEvent;
             var ruminating = host.OnMain(() => vm.ChartModel.PlotModel.Series.OfType<LineSeries>().ElementAt(1).Points.Select(p => (p.X, p.Y)).ToArray());
             Assert.Equal(rows.Select(r => ((double)r.DaysAfterEvent, r.Ruminating)).ToArray(), ruminating);
+            var top = host.OnMain(() => vm.ChartModel.PlotModel.Axes.Single(a => a.Key == "HourOfDay").Maximum);
+            Assert.True(rows.SelectMany(r => new[] { r.Ruminating, r.Eating, r.NotActive, r.Active, r.HighActive }).DefaultIfEmpty().Max() <= top, "every line under the top");
         }
 
         [Fact]

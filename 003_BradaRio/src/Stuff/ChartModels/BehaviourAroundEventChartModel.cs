@@ -116,7 +116,7 @@ public class BehaviourAroundEventChartModel: BaseChartModel
             maxFeedFactor = Math.Max(maxFeedFactor, (double)model.Feedfactor);
         });
 
-        _hoursPerDayAxis.Maximum = _ruminatingSeries.Points.Count == 0 ? BehaviorAroundEventModel.MinutesPerDay : Math.Max(Math.Max(_ruminatingSeries.Points.Select(p => p.Y).DefaultIfEmpty().Max(), _eatingSeries.Points.Select(p => p.Y).DefaultIfEmpty().Max()), maxFeedFactor);
+        _hoursPerDayAxis.Maximum = _ruminatingSeries.Points.Count == 0 ? BehaviorAroundEventModel.MinutesPerDay : Math.Max(new[] { _ruminatingSeries, _eatingSeries, _notActiveSeries, _activeSeries, _highActiveSeries }.SelectMany(s => s.Points).Max(p => p.Y), maxFeedFactor);
         PlotModel.InvalidatePlot(true);
     }
 
