@@ -44,7 +44,7 @@ namespace BradaRio.ChartModels
         
         private void UpdateDateAxisMinMaxAndOverlayText()
         {
-            if (_dateAxis.ActualMinimum < 0)
+            if ((int) _dateAxis.ActualMinimum < 0)
             {
                 AxisOverlayText = string.Empty;
                 return;

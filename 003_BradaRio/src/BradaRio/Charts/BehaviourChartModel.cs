@@ -93,7 +93,7 @@ namespace BradaRio.ChartModels
                 endIndex = _ruminatingSeries.Items.Count-1;
             }
 
-            if (_ruminatingSeries == null || _ruminatingSeries.Items.Count == 0 || _ruminatingSeries.Items.Count <= endIndex)
+            if (_ruminatingSeries == null || _ruminatingSeries.Items.Count == 0 || _ruminatingSeries.Items.Count <= endIndex || startIndex > endIndex)
             {
                 if (Locator.Current.GetService<IAuthorizationService>()?.IsPaid == true)
                 {
