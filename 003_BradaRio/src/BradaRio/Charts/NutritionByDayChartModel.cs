@@ -144,7 +144,7 @@ namespace BradaRio.ChartModels
 			AxisOverlayText += Environment.NewLine;
 			AxisOverlayText += AxisDateTimeInfoHelper.GetDateTimeValueText(WordConstants.HighActive, _highActiveSeries, from, to, "h");
 			AxisOverlayText += Environment.NewLine;
-			AxisOverlayText += AxisDateTimeInfoHelper.GetDateTimeValueText(WordConstants.FeedFactor, _feedFactorSeries, from, to, "h");
+			AxisOverlayText += AxisDateTimeInfoHelper.GetDateTimeValueText(WordConstants.FeedFactor, _feedFactorSeries, from, to, string.Empty);
 		}
 
 		private void CreateDateAxis()

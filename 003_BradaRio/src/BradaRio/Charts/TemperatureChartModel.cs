@@ -161,7 +161,7 @@ namespace BradaRio.ChartModels
 			}
 			else
 			{
-				_groupTemperatureSeries.Color = _groupTemperatureSeries.Color.IsUndefined() ? defaultColor : _groupTemperatureSeries.Color;
+				_groupTemperatureSeries.Color = _groupTemperatureSeries.Color.IsAutomatic() ? defaultColor : _groupTemperatureSeries.Color;
 			}
 		
 			Model.Series.Add(_groupTemperatureSeries);

@@ -22,7 +22,10 @@ public partial class BaseChartModel
             }
 
             if (string.IsNullOrEmpty(value))
+            {
+                PlotModel.InvalidatePlot(false);
                 return;
+            }
 
             CreateTextOverlay();
 
