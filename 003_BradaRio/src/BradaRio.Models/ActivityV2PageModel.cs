@@ -96,7 +96,7 @@ namespace BradaRio.Models
         /// <param name="aggregateMethod">Aggregate method.</param>
         private static List<DateTimeValue> AggregatePerHourOfDay(this List<DateTimeValue> source, int intervalInHours, Func<IGrouping<int, DateTimeValue>, double?> aggregateMethod)
         {
-            return source.GroupBy(g => getHourSlot(g.Time.Hour))
+            return source.GroupBy(g => intervalInHours == 4 ? getHourSlot(g.Time.Hour) : g.Time.Hour / intervalInHours * intervalInHours)
                 .Select(g => new DateTimeValue 
                 { 
                     Time = g.Key == -1 ? g.ElementAt(0).Time : new DateTime(
