@@ -30,11 +30,14 @@ namespace BradaRio.Tests.Barcode
             var settings = _picker.GetDefaultScanSettings();
             settings.EnableSymbology(Symbology.Ean13);
             settings.CodeDuplicateFilter = 500;
+            settings.Symbologies[Symbology.Ean13].ColorInvertedEnabled = true;
             Assert.True(settings.Symbologies[Symbology.Ean13].Enabled);
             await _picker.StartScanningAsync();
             await _picker.ApplySettingsAsync(settings);
             Assert.Equal(500, Native("codeDuplicateFilter"));
             Assert.Equal(1, Native("symbology" + (uint)Symbology.Ean13));
+            var ean13 = NativePicker.Current.ScanSettings.ValueForKey(new NSString("symbologySettings" + (uint)Symbology.Ean13));
+            Assert.Equal(1, ((NSNumber)ean13?.ValueForKey(new NSString("colorInvertedEnabled")))?.Int32Value);
             await _picker.Stop(true);
         }
 

@@ -39,6 +39,7 @@ namespace Evsanix
                     foreach (var symbology in settings.Symbologies)
                     {
                         native.SetSymbologyEnabled((ObtaVel.iOS.Symbology)symbology.Key, symbology.Value.Enabled);
+                        symbology.Value.ToNativeSymbologySettings(native.SettingsForSymbology((ObtaVel.iOS.Symbology)symbology.Key));
                     }
                     return native;
                 }

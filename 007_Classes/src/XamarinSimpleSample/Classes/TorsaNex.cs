@@ -347,6 +347,16 @@ namespace ObtaVel.iOS
 			SetValueForKey (new NSNumber (enabled), new NSString ("symbology" + (uint) symbology));
 		}
 
+		[MethodImpl (MethodImplOptions.NoInlining)]
+		[Export ("settingsForSymbology:")]
+		public SymbologySettings SettingsForSymbology (Symbology symbology)
+		{
+			var key = new NSString ("symbologySettings" + (uint) symbology);
+			var settings = ValueForKey (key) as SymbologySettings ?? new SymbologySettings ();
+			SetValueForKey (settings, key);
+			return settings;
+		}
+
 		public TextRecognitionSettings TextRecognitionSettings { 
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			[Export ("setTextRecognitionSettings:")]
@@ -493,6 +503,7 @@ namespace ObtaVel.iOS
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			[Export ("setActiveSymbolCounts:")]
 			set {
+				SetValueForKey (value, new NSString ("activeSymbolCounts"));
 			}
 		}
 
@@ -500,6 +511,7 @@ namespace ObtaVel.iOS
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			[Export ("setChecksums:")]
 			set {
+				SetValueForKey (value, new NSString ("checksums"));
 			}
 		}
 
@@ -507,6 +519,7 @@ namespace ObtaVel.iOS
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			[Export ("setColorInvertedEnabled:")]
 			set {
+				SetValueForKey (new NSNumber (value), new NSString ("colorInvertedEnabled"));
 			}
 		}
 
@@ -520,6 +533,7 @@ namespace ObtaVel.iOS
 			[MethodImpl (MethodImplOptions.NoInlining)]
 			[Export ("setEnabled:")]
 			set {
+				SetValueForKey (new NSNumber (value), new NSString ("enabled"));
 			}
 		}
 
