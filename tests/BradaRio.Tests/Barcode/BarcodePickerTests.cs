@@ -129,6 +129,17 @@ namespace BradaRio.Tests.Barcode
         }
 
         [Fact]
+        public async Task ClosingTheScannerWithoutAScanGivesNoEarTag()
+        {
+            var tag = global::BradaRio.Utilities.BarcodeScanUtil.GetEarTagFromBarcodeAsync();
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => NativePicker.Current?.Active == true, 5000));
+            _top.PresentedViewController.View.Subviews.OfType<UIButton>().Single(b => b.CurrentTitle == "Back").SendActionForControlEvents(UIControlEvent.TouchUpInside);
+            Assert.Same(tag, await Task.WhenAny(tag, Task.Delay(5000)));
+            Assert.Null(await tag);
+            await _picker.Stop(true);
+        }
+
+        [Fact]
         public async Task LicenceNeedsTheMissingKeyYetScanningWorks()
         {
             Assert.Throws<TypeInitializationException>(() => EvsanixService.EvsanixLicense);

@@ -25,6 +25,7 @@ namespace BradaRio.Utilities
             App.Log?.Debug("Show BarcodePickerPage");
             await App.BarcodePickerPage.OpenBarcodePickerPageAndCloseOnScan(picker).UserInterfaceDisappeared.ConfigureAwait(true);
             App.Log?.Debug("BarcodePickerPage was closed");
+            tcs.TrySetResult(null);
             
             return await tcs.Task.ConfigureAwait(true);
         }
