@@ -44,10 +44,10 @@ namespace Evsanix.BarcodePicker.Unified
                 }
 
                 ScanSettings = settings.ScanSettings;
-_scanController = new ScanController(this)
+UIApplication.SharedApplication.InvokeOnMainThread(() => _scanController = new ScanController(this)
 {
                     ModalPresentationStyle = UIModalPresentationStyle.FullScreen,
-                };
+                });
             });
 
 
