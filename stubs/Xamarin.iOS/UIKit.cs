@@ -128,6 +128,40 @@ namespace UIKit
         public UIView[] Subviews => _subviews.ToArray();
 
         public void AddSubview(UIView view) => _subviews.Add(view);
+
+        public NSLayoutYAxisAnchor TopAnchor { get; } = new NSLayoutYAxisAnchor();
+
+        public NSLayoutXAxisAnchor LeadingAnchor { get; } = new NSLayoutXAxisAnchor();
+
+        public UILayoutGuide LayoutMarginsGuide { get; } = new UILayoutGuide();
+    }
+
+    // Auto Layout: constraints are made and activated; nothing is laid out.
+    public class UILayoutGuide : NSObject
+    {
+        public NSLayoutYAxisAnchor TopAnchor { get; } = new NSLayoutYAxisAnchor();
+
+        public NSLayoutXAxisAnchor LeadingAnchor { get; } = new NSLayoutXAxisAnchor();
+    }
+
+    public class NSLayoutAnchor<AnchorType> : NSObject where AnchorType : NSObject
+    {
+        public NSLayoutConstraint ConstraintEqualTo(NSLayoutAnchor<AnchorType> anchor) => new NSLayoutConstraint();
+    }
+
+    public class NSLayoutXAxisAnchor : NSLayoutAnchor<NSLayoutXAxisAnchor>
+    {
+    }
+
+    public class NSLayoutYAxisAnchor : NSLayoutAnchor<NSLayoutYAxisAnchor>
+    {
+    }
+
+    public class NSLayoutConstraint : NSObject
+    {
+        public static void ActivateConstraints(NSLayoutConstraint[] constraints)
+        {
+        }
     }
 
     public class UIEvent : NSObject

@@ -49,6 +49,11 @@ namespace Evsanix.BarcodePicker.Unified
         void SetupConstraints()
         {
             View.AddSubview(_backButton);
+            NSLayoutConstraint.ActivateConstraints(new[]
+            {
+                _backButton.TopAnchor.ConstraintEqualTo(View.LayoutMarginsGuide.TopAnchor),
+                _backButton.LeadingAnchor.ConstraintEqualTo(View.LayoutMarginsGuide.LeadingAnchor),
+            });
         }
 
         private ScanSession _currentSession;
