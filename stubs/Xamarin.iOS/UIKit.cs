@@ -164,6 +164,16 @@ namespace UIKit
         }
     }
 
+    public class UISearchBar : UIView
+    {
+        public UIKeyboardType KeyboardType { get; set; }
+    }
+
+    public enum UIKeyboardType
+    {
+        NumberPad = 4,
+    }
+
     public class UIEvent : NSObject
     {
     }

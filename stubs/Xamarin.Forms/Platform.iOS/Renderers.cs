@@ -20,11 +20,14 @@ namespace Xamarin.Forms.Platform.iOS
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) { }
     }
 
-    public abstract class ViewRenderer<TView, TNativeView> : VisualElementRenderer<TView> where TView : View where TNativeView : UIView { }
+    public abstract class ViewRenderer<TView, TNativeView> : VisualElementRenderer<TView> where TView : View where TNativeView : UIView
+    {
+        public TNativeView Control { get; }
+    }
 
     public class EntryRenderer : ViewRenderer<Entry, UIView> { }
 
-    public class SearchBarRenderer : ViewRenderer<SearchBar, UIView> { }
+    public class SearchBarRenderer : ViewRenderer<SearchBar, UISearchBar> { }
 
     public class ButtonRenderer : ViewRenderer<Button, UIButton> { }
 }

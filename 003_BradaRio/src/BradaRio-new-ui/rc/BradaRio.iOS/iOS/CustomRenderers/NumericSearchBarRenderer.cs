@@ -4,6 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.iOS;
 using System.Runtime.CompilerServices;
 
+[assembly: ExportRenderer(typeof(BradaRio.CustomControls.NumericSearchBar), typeof(NumericSearchBarRenderer))]
 namespace BradaRio.iOS.CustomRenderers
 {
 	public class NumericSearchBarRenderer : SearchBarRenderer
@@ -11,6 +12,11 @@ namespace BradaRio.iOS.CustomRenderers
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void OnElementChanged(ElementChangedEventArgs<SearchBar> e)
 		{
+			base.OnElementChanged(e);
+			if (Control != null)
+			{
+				Control.KeyboardType = UIKeyboardType.NumberPad;
+			}
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public NumericSearchBarRenderer()
