@@ -90,6 +90,20 @@ namespace BradaRio.Tests.App
         }
 
         [Fact]
+        public void ShowLiveViewReturnsToTheRootPage()
+        {
+            using var host = new AppHost();
+            var root = host.SignIn();
+            host.OnMain(() =>
+            {
+                Nav.Push(new ContentPage());
+                Nav.Push(new ContentPage());
+                global::BradaRio.Utilities.SettingsPageFactory.Current.ShowLiveView();
+            });
+            host.WaitUntil(() => Application.Current.MainPage.Navigation.NavigationStack.SequenceEqual(new Page[] { root }), "the root page");
+        }
+
+        [Fact]
         public void NotificationSettingsAreSavedOnTheServerAndComeBackAfterARestart()
         {
             using var host = new AppHost();

@@ -26,7 +26,7 @@ namespace BradaRio.Utilities
             do
             {
                 await App.Current.MainPage.Navigation.PopAsync(false);
-            } while (!App.Current.MainPage.Navigation.NavigationStack.Contains(pagestack[0]));
+            } while (App.Current.MainPage.Navigation.NavigationStack.Last() != pagestack[0]);
             
             if (_authorizationService.IsPaid)
             {
