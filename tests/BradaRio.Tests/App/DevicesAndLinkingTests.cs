@@ -89,6 +89,19 @@ namespace BradaRio.Tests.App
         }
 
         [Fact]
+        public void ATermTypedWhileASearchRunsIsSearchedAfterIt()
+        {
+            var (host, _) = Open<LinkingSelectCowPage>(m => m.LinkingCommand);
+            using var __ = host;
+            var vm = host.OnMain(() => new LinkingSelectSensorViewModel());
+            host.WaitUntil(() => vm.TotalResults == 2 && !vm.IsRefreshing, "the free sensors");
+            host.OnMain(() => { vm.IsRefreshing = true; vm.SearchTerm = "11"; }); // as while a search runs
+            System.Threading.Thread.Sleep(1000); // the throttled term arrives meanwhile
+            host.OnMain(() => vm.IsRefreshing = false);
+            host.WaitUntil(() => vm.SearchResults.Select(d => d.MacAddress).SequenceEqual(new[] { "00:1B:C5:0A:00:00:00:11" }), "sensor 11 searched");
+        }
+
+        [Fact]
         public void ASensorThatIsNotLinkableShowsTheError()
         {
             var (host, page) = Open<LinkingSelectCowPage>(m => m.LinkingCommand);

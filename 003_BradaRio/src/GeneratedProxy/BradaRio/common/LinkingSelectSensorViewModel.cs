@@ -57,6 +57,8 @@ namespace BradaRio.ViewModels
                 .Throttle(TimeSpan.FromMilliseconds(debounceTyping))
                 .Select(term => term.Trim())
                 .DistinctUntilChanged()
+                .Select(term => searchCommand.CanExecute.Where(canExecute => canExecute).Take(1).Select(_ => term))
+                .Switch()
                 .InvokeCommand(this, x => x.SearchCommand);
 
             this.WhenAnyValue(x => x.AnimalNr, x => x.TotalResults, (animalNr, total) => $"#{animalNr} ({total})")
