@@ -49,7 +49,11 @@ namespace BradaRio.ViewModels
                 this.WhenAnyValue(x => x.IsRefreshing).Select(refreshing => !refreshing));
             searchCommand.IsExecuting.Subscribe(executing => IsRefreshing = executing);
             searchCommand.Subscribe(page => SearchResults = new ReactiveList<LinkableDeviceDto>(page.LinkableDevices ?? new LinkableDeviceDto[0]));
-            searchCommand.ThrownExceptions.Subscribe(ex => SearchResults = new ReactiveList<LinkableDeviceDto>());
+            searchCommand.ThrownExceptions.Subscribe(ex =>
+            {
+                this.Log().Error(ex, "Unable to search the linkable devices");
+                SearchResults = new ReactiveList<LinkableDeviceDto>();
+            });
             this.WhenAnyValue(x => x.SearchResults).Subscribe(results => TotalResults = results.Count);
 
             this.WhenAnyValue(x => x.SearchTerm)
