@@ -107,6 +107,7 @@ namespace BradaRio.ViewModels
             }).Select(x => Unit.Default), getCanExecuteObservably());
 
             this.DeviceDatabaseFetchCommand.ThrownExceptions.Subscribe(ex => {
+                this.Log().Error(ex, "Unable to load the devices");
                 this.IsRefreshing = false;
             });
 
