@@ -90,7 +90,7 @@ namespace BradaRio.ViewModels
 #endif
             });
 
-            this.WhenAnyValue(x => x.SearchTerm).Throttle(TimeSpan.FromMilliseconds(Constants.WHEN_ANY_VALUE_THROTTLE_TIME)).Subscribe(r =>
+            this.WhenAnyValue(x => x.SearchTerm).Throttle(TimeSpan.FromMilliseconds(Constants.WHEN_ANY_VALUE_THROTTLE_TIME)).ObserveOn(RxApp.MainThreadScheduler).Subscribe(r =>
             {
                 if (_prevSearchTerm != SearchTerm)
                 {
@@ -139,9 +139,12 @@ namespace BradaRio.ViewModels
 
                         }).ToList();
 
-                        CowsList = new ReactiveObservableCollection<CowToShow>(_allLinkableCows);
-                        IsEmptyList = _allLinkableCows.Count == 0;
-                        Title = $"({_allLinkableCows.Count})";
+                        await Observable.Start(() =>
+                        {
+                            CowsList = new ReactiveObservableCollection<CowToShow>(_allLinkableCows);
+                            IsEmptyList = _allLinkableCows.Count == 0;
+                            Title = $"({_allLinkableCows.Count})";
+                        }, RxApp.MainThreadScheduler);
                     }
                 }
                 catch (Exception ex)
