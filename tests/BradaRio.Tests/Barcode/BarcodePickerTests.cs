@@ -30,11 +30,14 @@ namespace BradaRio.Tests.Barcode
             var settings = _picker.GetDefaultScanSettings();
             settings.EnableSymbology(Symbology.Ean13);
             settings.CodeDuplicateFilter = 500;
+            settings.Symbologies[Symbology.Ean13].ColorInvertedEnabled = true;
             Assert.True(settings.Symbologies[Symbology.Ean13].Enabled);
             await _picker.StartScanningAsync();
             await _picker.ApplySettingsAsync(settings);
             Assert.Equal(500, Native("codeDuplicateFilter"));
             Assert.Equal(1, Native("symbology" + (uint)Symbology.Ean13));
+            var ean13 = NativePicker.Current.ScanSettings.ValueForKey(new NSString("symbologySettings" + (uint)Symbology.Ean13));
+            Assert.Equal(1, ((NSNumber)ean13?.ValueForKey(new NSString("colorInvertedEnabled")))?.Int32Value);
             await _picker.Stop(true);
         }
 
@@ -122,6 +125,17 @@ namespace BradaRio.Tests.Barcode
             Assert.Equal(DidStopReason.CancelledInUserInterface, await reason.Task.WaitAsync(TimeSpan.FromSeconds(5)));
             Assert.False(NativePicker.Current.Active);
             _picker.DidStop -= OnStop;
+            await _picker.Stop(true);
+        }
+
+        [Fact]
+        public async Task ClosingTheScannerWithoutAScanGivesNoEarTag()
+        {
+            var tag = global::BradaRio.Utilities.BarcodeScanUtil.GetEarTagFromBarcodeAsync();
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => NativePicker.Current?.Active == true, 5000));
+            _top.PresentedViewController.View.Subviews.OfType<UIButton>().Single(b => b.CurrentTitle == "Back").SendActionForControlEvents(UIControlEvent.TouchUpInside);
+            Assert.Same(tag, await Task.WhenAny(tag, Task.Delay(5000)));
+            Assert.Null(await tag);
             await _picker.Stop(true);
         }
 
