@@ -133,6 +133,56 @@ namespace BradaRio.Tests.App
         }
 
         [Fact]
+        public void AFailingHandlerCancelsOnlyItsOwnStep()
+        {
+            using var host = new AppHost();
+            Choose(host, host.SignIn(), "Hoeve De Linde");
+            var auth = (AuthenticationService)host.Service<IAuthenticationService>();
+            var company = auth.CurrentCompany;
+            var failed = false;
+            EventHandler<WaitUntilTasksEventArgs> fail = (s, e) => { failed = true; throw new InvalidOperationException("handler failed"); };
+            var deselected = 0;
+            auth.OnDeselectedCompany += (s, e) => deselected++;
+
+            // A logout whose company switch is cancelled keeps the session; a forced switch leaves nothing that cancels the next step.
+            auth.OnDeselectingCompany += fail;
+            auth.Logout().Wait();
+            Assert.True(auth.IsLoggedIn && auth.IsCompanySelected);
+            auth.DeselectCompany(force: true).Wait();
+            auth.OnDeselectingCompany -= fail;
+            auth.SelectCompany(company).Wait();
+            Assert.True(auth.IsCompanySelected);
+
+            // A switch whose selection step fails is cancelled, not reported as done.
+            auth.OnSelectingCompany += fail;
+            auth.DeselectCompany().Wait();
+            auth.OnSelectingCompany -= fail;
+            Assert.True(auth.IsCompanySelected);
+            Assert.Equal(1, deselected);
+
+            // A sync handler failing on reconnecting does not cancel the next switch.
+            failed = false;
+            host.Service<IBackgroundSyncService>().OnTriggered += fail;
+            Plugin.Connectivity.CrossConnectivity.Host.IsConnected = false;
+            Plugin.Connectivity.CrossConnectivity.Host.IsConnected = true;
+            host.Service<IBackgroundSyncService>().OnTriggered -= fail;
+            Assert.True(failed);
+            auth.DeselectCompany().Wait();
+            Assert.False(auth.IsCompanySelected);
+        }
+
+        [Fact]
+        public void AFailedLogoutIsShownAndEndsLoading()
+        {
+            using var host = new AppHost();
+            var page = host.SignIn();
+            host.Service<IAuthenticationService>().OnLoggedOut += (s, e) => throw new InvalidOperationException("logout failed");
+            page.ViewModel.LogoutCommand.Execute().Wait();
+            Assert.False(page.ViewModel.IsLoading);
+            Assert.Contains(Acr.UserDialogs.UserDialogs.Shown, d => d.Kind == "Error" && d.Message == "logout failed");
+        }
+
+        [Fact]
         public void TheAboutPageShowsTheSessionAndOpensTheIcons8Link()
         {
             using var host = new AppHost();

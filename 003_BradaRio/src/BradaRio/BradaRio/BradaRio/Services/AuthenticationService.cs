@@ -171,20 +171,25 @@ namespace BradaRio.Services
 
         public async Task LogoutAsync(bool force = false)
         {
-            var tasks = OnLoggingOut?.InvokeUntilExceptionAsync(this, WaitUntilTasksEventArgs.Empty);
+            var args = new WaitUntilTasksEventArgs();
+            var tasks = OnLoggingOut?.InvokeUntilExceptionAsync(this, args);
             if (tasks != null)
             {
                 await Task.WhenAll(tasks).ConfigureAwait(false);
             }
 
-            if (force == false && WaitUntilTasksEventArgs.Empty.ExceptionsBag.Any())
+            if (force == false && args.ExceptionsBag.Any())
             {
-                WaitUntilTasksEventArgs.Empty.ClearExceptions();
                 OnLoggingOutCancelled?.Invoke(this, EventArgs.Empty);
                 return;
             }
 
             await DeselectCompanyAsync(force).ConfigureAwait(false);
+            if (IsCompanySelected)
+            {
+                OnLoggingOutCancelled?.Invoke(this, EventArgs.Empty);
+                return;
+            }
 
             CurrentUsername = null;
             CurrentPassword = null;
@@ -211,15 +216,15 @@ namespace BradaRio.Services
 
         public async Task SelectCompanyAsync(CompanyModel? company, bool force = false)
         {
-            var tasks = OnSelectingCompany?.InvokeUntilExceptionAsync(this, WaitUntilTasksEventArgs.Empty);
+            var args = new WaitUntilTasksEventArgs();
+            var tasks = OnSelectingCompany?.InvokeUntilExceptionAsync(this, args);
             if (tasks != null)
             {
                 await Task.WhenAll(tasks).ConfigureAwait(false);
             }
 
-            if (force == false && WaitUntilTasksEventArgs.Empty.ExceptionsBag.Any())
+            if (force == false && args.ExceptionsBag.Any())
             {
-                WaitUntilTasksEventArgs.Empty.ClearExceptions();
                 return;
             }
 
@@ -245,20 +250,25 @@ namespace BradaRio.Services
 
         public async Task DeselectCompanyAsync(bool force = false)
         {
-            var tasks = OnDeselectingCompany?.InvokeUntilExceptionAsync(this, WaitUntilTasksEventArgs.Empty);
+            var args = new WaitUntilTasksEventArgs();
+            var tasks = OnDeselectingCompany?.InvokeUntilExceptionAsync(this, args);
             if (tasks != null)
             {
                 await Task.WhenAll(tasks).ConfigureAwait(false);
             }
 
-            if (force == false && WaitUntilTasksEventArgs.Empty.ExceptionsBag.Any())
+            if (force == false && args.ExceptionsBag.Any())
             {
-                WaitUntilTasksEventArgs.Empty.ClearExceptions();
                 OnDeselectingCompanyCancelled?.Invoke(this, EventArgs.Empty);
                 return;
             }
 
             await SelectCompanyAsync(null, force).ConfigureAwait(false);
+            if (IsCompanySelected)
+            {
+                OnDeselectingCompanyCancelled?.Invoke(this, EventArgs.Empty);
+                return;
+            }
 
             OnDeselectedCompany?.Invoke(this, EventArgs.Empty);
         }

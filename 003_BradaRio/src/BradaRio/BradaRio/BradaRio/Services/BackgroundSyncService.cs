@@ -39,7 +39,7 @@ namespace BradaRio.Services
 
         public async Task Trigger()
         {
-            var tasks = OnTriggered?.InvokeUntilExceptionAsync(this, WaitUntilTasksEventArgs.Empty);
+            var tasks = OnTriggered?.InvokeUntilExceptionAsync(this, new WaitUntilTasksEventArgs());
             if (tasks != null)
             {
                 await Task.WhenAll(tasks).ConfigureAwait(false);
@@ -60,7 +60,7 @@ namespace BradaRio.Services
             if (args.IsConnected)
             {
                 this.Log().Info("Network is available so will try to trigger the automatic synching...");
-                var tasks = OnTriggered?.InvokeUntilExceptionAsync(this, WaitUntilTasksEventArgs.Empty);
+                var tasks = OnTriggered?.InvokeUntilExceptionAsync(this, new WaitUntilTasksEventArgs());
                 if (tasks != null)
                 {
                     await Task.WhenAll(tasks).ConfigureAwait(false);

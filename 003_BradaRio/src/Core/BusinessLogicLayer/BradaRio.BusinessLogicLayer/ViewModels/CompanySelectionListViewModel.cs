@@ -82,6 +82,8 @@ namespace BradaRio.ViewModels
                 }
                 catch (Exception ex)
                 {
+                    IsLoading = false;
+                    Acr.UserDialogs.UserDialogs.Instance.ShowError(ex.Message);
                 }
 
                 return Unit.Default;
