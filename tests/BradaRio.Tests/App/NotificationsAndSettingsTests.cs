@@ -142,6 +142,39 @@ namespace BradaRio.Tests.App
         }
 
         [Fact]
+        public void ACancelledOrQuickSwitchKeepsTheSettingsInStep()
+        {
+            using var host = new AppHost();
+            var companies = host.SignIn();
+            var service = host.Service<NotificationsSettingsService>();
+            var synced = 0;
+            service.OnSynchronized += (s, e) => synced++;
+            host.ChooseCompany(companies);
+            host.WaitUntil(() => synced == 1, "C1's settings");
+            var auth = host.Service<IAuthenticationService>();
+
+            // A save running while a switch is cancelled ends as it should.
+            var settings = service.CurrentSettings;
+            System.Threading.Tasks.Task saving = null;
+            EventHandler<WaitUntilTasksEventArgs> fail = (s, e) => { saving = service.SaveAsync(settings); throw new InvalidOperationException("handler failed"); };
+            auth.OnDeselectingCompany += fail;
+            auth.DeselectCompany().Wait();
+            auth.OnDeselectingCompany -= fail;
+            saving.Wait();
+
+            // Choosing another company right after leaving one, while the main thread is busy, keeps the new company's settings.
+            var busy = new System.Threading.ManualResetEventSlim();
+            UIApplication.SharedApplication.BeginInvokeOnMainThread(() => busy.Wait(host.Timeout));
+            synced = 0;
+            auth.DeselectCompany().Wait();
+            auth.SelectCompany(companies.ViewModel.FilteredCompanies.First(c => c.Identifier == "C2")).Wait();
+            for (var i = 0; synced < 2 && i < 500; i++) System.Threading.Thread.Sleep(20);
+            busy.Set();
+            host.OnMain(() => { });
+            Assert.NotNull(service.CurrentSettings);
+        }
+
+        [Fact]
         public void ANotificationOpensTheMatchingList()
         {
             using var host = new AppHost();

@@ -193,6 +193,7 @@ namespace BradaRio.Services
 
         private async void AuthServiceOnOnDeselectingCompanyCancelled(object sender, EventArgs e)
         {
+            await _semaphore.WaitAsync().ConfigureAwait(false);
             try
             {
                 Device.BeginInvokeOnMainThread(async () =>
@@ -211,7 +212,7 @@ namespace BradaRio.Services
             }
             finally
             {
-                if (_semaphore.CurrentCount.Equals(0)) _semaphore.Release();
+                _semaphore.Release();
             }
         }
 
@@ -230,20 +231,15 @@ namespace BradaRio.Services
                 // Clear to release block (no request hook in this client)
                 // api.GetHttpClientHandler().OnRequesting = null;
 
-                if (authenticationHolder.IsAuthenticated)
+                if (authenticationHolder.IsAuthenticated && CurrentSettings != null)
                 {
                     await api.SetNotificationSettingsAsync(CurrentSettings).ConfigureAwait(false);
                 }
 
-                Device.BeginInvokeOnMainThread(async () =>
-                {
-                    CurrentSettings = null;
+                CurrentSettings = null;
 
-                    await Unregister().ConfigureAwait(false);
-                    await _keyValueStore.RemoveAsync<NotificationSettingsDto>().ConfigureAwait(false);
-
-
-                });
+                await Unregister().ConfigureAwait(false);
+                await _keyValueStore.RemoveAsync<NotificationSettingsDto>().ConfigureAwait(false);
                 }
                 finally
                 {
