@@ -54,7 +54,6 @@ namespace BradaRio.Services
 
         public void CleanLegacyNotificationSettings()
         {
-            Device.BeginInvokeOnMainThread(() =>
             {
                 var i = 0;
                 do
@@ -88,7 +87,7 @@ namespace BradaRio.Services
                     }
                     
                 } while (HasLegacySettings);
-            });
+            }
         }
     }
 }

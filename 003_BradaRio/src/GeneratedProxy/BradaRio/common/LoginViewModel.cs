@@ -59,6 +59,7 @@ namespace BradaRio.ViewModels
                 WarnForUrl(await _baseApiService.GetApiBaseUrlAsync());
             });
             Login.ThrownExceptions.Merge(ChangeApiUrl.ThrownExceptions).Subscribe(ex => this.Log().Warn(ex, ex.Message));
+            Login.ThrownExceptions.Subscribe(ex => Error = ex.Message);
             _baseApiService?.GetApiBaseUrlAsync().ToObservable().Subscribe(WarnForUrl, ex => UrlWarning = ex.Message);
         }
 

@@ -126,6 +126,10 @@ namespace BradaRio.Services
                     var securityModel = await SecurityPageModel.Factory.CreateSecurityPageAsync().ConfigureAwait(false);
                     CurrentSecurity = securityModel;
                 }
+                catch (Exception ex)
+                {
+                    this.Log().Warn($"Unable to load the security data: {ex.Message}");
+                }
                 finally
                 {
                     _isLoadedTcs.TrySetResultIfNotCanceled(true);
