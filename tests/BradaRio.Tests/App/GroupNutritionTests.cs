@@ -78,6 +78,22 @@ namespace BradaRio.Tests.App
         }
 
         [Fact]
+        public void TheGroupsReachTheListOnTheMainThread()
+        {
+            using var host = SignInC1();
+            var threads = new System.Collections.Concurrent.ConcurrentQueue<System.Threading.Thread>();
+            var (main, list) = host.OnMain(() =>
+            {
+                var page = new GroupNutritionListPage();
+                ((ListView)page.Content).PropertyChanged += (s, e) => { if (e.PropertyName == nameof(ListView.ItemsSource)) threads.Enqueue(System.Threading.Thread.CurrentThread); };
+                return (System.Threading.Thread.CurrentThread, (ListView)page.Content);
+            });
+            host.WaitUntil(() => list.ItemsSource?.Cast<GroupModel>().Count() == 2, "the nutrition groups");
+            Assert.NotEmpty(threads);
+            Assert.All(threads, t => Assert.Same(main, t));
+        }
+
+        [Fact]
         public void TheFeedFactorGetsItsOwnAxisOnlyWhenLarge()
         {
             var chart = new NutritionByDayChartModel();

@@ -97,10 +97,10 @@ namespace BradaRio.ViewModels
                             ChangeTrackingEnabled = true
                         };
 
-                        NutritionGroups = new ReactiveList<GroupModel>(nutritionGroups.CreateDerivedCollection(group => group, filter:(group)=>group.Animals.Any(), orderer:(x,y)=>new GroupNameComparer().Compare(x,y) ));
+                        return new ReactiveList<GroupModel>(nutritionGroups.CreateDerivedCollection(group => group, filter:(group)=>group.Animals.Any(), orderer:(x,y)=>new GroupNameComparer().Compare(x,y) ));
                     },
                 RxApp.TaskpoolScheduler
-            ).Subscribe(_ => { }, ex => this.Log().Error(ex, "Error while loading the nutrition groups!"));
+            ).ObserveOn(RxApp.MainThreadScheduler).Subscribe(groups => NutritionGroups = groups, ex => this.Log().Error(ex, "Error while loading the nutrition groups!"));
         }
     }
 }
