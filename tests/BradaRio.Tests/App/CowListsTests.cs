@@ -145,6 +145,24 @@ namespace BradaRio.Tests.App
         }
 
         [Fact]
+        public void TheCarouselsReloadChangesItsListOnTheMainThread()
+        {
+            var (host, page) = Home();
+            using var _ = host;
+            var threads = new System.Collections.Concurrent.ConcurrentQueue<System.Threading.Thread>();
+            var (main, carousel) = host.OnMain(() =>
+            {
+                var vm = new ModuleCollectionCarouselViewModel();
+                vm.AllAnimalsReactiveOrderedList.CollectionChanged += (s, e) => threads.Enqueue(System.Threading.Thread.CurrentThread);
+                vm.InitializeCommand.Execute().Subscribe();
+                return (System.Threading.Thread.CurrentThread, vm);
+            });
+            host.WaitUntil(() => carousel.AllAnimalsReactiveOrderedList.Count == 9, "the carousel's herd");
+            Assert.All(threads, t => Assert.Same(main, t));
+            host.OnMain(carousel.Dispose);
+        }
+
+        [Fact]
         public void EachCategoryListShowsTheCowsItsRuleSelects()
         {
             var (host, page) = Home();

@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
+using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
@@ -196,7 +197,7 @@ namespace BradaRio.ViewModels
 			Log.Debug("Executing InitializeAsync for ModuleCollectionCarousel...");
 			try
 			{
-				ReloadAllAnimalsFromDatabaseCommand.Execute().Subscribe();
+				await ReloadAllAnimalsFromDatabaseCommand.Execute();
 
 
 				if (_alertsSyncService is not null)
@@ -265,6 +266,7 @@ namespace BradaRio.ViewModels
 					Log.Debug("Starting (final) ReloadFromDatabase of animals from cache...");
 					var animalsFromCacheList = await LocalDatabase.GetAllAnimalsAsync(checkalertslist: true); //We get all animals (including the uploaded and not uploaded ones)
 					Log.Information("Received {0} animals from the cache", animalsFromCacheList.Count);
+					await RxApp.MainThreadScheduler.Yield(); //The bound list is changed on the UI thread only, where the order command enumerates it
 
 					if (animalsFromCacheList.Count == 0)
 					{
