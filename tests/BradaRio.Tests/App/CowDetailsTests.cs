@@ -86,6 +86,20 @@ namespace BradaRio.Tests.App
         }
 
         [Fact]
+        public void NewAnimalsOfTheGroupAreShownAlsoAtTheSamePosition()
+        {
+            var group = new System.Reactive.Subjects.Subject<GroupModel>();
+            var vm = new CowDetailsCollectionViewModel(new[] { new AnimalModel { AnimalNr = 101 } }, group);
+            var raised = new List<string>();
+            vm.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+            var fresh = new AnimalModel { AnimalNr = 201 };
+            group.OnNext(new GroupModel { Animals = new List<AnimalModel> { fresh } });
+            Assert.Same(fresh, vm.CurrentAnimal);
+            Assert.Contains(nameof(vm.CurrentAnimal), raised);
+            Assert.Contains(nameof(vm.Title), raised);
+        }
+
+        [Fact]
         public void UnknownEnumNamesFallBackToTheDefault()
         {
             var model = JsonConvert.DeserializeObject<CowEventModel>("{\"date\":\"2026-12-01T00:00:00Z\",\"name\":\"Treatment\",\"result\":\"Inconclusive\"}");

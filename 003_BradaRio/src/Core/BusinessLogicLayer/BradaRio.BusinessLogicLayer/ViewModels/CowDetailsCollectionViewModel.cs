@@ -83,6 +83,7 @@ namespace BradaRio.ViewModels
                 .FirstOrDefault(x => x.intialCow == this.List[x.Idx])?.Idx ?? 0;
 
             this.Position = startertab;
+            RaisePropChangeForAnimalField(); // the list changed, also where the position stays
         }
 
         #region Commands and handlers
