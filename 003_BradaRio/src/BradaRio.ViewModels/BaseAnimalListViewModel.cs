@@ -185,14 +185,14 @@ namespace BradaRio.ViewModels
                 UpdateList();
             });
             this.WhenAnyValue(x => x.SearchTerm).Skip(1).Subscribe(_ => UpdateList());
-            parentViewModel.WhenAnyValue(x => x.OrderProperty).Subscribe(order =>
+            _timers.Add(parentViewModel.WhenAnyValue(x => x.OrderProperty).Subscribe(order =>
             {
                 OrderProperty = order;
                 _orderer = order == OrderColumn.Intensity
                     ? (x, y) => y.Intensity.CompareTo(x.Intensity)
                     : (x, y) => Nullable.Compare(x.AnimalNr, y.AnimalNr);
                 UpdateList();
-            });
+            }));
             UpdateList();
             
             ForceReload = ReactiveCommand.CreateFromTask(async () =>

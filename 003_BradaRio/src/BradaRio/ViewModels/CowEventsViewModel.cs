@@ -71,6 +71,7 @@ namespace BradaRio.ViewModels
             this.RefreshEvents.ThrownExceptions
                 .Subscribe(exception =>
                 {
+                    this.Log().Warn(exception, "The cow's events could not be loaded");
                     IsRefreshing = false;
                 });
 
