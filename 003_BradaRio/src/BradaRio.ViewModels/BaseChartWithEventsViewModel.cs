@@ -16,7 +16,7 @@ using Akavache;
 
 namespace BradaRio.ViewModels
 {
-    public class BaseChartWithEventsViewModel<TChartModel> : ReactiveObject
+    public class BaseChartWithEventsViewModel<TChartModel> : ReactiveObject, IDisposable
         where TChartModel: BaseChartModelWithCowEvents, new()
     {
         TChartModel _chartModel = new TChartModel();
@@ -34,6 +34,7 @@ namespace BradaRio.ViewModels
         private AnimalModel _animal;
         private CowEventsPageModel _events;
         private GroupEventsPageModel _groupEvents;
+        private readonly IDisposable _loadEventsInterval;
 
         public AnimalModel Animal { get => _animal; set => this.RaiseAndSetIfChanged(ref _animal, value); }
 
@@ -188,7 +189,10 @@ namespace BradaRio.ViewModels
             });
             this.WhenAnyValue(x => x.Animal).Where(animal => animal != null).Select(_ => Unit.Default).InvokeCommand(_loadEvents);
             Observable.Timer(TimeSpan.FromMilliseconds(250)).Select(_ => Unit.Default).InvokeCommand(_loadEvents);
-            Observable.Interval(TimeSpan.FromMinutes(2.5)).Select(_ => Unit.Default).InvokeCommand(_loadEvents);
+            _loadEventsInterval = Observable.Interval(TimeSpan.FromMinutes(2.5)).Select(_ => Unit.Default).InvokeCommand(_loadEvents);
         }
+
+        // The events stop loading when the chart's page is gone.
+        public virtual void Dispose() => _loadEventsInterval.Dispose();
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
 using BradaRio.CustomControls;
@@ -9,6 +10,7 @@ using BradaRio.Services;
 using BradaRio.ViewModels;
 using BradaRio.Views;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using OxyPlot;
 using OxyPlot.Annotations;
 using OxyPlot.Series;
@@ -44,7 +46,8 @@ namespace BradaRio.Tests.App
             var (host, page) = Open(101, CurrenCollectionPage.TemperatureChart);
             using var _ = host;
             Assert.Equal(6, host.OnMain(() => page.Children.Count));
-            Assert.IsType<TemperatureChartPage>(host.OnMain(() => page.CurrentPage));
+            var charts = host.OnMain(() => new[] { 2, 5 }.Select(i => new WeakReference(page.Children[i].BindingContext)).ToArray());
+            Assert.True(host.OnMain(() => page.CurrentPage is TemperatureChartPage));
             var details = host.OnMain(() => (ListView)((ContentPage)page.Children[0]).Content);
             host.WaitUntil(() => details.ItemsSource?.Cast<KeyValuePair<string, string>>().Any(kv => kv.Value == "101") == true, "cow 101's details");
             host.OnMain(() => page.ToolbarItems.Single(t => t.Text == "Next").SendClicked());
@@ -53,6 +56,8 @@ namespace BradaRio.Tests.App
             host.WaitUntil(() => next.ItemsSource?.Cast<KeyValuePair<string, string>>().Any(kv => kv.Value == "102") == true, "cow 102's details");
             host.OnMain(() => page.ToolbarItems.Single(t => t.Text == "Previous").SendClicked());
             host.WaitUntil(() => page.ViewModel.CurrentAnimal.AnimalNr == 101 && page.CurrentPage is TemperatureChartPage && page.Title == "101", "cow 101 again");
+            // The charts of the tabs shown first stop loading and go.
+            host.WaitUntil(() => { GC.Collect(); GC.WaitForPendingFinalizers(); return charts.All(c => !c.IsAlive); }, "cow 101's first charts released");
         }
 
         [Fact]
@@ -107,6 +112,13 @@ namespace BradaRio.Tests.App
             Assert.Equal(new double[] { 101, 84 }, Ys(plot, 2).Take(2));
             host.WaitUntil(() => plot.Annotations.OfType<LineAnnotation>().Count() == 3, "the cow's, its group's and the parent group's event marks");
             Assert.Contains(plot.Annotations.OfType<LineAnnotation>(), a => a.Text.Contains("Ration change"));
+            // A manual fetch keeps the stored activity's five minutes, so a later load asks the server again.
+            var vm = host.OnMain(() => (ActivityChartViewModel)tab.BindingContext);
+            var shown = host.OnMain(() => vm.ChartData);
+            host.OnMain(() => ((IChartViewModel)vm).FetchChart.Execute(null));
+            host.WaitUntil(() => vm.ChartData != shown, "the fetched activity");
+            var stored = JObject.Parse(File.ReadAllText(Path.Combine(host.DataDir, "data", "akavache-LocalMachine.json")))[$"{vm.Animal.AnimalID}_ACTIVITY"];
+            Assert.True(stored.Value<DateTime?>("Expires") <= DateTime.Now.AddMinutes(5));
         }
 
         [Fact]

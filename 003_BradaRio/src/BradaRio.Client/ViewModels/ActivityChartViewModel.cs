@@ -144,7 +144,7 @@ namespace BradaRio.ViewModels
 
 		private void ExecuteFetchSuccess(ActivityChartDataModel data)
 		{
-            BlobCache.LocalMachine.InsertObject(ActivityCacheKey, data);
+            BlobCache.LocalMachine.InsertObject(ActivityCacheKey, data, DateTimeOffset.Now.AddMinutes(5));
 
 			ExecuteMapSuccess(data);
 

@@ -69,9 +69,10 @@ namespace BradaRio.ViewModels
             LoadChart.ThrownExceptions.Subscribe(HandleException);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             _disposed = true;
+            base.Dispose();
         }
 
         private string CacheKey => $"Temperature_{_animal.DeviceIdentifier}_{EventsStart:g}_{EventsEnd:g}";

@@ -53,6 +53,8 @@ namespace BradaRio.Views
                       .Where(page => page >= 0)
                       .ObserveOn(RxApp.MainThreadScheduler)
                       .Subscribe(SetCurrentPage);
+            // A closed page's charts stop loading.
+            this.WhenAnyValue(x => x.Parent).Skip(1).Where(parent => parent == null).Subscribe(_ => DisposeAnimalTabs());
 
             Title = $"{security.AppNameAbbreviated}";
 
@@ -95,6 +97,7 @@ namespace BradaRio.Views
         private void ShowAnimalTabs(CurrenCollectionPage page)
         {
             var animal = ViewModel.CurrentAnimal;
+            DisposeAnimalTabs();
             Children.Clear();
             if (animal == null)
                 return;
@@ -112,6 +115,12 @@ namespace BradaRio.Views
             Children.Add(new TemperatureChartPage(animal) { Title = BradaRio.ChartModels.WordConstants.Temperature });
             CurrentPage = Children[Math.Min((int) page, Children.Count - 1)];
             SetTitle();
+        }
+
+        // The charts of the tabs that go stop loading.
+        private void DisposeAnimalTabs()
+        {
+            foreach (var tab in Children) (tab.BindingContext as IDisposable)?.Dispose();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
