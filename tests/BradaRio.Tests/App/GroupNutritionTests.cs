@@ -78,6 +78,24 @@ namespace BradaRio.Tests.App
         }
 
         [Fact]
+        public void WithoutTheServerTheDayFetchFailsAndTheHourChartShowsTheStoredNutrition()
+        {
+            using var host = SignInC1();
+            var page = OpenGroup(host, "High yield");
+            var group = host.OnMain(() => page.Group);
+            var hour = host.OnMain(() => page.Children[1]);
+            host.WaitUntil(() => ((NutritionByHourChartViewModel)hour.BindingContext).Nutrition != null && Points(Plot(host, hour)).Count(p => p.Length > 0) == 5, "the hour chart");
+            var shown = Points(Plot(host, hour));
+            host.Dispose();
+            Exception error = null;
+            host.OnMain(() => new NutritionByDayChartViewModel(group).GetGroupNutritionChartsData().Subscribe(_ => { }, e => error = e));
+            var offline = host.OnMain(() => new NutritionByHourChartPage(group));
+            host.WaitUntil(() => ((NutritionByHourChartViewModel)offline.BindingContext).Nutrition?.LastSynchronisation?.StartsWith($"({BradaRio.Translations.TranslationKeys.Offline} :") == true
+                && Points(Plot(host, offline)).Zip(shown).Count(p => p.First.SequenceEqual(p.Second)) == 5, "the stored hour chart");
+            host.WaitUntil(() => error != null, "the day fetch's failure");
+        }
+
+        [Fact]
         public void TheFeedFactorGetsItsOwnAxisOnlyWhenLarge()
         {
             var chart = new NutritionByDayChartModel();

@@ -1,3 +1,4 @@
+using Acr.UserDialogs;
 using BradaRio.ChartModels;
 using BradaRio.Models;
 using BradaRio.Services;
@@ -30,6 +31,7 @@ namespace BradaRio.ViewModels
 		//Own properties
 		private ReactiveCommand<Unit, NutritionPageModel> _fetchChartReactiveCommand;
 		private ReactiveCommand<Unit, NutritionPageModel> _loadChartReactiveCommand;
+		private Exception _fetchChartException;
 
 		#endregion
 
@@ -66,8 +68,9 @@ namespace BradaRio.ViewModels
 			FetchChart = ReactiveCommand.CreateFromObservable(() =>
 			{
 				OnFetchChartCommand();
-				return this.WhenAnyValue(x => x.IsBusy).Where(busy => !busy).Take(1).Select(_ => Nutrition);
+				return this.WhenAnyValue(x => x.IsBusy).Where(busy => !busy).Take(1).Select(_ => _fetchChartException == null ? Nutrition : throw _fetchChartException);
 			});
+			FetchChart.ThrownExceptions.Subscribe(exception => UserDialogs.Instance.ShowError(exception.Message));
 			LoadChart = ReactiveCommand.CreateFromObservable(() => FetchChart.Execute());
 		}
 		
@@ -86,6 +89,7 @@ namespace BradaRio.ViewModels
 		private void OnFetchChartCommand()
 		{
 			IsBusy = true;
+			_fetchChartException = null;
 
 			Task<NutritionPageModel> task = default;
 			task = Task.Run(async () =>
@@ -117,6 +121,7 @@ namespace BradaRio.ViewModels
 
 		private void OnErrorLoadChartCommand(Exception exception)
 		{
+			_fetchChartException = exception;
 			IsBusy = false;
 		}
 

@@ -1,5 +1,4 @@
 using System;
-using System.Net;
 using System.Reactive.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -100,13 +99,13 @@ namespace BradaRio.ViewModels
 
 		void HandleFetchChartExceptionFromCacheOrApi(Exception exception)
 		{
-			if (exception is WebException webException && webException.Status == WebExceptionStatus.ConnectFailure)
+			if (!(exception is ApiException))
 			{
-				LoadChart.Execute(System.Reactive.Unit.Default).Subscribe();
+				LoadChart.Execute(System.Reactive.Unit.Default).Subscribe(_ => { }, _ => { });
 			}
 			else
 			{
-				MessagingCenter.Send(UserDialogs.Instance, ExceptionEvents.InternetConnection);
+				HandleFetchChartException(exception);
 			}
 		}
 
@@ -114,7 +113,7 @@ namespace BradaRio.ViewModels
 		{
 			if (x == null) return;
 
-			Task.Run(() =>
+			Device.BeginInvokeOnMainThread(() =>
 			{
 				x.LastSynchronisation = $"({TranslationKeys.Offline} : {x.LastSynchronisation})";
 				Nutrition = x;
