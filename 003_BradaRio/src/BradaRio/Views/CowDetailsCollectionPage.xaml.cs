@@ -40,6 +40,7 @@ namespace BradaRio.Views
 
             _numberOfPagesKeepingInIdleState = 2;
 
+            Title = $"{security.AppNameAbbreviated}";
             SetCurrentAnimal();
 
             ShowAnimalTabs(initialPage);
@@ -55,8 +56,6 @@ namespace BradaRio.Views
                       .Subscribe(SetCurrentPage);
             // A closed page's charts stop loading.
             this.WhenAnyValue(x => x.Parent).Skip(1).Where(parent => parent == null).Subscribe(_ => DisposeAnimalTabs());
-
-            Title = $"{security.AppNameAbbreviated}";
 
             BindingContext = this.ViewModel;
 

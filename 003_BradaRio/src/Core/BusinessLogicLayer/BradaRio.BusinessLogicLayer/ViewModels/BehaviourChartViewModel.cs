@@ -109,7 +109,7 @@ namespace BradaRio.ViewModels
             }
             catch (Exception e)
             {
-                return new BehaviourPageModel();
+                throw;
             }
         }
 
