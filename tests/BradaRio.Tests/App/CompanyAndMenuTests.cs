@@ -144,10 +144,8 @@ namespace BradaRio.Tests.App
             var deselected = 0;
             auth.OnDeselectedCompany += (s, e) => deselected++;
 
-            // A logout whose company switch is cancelled keeps the session; a forced switch leaves nothing that cancels the next step.
+            // A forced switch whose handler fails leaves nothing that cancels the next step.
             auth.OnDeselectingCompany += fail;
-            auth.Logout().Wait();
-            Assert.True(auth.IsLoggedIn && auth.IsCompanySelected);
             auth.DeselectCompany(force: true).Wait();
             auth.OnDeselectingCompany -= fail;
             auth.SelectCompany(company).Wait();

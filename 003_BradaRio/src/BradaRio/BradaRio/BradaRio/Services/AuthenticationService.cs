@@ -185,11 +185,6 @@ namespace BradaRio.Services
             }
 
             await DeselectCompanyAsync(force).ConfigureAwait(false);
-            if (IsCompanySelected)
-            {
-                OnLoggingOutCancelled?.Invoke(this, EventArgs.Empty);
-                return;
-            }
 
             CurrentUsername = null;
             CurrentPassword = null;
