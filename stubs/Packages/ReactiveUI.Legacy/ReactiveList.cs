@@ -28,17 +28,20 @@ namespace ReactiveUI.Legacy
     public abstract class ReactiveCollectionBase<T> : ObservableCollection<T>
     {
         private readonly Subject<T> _added = new Subject<T>();
+        private readonly Subject<T> _removed = new Subject<T>();
 
         protected ReactiveCollectionBase() { }
         protected ReactiveCollectionBase(IEnumerable<T> items) : base(items ?? Enumerable.Empty<T>()) { }
 
         public IObservable<T> ItemsAdded => _added;
+        public IObservable<T> ItemsRemoved => _removed;
 
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
             base.OnCollectionChanged(e);
-            if (e.Action == NotifyCollectionChangedAction.Move || e.NewItems == null) return;
-            foreach (T item in e.NewItems) _added.OnNext(item);
+            if (e.Action == NotifyCollectionChangedAction.Move) return;
+            foreach (T item in e.OldItems ?? Array.Empty<T>()) _removed.OnNext(item);
+            foreach (T item in e.NewItems ?? Array.Empty<T>()) _added.OnNext(item);
         }
     }
 

@@ -64,6 +64,16 @@ namespace BradaRio.Tests.App
         }
 
         [Fact]
+        public void TheDeviceListsObservableCollectionFollowsRemovalsAndReplacements()
+        {
+            var mirror = new System.Collections.ObjectModel.ObservableCollection<string>();
+            var list = new BradaRio.Utilities.ReactiveObservableCollection<string>(new[] { "a", "b", "c" }) { ObservableCollection = mirror };
+            list.Remove("a");
+            list[0] = "d";
+            Assert.Equal(new[] { "c", "d" }, mirror.OrderBy(x => x));
+        }
+
+        [Fact]
         public void LinkingACowToAFreeSensorChangesTheServerAndTheLists()
         {
             var (host, page) = Open<LinkingSelectCowPage>(m => m.LinkingCommand);

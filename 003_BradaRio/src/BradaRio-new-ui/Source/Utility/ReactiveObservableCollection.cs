@@ -27,6 +27,7 @@ namespace BradaRio.Utilities
 		public ReactiveObservableCollection()
 		{
 			ItemsAdded.Subscribe(OnItemAdded);
+			ItemsRemoved.Subscribe(OnItemRemoved);
 		}
 
 		public ReactiveObservableCollection(IEnumerable<T> items) : this()
@@ -43,6 +44,11 @@ namespace BradaRio.Utilities
 		private void OnItemAdded(T x)
 		{
 			_observableCollection?.Add(x);
+		}
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void OnItemRemoved(T x)
+		{
+			_observableCollection?.Remove(x);
 		}
 	}
 }
