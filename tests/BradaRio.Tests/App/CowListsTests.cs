@@ -145,6 +145,15 @@ namespace BradaRio.Tests.App
         }
 
         [Fact]
+        public void AnAnimalKeepsEachOfItsAlertsAndOnlyTheStoredCopyMerges()
+        {
+            AlertModel Alert(int hour, AlertLevel heat, AlertLevel health) => new AlertModel { AnimalId = 5, AlertDateTime = new DateTime(2026, 12, 9, hour, 0, 0), HeatLevel = heat, HealthLevel = health };
+            var cow = new AnimalModel { IdAnimal = 5, Alerts = { Alert(8, AlertLevel.InHeat, AlertLevel.Normal), Alert(9, AlertLevel.Normal, AlertLevel.Ill), Alert(9, AlertLevel.Normal, AlertLevel.Ill) } };
+            cow.MergeRedundantAlerts();
+            Assert.Equal(new[] { AlertLevel.InHeat, AlertLevel.Normal }, cow.Alerts.Select(a => a.HeatLevel));
+        }
+
+        [Fact]
         public void EachCategoryListShowsTheCowsItsRuleSelects()
         {
             var (host, page) = Home();

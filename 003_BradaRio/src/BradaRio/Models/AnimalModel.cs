@@ -97,7 +97,7 @@ namespace BradaRio.Models
         public void MergeRedundantAlerts()
         {
             Alerts = (Alerts ?? new List<AlertModel>())
-                .GroupBy(a => a.AnimalId)
+                .GroupBy(a => new { a.AlertDateTime, a.HeatLevel, a.HealthLevel })
                 .Select(g => g.OrderByDescending(a => a.AlertDateTime).First())
                 .ToList();
         }
