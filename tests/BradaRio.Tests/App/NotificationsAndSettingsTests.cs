@@ -208,6 +208,30 @@ namespace BradaRio.Tests.App
             host.WaitUntil(() => synced, "the sync after reconnecting");
         }
 
+        // The server as the sync's upload meets it: while it takes the planned commands, the user queues another one.
+        public class QueueWhileUploading : System.Reflection.DispatchProxy
+        {
+            public SQLite.SQLiteConnection Db;
+            protected override object Invoke(System.Reflection.MethodInfo method, object[] args)
+            {
+                Db.Insert(new BradaRio.Models.FmcNewCommandModel { MacAddress = "queued meanwhile", StartAt = DateTime.UtcNow.AddDays(1) });
+                return System.Threading.Tasks.Task.CompletedTask;
+            }
+        }
+
+        [Fact]
+        public void ACommandQueuedWhileThePlannedOnesUploadStaysForTheNextUpload()
+        {
+            using var db = new SQLite.SQLiteConnection(":memory:");
+            db.CreateTable<BradaRio.Models.FmcNewCommandModel>();
+            db.Insert(new BradaRio.Models.FmcNewCommandModel { MacAddress = "planned", StartAt = DateTime.UtcNow.AddDays(1) });
+            var api = System.Reflection.DispatchProxy.Create<IIBradaRioService, QueueWhileUploading>();
+            ((QueueWhileUploading)(object)api).Db = db;
+            var upload = typeof(PeriodicWebserviceCall).GetMethod("UploadCommands", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            ((System.Threading.Tasks.Task)upload.Invoke(new PeriodicWebserviceCall(null, null), new object[] { db, new OfflineBradaRioApi { Api = api, Database = db }, true, 1 })).Wait();
+            Assert.Equal(new[] { "queued meanwhile" }, db.Table<BradaRio.Models.FmcNewCommandModel>().ToList().Select(c => c.MacAddress));
+        }
+
         [Fact]
         public void TheNotificationServiceExtensionDeliversTheContent()
         {

@@ -67,8 +67,7 @@ namespace BradaRio.Services
             var queued = database.Table<FmcNewCommandModel>().ToList().Where(c => (c.StartAt <= now) == (UploadToDevice == 0)).ToList();
             if (queued.Count == 0) return;
             await service.Api.PostNewFindMyCowCommands(queued).ConfigureAwait(false);
-            if (UploadToDevice == 0) database.Table<FmcNewCommandModel>().Delete(c => c.StartAt <= now);
-            else database.Table<FmcNewCommandModel>().Delete(c => c.StartAt > now);
+            foreach (var sent in queued) database.Table<FmcNewCommandModel>().Delete(c => c.MacAddress == sent.MacAddress && c.StartAt == sent.StartAt && c.Duration == sent.Duration && c.Reason == sent.Reason);
         });
 
         Task UploadReconciledFmcCommands(SQLiteConnection database, OfflineBradaRioApi service, bool rethrow) => Guard(rethrow, async () =>
