@@ -198,6 +198,10 @@ namespace BradaRio.Tests.App
             var history = host.Service<IKeyValueStoreService>().GetValueAsync<List<long>>("CpuMarkService__keyValueStore", () => null).Result;
             Assert.NotEmpty(history);
             Assert.True(BradaRio.Database.Connection.ExecuteScalar<int>("SELECT COUNT(*) FROM iqdevCpuMark") > 0);
+            // Each of the benchmark's two attempts runs its own workload, whatever the time since the previous one.
+            var workloads = BradaRio.Database.Connection.QueryScalars<long>("SELECT DISTINCT Fibonacci FROM iqdevCpuMark");
+            Assert.Equal(2, workloads.Count);
+            Assert.DoesNotContain(0L, workloads);
 
             // Coming back online triggers the same sync.
             var data = host.Service<DataSyncService>();

@@ -128,10 +128,10 @@ WHERE Finished = 0;");
             static long MarkAttempt(long amount, long minimumDurationMs)
             {
                 var startPf = Counters.MainStopwatch.ElapsedTicks;
-                var timeSpanOfRow = new TimeSpan(ticks: Counters.HighFrequencyStopwatch.Elapsed.Ticks);
+                var timeSpanOfRow = TimeSpan.FromMilliseconds(minimumDurationMs);
                 var sec = timeSpanOfRow.TotalSeconds;
 
-                // The score is the amount of records per second we are capable of processing
+                // The score is the amount of records per second the attempt's minimum duration asks for
                 double scor;
                 var fibIndex = 0L;
                 if ((scor = (amount / sec)) > 1.0)
@@ -139,7 +139,7 @@ WHERE Finished = 0;");
                     fibIndex += (long)scor;
                 }
 
-                var timeEspanOfCys = new TimeSpan(ticks: Counters.HighFrequencyStopwatch.Elapsed.Ticks);
+                var timeEspanOfCys = timeSpanOfRow;
                 var ms = timeEspanOfCys.TotalMilliseconds;
 
                 fibIndex *= (long)ms;
@@ -154,7 +154,7 @@ WHERE Finished = 0;");
                 }
 
                 var finPf = Counters.MainStopwatch.ElapsedTicks;
-                var elapPfMs = Counters.MainStopwatch.ElapsedMilliseconds;
+                var elapPfMs = (finPf - startPf) * 1000 / System.Diagnostics.Stopwatch.Frequency;
 
                 // Build the statistics
                 var statistics = new PerformanceAnalyticsModel
