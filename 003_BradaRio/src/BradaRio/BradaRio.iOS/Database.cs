@@ -21,6 +21,7 @@ namespace BradaRio
         {
             if (Connection?.DatabasePath == DatabasePath) return;
             Directory.CreateDirectory(Akavache.BlobCache.DataDirectory);
+            Connection?.Close();
             Connection = new SQLiteConnection(DatabasePath);
             Connection.CreateTable<VersionModel>();
             var version = Connection.Find<VersionModel>(nameof(CurrentTableVersion))?.Value ?? 0;

@@ -30,7 +30,7 @@ namespace BradaRio.Models
 
         public string DaysBeforeCalving => Text(Animal.DaysToCalving);
 
-        public string Age => Animal.AgeInDays is int days ? $"{days / 365}y {days % 365 / 30}m" : "-";
+        public string Age => Animal.AgeInDays is int days ? $"{days / 365}y {Math.Min(days % 365 / 30, 11)}m" : "-";
 
         public string NumberOfInseminations => Text(Animal.NumberOfInseminations);
 

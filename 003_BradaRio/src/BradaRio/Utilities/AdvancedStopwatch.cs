@@ -24,7 +24,7 @@ namespace BradaRio.Utilities
         
         public void Reset()
         {
-            _stopwatch.Stop();
+            _stopwatch.Reset();
             Durations = new List<(string Name, TimeSpan Duration)>();
         }
 
