@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reactive.Linq;
 using BradaRio.Core.Interfaces;
 using BradaRio.Views;
@@ -56,6 +57,15 @@ namespace BradaRio.Tests.App
             host.Restart();
             host.WaitForPage<CompanySelectionPage>();
             Assert.Equal("farmer", host.Service<BradaRio.Services.IAuthenticationService>().CurrentUsername);
+        }
+
+        [Fact]
+        public void TheKeyOfTheProtectedValuesStaysOutOfTheAppsCaches()
+        {
+            using var host = new AppHost();
+            var kept = new BradaRio.Services.ProtectedCache().EncryptString("secret");
+            Assert.Equal("secret", new BradaRio.Services.ProtectedCache().DecryptString(kept));
+            Assert.Empty(new[] { Akavache.BlobCache.LocalMachine, Akavache.BlobCache.UserAccount, Akavache.BlobCache.Secure }.SelectMany(c => c.GetAllObjects<byte[]>().Wait()));
         }
 
         [Fact]

@@ -1,20 +1,31 @@
 using System;
+using System.Collections.Generic;
 using System.Reactive.Linq;
 using System.Security.Authentication;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading.Tasks;
 using Akavache;
+using Foundation;
+using Security;
 
 namespace BradaRio.Services
 {
-    // Encrypts the values the app keeps in BlobCache.Secure (AES-GCM, key kept in the user account cache).
+    // Encrypts the values the app keeps in BlobCache.Secure (AES-GCM, key kept in the device's keychain).
     public class ProtectedCache
     {
         public static ProtectedCache Instance { get; } = new ProtectedCache();
 
         private readonly Lazy<byte[]> _key = new Lazy<byte[]>(() =>
-            BlobCache.UserAccount.GetOrFetchObject("ProtectedCacheKey", () => Task.FromResult(RandomNumberGenerator.GetBytes(32))).Wait());
+        {
+            var query = new SecRecord(SecKind.GenericPassword) { Service = "BradaRio", Account = "ProtectedCacheKey" };
+            var stored = SecKeyChain.QueryAsRecord(query, out var status);
+            if (status == SecStatusCode.Success) return stored.ValueData.ToArray();
+            // A key the user account cache still holds moves to the keychain, so the values it protects stay readable.
+            var key = BlobCache.UserAccount.GetObject<byte[]>("ProtectedCacheKey").Catch<byte[], KeyNotFoundException>(_ => Observable.Return(RandomNumberGenerator.GetBytes(32))).Wait();
+            SecKeyChain.Add(new SecRecord(SecKind.GenericPassword) { Service = query.Service, Account = query.Account, ValueData = NSData.FromArray(key), Accessible = SecAccessible.AfterFirstUnlockThisDeviceOnly });
+            BlobCache.UserAccount.Invalidate("ProtectedCacheKey").Wait();
+            return key;
+        });
 
         public string EncryptString(string value)
         {
