@@ -245,6 +245,10 @@ namespace BradaRio.Tests.App
             var history = host.Service<IKeyValueStoreService>().GetValueAsync<List<long>>("CpuMarkService__keyValueStore", () => null).Result;
             Assert.NotEmpty(history);
             Assert.True(BradaRio.Database.Connection.ExecuteScalar<int>("SELECT COUNT(*) FROM iqdevCpuMark") > 0);
+            // Each of the benchmark's two attempts runs its own workload, whatever the time since the previous one.
+            var workloads = BradaRio.Database.Connection.QueryScalars<long>("SELECT DISTINCT Fibonacci FROM iqdevCpuMark");
+            Assert.Equal(2, workloads.Count);
+            Assert.DoesNotContain(0L, workloads);
 
             // Coming back online triggers the same sync.
             var data = host.Service<DataSyncService>();
@@ -253,6 +257,30 @@ namespace BradaRio.Tests.App
             Plugin.Connectivity.CrossConnectivity.Host.IsConnected = false;
             Plugin.Connectivity.CrossConnectivity.Host.IsConnected = true;
             host.WaitUntil(() => synced, "the sync after reconnecting");
+        }
+
+        // The server as the sync's upload meets it: while it takes the planned commands, the user queues another one.
+        public class QueueWhileUploading : System.Reflection.DispatchProxy
+        {
+            public SQLite.SQLiteConnection Db;
+            protected override object Invoke(System.Reflection.MethodInfo method, object[] args)
+            {
+                Db.Insert(new BradaRio.Models.FmcNewCommandModel { MacAddress = "queued meanwhile", StartAt = DateTime.UtcNow.AddDays(1) });
+                return System.Threading.Tasks.Task.CompletedTask;
+            }
+        }
+
+        [Fact]
+        public void ACommandQueuedWhileThePlannedOnesUploadStaysForTheNextUpload()
+        {
+            using var db = new SQLite.SQLiteConnection(":memory:");
+            db.CreateTable<BradaRio.Models.FmcNewCommandModel>();
+            db.Insert(new BradaRio.Models.FmcNewCommandModel { MacAddress = "planned", StartAt = DateTime.UtcNow.AddDays(1) });
+            var api = System.Reflection.DispatchProxy.Create<IIBradaRioService, QueueWhileUploading>();
+            ((QueueWhileUploading)(object)api).Db = db;
+            var upload = typeof(PeriodicWebserviceCall).GetMethod("UploadCommands", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            ((System.Threading.Tasks.Task)upload.Invoke(new PeriodicWebserviceCall(null, null), new object[] { db, new OfflineBradaRioApi { Api = api, Database = db }, true, 1 })).Wait();
+            Assert.Equal(new[] { "queued meanwhile" }, db.Table<BradaRio.Models.FmcNewCommandModel>().ToList().Select(c => c.MacAddress));
         }
 
         [Fact]
