@@ -66,7 +66,7 @@ using Splat;
 			filtering += $",{{\"name\":\"Test\", \"prefix\":\"{openCowsMaxDil.ToString().Replace(',', '.')}\"}}";
 			filtering += "]";
 
-			var parsedObject = JsonConvert.DeserializeObject(_dynamicFilteringViewModel.JsonCamelCaseContractResolver + _dynamicFilteringViewModel.ParsedJsonFormFilters.Replace("\"filtering\"", filtering).Replace("\"sorting\"", sorting) + _dynamicFilteringViewModel.ParsedJsonFormGroup);
+			var parsedObject = JsonConvert.DeserializeObject(_dynamicFilteringViewModel.ParsedJsonFormFilters.Replace("\"filtering\"", filtering).Replace("\"sorting\"", sorting) + _dynamicFilteringViewModel.ParsedJsonFormGroup, new JsonSerializerSettings { ContractResolver = _dynamicFilteringViewModel.JsonCamelCaseContractResolver });
 
 			_activeGroupsViewModel.ConstructFilter(this, parsedObject);
 		}
