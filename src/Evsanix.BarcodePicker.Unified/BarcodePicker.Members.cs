@@ -1,4 +1,3 @@
-using System;
 using System.Threading;
 using System.Threading.Tasks;
 using UIKit;
@@ -33,18 +32,6 @@ namespace Evsanix.BarcodePicker.Unified
         static void FixCameraDeviceTimeout(int timeout)
         {
             SpinWait.SpinUntil(() => ObtaVel.iOS.BarcodePicker.Current == null, timeout);
-        }
-    }
-
-    public sealed class ScanOptions
-    {
-        public ScanSettings ScanSettings { get; set; }
-    }
-
-    public sealed class EvsanixInvalidOperationException : InvalidOperationException
-    {
-        public EvsanixInvalidOperationException(string message) : base(message)
-        {
         }
     }
 }

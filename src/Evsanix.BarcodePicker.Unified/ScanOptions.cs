@@ -1,0 +1,7 @@
+namespace Evsanix.BarcodePicker.Unified
+{
+    public sealed class ScanOptions
+    {
+        public ScanSettings ScanSettings { get; set; }
+    }
+}
