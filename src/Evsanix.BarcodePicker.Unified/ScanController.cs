@@ -36,7 +36,7 @@ namespace Evsanix.BarcodePicker.Unified
 
         }
 
-        async void OnSessionScanStoped()
+        async void OnSessionScanStopped()
         {
             await StopScanning(_isNavigationController, DidStopReason.Programmatic);
         }
@@ -63,7 +63,7 @@ namespace Evsanix.BarcodePicker.Unified
         void DidScan(object sender, BarcodePickerDidScanEventArgs e)
         {
             _currentSession = new ScanSession(_lastNativeSession = e.Session);
-            _currentSession.ScanStoped += OnSessionScanStoped;
+            _currentSession.ScanStopped += OnSessionScanStopped;
             _currentSession.ScanPaused += OnSessionScanPaused;
             _currentSession.CodeRejected += OnSessionCodeRejected;
             _pickerService.InvokeDidScan(_currentSession);

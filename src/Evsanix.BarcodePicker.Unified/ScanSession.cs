@@ -13,7 +13,7 @@ namespace Evsanix.BarcodePicker.Unified
     private List<Barcode> _newlyLocalizedCodes;
     private List<Barcode> _allRecognizedCodes;
     private Action _scanPaused;
-    private Action _scanStoped;
+    private Action _scanStopped;
     private Action<Barcode> _codeRejected;
 
     internal event Action ScanPaused
@@ -24,12 +24,12 @@ namespace Evsanix.BarcodePicker.Unified
       remove { _scanPaused -= value; }
     }
 
-    internal event Action ScanStoped
+    internal event Action ScanStopped
     {
       [MethodImpl(MethodImplOptions.NoInlining)]
-      add { _scanStoped += value; }
+      add { _scanStopped += value; }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      remove { _scanStoped -= value; }
+      remove { _scanStopped -= value; }
     }
 
     internal event Action<Barcode> CodeRejected
@@ -59,7 +59,7 @@ namespace Evsanix.BarcodePicker.Unified
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void StopScanning()
     {
-      _scanStoped?.Invoke();
+      _scanStopped?.Invoke();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)] 
