@@ -60,7 +60,7 @@ UIApplication.SharedApplication.InvokeOnMainThread(() => _scanController = new S
                 topMostViewController.PresentViewController(_scanController, true, () => { });
             });
 
-            return await _scanController.WaitViewAppered(startInPausedState);
+            return await _scanController.WaitViewAppeared(startInPausedState);
 
         }
 

@@ -26,7 +26,7 @@ namespace Evsanix.BarcodePicker.Unified
             _appeared.TrySetResult(true);
         }
 
-        internal async Task<bool> WaitViewAppered(bool startInPausedState)
+        internal async Task<bool> WaitViewAppeared(bool startInPausedState)
         {
             await _appeared.Task;
             InvokeOnMainThread(() => NativePicker.Active = !startInPausedState);
