@@ -95,7 +95,7 @@ UIApplication.SharedApplication.InvokeOnMainThread(() => _scanController = new S
             throw new EvsanixInvalidOperationException("Unable to pause scanning because the scanner has not been initialized.");
         }
 
-        public async Task WaitPickerStoped()
+        public async Task WaitPickerStopped()
         {
             while (IsStopping)
             {
