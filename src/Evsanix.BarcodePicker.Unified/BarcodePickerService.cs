@@ -106,7 +106,7 @@ UIApplication.SharedApplication.InvokeOnMainThread(() => _scanController = new S
         public ScanOverlay ScanOverlay {
             get
             {
-                return _scanController?.ScanOverlayService;
+                return _scanController?.ScanOverlay;
             }
         }
 

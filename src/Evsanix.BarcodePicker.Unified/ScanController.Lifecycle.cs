@@ -7,7 +7,7 @@ namespace Evsanix.BarcodePicker.Unified
     {
         readonly TaskCompletionSource<bool> _appeared = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
 
-        internal ScanOverlay ScanOverlayService { get; } = new ScanOverlay();
+        internal ScanOverlay ScanOverlay { get; } = new ScanOverlay();
 
         public override void ViewDidLoad()
         {
