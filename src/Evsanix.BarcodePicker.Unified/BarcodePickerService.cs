@@ -114,12 +114,11 @@ UIApplication.SharedApplication.InvokeOnMainThread(() => _scanController = new S
 
         public async Task<bool> Stop(bool dismissViewController)
         {
-            var reason = DidStopReason.Programmatic;
             if (_scanController == null)
             {
                 return false;
             }
-            return await _scanController.StopScanning(dismissViewController, reason);
+            return await _scanController.StopScanning(dismissViewController, DidStopReason.Programmatic);
         }
 
         private Evsanix.BarcodePicker.Unified.Abstractions.DidScanDelegate _didScan;
