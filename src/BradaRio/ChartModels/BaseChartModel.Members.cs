@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using OxyPlot;
 using OxyPlot.Axes;
@@ -39,15 +37,6 @@ namespace BradaRio.ChartModels
                 if (PlotModel != null)
                     OverlayText = value;
             }
-        }
-    }
-
-    public static class EnumerableExtensions
-    {
-        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
-        {
-            foreach (var item in source)
-                action(item);
         }
     }
 }
