@@ -9,7 +9,7 @@ namespace BradaRio.ChartModels
         private string _dateAxisTitle;
         private string _axisOverlayText;
 
-        // The charts of BradaRio/Charts draw into Model; it is the same object as PlotModel, so event lines land on it.
+        // The behaviour, nutrition and temperature charts draw into Model; it is the same object as PlotModel, so event lines land on it.
         public PlotModel Model
         {
             get => PlotModel;
