@@ -2,7 +2,7 @@ using Splat;
 
 namespace BradaRio.Utilities
 {
-    public static class AdvacnedStopwatchExtensions
+    public static class AdvancedStopwatchExtensions
     {
         public static void LogStopwatchMarks(this IFullLogger logger, AdvancedStopwatch stopwatch)
         {
