@@ -67,7 +67,7 @@ namespace BradaRio
             }
         }
 
-        private App mb;
+        private App _app;
         private bool mc;
 
         public override bool FinishedLaunching(UIApplication app, NSDictionary options)
@@ -103,7 +103,7 @@ namespace BradaRio
         {
             set
             {
-                mb = value;
+                _app = value;
             }
         }
 
@@ -190,7 +190,7 @@ namespace BradaRio
                 _ => notificationType,
             };
             Locator.Current.GetService<IAnalyticsService>()?.Track("NotificationOpened", ("type", goal));
-            Device.BeginInvokeOnMainThread(() => mb?.ForceCurrentPage.Execute(goal).Subscribe(_ => { }, ex => LogHost.Default.Warn(ex, "Notification not opened")));
+            Device.BeginInvokeOnMainThread(() => _app?.ForceCurrentPage.Execute(goal).Subscribe(_ => { }, ex => LogHost.Default.Warn(ex, "Notification not opened")));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
