@@ -65,7 +65,7 @@ namespace BradaRio.ViewModels
                                     this.IsNutritionEnabled = x.Nutrition.IsEnabled;
                                 });
 
-            this.OpenIcons8LinkCommand = ReactiveCommand.Create(() => DependencyService.Resolve<Services.IPlatformUtilites>().OpenBrowser("https://icons8.com"));
+            this.OpenIcons8LinkCommand = ReactiveCommand.Create(() => DependencyService.Resolve<Services.IPlatformUtilities>().OpenBrowser("https://icons8.com"));
         }
 
     }

@@ -2,13 +2,13 @@ using Foundation;
 using UIKit;
 using Xamarin.Forms;
 
-[assembly: Dependency(typeof(BradaRio.iOS.PlatformUtilites))]
+[assembly: Dependency(typeof(BradaRio.iOS.PlatformUtilities))]
 [assembly: Dependency(typeof(BradaRio.iOS.NativeNavigation))]
 
 namespace BradaRio.iOS
 {
     // Opens links in the system browser.
-    public class PlatformUtilites : Services.IPlatformUtilites
+    public class PlatformUtilities : Services.IPlatformUtilities
     {
         public void OpenBrowser(string url) => UIApplication.SharedApplication.OpenUrl(new NSUrl(url));
     }

@@ -1,6 +1,6 @@
 namespace BradaRio.Services
 {
-    public interface IPlatformUtilites
+    public interface IPlatformUtilities
     {
         void OpenBrowser(string url);
     }
