@@ -7,11 +7,11 @@ using PCLDebug = System.Diagnostics.Debug;
 
 namespace BradaRio.iOS.Custom_Renderers
 {
-	internal class TouchGestureRecornizer : UIGestureRecognizer
+	internal class TouchGestureRecognizer : UIGestureRecognizer
 	{
 		private readonly UIView _parent;
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public TouchGestureRecornizer(UIView parent)
+		public TouchGestureRecognizer(UIView parent)
 		{
 			_parent = parent;
 		}
