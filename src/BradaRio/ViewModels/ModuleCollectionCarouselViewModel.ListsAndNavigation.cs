@@ -37,9 +37,9 @@ namespace BradaRio.ViewModels
             {
                 var (id, tab) = args.PageModel switch
                 {
-                    BehaviourPageModel b => (b.AnimalId, Views.CurrenCollectionPage.BehaviourChart),
-                    ActivityPageModel a => (a.AnimalId, Views.CurrenCollectionPage.ActivityChart),
-                    AnimalPageModel d => (d.AnimalId, Views.CurrenCollectionPage.CowDetails),
+                    BehaviourPageModel b => (b.AnimalId, Views.CurrentCollectionPage.BehaviourChart),
+                    ActivityPageModel a => (a.AnimalId, Views.CurrentCollectionPage.ActivityChart),
+                    AnimalPageModel d => (d.AnimalId, Views.CurrentCollectionPage.CowDetails),
                     _ => throw new InvalidOperationException($"No page for {args.PageModel?.GetType().Name}")
                 };
                 var animals = args.Animals.ToList();

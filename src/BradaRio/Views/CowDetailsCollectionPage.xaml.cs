@@ -32,7 +32,7 @@ namespace BradaRio.Views
         public CowDetailsCollectionPage(SecurityPageModel security,
                                         IReadOnlyList<AnimalModel> animalList,
                                         AnimalModel intialAnimal,
-                                        CurrenCollectionPage initialPage)
+                                        CurrentCollectionPage initialPage)
         {
 
             ViewModel = new CowDetailsCollectionViewModel(animalList, GroupState.Ready.ToEmptyGroupModelObservable());
@@ -44,13 +44,13 @@ namespace BradaRio.Views
             SetCurrentAnimal();
 
             ShowAnimalTabs(initialPage);
-            ViewModel.WhenAnyValue(x => x.Position).Skip(1).Subscribe(_ => ShowAnimalTabs((CurrenCollectionPage) Math.Max(0, Children.IndexOf(CurrentPage))));
+            ViewModel.WhenAnyValue(x => x.Position).Skip(1).Subscribe(_ => ShowAnimalTabs((CurrentCollectionPage) Math.Max(0, Children.IndexOf(CurrentPage))));
             ToolbarItems.Add(new ToolbarItem { Text = "Previous", Command = ViewModel.PreviousCowCommand });
             ToolbarItems.Add(new ToolbarItem { Text = "Next", Command = ViewModel.NextCowCommand });
 
             Observable.FromEventPattern(h => this.CurrentPageChanged += h,
                                         h => this.CurrentPageChanged -= h)
-                      .Select(_ => (CurrenCollectionPage) Children.IndexOf(CurrentPage))
+                      .Select(_ => (CurrentCollectionPage) Children.IndexOf(CurrentPage))
                       .Where(page => page >= 0)
                       .ObserveOn(RxApp.MainThreadScheduler)
                       .Subscribe(SetCurrentPage);
@@ -66,7 +66,7 @@ namespace BradaRio.Views
         // Opens on the tab the user last looked at.
         public CowDetailsCollectionPage(SecurityPageModel security, IReadOnlyList<AnimalModel> animalList, AnimalModel intialAnimal)
             : this(security, animalList, intialAnimal,
-                   (CurrenCollectionPage) Math.Min(Math.Max(0, BlobCache.UserAccount.GetLatestObject<ApplicationSettings>().CowDetailsCarouselPosition), (int) CurrenCollectionPage.TemperatureChart))
+                   (CurrentCollectionPage) Math.Min(Math.Max(0, BlobCache.UserAccount.GetLatestObject<ApplicationSettings>().CowDetailsCarouselPosition), (int) CurrentCollectionPage.TemperatureChart))
         {
         }
 
@@ -92,8 +92,8 @@ namespace BradaRio.Views
             base.OnDisappearing();
         }
 
-        // The tabs of the current animal, in the order CurrenCollectionPage names them; page is the tab to show.
-        private void ShowAnimalTabs(CurrenCollectionPage page)
+        // The tabs of the current animal, in the order CurrentCollectionPage names them; page is the tab to show.
+        private void ShowAnimalTabs(CurrentCollectionPage page)
         {
             var animal = ViewModel.CurrentAnimal;
             DisposeAnimalTabs();
@@ -125,9 +125,9 @@ namespace BradaRio.Views
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SetTitle()
         {
-            switch ((CurrenCollectionPage) Children.IndexOf(CurrentPage))
+            switch ((CurrentCollectionPage) Children.IndexOf(CurrentPage))
             {
-                case CurrenCollectionPage.Dashboard:
+                case CurrentCollectionPage.Dashboard:
 
                     break;
 
@@ -164,26 +164,26 @@ namespace BradaRio.Views
         /// </summary>
         /// <param name="currentPage">Page to set</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void SetCurrentPage(CurrenCollectionPage currentPage)
+        private void SetCurrentPage(CurrentCollectionPage currentPage)
         {
             var latestApplicationSetting =
                     BlobCache.UserAccount.GetLatestObject<ApplicationSettings>();
 
             switch (currentPage)
             {
-                case CurrenCollectionPage.CyclePrediction:
+                case CurrentCollectionPage.CyclePrediction:
                     Analytics.TrackEvent($"Navigation -> To Fertility: cycle page");
 
-                    latestApplicationSetting.CowDetailsCarouselPosition = (int) CurrenCollectionPage.CyclePrediction;
+                    latestApplicationSetting.CowDetailsCarouselPosition = (int) CurrentCollectionPage.CyclePrediction;
                     break;
 
-                case CurrenCollectionPage.NutritionT1D:
-                case CurrenCollectionPage.NutritionT2D:
+                case CurrentCollectionPage.NutritionT1D:
+                case CurrentCollectionPage.NutritionT2D:
                     Analytics.TrackEvent($"Navigation -> To Nutrition: " +
                                          $"(T1D: {latestApplicationSetting.IsSeperationT1D}, " +
                                          $"T2D: {!latestApplicationSetting.IsSeperationT1D})");
 
-                    latestApplicationSetting.CowDetailsCarouselPosition = (int) CurrenCollectionPage.NutritionT1D;
+                    latestApplicationSetting.CowDetailsCarouselPosition = (int) CurrentCollectionPage.NutritionT1D;
                     break;
 
                 default:

@@ -24,7 +24,7 @@ namespace BradaRio.Tests.App
     public class CowDetailsTests
     {
         // Signs in as farmer, chooses C1 and opens the tapped cow's details on the given tab, as the list does.
-        static (AppHost Host, CowDetailsCollectionPage Page) Open(int animalNr, CurrenCollectionPage tab)
+        static (AppHost Host, CowDetailsCollectionPage Page) Open(int animalNr, CurrentCollectionPage tab)
         {
             var host = new AppHost();
             host.ChooseCompany(host.SignIn());
@@ -43,7 +43,7 @@ namespace BradaRio.Tests.App
         [Fact]
         public void ThePagesNextAndPreviousMoveBetweenTheListsCowsOnTheSameTab()
         {
-            var (host, page) = Open(101, CurrenCollectionPage.TemperatureChart);
+            var (host, page) = Open(101, CurrentCollectionPage.TemperatureChart);
             using var _ = host;
             Assert.Equal(6, host.OnMain(() => page.Children.Count));
             var charts = host.OnMain(() => new[] { 2, 5 }.Select(i => new WeakReference(page.Children[i].BindingContext)).ToArray());
@@ -70,8 +70,8 @@ namespace BradaRio.Tests.App
             host.WaitUntil(() => view.ViewModel.AnimalsList?.Count == 9, "the herd");
             host.OnMain(() => { home.CurrentPage = view; view.AnimalsList.NotifyRowTapped(0); });
             var first = host.WaitForPage<CowDetailsCollectionPage>();
-            host.OnMain(() => first.CurrentPage = first.Children[(int) CurrenCollectionPage.TemperatureChart]);
-            host.WaitUntil(() => Akavache.BlobCache.UserAccount.GetLatestObject<ApplicationSettings>().CowDetailsCarouselPosition == (int) CurrenCollectionPage.TemperatureChart, "the tab remembered");
+            host.OnMain(() => first.CurrentPage = first.Children[(int) CurrentCollectionPage.TemperatureChart]);
+            host.WaitUntil(() => Akavache.BlobCache.UserAccount.GetLatestObject<ApplicationSettings>().CowDetailsCarouselPosition == (int) CurrentCollectionPage.TemperatureChart, "the tab remembered");
             host.OnMain(() => first.Navigation.PopAsync());
             host.WaitForPage<ModuleCollectionCarouselPage>();
             host.OnMain(() => view.AnimalsList.NotifyRowTapped(1));
@@ -81,7 +81,7 @@ namespace BradaRio.Tests.App
         [Fact]
         public void TheEventsTabShowsTheCowsEventsSinceCalving()
         {
-            var (host, page) = Open(101, CurrenCollectionPage.CowEvents);
+            var (host, page) = Open(101, CurrentCollectionPage.CowEvents);
             using var _ = host;
             var view = host.OnMain(() => (CowEventsView)((ContentPage)page.Children[1]).Content);
             host.WaitUntil(() => view.ShownEvents?.Count == 2, "cow 101's events");
@@ -116,7 +116,7 @@ namespace BradaRio.Tests.App
         [Fact]
         public void TheActivityChartShowsTheCowsMeasurementsAndEvents()
         {
-            var (host, page) = Open(102, CurrenCollectionPage.ActivityChart);
+            var (host, page) = Open(102, CurrentCollectionPage.ActivityChart);
             using var _ = host;
             var tab = host.OnMain(() => page.Children[2]);
             host.WaitUntil(() => Plot(host, tab) is PlotModel p && Ys(p, 0).Count == 8, "cow 102's activity");
@@ -138,7 +138,7 @@ namespace BradaRio.Tests.App
         [Fact]
         public void TheTemperatureChartFollowsTheUnitSetting()
         {
-            var (host, page) = Open(101, CurrenCollectionPage.TemperatureChart);
+            var (host, page) = Open(101, CurrentCollectionPage.TemperatureChart);
             using var _ = host;
             var tab = host.OnMain(() => page.Children[5]);
             host.WaitUntil(() => Plot(host, tab) is PlotModel p && Ys(p, 0).Count == 8, "cow 101's temperatures");
@@ -155,7 +155,7 @@ namespace BradaRio.Tests.App
         [Fact]
         public void TheBehaviourChartsShowPercentPerBehaviour()
         {
-            var (host, page) = Open(101, CurrenCollectionPage.BehaviourChart);
+            var (host, page) = Open(101, CurrentCollectionPage.BehaviourChart);
             using var _ = host;
             var day = host.OnMain(() => page.Children[3]);
             var hour = host.OnMain(() => page.Children[4]);
@@ -169,7 +169,7 @@ namespace BradaRio.Tests.App
         [Fact]
         public void ACowWithoutMeasurementsShowsTheNoDataText()
         {
-            var (host, page) = Open(104, CurrenCollectionPage.ActivityChart);
+            var (host, page) = Open(104, CurrentCollectionPage.ActivityChart);
             using var _ = host;
             var activity = host.OnMain(() => page.Children[2]);
             var temperature = host.OnMain(() => page.Children[5]);

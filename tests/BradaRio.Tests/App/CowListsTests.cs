@@ -207,7 +207,7 @@ namespace BradaRio.Tests.App
             host.WaitForPage<BaseBehaviourAroundEventChartPage>();
             host.OnMain(() => ((ViewCell)list.TemplatedItems.First(c => c.BindingContext == item.Animal)).ContextActions[1].Activate());
             host.WaitUntil(() => host.CurrentPage is CowDetailsCollectionPage p && p.ViewModel.CurrentAnimal == item.Animal
-                && p.Children.IndexOf(p.CurrentPage) == (int)CurrenCollectionPage.ActivityChart, "the cow's activity tab");
+                && p.Children.IndexOf(p.CurrentPage) == (int)CurrentCollectionPage.ActivityChart, "the cow's activity tab");
         }
 
         [Fact]
@@ -238,10 +238,10 @@ namespace BradaRio.Tests.App
             var details = host.WaitForPage<CowDetailsCollectionPage>();
             Assert.Same(tapped, host.OnMain(() => details.ViewModel.CurrentAnimal));
             Assert.Equal(host.OnMain(() => view.ViewModel.AnimalsList.ToList()), host.OnMain(() => details.ViewModel.List.ToList()));
-            CurrenCollectionPage Tab(CowDetailsCollectionPage p) => host.OnMain(() => (CurrenCollectionPage)p.Children.IndexOf(p.CurrentPage));
-            Assert.Equal(CurrenCollectionPage.CowDetails, Tab(details));
+            CurrentCollectionPage Tab(CowDetailsCollectionPage p) => host.OnMain(() => (CurrentCollectionPage)p.Children.IndexOf(p.CurrentPage));
+            Assert.Equal(CurrentCollectionPage.CowDetails, Tab(details));
             host.OnMain(() => view.ViewModel.NavigateToBehaviourChart.Execute(tapped).Subscribe());
-            host.WaitUntil(() => host.CurrentPage is CowDetailsCollectionPage p && p != details && Tab(p) == CurrenCollectionPage.BehaviourChart, "the behaviour tab");
+            host.WaitUntil(() => host.CurrentPage is CowDetailsCollectionPage p && p != details && Tab(p) == CurrentCollectionPage.BehaviourChart, "the behaviour tab");
         }
     }
 }

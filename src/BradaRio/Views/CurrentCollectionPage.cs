@@ -1,6 +1,6 @@
 namespace BradaRio.Views
 {
-    public enum CurrenCollectionPage
+    public enum CurrentCollectionPage
     {
         CowDetails,
         CowEvents,
