@@ -28,9 +28,9 @@ namespace BradaRio.Views
             get => _animal;
             set
             {
-                if (_animal != null) _animal.PropertyChanged -= HandleProperyChange;
+                if (_animal != null) _animal.PropertyChanged -= HandlePropertyChange;
                 _animal = value;
-                if (_animal != null) _animal.PropertyChanged += HandleProperyChange;
+                if (_animal != null) _animal.PropertyChanged += HandlePropertyChange;
                 ReloadData();
             }
         }
@@ -121,7 +121,7 @@ namespace BradaRio.Views
             Command?.Execute(this);
         }
 
-        private void HandleProperyChange(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void HandlePropertyChange(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "UserAcknowledgedAlert")
             {

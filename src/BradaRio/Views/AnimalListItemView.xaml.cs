@@ -82,7 +82,7 @@ namespace BradaRio.Views
             };
         }
 
-        private void HandleProperyChange(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void HandlePropertyChange(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             switch (e.PropertyName)
             {
