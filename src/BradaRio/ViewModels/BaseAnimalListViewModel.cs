@@ -237,7 +237,7 @@ namespace BradaRio.ViewModels
             return command;
         }
 
-        public ReactiveCommand<AlertButton, AlertButton> InitialiseAndExeuteNavigateToChartCommand() =>
+        public ReactiveCommand<AlertButton, AlertButton> InitialiseAndExecuteNavigateToChartCommand() =>
             ReactiveCommand.Create<AlertButton, AlertButton>(button => button);
 
         protected void UpdateList()

@@ -53,7 +53,7 @@ namespace BradaRio.Views
                 .Subscribe(exception => { Trace.WriteLine("exception" + exception); });
 
 
-            NavigateToChartCommand = ViewModel.InitialiseAndExeuteNavigateToChartCommand();
+            NavigateToChartCommand = ViewModel.InitialiseAndExecuteNavigateToChartCommand();
 
             NavigateToChartCommand
                 .Select(b => Nav.NavigateTo<BaseBehaviourAroundEventChartPage, BehaviourAroundEventViewModel>(new { eventName = b.CurrentAlertType.ToString(), title = b.CurrentAlertType.ToString(), icon = "chart" }))
