@@ -12,12 +12,12 @@ namespace BradaRio.Views
     public static class AkavacheService
     {
         public static Task<T> GetFromUserAccount<T>() where T : new() =>
-            BlobCache.UserAccount.GetObject<T>(BradaRioGlobals.PersistantApplicationSettingsKey)
+            BlobCache.UserAccount.GetObject<T>(BradaRioGlobals.PersistentApplicationSettingsKey)
                      .Catch<T, KeyNotFoundException>(_ => Observable.Return(new T())).ToTask();
 
         // The stored settings, or new ones when none are stored yet.
         public static T GetLatestObject<T>(this IBlobCache cache) where T : new() =>
-            cache.GetObject<T>(BradaRioGlobals.PersistantApplicationSettingsKey)
+            cache.GetObject<T>(BradaRioGlobals.PersistentApplicationSettingsKey)
                  .Catch<T, KeyNotFoundException>(_ => Observable.Return(new T())).Wait();
 
         public static IObservable<GroupModel> ToEmptyGroupModelObservable(this GroupState state) =>

@@ -51,7 +51,7 @@ namespace BradaRio.Views
             settingsObject.BehaviourAroundEventCarouselPosition = currentPage;
 
             BlobCache.UserAccount
-                     .InsertObject(key: BradaRioGlobals.PersistantApplicationSettingsKey,
+                     .InsertObject(key: BradaRioGlobals.PersistentApplicationSettingsKey,
                                    value: settingsObject)
                      .Subscribe();
 

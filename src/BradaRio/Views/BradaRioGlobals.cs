@@ -2,6 +2,6 @@ namespace BradaRio.Views
 {
     public static class BradaRioGlobals
     {
-        public const string PersistantApplicationSettingsKey = "PersistantApplicationSettings";
+        public const string PersistentApplicationSettingsKey = "PersistantApplicationSettings";
     }
 }

@@ -193,7 +193,7 @@ namespace BradaRio.Views
             }
 
             BlobCache.UserAccount
-                     .InsertObject(key: BradaRioGlobals.PersistantApplicationSettingsKey,
+                     .InsertObject(key: BradaRioGlobals.PersistentApplicationSettingsKey,
                                    value: latestApplicationSetting)
                      .Subscribe();
 

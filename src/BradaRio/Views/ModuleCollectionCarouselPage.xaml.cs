@@ -216,7 +216,7 @@ namespace BradaRio.Views
         {
             var settingsObject = BlobCache.UserAccount.GetLatestObject<ApplicationSettings>();
             settingsObject.AnimalModuleCarouselPosition = Children.IndexOf(CurrentPage);
-            BlobCache.UserAccount.InsertObject(BradaRioGlobals.PersistantApplicationSettingsKey, settingsObject).Subscribe();
+            BlobCache.UserAccount.InsertObject(BradaRioGlobals.PersistentApplicationSettingsKey, settingsObject).Subscribe();
         }
 
         //The intialization of the animal list page and gotoevent will cause
