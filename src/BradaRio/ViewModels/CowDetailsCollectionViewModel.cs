@@ -73,14 +73,14 @@ namespace BradaRio.ViewModels
 
         #endregion
 
-        public void SetAnimals(IReadOnlyList<AnimalModel> list, AnimalModel intialAnimal)
+        public void SetAnimals(IReadOnlyList<AnimalModel> list, AnimalModel initialAnimal)
         {
             this.list.Clear();
             this.list.AddRange(list);
             var startertab = 0;
             startertab  = Enumerable.Range(0, this.List.Count)
-                .Select(i => new { intialCow = intialAnimal, Idx = i })
-                .FirstOrDefault(x => x.intialCow == this.List[x.Idx])?.Idx ?? 0;
+                .Select(i => new { initialCow = initialAnimal, Idx = i })
+                .FirstOrDefault(x => x.initialCow == this.List[x.Idx])?.Idx ?? 0;
 
             this.Position = startertab;
             RaisePropChangeForAnimalField(); // the list changed, also where the position stays

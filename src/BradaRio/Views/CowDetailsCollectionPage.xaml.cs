@@ -27,16 +27,16 @@ namespace BradaRio.Views
         /// Constructor
         /// </summary>
         /// <param name="security"> Security model </param>
-        /// <param name="intialAnimal">Animal that page should show</param>
+        /// <param name="initialAnimal">Animal that page should show</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public CowDetailsCollectionPage(SecurityPageModel security,
                                         IReadOnlyList<AnimalModel> animalList,
-                                        AnimalModel intialAnimal,
+                                        AnimalModel initialAnimal,
                                         CurrentCollectionPage initialPage)
         {
 
             ViewModel = new CowDetailsCollectionViewModel(animalList, GroupState.Ready.ToEmptyGroupModelObservable());
-            ViewModel.Position = Math.Max(0, animalList.ToList().IndexOf(intialAnimal));
+            ViewModel.Position = Math.Max(0, animalList.ToList().IndexOf(initialAnimal));
 
             _numberOfPagesKeepingInIdleState = 2;
 
@@ -64,8 +64,8 @@ namespace BradaRio.Views
 
 
         // Opens on the tab the user last looked at.
-        public CowDetailsCollectionPage(SecurityPageModel security, IReadOnlyList<AnimalModel> animalList, AnimalModel intialAnimal)
-            : this(security, animalList, intialAnimal,
+        public CowDetailsCollectionPage(SecurityPageModel security, IReadOnlyList<AnimalModel> animalList, AnimalModel initialAnimal)
+            : this(security, animalList, initialAnimal,
                    (CurrentCollectionPage) Math.Min(Math.Max(0, BlobCache.UserAccount.GetLatestObject<ApplicationSettings>().CowDetailsCarouselPosition), (int) CurrentCollectionPage.TemperatureChart))
         {
         }
