@@ -200,11 +200,11 @@ namespace BradaRio.Views
 
             if(Children.Count != Children.DistinctBy(x => x.BindingContext.GetType()).Count())
             {
-                var newColleciton = Children.DistinctBy(x => x.BindingContext.GetType()).ToList();
+                var newCollection = Children.DistinctBy(x => x.BindingContext.GetType()).ToList();
 
                 Children.Clear();
 
-                newColleciton.ToList().ForEach(x => Children.Add(x));
+                newCollection.ForEach(x => Children.Add(x));
             }
 
             if (settingsObject.AnimalModuleCarouselPosition < Children.Count)
