@@ -11,9 +11,9 @@ namespace BradaRio.ViewModels
     {
         private readonly CompositeDisposable _disposables = new CompositeDisposable();
 
-        public ViewModelActivator ActivationForViewFetcher { get; } = new ViewModelActivator();
+        public ViewModelActivator Activator { get; } = new ViewModelActivator();
 
-        ViewModelActivator IActivatableViewModel.Activator => ActivationForViewFetcher;
+        ViewModelActivator IActivatableViewModel.Activator => Activator;
 
         public IAuthorizationService AuthorizationService { get; }
 
@@ -30,7 +30,7 @@ namespace BradaRio.ViewModels
             // Each page opened from the menu activates the home page's detail, which closes the menu.
             Observable.Merge(Menu.AboutCommand, Menu.FindMyCowCommand, Menu.DeviceListCommand, Menu.SettingsCommand,
                     Menu.GroupNutritionListCommand, Menu.DelinkingCommand, Menu.LinkingCommand, Menu.BehaviourAroundEventCommand)
-                .Subscribe(_ => ActivationForViewFetcher.Activate().Dispose())
+                .Subscribe(_ => Activator.Activate().Dispose())
                 .DisposeWith(_disposables);
             _disposables.Add(Modules);
         }

@@ -29,7 +29,7 @@ namespace BradaRio.Views
             Master = new MenuPage(authorizationService) { ViewModel = viewmodel.Menu };
             Detail = new NavigationPage(new ModuleCollectionCarouselPage(authorizationService.CurrentSecurity) { ViewModel = viewmodel.Modules });
 
-            viewmodel.WhenAnyObservable(x => x.ActivationForViewFetcher.Activated)
+            viewmodel.WhenAnyObservable(x => x.Activator.Activated)
                       .Subscribe(_ => Device.BeginInvokeOnMainThread(() => IsPresented = false));
 
             BindingContext = viewmodel;
