@@ -59,7 +59,7 @@ namespace BradaRio.Views
 
         }
 
-        private void OnCountryNameChanged(object sender, TextChangedEventArgs args)
+        private void OnSearchTextChanged(object sender, TextChangedEventArgs args)
         {
             if (string.IsNullOrWhiteSpace (args.NewTextValue))
             {
@@ -69,7 +69,7 @@ namespace BradaRio.Views
             {
                 ParentDevicesList.ItemsSource = _viewModel
                     .ParentDevices
-                    .Where (done => done.Name.ToLower().Contains(args.NewTextValue.ToLower()));
+                    .Where (device => device.Name.ToLower().Contains(args.NewTextValue.ToLower()));
             }
         }
 
