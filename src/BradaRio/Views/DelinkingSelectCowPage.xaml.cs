@@ -39,10 +39,10 @@ namespace BradaRio.Views
 
         private void HexKeyboard_OnTextChanged(object sender, EventArgs e)
         {
-            var Entry = HexKeyboard.GetEntry();
-            if (Entry != CowSearchEntry)
+            var entry = HexKeyboard.GetEntry();
+            if (entry != CowSearchEntry)
             {
-                CowSearchEntry.Text = Entry.Text;
+                CowSearchEntry.Text = entry.Text;
             }
         }
 
