@@ -108,13 +108,13 @@ namespace BradaRio.Views
         }
 
         private static void ConfigureRow(VisualElement rowLeft, VisualElement rowRight,
-            AnimalListFieldType firstFieldType)
+            AnimalListFieldType fieldType)
         {
             ((Grid) rowLeft).Children.Clear();
             ((Grid) rowRight).Children.Clear();
-            if (firstFieldType != AnimalListFieldType.None)
+            if (fieldType != AnimalListFieldType.None)
             {
-                var fieldDetail = CowListString.Instance.GetFieldDetails(firstFieldType);
+                var fieldDetail = CowListString.Instance.GetFieldDetails(fieldType);
 
                 if (fieldDetail.SourceLeft != null)
                 {
