@@ -19,7 +19,7 @@ namespace BradaRio.Services
             _defaultUrl = defaultUrl;
         }
 
-        public event EventHandler OnBaseApiUrlchanged;
+        public event EventHandler OnBaseApiUrlChanged;
 
         public Task<string> GetBaseApiUrlAsync() => GetApiBaseUrlAsync();
 
@@ -37,7 +37,7 @@ namespace BradaRio.Services
             Directory.CreateDirectory(Path.GetDirectoryName(_settingsPath));
             await File.WriteAllTextAsync(_settingsPath, settings.ToString()).ConfigureAwait(false);
             _url = url;
-            OnBaseApiUrlchanged?.Invoke(this, EventArgs.Empty);
+            OnBaseApiUrlChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

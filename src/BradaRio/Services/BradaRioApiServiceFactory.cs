@@ -17,14 +17,14 @@ namespace BradaRio.Services
         public BradaRioApiServiceFactory(IApiBaseUrlService baseUrlService, IAuthenticationService authenticationService)
         {
             _baseUrlService = baseUrlService;
-            _baseUrlService.OnBaseApiUrlchanged += baseUrlService_OnBaseApiUrlchanged;
+            _baseUrlService.OnBaseApiUrlChanged += baseUrlService_OnBaseApiUrlChanged;
             _authenticationService = authenticationService;
             Current = this;
             _lazyAnimal = new Lazy<IIBradaRioService>(() => GetCurrentAPIServiceAsync().GetAwaiter().GetResult());
             _lazyAccount = new Lazy<IIAccountService>(() => RestService.For<IIAccountService>(CreateHttpClientAsync().GetAwaiter().GetResult(), RefitSettings));
         }
 
-        private void baseUrlService_OnBaseApiUrlchanged(object sender, EventArgs e)
+        private void baseUrlService_OnBaseApiUrlChanged(object sender, EventArgs e)
         {
             if(_currentService != null)
             {

@@ -20,10 +20,10 @@ namespace BradaRio.Services
         {
             _baseUrlService = baseUrlService;
 
-            _baseUrlService.OnBaseApiUrlchanged += baseUrlService_OnBaseApiUrlchanged;
+            _baseUrlService.OnBaseApiUrlChanged += baseUrlService_OnBaseApiUrlChanged;
         }
 
-        private void baseUrlService_OnBaseApiUrlchanged(object sender, EventArgs e)
+        private void baseUrlService_OnBaseApiUrlChanged(object sender, EventArgs e)
         {
             _currentService = null;
         }

@@ -5,7 +5,7 @@ namespace BradaRio.Core.Interfaces
 {
     public interface IApiBaseUrlService
     {
-        event EventHandler OnBaseApiUrlchanged;
+        event EventHandler OnBaseApiUrlChanged;
 
         Task<string> GetApiBaseUrlAsync();
 
