@@ -33,7 +33,7 @@ namespace BradaRio.ChartModels
 		{
 			Model = new PlotModel { Title = AnalyticsPage.NutritionByHour.ToString() };
 			CreateDateAxis();
-			CreateAverageMinutesAxis();
+			CreateAverageHoursAxis();
 			CreateRuminationSeries();
 			CreateEatingSeries();
 			CreateNotActiveSeries();
@@ -140,7 +140,7 @@ namespace BradaRio.ChartModels
 			Model.Axes.Add(_dateAxis);
 		}
 		
-		private void CreateAverageMinutesAxis()
+		private void CreateAverageHoursAxis()
 		{
 			_averageHoursAxis = new LinearAxis
 			{
