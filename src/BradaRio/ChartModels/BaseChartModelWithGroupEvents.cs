@@ -22,8 +22,8 @@ public class BaseChartModelWithGroupEvents: BaseChartModel
 
     public void AddEvents(List<GroupEventModel> groupEventData = null)
     {
-        var cowGroupedByDay = groupEventData?.GroupBy(model => model.Date.Date);
-        cowGroupedByDay?.ForEach(models =>
+        var groupEventsByDay = groupEventData?.GroupBy(model => model.Date.Date);
+        groupEventsByDay?.ForEach(models =>
         {
             var text = $"{models.Count()} gruppenspezifische Ereignisse";
 
