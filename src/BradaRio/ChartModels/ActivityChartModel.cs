@@ -83,10 +83,10 @@ public class ActivityChartModel: BaseChartModelWithCowEvents
 
     private void UpdateDateAxisMinMaxAndOverlayText()
     {
-        var comparer = new Func<DataPoint, double>(arg => arg.Y);
-        var activityMax = _activitySeries.Points.DefaultIfEmpty().Max(comparer);
-        var ruminationMax =  _ruminationSeries.Points.DefaultIfEmpty().Max(comparer);
-        var heatMax = _heatSeries.Points.DefaultIfEmpty().Max(comparer);
+        var selectY = new Func<DataPoint, double>(arg => arg.Y);
+        var activityMax = _activitySeries.Points.DefaultIfEmpty().Max(selectY);
+        var ruminationMax =  _ruminationSeries.Points.DefaultIfEmpty().Max(selectY);
+        var heatMax = _heatSeries.Points.DefaultIfEmpty().Max(selectY);
         var max = Math.Max(Math.Max(activityMax, ruminationMax), heatMax);
         _suspectOverlay.MaximumY = max;
         _activityAxis.Maximum = max;
