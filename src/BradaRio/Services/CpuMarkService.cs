@@ -139,8 +139,7 @@ WHERE Finished = 0;");
                     fibIndex += (long)scor;
                 }
 
-                var timeEspanOfCys = timeSpanOfRow;
-                var ms = timeEspanOfCys.TotalMilliseconds;
+                var ms = timeSpanOfRow.TotalMilliseconds;
 
                 fibIndex *= (long)ms;
 
