@@ -128,8 +128,8 @@ WHERE Finished = 0;");
             static long MarkAttempt(long amount, long minimumDurationMs)
             {
                 var startPf = Counters.MainStopwatch.ElapsedTicks;
-                var timeSpanOfRow = TimeSpan.FromMilliseconds(minimumDurationMs);
-                var sec = timeSpanOfRow.TotalSeconds;
+                var minimumDuration = TimeSpan.FromMilliseconds(minimumDurationMs);
+                var sec = minimumDuration.TotalSeconds;
 
                 // The score is the amount of records per second the attempt's minimum duration asks for
                 double scor;
@@ -139,7 +139,7 @@ WHERE Finished = 0;");
                     fibIndex += (long)scor;
                 }
 
-                var ms = timeSpanOfRow.TotalMilliseconds;
+                var ms = minimumDuration.TotalMilliseconds;
 
                 fibIndex *= (long)ms;
 
@@ -161,7 +161,7 @@ WHERE Finished = 0;");
                     Duration = elapPfMs,
                     Fibonacci = fibIndex,
                     CpuMarkVersion = BradaRioAttributes.CpuMarkVersion,
-                    Started = timeSpanOfRow,
+                    Started = minimumDuration,
                     Finished = 1L
                 };
 
