@@ -132,11 +132,11 @@ WHERE Finished = 0;");
                 var sec = minimumDuration.TotalSeconds;
 
                 // The score is the amount of records per second the attempt's minimum duration asks for
-                double scor;
+                double score;
                 var fibIndex = 0L;
-                if ((scor = (amount / sec)) > 1.0)
+                if ((score = (amount / sec)) > 1.0)
                 {
-                    fibIndex += (long)scor;
+                    fibIndex += (long)score;
                 }
 
                 var ms = minimumDuration.TotalMilliseconds;
