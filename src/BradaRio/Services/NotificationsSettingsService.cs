@@ -34,11 +34,11 @@ namespace BradaRio.Services
         private readonly IUserGuiService _guiService;
         private readonly IKeyValueStoreService _keyValueStore;
         private readonly SemaphoreSlim _semaphore = new SemaphoreSlim(1, 1);
-        private readonly SemaphoreSlim _IternalSemaphore = new SemaphoreSlim(1, 1);
+        private readonly SemaphoreSlim _internalSemaphore = new SemaphoreSlim(1, 1);
         private readonly INativeNotifications _nativeNotifications;
         private readonly IAnalyticsService _analyticsService;
 
-        private bool _isInregisterBlock;
+        private bool _isInRegisterBlock;
 
         public NotificationsSettingsService(
             ILegacyNotificationSettingService legacyNotificationSettingService,
