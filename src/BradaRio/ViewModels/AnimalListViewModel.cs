@@ -23,14 +23,14 @@ namespace BradaRio.ViewModels
             Title = "All animals";
         }
 
-        private void HandleAlertChange(int unit)
+        private void HandleAlertChange(int alertType)
         {
             var alert1 = UserDevice?.AlertType1;
             var alert2 = UserDevice?.AlertType2;
-            if ((unit != (int?)alert1) && (unit != (int?)alert2))
+            if ((alertType != (int?)alert1) && (alertType != (int?)alert2))
             {
                 FilteredAnimals = Animals.Where(x => 0 != x.InvestigateStatus).ToList();
-                AlertType = (BradaRio.Views.AlertType)(int)unit;
+                AlertType = (BradaRio.Views.AlertType)(int)alertType;
                 return;
             }
 
