@@ -112,8 +112,8 @@ public class BehaviourAroundEventChartModel: BaseChartModel
             _notActiveSeries.Points.Add(new DataPoint((double)model.DaysAfterEvent, model.NotActive));
             _activeSeries.Points.Add(new DataPoint((double)model.DaysAfterEvent, model.Active));
             _highActiveSeries.Points.Add(new DataPoint((double)model.DaysAfterEvent, model.HighActive));
-            _feedfactorSeries.Points.Add(new DataPoint((double)model.DaysAfterEvent, (double)model.Feedfactor));
-            maxFeedFactor = Math.Max(maxFeedFactor, (double)model.Feedfactor);
+            _feedfactorSeries.Points.Add(new DataPoint((double)model.DaysAfterEvent, model.Feedfactor));
+            maxFeedFactor = Math.Max(maxFeedFactor, model.Feedfactor);
         });
 
         _hoursPerDayAxis.Maximum = _ruminatingSeries.Points.Count == 0 ? BehaviorAroundEventModel.MinutesPerDay : Math.Max(new[] { _ruminatingSeries, _eatingSeries, _notActiveSeries, _activeSeries, _highActiveSeries }.SelectMany(s => s.Points).Max(p => p.Y), maxFeedFactor);

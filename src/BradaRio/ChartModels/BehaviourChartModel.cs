@@ -58,16 +58,16 @@ namespace BradaRio.ChartModels
 
             if (dataDuration.TotalDays >= 2)
             {
-                ((CategoryAxis) _dateAxis).Angle = -45;
-                ((CategoryAxis) _dateAxis).IsAxisVisible = true;
-                ((CategoryAxis) _dateAxis).TickStyle = TickStyle.Outside;
+                _dateAxis.Angle = -45;
+                _dateAxis.IsAxisVisible = true;
+                _dateAxis.TickStyle = TickStyle.Outside;
                 DateAxisTitle = WordConstants.Date;
             }
             else
             {
-                ((CategoryAxis) _dateAxis).Angle = 0;
-                ((CategoryAxis) _dateAxis).IsAxisVisible = false;
-                ((CategoryAxis) _dateAxis).TickStyle = TickStyle.None;
+                _dateAxis.Angle = 0;
+                _dateAxis.IsAxisVisible = false;
+                _dateAxis.TickStyle = TickStyle.None;
                 DateAxisTitle = WordConstants.Hours;
             }
 

@@ -224,7 +224,7 @@ namespace BradaRio.ChartModels
 				StrokeThickness = 3,
 				XAxisKey = _dateAxis.Key,
 				YAxisKey = _averageHoursAxis.Key,
-				Color = (OxyColor) Xamarin.Forms.Color.FromHex("#FF7F1E").ToOxyColor(),
+				Color = Xamarin.Forms.Color.FromHex("#FF7F1E").ToOxyColor(),
 				Background = OxyColors.Transparent,
 				TrackerFormatString = $"{WordConstants.Ruminating}: {{4:0.0}}" + WordConstants.Hours
 			};
@@ -240,7 +240,7 @@ namespace BradaRio.ChartModels
 				StrokeThickness = 3,
 				XAxisKey = _dateAxis.Key,
 				YAxisKey = _averageHoursAxis.Key,
-				Color = (OxyColor) Xamarin.Forms.Color.FromHex("#F382F1").ToOxyColor(),
+				Color = Xamarin.Forms.Color.FromHex("#F382F1").ToOxyColor(),
 				TrackerFormatString = $"{WordConstants.Feeding}: {{4:0.0}}" + WordConstants.Hours,
 			};
 
@@ -255,7 +255,7 @@ namespace BradaRio.ChartModels
 				StrokeThickness = 3,
 				XAxisKey = _dateAxis.Key,
 				YAxisKey = _averageHoursAxis.Key,
-				Color = (OxyColor) Xamarin.Forms.Color.FromHex("#A2A2A2").ToOxyColor(),
+				Color = Xamarin.Forms.Color.FromHex("#A2A2A2").ToOxyColor(),
 				TrackerFormatString = $"{WordConstants.NotActive}: {{4:0.0}}" + WordConstants.Hours,
 			};
 
@@ -270,7 +270,7 @@ namespace BradaRio.ChartModels
 				StrokeThickness = 3,
 				XAxisKey = _dateAxis.Key,
 				YAxisKey = _averageHoursAxis.Key,
-				Color = (OxyColor) Xamarin.Forms.Color.FromHex("#00a7a7").ToOxyColor(),
+				Color = Xamarin.Forms.Color.FromHex("#00a7a7").ToOxyColor(),
 				TrackerFormatString = $"{WordConstants.NormalActive}: {{4:0.0}}" + WordConstants.Hours,
 			};
 
@@ -285,7 +285,7 @@ namespace BradaRio.ChartModels
 				StrokeThickness = 3,
 				XAxisKey = _dateAxis.Key,
 				YAxisKey = _averageHoursAxis.Key,
-				Color = (OxyColor) Xamarin.Forms.Color.FromHex("#044d83").ToOxyColor(),
+				Color = Xamarin.Forms.Color.FromHex("#044d83").ToOxyColor(),
 				TrackerFormatString = $"{WordConstants.HighActive}: {{4:0.0}}" + WordConstants.Hours,
 			};
 

@@ -168,7 +168,7 @@ namespace BradaRio.ChartModels
 				StrokeThickness = 3,
 				XAxisKey = _dateAxis.Key,
 				YAxisKey = _averageHoursAxis.Key,
-				Color = (OxyColor) Xamarin.Forms.Color.FromHex("#FF7F1E").ToOxyColor(),
+				Color = Xamarin.Forms.Color.FromHex("#FF7F1E").ToOxyColor(),
 				Background = OxyColors.Transparent,
 				TrackerFormatString = $"{WordConstants.Ruminating}: {{4:0.0}}" + WordConstants.Hours
 			};
@@ -184,7 +184,7 @@ namespace BradaRio.ChartModels
 				StrokeThickness = 3,
 				XAxisKey = _dateAxis.Key,
 				YAxisKey = _averageHoursAxis.Key,
-				Color = (OxyColor) Xamarin.Forms.Color.FromHex("#F382F1").ToOxyColor(),
+				Color = Xamarin.Forms.Color.FromHex("#F382F1").ToOxyColor(),
 				TrackerFormatString = $"{WordConstants.Feeding}: {{4:0.0}}" + WordConstants.Hours,
 			};
 
@@ -199,7 +199,7 @@ namespace BradaRio.ChartModels
 				StrokeThickness = 3,
 				XAxisKey = _dateAxis.Key,
 				YAxisKey = _averageHoursAxis.Key,
-				Color = (OxyColor) Xamarin.Forms.Color.FromHex("#A2A2A2").ToOxyColor(),
+				Color = Xamarin.Forms.Color.FromHex("#A2A2A2").ToOxyColor(),
 				TrackerFormatString = $"{WordConstants.NotActive}: {{4:0.0}}" + WordConstants.Hours,
 			};
 
@@ -214,7 +214,7 @@ namespace BradaRio.ChartModels
 				StrokeThickness = 3,
 				XAxisKey = _dateAxis.Key,
 				YAxisKey = _averageHoursAxis.Key,
-				Color = (OxyColor) Xamarin.Forms.Color.FromHex("#00a7a7").ToOxyColor(),
+				Color = Xamarin.Forms.Color.FromHex("#00a7a7").ToOxyColor(),
 				TrackerFormatString = $"{WordConstants.NormalActive}: {{4:0.0}}" + WordConstants.Hours,
 			};
 
@@ -229,7 +229,7 @@ namespace BradaRio.ChartModels
 				StrokeThickness = 3,
 				XAxisKey = _dateAxis.Key,
 				YAxisKey = _averageHoursAxis.Key,
-				Color = (OxyColor) Xamarin.Forms.Color.FromHex("#044d83").ToOxyColor(),
+				Color = Xamarin.Forms.Color.FromHex("#044d83").ToOxyColor(),
 				TrackerFormatString = $"{WordConstants.HighActive}: {{4:0.0}}" + WordConstants.Hours,
 			};
 

@@ -154,7 +154,7 @@ namespace BradaRio.ChartModels
 				TrackerFormatString = $"{Environment.NewLine}{WordConstants.GroupOfAnimals}: {{4:0.0}}{(fahrenheitEnabled ? "°F" : "°C")}"
 			};
 
-			var defaultColor = (OxyColor) Xamarin.Forms.Color.FromRgb(0, 167, 167).ToOxyColor();
+			var defaultColor = Xamarin.Forms.Color.FromRgb(0, 167, 167).ToOxyColor();
 			if (fahrenheitEnabled)
 			{
 				_groupTemperatureSeries.Color = OxyColors.Black;

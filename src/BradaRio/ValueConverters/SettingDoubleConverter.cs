@@ -11,7 +11,7 @@ namespace BradaRio.ValueConverters
             var isFahrenheit = UserSettings.Instance.FahrenheitEnabled;
             if (value is Double d && isFahrenheit )
             {
-                return ((double) d * 1.8) + 32;
+                return (d * 1.8) + 32;
             }
 
             if (value == null)

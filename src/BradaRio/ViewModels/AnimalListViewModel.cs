@@ -27,10 +27,10 @@ namespace BradaRio.ViewModels
         {
             var alert1 = UserDevice?.AlertType1;
             var alert2 = UserDevice?.AlertType2;
-            if ((alertType != (int?)alert1) && (alertType != (int?)alert2))
+            if ((alertType != alert1) && (alertType != alert2))
             {
                 FilteredAnimals = Animals.Where(x => 0 != x.InvestigateStatus).ToList();
-                AlertType = (BradaRio.Views.AlertType)(int)alertType;
+                AlertType = (BradaRio.Views.AlertType)alertType;
                 return;
             }
 
