@@ -32,7 +32,6 @@ public class BehaviourAroundEventChartModel: BaseChartModel
 
         PlotModel.Padding = new OxyThickness(0, 5, 35, 0);
 
-        var maximumElapsedMinutesPerDay = BehaviorAroundEventModel.MinutesPerDay;
         _dayOffsetAxis = new LinearAxis
         {
             Position = AxisPosition.Bottom,
@@ -55,7 +54,7 @@ public class BehaviourAroundEventChartModel: BaseChartModel
             TickStyle = TickStyle.Inside,
             Key = "HourOfDay",
             Minimum = 0,
-            Maximum = maximumElapsedMinutesPerDay,
+            Maximum = BehaviorAroundEventModel.MinutesPerDay,
             IntervalLength = 100,
             MajorStep = 60,
             MinorStep = 30,

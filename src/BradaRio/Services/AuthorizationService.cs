@@ -123,8 +123,7 @@ namespace BradaRio.Services
 
                 try
                 {
-                    var securityModel = await SecurityPageModel.Factory.CreateSecurityPageAsync().ConfigureAwait(false);
-                    CurrentSecurity = securityModel;
+                    CurrentSecurity = await SecurityPageModel.Factory.CreateSecurityPageAsync().ConfigureAwait(false);
                 }
                 catch (Exception ex)
                 {

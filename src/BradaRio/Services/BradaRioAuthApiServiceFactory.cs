@@ -35,11 +35,7 @@ namespace BradaRio.Services
 
             var baseApiUrl = await _baseUrlService.GetBaseApiUrlAsync();
 
-            IBradaRioAuthApiService result;
-
-            result = RestService.For<IBradaRioAuthApiService>(baseApiUrl, BradaRioApiServiceFactory.RefitSettings);
-
-            _currentService = result;
+            _currentService = RestService.For<IBradaRioAuthApiService>(baseApiUrl, BradaRioApiServiceFactory.RefitSettings);
             return _currentService;
         }
 

@@ -76,7 +76,7 @@ namespace BradaRio.ViewModels
                 async () =>
                 {
                     var api = await service;
-                    var authorization = await authService.IsLoadedTask;
+                    await authService.IsLoadedTask;
                     var today = DateTimeOffset.Now;
                     return await api.GetAnimalEvents(_animal.AnimalID, RxPatterns.ApiDate(today.Subtract(daysHistory)), RxPatterns.ApiDate(today)).ConfigureAwait(true);
                 });
@@ -115,7 +115,7 @@ namespace BradaRio.ViewModels
                 async () =>
                 {
                     var api = await service;
-                    var authorization = await authService.IsLoadedTask;
+                    await authService.IsLoadedTask;
                     var today = DateTimeOffset.Now;
                     return await api.GetAnimalGroupEvents(_animal.AnimalID, RxPatterns.ApiDate(today.Subtract(daysHistory)), RxPatterns.ApiDate(today)).ConfigureAwait(true);
                 });

@@ -86,9 +86,8 @@ namespace BradaRio.ViewModels
 
         private void ShowAlert()
         {
-            var show =
-                $"{_model.GetType().Name}-BehaviourEvents-{PeriodInMonths}month-{_eventName}";
-            UserDialogs.Instance.ShowInfo(show);
+            UserDialogs.Instance.ShowInfo(
+                $"{_model.GetType().Name}-BehaviourEvents-{PeriodInMonths}month-{_eventName}");
         }
 
         private void LoadBehaviourEventsOnException(Exception exception) =>

@@ -118,9 +118,7 @@ namespace BradaRio.ViewModels
             try
             {
                 var cache = Splat.Locator.Current.GetService<IBlobCache>() ?? BlobCache.LocalMachine;
-                var model = await cache.GetObject<BehaviourPageModel>(CacheKey);
-                
-                return model;
+                return await cache.GetObject<BehaviourPageModel>(CacheKey);
             }
             catch
             {

@@ -77,12 +77,9 @@ namespace BradaRio.ViewModels
         {
             this.list.Clear();
             this.list.AddRange(list);
-            var startertab = 0;
-            startertab  = Enumerable.Range(0, this.List.Count)
+            this.Position = Enumerable.Range(0, this.List.Count)
                 .Select(i => new { initialCow = initialAnimal, Idx = i })
                 .FirstOrDefault(x => x.initialCow == this.List[x.Idx])?.Idx ?? 0;
-
-            this.Position = startertab;
             RaisePropChangeForAnimalField(); // the list changed, also where the position stays
         }
 

@@ -60,11 +60,9 @@ namespace BradaRio.ViewModels
 
             this.RefreshEvents = ReactiveCommand.CreateFromTask(async () =>
             {
-                CowEventsPageModel result = await (await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance())
+                return await (await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance())
                     .GetAnimalEvents(this.CowToShow.Id, DateTime.Today.AddYears(-1).ToString("yyyy-MM-dd"), DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"))
                     .ConfigureAwait(false);
-
-                return result;
 
             }, getCanExecuteObservably());
 

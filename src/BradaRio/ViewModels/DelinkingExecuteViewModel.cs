@@ -41,7 +41,7 @@ namespace BradaRio.ViewModels
             {
                 var client = await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance();
 
-                AnimalModel result = await client.DelinkCow(this.cowId).ConfigureAwait(false);
+                await client.DelinkCow(this.cowId).ConfigureAwait(false);
             });
 
             DelinkCow.ThrownExceptions.Subscribe(exception =>

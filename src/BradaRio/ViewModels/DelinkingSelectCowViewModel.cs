@@ -51,11 +51,9 @@ namespace BradaRio.ViewModels
 
             this.search = ReactiveCommand.CreateFromTask(async (string searchTerm) =>
             {
-                LinkedAnimalsPageModel result = await (await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance())
+                return await (await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance())
                     .GetLinkedAnimalPage(searchTerm, 0, 100)
                     .ConfigureAwait(false);
-
-                return result;
 
             }, getCanExecuteObservably());
 

@@ -98,12 +98,9 @@ namespace BradaRio.ViewModels
 
             this.DeviceDatabaseFetchCommand = ReactiveCommand.CreateFromObservable(() => Observable.FromAsync(async () =>
             {
-                bool result = false;
-
                 _deviceDatabase = await (await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance()).GetDeviceModels();
-                result = _deviceDatabase.Count > 0;
 
-                return result;
+                return _deviceDatabase.Count > 0;
             }).Select(x => Unit.Default), getCanExecuteObservably());
 
             this.DeviceDatabaseFetchCommand.ThrownExceptions.Subscribe(ex => {

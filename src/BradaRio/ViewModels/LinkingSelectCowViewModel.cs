@@ -72,11 +72,7 @@ namespace BradaRio.ViewModels
             IObservable<(bool isDayLoaded, int listCount)> canFetch =
                 this.WhenAnyValue(
                     x => x.IsRefreshing,
-                    isRefreshing =>
-                    {
-                        (bool isDayLoaded, int listCount) retVal = (!isRefreshing, CowsList?.Count ?? 0);
-                        return retVal;
-                    });
+                    isRefreshing => (!isRefreshing, CowsList?.Count ?? 0));
 
             _cowsFetchCommand = ReactiveCommand.CreateFromTask(
                  (cancellationToken) => Task.Run(async () => { await ShowSelectedNumberInTitle(); IsRefreshing = false; }, cancellationToken),

@@ -116,7 +116,7 @@ namespace BradaRio.ViewModels
 				.Subscribe(e => Log.Error(e, "Error while executing NavigateToContentPage"))
 				.DisposeWith(_compositeDisposable);
 
-			var initializeSubs = InitializeCommand
+			InitializeCommand
 				.IsExecuting
 				.Where(isExecuting => isExecuting == false)
 				.Subscribe(_ => OnAlertIncrement(OnDataReady))

@@ -91,8 +91,7 @@ namespace BradaRio.ViewModels
 			IsBusy = true;
 			_fetchChartException = null;
 
-			Task<NutritionPageModel> task = default;
-			task = Task.Run(async () =>
+			Task<NutritionPageModel> task = Task.Run(async () =>
 			{
 				var response = await Policy
 						.Handle<Exception>()
@@ -100,9 +99,8 @@ namespace BradaRio.ViewModels
 						retryAttempt => TimeSpan.FromMilliseconds(500))
 						.ExecuteAndCaptureAsync(async () =>
 						{
-							var data = await (await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance())
+							return await (await Locator.Current.GetService<IBradaRioApiServiceFactory>().GetInstance())
 								.GetNutritionByDay(SelectedItem.GroupId, DateTime.Today.AddDays(-14).ToString("yyyy-MM-dd"), DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
-							return data;
 
 						});
 

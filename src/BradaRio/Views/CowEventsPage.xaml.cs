@@ -19,7 +19,7 @@ namespace BradaRio.Views
             InitializeComponent();
 
             AnimalEvents.IsAvailable().ToTask()
-                .ContinueWith( task => { if( task.IsFaulted || !task.Result ) { Action continuation = () => { Navigation.PopModalAsync(); BindingContext = null; }; Device.BeginInvokeOnMainThread( continuation ); } } );
+                .ContinueWith( task => { if( task.IsFaulted || !task.Result ) { Device.BeginInvokeOnMainThread( () => { Navigation.PopModalAsync(); BindingContext = null; } ); } } );
 
             var viewModel = new CowEventsViewModel(animal);
             viewModel.ResolveControlData().Subscribe(control =>

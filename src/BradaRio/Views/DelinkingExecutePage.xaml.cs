@@ -29,8 +29,7 @@ namespace BradaRio.Views
         private void BtnAgree_OnClicked(object sender, EventArgs e)
         {
             var viewModel = (DelinkingExecuteViewModel) BindingContext;
-            var cmdDelink = viewModel.DelinkCow;
-            cmdDelink.Execute().Subscribe(_ => { }, _ => { }); // errors arrive through ThrownExceptions
+            viewModel.DelinkCow.Execute().Subscribe(_ => { }, _ => { }); // errors arrive through ThrownExceptions
         }
 
         private void BtnCancel_OnClicked(object sender, EventArgs e)

@@ -27,8 +27,7 @@ namespace BradaRio.Views
         private void BtnAgree_OnClicked(object sender, EventArgs e)
         {
             var viewModel = (LinkingExecuteViewModel) BindingContext;
-            var cmdDelink = viewModel.LinkCowToSensor;
-            cmdDelink.Execute().Subscribe(_ => { }, _ => { }); // errors arrive through ThrownExceptions
+            viewModel.LinkCowToSensor.Execute().Subscribe(_ => { }, _ => { }); // errors arrive through ThrownExceptions
         }
 
         private void BtnCancel_OnClicked(object sender, EventArgs e)
