@@ -69,14 +69,14 @@ namespace BradaRio.ViewModels
         #endregion
         public LinkingSelectCowViewModel()
         {
-            IObservable<(bool isDayLoaded, int listCount)> canFetch =
+            IObservable<(bool isNotRefreshing, int listCount)> canFetch =
                 this.WhenAnyValue(
                     x => x.IsRefreshing,
                     isRefreshing => (!isRefreshing, CowsList?.Count ?? 0));
 
             _cowsFetchCommand = ReactiveCommand.CreateFromTask(
                  (cancellationToken) => Task.Run(async () => { await ShowSelectedNumberInTitle(); IsRefreshing = false; }, cancellationToken),
-                 canExecute: canFetch.Select(w => w.isDayLoaded));
+                 canExecute: canFetch.Select(w => w.isNotRefreshing));
 
             _cowsFetchCommand.ThrownExceptions.ObserveOn(RxApp.MainThreadScheduler).Subscribe(ex =>
             {
