@@ -78,9 +78,9 @@ namespace BradaRio.ViewModels
             this.Log()
                 .Info($"Behaviour Exception {exception.Message}");
 
-        private void UpdateChartOnSuccess(BehaviorAroundEventPageModel activity)
+        private void UpdateChartOnSuccess(BehaviorAroundEventPageModel behaviour)
         {
-            Behaviour = activity;
+            Behaviour = behaviour;
             _model.SetBehaviour(Behaviour?.BehaviorsAroundEvent);
         }
 
