@@ -23,7 +23,7 @@ namespace BradaRio.ViewModels
         [Reactive]
         public string Icon { get; set; }
 
-        public int CowId { set { cowId = value; UpdateLocalDb(); } }
+        public int CowId { set { cowId = value; LoadAnimal(); } }
 
         [Reactive]
         public int? AnimalNr { get; set; }
@@ -53,10 +53,10 @@ namespace BradaRio.ViewModels
             DelinkCow.Subscribe(x =>
             {
                 this.IsDelinkingSucceeded = true;
-                UpdateLocalDb();
+                LoadAnimal();
             });
         }
-        private async void UpdateLocalDb()
+        private async void LoadAnimal()
         {
             AnimalModel result;
             try
