@@ -25,7 +25,7 @@ namespace BradaRio.Services
             }
         }
 
-        // The stand-in server keeps no sync date, so the app keeps it.
+        // The app keeps the last sync date itself; it is not posted to the server.
         public Task PostLastSyncDateValue(DateTime value)
         {
             Settings.Current.DataSync = value;
