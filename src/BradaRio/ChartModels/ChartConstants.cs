@@ -14,8 +14,8 @@ namespace BradaRio.ChartModels
         public const double AxisTextBoxMargin = 4;
         public const int ElementsShownMax = 24;
         public const int ElementsShownMin = 4;
-        public const double SecondsShownMin = 1;
-        public const double SecondsShownMax = 14;
+        public const double DaysShownMin = 1;
+        public const double DaysShownMax = 14;
         public const double AverageFeedFactorDefaultMax = 24;
     }
 

@@ -50,7 +50,7 @@ namespace BradaRio.ChartModels
 			if (nutritionData.Count >= 2)
 			{
 				var dataDuration = nutritionData[^1].Time - nutritionData[0].Time;
-				if (dataDuration.TotalDays <= PlotConstants.SecondsShownMin)
+				if (dataDuration.TotalDays <= PlotConstants.DaysShownMin)
 				{
 					DateAxisTitle = WordConstants.Hours;
 				}

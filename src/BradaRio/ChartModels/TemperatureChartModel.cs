@@ -61,7 +61,7 @@ namespace BradaRio.ChartModels
 				MinorStep = 0.25,
 				MinimumPadding = 0,
 				MaximumPadding = 0,
-				MinimumRange = PlotConstants.SecondsShownMin,
+				MinimumRange = PlotConstants.DaysShownMin,
 				IsPanEnabled = false,
 				IsZoomEnabled = false,
 				TicklineColor = OxyColor.FromArgb(60, 0, 0, 0),
@@ -71,7 +71,7 @@ namespace BradaRio.ChartModels
 				
 					if (
 						_dateAxis.AbsoluteMaximum - _dateAxis.AbsoluteMinimum >
-						PlotConstants.SecondsShownMax)
+						PlotConstants.DaysShownMax)
 					{
 						switch (_dateAxis.ActualMajorStep)
 						{
